@@ -1,0 +1,50 @@
+using UnityEngine;
+using System.Collections;
+
+public class DrunkCamera : MonoBehaviour
+{
+    public GameObject Editor;
+
+    private UnityStandardAssets.ImageEffects.Wakame twirl = null;
+    public float time = 5f;
+
+    // Use this for initialization
+    void Start()
+    {
+        if (GameMaster.GetGameMode() != GameMode.PlayEdit)
+        {
+            Destroy(Editor);
+        }
+    }
+
+    void OnTriggerEnter2D(Collider2D col)
+    {
+        if (!col.tag.Contains("Player"))
+            return;
+
+        // When the effect is first added, this touch does not start the timed coroutine; the twirl
+        // stays on with no time limit.
+        twirl = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Wakame>();
+        if (twirl == null)
+        {
+            Camera.main.gameObject.AddComponent<UnityStandardAssets.ImageEffects.Wakame>();
+        }
+        else
+        {
+            twirl.enabled = true;
+            StartCoroutine(Drunking());
+        }
+    }
+
+    IEnumerator Drunking()
+    {
+        float durtingTime = Time.time;
+        // Keeps the effect on for time seconds, re-enabling it each frame.
+        while (Time.time - durtingTime < time)
+        {
+            twirl.enabled = true;
+            yield return 0;
+        }
+        twirl.enabled = false;
+    }
+}

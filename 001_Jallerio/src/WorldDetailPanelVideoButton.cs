@@ -1,0 +1,72 @@
+using GoogleMobileAds.Api;
+using UniRx;
+using UniRxExtensions;
+using UnityEngine;
+
+/// <summary>
+/// Button that plays a rewarded video ad and grants either a bonus life (Zanki) or the
+/// favourite-character bonus.
+/// </summary>
+public class WorldDetailPanelVideoButton : MonoBehaviour
+{
+	public UIEventTrigger button;
+
+	public VideoRewardType type;
+
+	private bool isAlreadyWatched;
+
+	private void Start()
+	{
+		// When the bonus is already active the button is greyed out at once and never subscribed.
+		if (type == VideoRewardType.Zanki)
+		{
+			if (SingletonMonoBehaviour<GameManager>.Instance.IsVideoBonusEnabled)
+			{
+				DisableButton();
+				return;
+			}
+			// SwitchFirst ignores taps while an ad is running. The Where drops a cancelled or
+			// failed ad, and Take(1) grants the life only once.
+			ObservableExtensions.Subscribe(Observable.TakeUntilDestroy(Observable.Take(ObservableEx.SwitchFirst(Observable.Select(Observable.Do(button.onClick.AsObservable(), delegate
+			{
+				SoundManager.PlaySE("ButtonPositive");
+			}), (UniRx.Unit _) => Observable.Where(Observable.SingleOrDefault(VideoAd.ShowAsync(VideoAdConfig.Ads.LoadStageStart(), VideoRewardDialog.Create(GameMaster.FavoriteCharactedId, Localization.Get("ad_002_" + Utilities.Jallerio.Config.GetFavoriteCharaName()), "video_zanki_ok", "video_zanki_cancel"))), (Reward reward) => reward != null))), 1), base.gameObject), delegate
+			{
+				DisableButton();
+				SingletonMonoBehaviour<GameManager>.Instance.EnableVideoBonus();
+				ObservableExtensions.Subscribe(DefaultDialog.ShowDialogAsync(Localization.Get("ad_007"), string.Empty));
+			});
+		}
+		else
+		{
+			// With the favourite character named Agira this button is removed.
+			if (Utilities.Jallerio.Config.GetFavoriteCharaName() == "Agira")
+			{
+				Object.Destroy(base.gameObject);
+				return;
+			}
+			Observable.TakeUntilDestroy(ObservableEx.SwitchFirst(Observable.Select(Observable.Do(button.onClick.AsObservable(), delegate
+			{
+				SoundManager.PlaySE("ButtonPositive");
+			}), (UniRx.Unit _) => Observable.Where(Observable.SingleOrDefault(VideoAd.ShowAsync(VideoAdConfig.Ads.LoadStageStart(), VideoRewardDialog.Create(GameMaster.FavoriteCharactedId, Localization.Get("ad_005_" + Utilities.Jallerio.Config.GetFavoriteCharaName()), "video_favarite_ok", "video_favarite_cancel"))), (Reward reward) => reward != null))), base.gameObject).Subscribe(delegate
+			{
+				isAlreadyWatched = true;
+				DisableButton();
+				// Turning off the collider stops further taps after a reward; the stream itself
+				// keeps listening until the object is destroyed.
+				base.gameObject.GetComponent<Collider>().enabled = false;
+				Object.FindObjectOfType<StageLogic>().SetFavarite();
+			});
+		}
+	}
+
+	private void DisableButton()
+	{
+		// Only greys the sprites; clicks are not blocked here.
+		UIBasicSprite[] componentsInChildren = ((Component)button).GetComponentsInChildren<UIBasicSprite>();
+		foreach (UIBasicSprite uIBasicSprite in componentsInChildren)
+		{
+			uIBasicSprite.color = Color.gray;
+		}
+	}
+}
