@@ -1,4 +1,5 @@
 using UnityEngine;
+using System;
 using UniRx;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,0 +1,4 @@
+namespace Utilities.Jallerio {
+	// 引数なしのコールバック
+	public delegate void VoidDelegate();
+}

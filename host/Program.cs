@@ -1,0 +1,111 @@
+// The start: sets up the engine stand-in, loads the first scene and runs frames on typed commands that
+// stand in for the player's touches (frames N, send <path> <method> [arg], dump [path], quit).
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Jallerio.Host
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			Console.OutputEncoding = new UTF8Encoding(false);
+			Console.InputEncoding = new UTF8Encoding(false);
+			string data = Option(args, "--data", "JALLERIO_DATA");
+			if (data != null) Engine.DataFolder = Path.GetFullPath(data);
+			Start();
+			string line;
+			while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				if (!Command(line, Console.Out)) break;
+			}
+			Stop();
+			return 0;
+		}
+
+		static string Option(string[] args, string name, string environment)
+		{
+			int i = Array.IndexOf(args, name);
+			if (i >= 0 && i + 1 < args.Length) return args[i + 1];
+			string value = Environment.GetEnvironmentVariable(environment);
+			return string.IsNullOrEmpty(value) ? null : value;
+		}
+
+		/// <summary>Registers the scenes and loads the first one.</summary>
+		public static void Start()
+		{
+			Scenes.Register();
+			Engine.LoadScene("initGame");
+		}
+
+		/// <summary>What the engine does when the application quits.</summary>
+		public static void Stop()
+		{
+			Engine.SendToAll("OnApplicationQuit");
+			PlayerPrefs.Save();
+		}
+
+		/// <summary>Runs one typed command; false ends the program.</summary>
+		public static bool Command(string line, TextWriter output)
+		{
+			var words = line.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0) return true;
+			switch (words[0])
+			{
+				case "frames":
+					Engine.Frames(words.Length > 1 && int.TryParse(words[1], out int n) ? n : 1);
+					output.WriteLine("frame " + Time.frameCount + ", time " + Time.time.ToString("0.00") + ", timeScale " + Time.timeScale
+						+ ", targetFrameRate " + Application.targetFrameRate + ", scene " + Application.loadedLevelName);
+					return !Engine.QuitRequested;
+				case "send":
+					if (words.Length < 3) { output.WriteLine("usage: send <object path> <method> [arg]"); return true; }
+					var target = GameObject.Find(words[1]);
+					if (target == null) output.WriteLine("no active object " + words[1]);
+					else target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.RequireReceiver);
+					return !Engine.QuitRequested;
+				case "dump":
+					Dump(output, words.Length > 1 ? words[1] : null);
+					return true;
+				case "quit":
+					return false;
+				default:
+					output.WriteLine("commands: frames N | send <object path> <method> [arg] | dump [path] | quit");
+					return true;
+			}
+		}
+
+		static void Dump(TextWriter output, string path)
+		{
+			if (path != null)
+			{
+				var go = GameObject.Find(path);
+				if (go == null) output.WriteLine("no active object " + path);
+				else Dump(output, go.transform, 0);
+				return;
+			}
+			output.WriteLine("scene " + Application.loadedLevelName);
+			foreach (var root in Engine.Roots()) Dump(output, root.transform, 0);
+		}
+
+		static void Dump(TextWriter output, Transform t, int depth)
+		{
+			var go = t.gameObject;
+			var sb = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+			if (!go.activeSelf) sb.Append(" (inactive)");
+			var names = go.GetComponents<Component>().Where(c => !(c is Transform)).GroupBy(c => c.GetType().Name)
+				.Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key);
+			sb.Append(" [").Append(string.Join(", ", names)).Append(']');
+			foreach (var c in go.GetComponents<Component>())
+			{
+				var text = c.GetType().GetProperty("text", typeof(string));
+				if (text != null && text.CanRead) sb.Append(" \"").Append(text.GetValue(c, null)).Append('"');
+			}
+			output.WriteLine(sb);
+			foreach (Transform child in t) Dump(output, child, depth + 1);
+		}
+	}
+}

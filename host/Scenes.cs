@@ -1,0 +1,31 @@
+// Unity's part of the start: the scenes are not written, so each scene is built here as the engine would
+// load it, one root object named after the scene's logic class, carrying it.
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Jallerio.Host
+{
+	public static class Scenes
+	{
+		public static void Register()
+		{
+			Engine.RegisterScene("initGame", InitGame);
+			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
+		}
+
+		/// <summary>The first scene: GameMaster and DefaultUI (kept by initLogic) and the object carrying initLogic with its camera.</summary>
+		static void InitGame()
+		{
+			Engine.Activate(Engine.NewSceneObject("GameMaster", typeof(GameMaster), typeof(SoundManager)));
+			Engine.Activate(Engine.NewSceneObject("DefaultUI", typeof(DialogManager)));
+			var logic = Engine.NewSceneObject("initLogic", typeof(Camera), typeof(initLogic));
+			logic.GetComponent<initLogic>().WhiteCamera = logic.GetComponent<Camera>();
+			Engine.Activate(logic);
+		}
+
+		static T Logic<T>() where T : MonoBehaviour
+		{
+			return Engine.Activate(Engine.NewSceneObject(typeof(T).Name, typeof(T))).GetComponent<T>();
+		}
+	}
+}

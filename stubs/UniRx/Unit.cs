@@ -1,0 +1,15 @@
+// Stand-in for UniRx.Unit: the value of a signal without data.
+using System;
+
+namespace UniRx
+{
+	[Serializable]
+	public struct Unit : IEquatable<Unit>
+	{
+		public static Unit Default => default(Unit);
+		public bool Equals(Unit other) => true;
+		public override bool Equals(object obj) => obj is Unit;
+		public override int GetHashCode() => 0;
+		public override string ToString() => "()";
+	}
+}
