@@ -6,8 +6,8 @@ using UniRxExtensions;
 using Utilities.Jallerio;
 
 using ObservableEx = UniRxExtensions.ObservableEx;
-using NguiTweenExtensions = UniRxExtensions.NguiTweenExtensions;
-using NguiEventExtensions = UniRxExtensions.NguiEventExtensions;
+using NguiTweenExtensions = global::NguiTweenExtensions;
+using NguiEventExtensions = global::NguiEventExtensions;
 
 /// <summary>
 /// Confirmation dialog for a video-ad reward. Results are reported as DialogResult, or as a bool

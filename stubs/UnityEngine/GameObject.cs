@@ -15,6 +15,9 @@ namespace UnityEngine
 		internal bool assetFlag;
 		internal bool isAsset => assetFlag || (transform.parent != null && transform.parent.gameObject.isAsset);
 		internal bool kept;
+		/// <summary>Raised once when the object is destroyed (UniRx's destroy triggers listen here).</summary>
+		internal event System.Action Destroyed;
+		internal void RaiseDestroyed() { var d = Destroyed; Destroyed = null; d?.Invoke(); }
 		readonly Transform _transform;
 
 		public GameObject() : this("New Game Object") { }

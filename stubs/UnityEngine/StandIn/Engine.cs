@@ -243,6 +243,7 @@ namespace UnityEngine.StandIn
 				go.transform.parent?.children.Remove(go.transform);
 				go.destroyed = true;
 				objects.Remove(go);
+				go.RaiseDestroyed();
 			}
 			else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted.");
 			else if (obj is Component c)

@@ -1,0 +1,93 @@
+// Stand-in for UniRx's small types: Tuple, Pair, EventPattern, CancellationToken, IScheduler and
+// Scheduler.MainThread (work runs on the engine's frame loop), ObservableYieldInstruction.
+using System;
+using System.Collections;
+using UnityEngine.StandIn;
+
+namespace UniRx
+{
+	public struct Tuple<T1, T2>
+	{
+		public Tuple(T1 item1, T2 item2) { Item1 = item1; Item2 = item2; }
+		public T1 Item1 { get; }
+		public T2 Item2 { get; }
+	}
+
+	public static class Tuple
+	{
+		public static Tuple<T1, T2> Create<T1, T2>(T1 item1, T2 item2) => new Tuple<T1, T2>(item1, item2);
+	}
+
+	public struct Pair<T>
+	{
+		public Pair(T previous, T current) { Previous = previous; Current = current; }
+		public T Previous { get; }
+		public T Current { get; }
+	}
+
+	public class EventPattern<TSender, TEventArgs>
+	{
+		public EventPattern(TSender sender, TEventArgs e) { Sender = sender; EventArgs = e; }
+		public TSender Sender { get; }
+		public TEventArgs EventArgs { get; }
+	}
+
+	public class EventPattern<TEventArgs> : EventPattern<object, TEventArgs>
+	{
+		public EventPattern(object sender, TEventArgs e) : base(sender, e) { }
+	}
+
+	public struct CancellationToken
+	{
+		readonly ICancelable source;
+		internal CancellationToken(ICancelable source) { this.source = source; }
+		public bool IsCancellationRequested => source != null && source.IsDisposed;
+	}
+
+	public interface IScheduler
+	{
+		IDisposable Schedule(Action action);
+	}
+
+	public static class Scheduler
+	{
+		sealed class MainThreadScheduler : IScheduler
+		{
+			public IDisposable Schedule(Action action)
+			{
+				var cancel = new BooleanDisposable();
+				Engine.Post(() => { if (!cancel.IsDisposed) action(); });
+				return cancel;
+			}
+		}
+
+		public static IScheduler MainThread { get; } = new MainThreadScheduler();
+	}
+
+	/// <summary>Waits in a coroutine until the observable ends; an error is thrown there.</summary>
+	public class ObservableYieldInstruction<T> : IEnumerator, IDisposable
+	{
+		readonly IDisposable subscription;
+		bool done;
+
+		public ObservableYieldInstruction(IObservable<T> source)
+		{
+			subscription = source.Subscribe(v => { HasResult = true; Result = v; }, e => { Error = e; done = true; }, () => done = true);
+		}
+
+		public bool HasResult { get; private set; }
+		public T Result { get; private set; }
+		public Exception Error { get; private set; }
+		public bool HasError => Error != null;
+		public bool IsDone => done;
+
+		public object Current => null;
+		public bool MoveNext()
+		{
+			if (HasError) throw Error;
+			return !done;
+		}
+		public void Reset() { }
+		public void Dispose() => subscription.Dispose();
+	}
+}
