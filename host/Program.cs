@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -70,10 +71,19 @@ namespace Jallerio.Host
 				case "dump":
 					Dump(output, words.Length > 1 ? words[1] : null);
 					return true;
+				case "key":
+					if (words.Length < 2 || !Enum.TryParse(words[1], true, out KeyCode key)) { output.WriteLine("usage: key <KeyCode name> [down|up]"); return true; }
+					if (words.Length < 3 || words[2] == "down") Input.Press(key);
+					if (words.Length < 3 || words[2] == "up") Input.Release(key);
+					return true;
+				case "inspect":
+					if (words.Length < 2) { output.WriteLine("usage: inspect <object path>"); return true; }
+					Inspect(output, words[1]);
+					return true;
 				case "quit":
 					return false;
 				default:
-					output.WriteLine("commands: frames N | send <object path> <method> [arg] | dump [path] | quit");
+					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | dump [path] | inspect <path> | quit");
 					return true;
 			}
 		}
@@ -89,6 +99,24 @@ namespace Jallerio.Host
 			}
 			output.WriteLine("scene " + Application.loadedLevelName);
 			foreach (var root in Engine.Roots()) Dump(output, root.transform, 0);
+		}
+
+		/// <summary>An object's position and the plain public fields and properties of each of its components.</summary>
+		static void Inspect(TextWriter output, string path)
+		{
+			var go = GameObject.Find(path);
+			if (go == null) { output.WriteLine("no active object " + path); return; }
+			output.WriteLine(go.name + " position " + go.transform.position + " tag " + go.tag);
+			foreach (var c in go.GetComponents<Component>().Where(c => !(c is Transform)))
+			{
+				var type = c.GetType();
+				var values = type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => new { f.Name, Type = f.FieldType, Get = (Func<object>)(() => f.GetValue(c)) })
+					.Concat(type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && p.DeclaringType.Assembly == type.Assembly)
+						.Select(p => new { p.Name, Type = p.PropertyType, Get = (Func<object>)(() => p.GetValue(c, null)) }))
+					.Where(v => v.Type.IsPrimitive || v.Type.IsEnum || v.Type == typeof(string) || v.Type == typeof(Vector2) || v.Type == typeof(Vector3))
+					.Select(v => { try { return v.Name + "=" + v.Get(); } catch (Exception e) { return v.Name + "=" + e.GetBaseException().GetType().Name; } });
+				output.WriteLine("  " + type.Name + ": " + string.Join(", ", values));
+			}
 		}
 
 		static void Dump(TextWriter output, Transform t, int depth)

@@ -283,6 +283,7 @@ namespace UnityEngine.StandIn
 			QuitRequested = false;
 			Time.timeScale = 1f;
 			Resources.Forget();
+			Input.ReleaseAll();
 		}
 
 		// ---- scene objects and the blank fill ----

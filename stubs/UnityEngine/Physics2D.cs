@@ -1,0 +1,90 @@
+// Stand-in for Unity's 2D physics: colliders and bodies keep what the code sets; there are no collisions or
+// hits (a test or the host sends OnTriggerEnter2D and the like where the engine would). The one thing done is
+// the plainest integration of each awake, non-kinematic body on the engine's fixed step (gravity and forces
+// into velocity, velocity into position), since the game moves its player and shots by setting velocities.
+using System.Collections.Generic;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+	public static class Physics2D
+	{
+		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+	}
+
+	public class Rigidbody2D : Component
+	{
+		static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
+		Vector2 force;
+
+		static Rigidbody2D() { Engine.FixedStep += Step; }
+		public Rigidbody2D() { bodies.Add(this); }
+
+		public Vector2 velocity { get; set; }
+		public float gravityScale { get; set; } = 1f;
+		public float mass { get; set; } = 1f;
+		public bool isKinematic { get; set; }
+		public bool fixedAngle { get; set; }
+		public Vector2 position => transform.position;
+
+		public void AddForce(Vector2 f) => force += f;
+
+		static void Step()
+		{
+			float dt = Time.fixedDeltaTime;
+			bodies.RemoveAll(b => b.destroyed);
+			foreach (var b in bodies.ToArray())
+			{
+				if (b.isKinematic || b.gameObject.isAsset || !b.gameObject.activeInHierarchy) { b.force = Vector2.zero; continue; }
+				b.velocity += (Physics2D.gravity * b.gravityScale + b.force / b.mass) * dt;
+				b.force = Vector2.zero;
+				b.transform.position += (Vector3)(b.velocity * dt);
+			}
+		}
+	}
+
+	public class Collider2D : Behaviour
+	{
+		public bool isTrigger { get; set; }
+		public Vector2 offset { get; set; }
+		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size { get; set; } = Vector2.one;
+	}
+
+	public class CircleCollider2D : Collider2D
+	{
+		public float radius { get; set; } = 0.5f;
+	}
+
+	public class CapsuleCollider2D : Collider2D
+	{
+		public Vector2 size { get; set; } = Vector2.one;
+	}
+
+	public class PolygonCollider2D : Collider2D
+	{
+	}
+
+	/// <summary>A contact as the engine reports it to OnCollision*2D.</summary>
+	public class Collision2D
+	{
+		public Collider2D collider;
+		public Collider2D otherCollider;
+		public GameObject gameObject => collider.gameObject;
+		public Transform transform => collider.transform;
+		public Rigidbody2D rigidbody => collider.attachedRigidbody;
+	}
+
+	/// <summary>3D colliders (NGUI's touch areas): kept for their enabled flag.</summary>
+	public class Collider : Behaviour
+	{
+	}
+
+	public class BoxCollider : Collider
+	{
+	}
+}

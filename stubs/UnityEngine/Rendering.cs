@@ -1,0 +1,84 @@
+// Stand-in for Unity's rendering: renderers, materials, textures, shaders and particles keep what the code
+// sets; nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+	}
+
+	public class Texture2D : Texture
+	{
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) => new Shader { name = name };
+	}
+
+	public class Material : Object
+	{
+		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
+		public Material() { }
+		public Material(Material source)
+		{
+			name = source.name;
+			shader = source.shader;
+			mainTexture = source.mainTexture;
+			color = source.color;
+			properties = new Dictionary<string, object>(source.properties);
+		}
+
+		public Shader shader { get; set; }
+		public Texture mainTexture { get; set; }
+		public Color color { get; set; } = Color.white;
+
+		public void SetColor(string name, Color value) => properties[name] = value;
+		public void SetFloat(string name, float value) => properties[name] = value;
+		public void SetTextureOffset(string name, Vector2 value) => properties[name + "_ST"] = value;
+		public Color GetColor(string name) => properties.TryGetValue(name, out var v) && v is Color c ? c : default(Color);
+		public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
+		public Vector2 GetTextureOffset(string name) => properties.TryGetValue(name + "_ST", out var v) && v is Vector2 o ? o : Vector2.zero;
+	}
+
+	public class Renderer : Component
+	{
+		Material shared, own;
+
+		public bool enabled { get; set; } = true;
+		public Material sharedMaterial
+		{
+			get => shared ?? (shared = new Material { name = name });
+			set => shared = value;
+		}
+		/// <summary>The renderer's own copy of its shared material, made on first use as Unity does.</summary>
+		public Material material
+		{
+			get => own ?? (own = new Material(sharedMaterial));
+			set => own = shared = value;
+		}
+	}
+
+	public class SpriteRenderer : Renderer
+	{
+		public Color color { get; set; } = Color.white;
+	}
+
+	public class Skybox : Behaviour
+	{
+		public Material material { get; set; }
+	}
+
+	public class ParticleSystem : Component
+	{
+		public bool isPlaying { get; private set; }
+		public void Play() => isPlaying = true;
+		public void Stop() => isPlaying = false;
+	}
+
+	public class AssetBundle : Object
+	{
+	}
+}
