@@ -6,7 +6,7 @@ using Utilities.Jallerio;
 /// On-screen movement, attack and jump buttons, laid out at Start from the saved size and range
 /// settings.
 /// </summary>
-public class InputController : MonoBehaviour
+public partial class InputController : MonoBehaviour
 {
     #region Input Constants
     
@@ -239,6 +239,7 @@ public class InputController : MonoBehaviour
 
     public bool attackButtonEnable
     {
+        get { return attackButton.activeSelf; }
         set
         {
             attackButton.SetActive(value);

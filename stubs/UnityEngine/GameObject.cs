@@ -112,7 +112,7 @@ namespace UnityEngine
 			foreach (var child in transform.children.ToArray()) child.gameObject.BroadcastMessage(methodName, parameter, options);
 		}
 
-		/// <summary>An active object by name, or by path from a root ("A/B", "/A/B").</summary>
+		/// <summary>An active object by name, or by path ("A/B" from any object named A, "/A/B" from a root).</summary>
 		public static GameObject Find(string name)
 		{
 			if (name.Contains("/"))
@@ -120,7 +120,7 @@ namespace UnityEngine
 				string path = name.TrimStart('/');
 				int cut = path.IndexOf('/');
 				string rootName = cut < 0 ? path : path.Substring(0, cut);
-				foreach (var root in Engine.SceneObjects().Where(g => g.transform.parent == null && g.name == rootName && g.activeInHierarchy))
+				foreach (var root in Engine.SceneObjects().Where(g => (g.transform.parent == null || name[0] != '/') && g.name == rootName && g.activeInHierarchy))
 				{
 					var t = cut < 0 ? root.transform : root.transform.Find(path.Substring(cut + 1));
 					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
