@@ -76,6 +76,13 @@ namespace Jallerio.Host
 					if (words.Length < 3 || words[2] == "down") Input.Press(key);
 					if (words.Length < 3 || words[2] == "up") Input.Release(key);
 					return true;
+				case "contact":
+					var a = words.Length > 2 ? GameObject.Find(words[1]) : null;
+					var b = words.Length > 2 ? GameObject.Find(words[2].Split(' ')[0]) : null;
+					if (a == null || b == null || a.GetComponent<Collider2D>() == null || b.GetComponent<Collider2D>() == null)
+						output.WriteLine("usage: contact <object path> <object path> [exit] (two active objects with 2D colliders)");
+					else Physics2D.Contact(a.GetComponent<Collider2D>(), b.GetComponent<Collider2D>(), line.TrimEnd().EndsWith(" exit"));
+					return !Engine.QuitRequested;
 				case "inspect":
 					if (words.Length < 2) { output.WriteLine("usage: inspect <object path>"); return true; }
 					Inspect(output, words[1]);
@@ -83,7 +90,7 @@ namespace Jallerio.Host
 				case "quit":
 					return false;
 				default:
-					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | dump [path] | inspect <path> | quit");
+					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | contact <path> <path> [exit] | dump [path] | inspect <path> | quit");
 					return true;
 			}
 		}

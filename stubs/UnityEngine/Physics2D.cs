@@ -1,5 +1,6 @@
 // Stand-in for Unity's 2D physics: colliders and bodies keep what the code sets; there are no collisions or
-// hits (a test or the host sends OnTriggerEnter2D and the like where the engine would). The one thing done is
+// hits (a test or the host's `contact` command reports a contact through Physics2D.Contact, which sends
+// OnTriggerEnter2D and the like as the engine would). The one thing done is
 // the plainest integration of each awake, non-kinematic body on the engine's fixed step (gravity and forces
 // into velocity, velocity into position), since the game moves its player and shots by setting velocities.
 using System.Collections.Generic;
@@ -10,6 +11,26 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+
+		/// <summary>
+		/// What the engine sends when two colliders start (or stop) touching: OnTriggerEnter2D/Exit2D when either is a
+		/// trigger, else OnCollisionEnter2D/Exit2D, to each collider's object and its body's object.
+		/// </summary>
+		public static void Contact(Collider2D a, Collider2D b, bool exit = false)
+		{
+			bool trigger = a.isTrigger || b.isTrigger;
+			string message = "On" + (trigger ? "Trigger" : "Collision") + (exit ? "Exit" : "Enter") + "2D";
+			Send(a, b, message, trigger);
+			Send(b, a, message, trigger);
+		}
+
+		static void Send(Collider2D self, Collider2D other, string message, bool trigger)
+		{
+			object arg = trigger ? (object)other : new Collision2D { collider = other, otherCollider = self };
+			self.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			var body = self.attachedRigidbody;
+			if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	public class Rigidbody2D : Component
