@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.StandIn;
+using Utilities.Jallerio;
 
 namespace Jallerio.Host
 {
@@ -17,6 +18,8 @@ namespace Jallerio.Host
 			Console.InputEncoding = new UTF8Encoding(false);
 			string data = Option(args, "--data", "JALLERIO_DATA");
 			if (data != null) Engine.DataFolder = Path.GetFullPath(data);
+			string server = Option(args, "--server", "JALLERIO_SERVER");
+			if (server != null) PointAt(server);
 			Start();
 			string line;
 			while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -33,6 +36,14 @@ namespace Jallerio.Host
 			if (i >= 0 && i + 1 < args.Length) return args[i + 1];
 			string value = Environment.GetEnvironmentVariable(environment);
 			return string.IsNullOrEmpty(value) ? null : value;
+		}
+
+		/// <summary>Points the game's hosts (production, staging, development; JA and EN) at a server, e.g. 127.0.0.1:8080.</summary>
+		public static void PointAt(string server)
+		{
+			Config.HostaddressJA = Config.HostaddressEN = server;
+			Config.HostaddressStagingJA = Config.HostaddressStagingEN = server;
+			Config.HostaddressDevelopmentJA = Config.HostaddressDevelopmentEN = Config.HostaddressDevelopment = server;
 		}
 
 		/// <summary>Registers the scenes and loads the first one.</summary>

@@ -146,6 +146,7 @@ public enum GameMode {
 	PlayEdit,
 	PlayTest,
 	WorldTestPlay,
+	Play,
 
 }
 
@@ -178,4 +179,36 @@ public enum PlayerWeapon
     Zetton,
     Zangeki,
     Shuriken,
+}
+
+public enum GamePlayState {
+	Wait,
+	Play,
+	Clear,
+	Dead,
+	Destory,
+}
+
+/// <summary>
+/// エリア番号(area_type_no)。1は基本のエリア
+/// </summary>
+public enum StageArea {
+	Seaside = 2,
+	Mountain,
+	Cave,
+	Kabuki_za,
+	Castle,
+}
+
+public class DataConst {
+	public enum KeyControllerSize {
+		SMALL,
+		NORMAL,
+		LARGE,
+	}
+
+	public enum KeyControllerRange {
+		NORMAL,
+		LARGE,
+	}
 }

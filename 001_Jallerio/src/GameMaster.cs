@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using Utilities.Jallerio;
 
 /// <summary>
 /// ゲーム全体の状態とセーブデータ(initGameのGameMasterにアタッチ、シーンをまたいで残る)
@@ -56,4 +58,58 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>
     {
         return !saveData.isProvisional && !string.IsNullOrEmpty(saveData.device_id);
     }
+
+    public static SaveData GetSaveData()
+    {
+        return saveData;
+    }
+
+    public static void DeleteSaveData()
+    {
+        PlayerPrefs.DeleteKey(SaveDataKey);
+        saveData = NewSaveData();
+    }
+
+    /// <summary>
+    /// ユーザーID
+    /// </summary>
+    public long id
+    {
+        get { return saveData.id; }
+        set { saveData.id = value; }
+    }
+
+    public string CreatorName
+    {
+        get { return saveData.name; }
+        set { saveData.name = value; }
+    }
+
+    public string access_token
+    {
+        get { return saveData.auth_token; }
+        set { saveData.auth_token = value; }
+    }
+
+    public static int Coin
+    {
+        get { return saveData.coin; }
+        set { saveData.coin = value; }
+    }
+
+    /// <summary>
+    /// 使用キャラ(Config.CharaNameの番号)
+    /// </summary>
+    public static int CharacterId
+    {
+        get { return saveData.character_id; }
+        set { saveData.character_id = value; }
+    }
+
+    public int Stamina = Config.MaxStamina;
+
+    /// <summary>
+    /// アイテムマスタ(item_id → 項目)
+    /// </summary>
+    public Dictionary<string, object> ItemList = new Dictionary<string, object>();
 }

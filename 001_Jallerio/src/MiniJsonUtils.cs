@@ -25,7 +25,7 @@ public static class MiniJsonUtils
     /// <summary>
     /// 辞書からキーを指定して辞書を取り出す
     /// </summary>
-    public static Dictionary<string, object> GetDictionary(Dictionary<string, object> dict, string key)
+    public static Dictionary<string, object> GetDictionary(this Dictionary<string, object> dict, string key)
     {
         object obj;
         // A missing key and a value of another type both give null, so callers cannot tell them
@@ -36,7 +36,7 @@ public static class MiniJsonUtils
     /// <summary>
     /// 辞書からキーを指定してリストを取り出す
     /// </summary>
-    public static List<object> GetList(Dictionary<string, object> dict, string key)
+    public static List<object> GetList(this Dictionary<string, object> dict, string key)
     {
         object obj;
         return dict.TryGetValue(key, out obj) ? obj as List<object> : null;
@@ -69,7 +69,7 @@ public static class MiniJsonUtils
     /// <summary>
     /// 辞書からキーを指定して文字列を取り出す
     /// </summary>
-    public static string GetString(Dictionary<string, object> dict, string key)
+    public static string GetString(this Dictionary<string, object> dict, string key)
     {
         object obj;
         return dict.TryGetValue(key, out obj) ? obj as string : null;
@@ -90,7 +90,7 @@ public static class MiniJsonUtils
     /// <summary>
     /// 辞書からキーを指定して32ビット整数を取り出す
     /// </summary>
-    public static int? GetInt(Dictionary<string, object> dict, string key)
+    public static int? GetInt(this Dictionary<string, object> dict, string key)
     {
         object obj;
         dict.TryGetValue(key, out obj);

@@ -1,0 +1,97 @@
+using System.Linq;
+using Utilities.Jallerio;
+
+/// <summary>
+/// 遊んでいるワールドと選択中のステージ
+/// </summary>
+public static class WorldManager
+{
+    private static WorldData worldData;
+    private static int stageIndex;
+
+    /// <summary>
+    /// クリアしたキャラ(PlayerControl.PlayerState)
+    /// </summary>
+    public static int clearCharacter;
+
+    /// <summary>
+    /// テストプレイでステージをクリア済みにしてワールドへ戻る
+    /// </summary>
+    public static bool IsWorldSetClearedStage;
+
+    /// <summary>
+    /// エリアごとのステージ横幅(エリア番号-1)
+    /// </summary>
+    public static readonly float[] StageWidth = Enumerable.Range(1, Config.UnlockAreaMaxNo)
+        .Select(area => Config.StageItemWidth * new StageSize(area).Horizontal).ToArray();
+
+    public static WorldData GetWorldData()
+    {
+        return worldData;
+    }
+
+    public static void SetWorldData(WorldData data)
+    {
+        worldData = data;
+        stageIndex = 0;
+    }
+
+    public static void SelectStageData(int index)
+    {
+        stageIndex = index;
+    }
+
+    public static int GetStageIndex()
+    {
+        return stageIndex;
+    }
+
+    /// <summary>
+    /// 選択中のステージ(ワールドがない、範囲外ならnull)
+    /// </summary>
+    public static StageData GetStageData()
+    {
+        if (worldData == null || stageIndex < 0 || stageIndex >= worldData.StageDatas.Count) return null;
+        return worldData.StageDatas[stageIndex];
+    }
+
+    public static string GetWorldName()
+    {
+        return worldData.name;
+    }
+
+    public static string GetStageName()
+    {
+        return GetStageData().name;
+    }
+
+    public static bool IsBossStage()
+    {
+        var stageData = GetStageData();
+        return stageData != null && stageData.is_boss == Config.BossFlag;
+    }
+
+    public static bool HasNextStage()
+    {
+        return worldData != null && stageIndex + 1 < worldData.StageDatas.Count;
+    }
+
+    public static void StageNext()
+    {
+        stageIndex++;
+    }
+
+    public static void SetCleared(int index)
+    {
+        worldData.StageDatas[index].cleared = 1;
+    }
+
+    /// <summary>
+    /// ステージを自分のステージに複製して保存
+    /// </summary>
+    public static void CopyStage(StageData stageData)
+    {
+        GameMaster.GetSaveData().MyStageDatas.Add(JsonMapper.ToObject<StageData>(JsonMapper.ToJson(stageData)));
+        GameMaster.SetSaveData();
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for NGUI's Localization: there are no localisation tables here, so a key is its own text.
+public static class Localization
+{
+	public static string Get(string key, bool warnIfMissing = true) => key;
+}

@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.LayerMask: Unity's built-in layers, and the project's own layer names (its tag
+// manager is not here) numbered from 8 in the order they are first asked for.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public struct LayerMask
+	{
+		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+
+		public static int NameToLayer(string layerName)
+		{
+			int layer = names.IndexOf(layerName);
+			if (layer >= 0 && layerName != "") return layer;
+			if (string.IsNullOrEmpty(layerName) || names.Count >= 32) return -1;
+			names.Add(layerName);
+			return names.Count - 1;
+		}
+	}
+}

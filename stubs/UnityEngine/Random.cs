@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Random: System.Random behind Unity's ranges (float bounds inclusive).
+namespace UnityEngine
+{
+	public static class Random
+	{
+		static readonly System.Random random = new System.Random();
+
+		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
+	}
+}
