@@ -10,6 +10,9 @@ namespace MiniJSON
 {
 	public static class Json
 	{
+		// the escape letters and the characters they stand for
+		const string EscapeCodes = "\"\\bfnrt", Escaped = "\"\\\b\f\n\r\t";
+
 		/// <summary>The parsed value, or null when the text is not JSON.</summary>
 		public static object Deserialize(string json)
 		{
@@ -113,20 +116,14 @@ namespace MiniJSON
 					if (c != '\\') { sb.Append(c); continue; }
 					if (AtEnd) throw new FormatException();
 					c = s[i++];
-					switch (c)
+					int e = EscapeCodes.IndexOf(c);
+					if (c == 'u')
 					{
-						case 'b': sb.Append('\b'); break;
-						case 'f': sb.Append('\f'); break;
-						case 'n': sb.Append('\n'); break;
-						case 'r': sb.Append('\r'); break;
-						case 't': sb.Append('\t'); break;
-						case 'u':
-							if (i + 4 > s.Length) throw new FormatException();
-							sb.Append((char)int.Parse(s.Substring(i, 4), NumberStyles.HexNumber));
-							i += 4;
-							break;
-						default: sb.Append(c); break;
+						if (i + 4 > s.Length) throw new FormatException();
+						sb.Append((char)int.Parse(s.Substring(i, 4), NumberStyles.HexNumber));
+						i += 4;
 					}
+					else sb.Append(e >= 0 ? Escaped[e] : c);
 				}
 			}
 		}
@@ -174,20 +171,10 @@ namespace MiniJSON
 			sb.Append('"');
 			foreach (char c in str)
 			{
-				switch (c)
-				{
-					case '"': sb.Append("\\\""); break;
-					case '\\': sb.Append("\\\\"); break;
-					case '\b': sb.Append("\\b"); break;
-					case '\f': sb.Append("\\f"); break;
-					case '\n': sb.Append("\\n"); break;
-					case '\r': sb.Append("\\r"); break;
-					case '\t': sb.Append("\\t"); break;
-					default:
-						if (c < 32 || c > 126) sb.Append("\\u").Append(((int)c).ToString("x4"));
-						else sb.Append(c);
-						break;
-				}
+				int e = Escaped.IndexOf(c);
+				if (e >= 0) sb.Append('\\').Append(EscapeCodes[e]);
+				else if (c < 32 || c > 126) sb.Append("\\u").Append(((int)c).ToString("x4"));
+				else sb.Append(c);
 			}
 			sb.Append('"');
 		}
