@@ -797,4 +797,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 
 		return false;
 	}
+
+	public static GameManager InstanceReference
+	{
+		get { return Instance; }
+	}
 }

@@ -112,4 +112,100 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>
     /// アイテムマスタ(item_id → 項目)
     /// </summary>
     public Dictionary<string, object> ItemList = new Dictionary<string, object>();
+
+    //----------------------------------------------------------------------------
+    //	ステージのプレイ
+    //----------------------------------------------------------------------------
+    public static GameMaster InstanceReference
+    {
+        get { return Instance; }
+    }
+
+    private static GameMode gameMode = GameMode.Main;
+
+    public static GameMode GetGameMode()
+    {
+        return gameMode;
+    }
+
+    public static void SetGameMode(GameMode mode)
+    {
+        gameMode = mode;
+    }
+
+    /// <summary>
+    /// エディットからのテストプレイ中か
+    /// </summary>
+    public static bool IsTestMode()
+    {
+        return gameMode == GameMode.PlayTest || gameMode == GameMode.WorldTestPlay;
+    }
+
+    public static bool isMobile()
+    {
+        return Application.isMobilePlatform;
+    }
+
+    /// <summary>
+    /// ヘッダー(DefaultUIのHeader)の表示切り替え
+    /// </summary>
+    public static void SetHeader(bool isShow)
+    {
+        var defaultUI = GameObject.Find("DefaultUI");
+        var header = defaultUI == null ? null : defaultUI.transform.Find("Header");
+        if (header != null) header.gameObject.SetActive(isShow);
+    }
+
+    /// <summary>
+    /// デバッグ用：プレイヤーが無敵のまま
+    /// </summary>
+    public static bool IsDebugInvincibleMode;
+
+    /// <summary>
+    /// 失敗したワールドを選択画面で出しなおす
+    /// </summary>
+    public static bool IsShowAtFailedWorld;
+
+    /// <summary>
+    /// お気に入りキャラ(使用キャラ)
+    /// </summary>
+    public static int FavoriteCharactedId
+    {
+        get { return CharacterId; }
+    }
+
+    /// <summary>
+    /// あそんだかいすう
+    /// </summary>
+    public static int PlayCount
+    {
+        get { return saveData.playCount; }
+        set { saveData.playCount = value; }
+    }
+
+    /// <summary>
+    /// プレイ中の時間の速さ(停止中以外のTime.timeScale)
+    /// </summary>
+    public float GameTimeScale = 1f;
+
+    /// <summary>
+    /// ステージデータがない時のエリア
+    /// </summary>
+    public int SelectAreaNo = 1;
+
+    /// <summary>
+    /// テストプレイ中のステージ
+    /// </summary>
+    public int SelectStageNo;
+
+    /// <summary>
+    /// ワールドの最初のステージで/games/playが返したプレイログ
+    /// </summary>
+    public string PlayLogId = string.Empty;
+
+    /// <summary>
+    /// スタミナが最後に回復した時刻と、次の回復までの秒数
+    /// </summary>
+    public System.DateTime StaminaLastRecover = System.DateTime.Now;
+    public float RecoverTime;
 }

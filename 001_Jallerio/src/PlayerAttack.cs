@@ -64,7 +64,7 @@ public class PlayerAttack : PlayerPartsBase {
 	public void ChangeWeapon(PlayerWeapon weapon){
 		useWeapon = weapon;
 		switch (weapon) {
-		case PlayerWeapon.Not : selectedWeapon = null; break;
+		case PlayerWeapon.Non : selectedWeapon = null; break;
 		// Weapon values from 1 up map to list index value minus one, so weapons must follow the
 		// enum order after Not.
 		default : selectedWeapon = weapons [(int)weapon - 1]; break;

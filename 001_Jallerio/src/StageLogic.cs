@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Utilities.Jallerio;
 using UniRx;
 using System;
-using ObservableApis;
+using static ObservableApis;
 
 public class StageLogic : BaseLogic {
     private GameObject playerShadow;
@@ -384,7 +384,7 @@ public class StageLogic : BaseLogic {
         var areatype = stageData.area_type_no;
         if (WorldManager.IsBossStage())
         {
-            SoundManager.PlayBGM("boss");
+            SoundManager.PlayBGM("Boss");
         }
         else
         {

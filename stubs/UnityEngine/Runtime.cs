@@ -30,6 +30,7 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version => "1.0";
 		public static bool isPlaying => true;
+		public static bool isMobilePlatform => false;
 		public static string persistentDataPath => Engine.DataFolder;
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string loadedLevelName => SceneManager.GetActiveScene().name;
