@@ -344,7 +344,11 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		static void Fill(Component c, int depth) => FillFields(c, c.transform, depth);
+		static void Fill(Component c, int depth)
+		{
+			FillFields(c, c.transform, depth);
+			if (prefabParts.TryGetValue(c.GetType(), out var setup)) setup(c);
+		}
 
 		static void FillFields(object target, Transform owner, int depth)
 		{
@@ -625,5 +629,15 @@ namespace UnityEngine.StandIn
 			}
 			invocations.RemoveAll(i => i.cancelled);
 		}
+
+		// ---- prefab parts ----
+
+		static readonly Dictionary<Type, Action<Component>> prefabParts = new Dictionary<Type, Action<Component>>();
+
+		/// <summary>
+		/// What a prefab carrying a T has beyond its serialized fields (components the code finds by GetComponent,
+		/// the inspector's event wiring): the blank fill runs it on each T it fills.
+		/// </summary>
+		public static void RegisterPrefab<T>(Action<T> setup) where T : Component => prefabParts[typeof(T)] = c => setup((T)c);
 	}
 }
