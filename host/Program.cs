@@ -72,6 +72,10 @@ namespace Jallerio.Host
 					return true;
 				case "quit":
 					return false;
+				case "key":
+					if (words.Length < 2 || !Enum.TryParse(words[1], out KeyCode key)) { output.WriteLine("usage: key Escape"); return true; }
+					Input.Press(key);
+					return Command("frames 1", output);
 				default:
 					output.WriteLine("commands: frames N | send <object path> <method> [arg] | dump [path] | quit");
 					return true;
