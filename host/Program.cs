@@ -63,7 +63,7 @@ namespace Jallerio.Host
 					return !Engine.QuitRequested;
 				case "send":
 					if (words.Length < 3) { output.WriteLine("usage: send <object path> <method> [arg]"); return true; }
-					var target = GameObject.Find(words[1]);
+					var target = Commands.Find(words[1]);
 					if (target == null) output.WriteLine("no active object " + words[1]);
 					else target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.RequireReceiver);
 					return !Engine.QuitRequested;
@@ -76,6 +76,9 @@ namespace Jallerio.Host
 					if (words.Length < 2 || !Enum.TryParse(words[1], out KeyCode key)) { output.WriteLine("usage: key Escape"); return true; }
 					Input.Press(key);
 					return Command("frames 1", output);
+				case "call":
+					Commands.Call(line, output);
+					return !Engine.QuitRequested;
 				default:
 					output.WriteLine("commands: frames N | send <object path> <method> [arg] | dump [path] | quit");
 					return true;
@@ -86,7 +89,7 @@ namespace Jallerio.Host
 		{
 			if (path != null)
 			{
-				var go = GameObject.Find(path);
+				var go = Commands.Find(path);
 				if (go == null) output.WriteLine("no active object " + path);
 				else Dump(output, go.transform, 0);
 				return;

@@ -9,6 +9,7 @@ namespace Jallerio.Host
 	{
 		public static void Register()
 		{
+			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
 		}
