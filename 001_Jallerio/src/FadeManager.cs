@@ -7,10 +7,16 @@ using UnityEngine;
 /// </summary>
 public static class FadeManager
 {
+    // フェードを回しているGameMaster(シーンをまたいで残る。これが消えるとフェードも終わる)
+    static GameMaster runner;
+
     /// <summary>
     /// フェード中かどうか
     /// </summary>
-    public static bool IsFading { get; private set; }
+    public static bool IsFading
+    {
+        get { return runner != null; }
+    }
 
     /// <summary>
     /// フェードの濃さ(0:透明 〜 1:真っ暗)
@@ -23,9 +29,8 @@ public static class FadeManager
     public static void LoadLevel(string level, float time, Utilities.Jallerio.VoidDelegate completion, InterstitialAdConfig interstitialAdConfig = null)
     {
         if (IsFading) return;
-        IsFading = true;
-        // シーンをまたいで動かすため、消えないGameMasterで回す
-        SingletonMonoBehaviour<GameMaster>.Instance.StartCoroutine(Fade(time, () => UnityEngine.SceneManagement.SceneManager.LoadScene(level), completion));
+        runner = SingletonMonoBehaviour<GameMaster>.Instance;
+        runner.StartCoroutine(Fade(time, () => UnityEngine.SceneManagement.SceneManager.LoadScene(level), completion));
     }
 
     /// <summary>
@@ -34,8 +39,8 @@ public static class FadeManager
     public static void TransFade(float time, Action action)
     {
         if (IsFading) return;
-        IsFading = true;
-        SingletonMonoBehaviour<GameMaster>.Instance.StartCoroutine(Fade(time, action, null));
+        runner = SingletonMonoBehaviour<GameMaster>.Instance;
+        runner.StartCoroutine(Fade(time, action, null));
     }
 
     static IEnumerator Fade(float time, Action action, Utilities.Jallerio.VoidDelegate completion)
@@ -55,7 +60,7 @@ public static class FadeManager
             yield return null;
         }
         Alpha = 0f;
-        IsFading = false;
+        runner = null;
         if (completion != null) completion();
     }
 }
