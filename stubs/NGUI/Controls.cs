@@ -17,8 +17,6 @@ public class UIButtonColor : UIWidgetContainer
 
 public class UIButton : UIButtonColor
 {
-	public static UIButton current;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 	[SerializeField] string mNormalSprite = "";
 
@@ -42,50 +40,23 @@ public class UIButton : UIButtonColor
 
 	protected virtual void OnClick()
 	{
-		if (current != null || !isEnabled) return;
-		current = this;
-		try { EventDelegate.Execute(onClick); }
-		finally { current = null; }
+		if (isEnabled) EventDelegate.Execute(onClick);
 	}
 }
 
 public class UIEventTrigger : MonoBehaviour
 {
-	public static UIEventTrigger current;
-
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
-	void OnClick()
-	{
-		if (current != null) return;
-		current = this;
-		try { EventDelegate.Execute(onClick); }
-		finally { current = null; }
-	}
+	void OnClick() => EventDelegate.Execute(onClick);
 }
 
 public class UIProgressBar : UIWidgetContainer
 {
-	public static UIProgressBar current;
-
-	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] float mValue = 1f;
 
-	/// <summary>0..1; a change runs onChange.</summary>
-	public float value
-	{
-		get => mValue;
-		set
-		{
-			float v = Mathf.Clamp01(value);
-			if (mValue == v) return;
-			mValue = v;
-			var before = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = before; }
-		}
-	}
+	/// <summary>0..1.</summary>
+	public float value { get => mValue; set => mValue = Mathf.Clamp01(value); }
 }
 
 public class UISlider : UIProgressBar
@@ -98,8 +69,6 @@ public class UIScrollBar : UISlider
 
 public class UIInput : MonoBehaviour
 {
-	public static UIInput current;
-
 	public UILabel label;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] string mValue = "";
@@ -114,15 +83,9 @@ public class UIInput : MonoBehaviour
 			if (mValue == value) return;
 			mValue = value;
 			if (label != null) label.text = value;
-			var before = current;
-			current = this;
-			try { EventDelegate.Execute(onChange); }
-			finally { current = before; }
+			EventDelegate.Execute(onChange);
 		}
 	}
-
-	/// <summary>Typing: the text is added at the end of the value.</summary>
-	public void Insert(string text) => value = mValue + text;
 }
 
 /// <summary>Nothing is drawn, so the view has no bounds to scroll; positions stay where the code puts them.</summary>
