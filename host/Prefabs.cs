@@ -12,6 +12,12 @@ namespace Jallerio.Host
 		{
 			Engine.RegisterPrefab<DefaultDialog>(d => ScaleTween(d.dialogBody, d));
 			Engine.RegisterPrefab<DefaultDialogButton>(b => Button(b, "OnClickButton"));
+			Engine.RegisterPrefab<DialogAgeInput>(d =>
+			{
+				ScaleTween(d.dialogBody, d);
+				d.dialogBody.AddComponent<UISprite>();
+				foreach (var label in new[] { d.lblYear, d.lblMonth, d.lblDay }) Input(label, d, "ChangedValue");
+			});
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>
@@ -25,14 +31,27 @@ namespace Jallerio.Host
 			tween.onFinished.Add(new EventDelegate(dialog, "ShowFinished"));
 		}
 
+		/// <summary>A UIInput typing into the label, whose change calls the method with the input.</summary>
+		static void Input(UILabel label, MonoBehaviour target, string method)
+		{
+			var input = label.gameObject.AddComponent<UIInput>();
+			input.label = label;
+			input.onChange.Add(Call(target, method, input));
+		}
+
 		/// <summary>A collider and a UIButton whose click calls the method with the button.</summary>
 		static void Button(MonoBehaviour target, string method)
 		{
 			target.gameObject.AddComponent<BoxCollider>();
 			var button = target.gameObject.AddComponent<UIButton>();
-			var click = new EventDelegate(target, method);
-			click.parameters[0].obj = button;
-			button.onClick.Add(click);
+			button.onClick.Add(Call(target, method, button));
+		}
+
+		static EventDelegate Call(MonoBehaviour target, string method, Object argument)
+		{
+			var call = new EventDelegate(target, method);
+			call.parameters[0].obj = argument;
+			return call;
 		}
 	}
 }

@@ -119,6 +119,28 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void DialogAgeInputRefusesAnEmptyOrImpossibleBirthDateAndAcceptsAValidOne()
+		{
+			var dialog = Object.Instantiate(Resources.Load<DialogAgeInput>("Dialogs/DialogAgeInput"));
+			dialog.mDialogAgeStatus = DialogAgeStatus.AgeInput;
+			dialog.Show();
+			Assert.True(dialog.objAgeInput.activeSelf && !dialog.objPaymentConfirm.activeSelf);
+			Assert.False(dialog.CheckAge());
+
+			UIInput year = dialog.lblYear.GetComponent<UIInput>(), month = dialog.lblMonth.GetComponent<UIInput>(), day = dialog.lblDay.GetComponent<UIInput>();
+			year.value = "1800";
+			month.value = "13";
+			Assert.Equal("1900/12/", dialog.getDate());
+			year.value = "2001";
+			month.value = "2";
+			day.value = "29";
+			Assert.False(dialog.CheckAge());
+			year.value = "2000";
+			Assert.True(dialog.CheckAge());
+			Assert.Equal(new[] { 2000, 2, 29 }, new[] { dialog.GetYear(), dialog.GetMonth(), dialog.GetDay() });
+		}
+
+		[Fact]
 		public void FadeManagerFadesOutLoadsTheSceneFadesInAndThenCompletes()
 		{
 			bool completed = false;
