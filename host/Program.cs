@@ -75,7 +75,7 @@ namespace Jallerio.Host
 					return !Engine.QuitRequested;
 				case "send":
 					if (words.Length < 3) { output.WriteLine("usage: send <object path> <method> [arg]"); return true; }
-					var target = GameObject.Find(words[1]);
+					var target = Commands.Find(words[1]);
 					if (target == null) output.WriteLine("no active object " + words[1]);
 					else target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.RequireReceiver);
 					return !Engine.QuitRequested;
@@ -84,12 +84,13 @@ namespace Jallerio.Host
 					return true;
 				case "key":
 					if (words.Length < 2 || !Enum.TryParse(words[1], true, out KeyCode key)) { output.WriteLine("usage: key <KeyCode name> [down|up]"); return true; }
-					if (words.Length < 3 || words[2] == "down") Input.Press(key);
-					if (words.Length < 3 || words[2] == "up") Input.Release(key);
+					if (words.Length < 3) { Input.Press(key); return Command("frames 1", output); }
+					if (words[2] == "down") Input.Hold(key);
+					else Input.Release(key);
 					return true;
 				case "contact":
-					var a = words.Length > 2 ? GameObject.Find(words[1]) : null;
-					var b = words.Length > 2 ? GameObject.Find(words[2].Split(' ')[0]) : null;
+					var a = words.Length > 2 ? Commands.Find(words[1]) : null;
+					var b = words.Length > 2 ? Commands.Find(words[2]) : null;
 					if (a == null || b == null || a.GetComponent<Collider2D>() == null || b.GetComponent<Collider2D>() == null)
 						output.WriteLine("usage: contact <object path> <object path> [exit] (two active objects with 2D colliders)");
 					else Physics2D.Contact(a.GetComponent<Collider2D>(), b.GetComponent<Collider2D>(), line.TrimEnd().EndsWith(" exit"));
@@ -100,8 +101,11 @@ namespace Jallerio.Host
 					return true;
 				case "quit":
 					return false;
+				case "call":
+					Commands.Call(line, output);
+					return !Engine.QuitRequested;
 				default:
-					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | contact <path> <path> [exit] | dump [path] | inspect <path> | quit");
+					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | contact <path> <path> [exit] | dump [path] | inspect <path> | call <Type>.<Method> [args] | quit");
 					return true;
 			}
 		}
@@ -110,7 +114,7 @@ namespace Jallerio.Host
 		{
 			if (path != null)
 			{
-				var go = GameObject.Find(path);
+				var go = Commands.Find(path);
 				if (go == null) output.WriteLine("no active object " + path);
 				else Dump(output, go.transform, 0);
 				return;
@@ -122,7 +126,7 @@ namespace Jallerio.Host
 		/// <summary>An object's position and the plain public fields and properties of each of its components.</summary>
 		static void Inspect(TextWriter output, string path)
 		{
-			var go = GameObject.Find(path);
+			var go = Commands.Find(path);
 			if (go == null) { output.WriteLine("no active object " + path); return; }
 			output.WriteLine(go.name + " position " + go.transform.position + " tag " + go.tag);
 			foreach (var c in go.GetComponents<Component>().Where(c => !(c is Transform)))

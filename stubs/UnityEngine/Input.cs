@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine.Input: there is no device; the host presses and releases keys by name
-// (Input.Press/Release), and the axes and buttons answer from the held keys as Unity's default input
-// settings map them (Horizontal: arrows and A/D, Jump: Space, Fire1: left Ctrl or mouse 0, Fire2: left Alt
-// or mouse 1). A key goes down or up at the start of the next frame. No touches.
+// Stand-in for UnityEngine.Input: there is no keyboard or touch screen. The host (and tests) hold, release or
+// press keys by name (Input.Hold/Release/Press); the axes and buttons answer from the held keys as Unity's
+// default input settings map them (Horizontal: arrows and A/D, Jump: Space, Fire1: left Ctrl or mouse 0,
+// Fire2: left Alt or mouse 1). A key goes down or up at the start of the next frame. There are no touches.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,9 +10,17 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None, Return, Escape, Space, A, D,
-		UpArrow, DownArrow, RightArrow, LeftArrow,
-		LeftControl, LeftAlt, Mouse0, Mouse1,
+		None = 0, Return = 13, Escape = 27, Space = 32, A = 97, D = 100,
+		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+		LeftControl = 306, LeftAlt = 308, Mouse0 = 323, Mouse1 = 324,
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public Vector2 position { get; set; }
+		public TouchPhase phase { get; set; }
 	}
 
 	public static class Input
@@ -32,8 +40,15 @@ namespace UnityEngine
 			{ "Horizontal", new[] { new[] { KeyCode.LeftArrow, KeyCode.A }, new[] { KeyCode.RightArrow, KeyCode.D } } },
 		};
 
-		/// <summary>Presses a key: held from the next frame on, GetKeyDown true in that frame only.</summary>
+		/// <summary>Presses a key: it is down during the next frame only (GetKeyDown answers true then).</summary>
 		public static void Press(KeyCode key)
+		{
+			Hold(key);
+			Release(key);
+		}
+
+		/// <summary>Holds a key down from the next frame on (GetKeyDown answers true in that frame only).</summary>
+		public static void Hold(KeyCode key)
 		{
 			if (GetKey(key) && !upAt.ContainsKey(key)) return;
 			downAt[key] = Time.frameCount + 1;
@@ -70,5 +85,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
 		public static int touchCount => 0;
+		public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
 	}
 }

@@ -99,13 +99,4 @@ namespace UnityEngine
 		public Transform transform => collider.transform;
 		public Rigidbody2D rigidbody => collider.attachedRigidbody;
 	}
-
-	/// <summary>3D colliders (NGUI's touch areas): kept for their enabled flag.</summary>
-	public class Collider : Behaviour
-	{
-	}
-
-	public class BoxCollider : Collider
-	{
-	}
 }
