@@ -193,6 +193,14 @@ public class DefaultDialog : MonoBehaviour
         return button;
     }
 
+    /// <summary>
+    /// 動画ボタン(録画のシェア)が押された時の処理
+    /// </summary>
+    public void OnMovieButton(VoidDelegate selected)
+    {
+        movieSelected = selected;
+    }
+
     public void OnClickMovie()
     {
         if (movieSelected != null)

@@ -1,4 +1,3 @@
-using SharedUnity;
 using UnityEngine;
 
 // ダメージした際に生成されるかわり身

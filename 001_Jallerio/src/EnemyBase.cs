@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Events;
 using System.Collections.Generic;
 using Utilities.Jallerio;
 

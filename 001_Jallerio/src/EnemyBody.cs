@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Utilities.Jallerio;
-using CommonLib;
+using static CommonLib;
 
 /// <summary>
 /// Trigger body of an enemy: asks the owner to turn on walls, blocks and enemies ahead, and

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UnityEngine.UI;
+//TEMP using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SpriteStudio6;
 using Assets.Scripts.Common;
 using System;
 using System.Collections.Generic;

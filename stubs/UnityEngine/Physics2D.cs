@@ -37,6 +37,7 @@ namespace UnityEngine
 	{
 		static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
 		Vector2 force;
+		float torqueSum;
 
 		static Rigidbody2D() { Engine.FixedStep += Step; }
 		public Rigidbody2D() { bodies.Add(this); }
@@ -46,9 +47,12 @@ namespace UnityEngine
 		public float mass { get; set; } = 1f;
 		public bool isKinematic { get; set; }
 		public bool fixedAngle { get; set; }
+		/// <summary>Degrees per second about z; turns the body where its angle is not fixed.</summary>
+		public float angularVelocity { get; set; }
 		public Vector2 position => transform.position;
 
 		public void AddForce(Vector2 f) => force += f;
+		public void AddTorque(float torque) => torqueSum += torque;
 
 		static void Step()
 		{
@@ -56,10 +60,13 @@ namespace UnityEngine
 			bodies.RemoveAll(b => b.destroyed);
 			foreach (var b in bodies.ToArray())
 			{
-				if (b.isKinematic || b.gameObject.isAsset || !b.gameObject.activeInHierarchy) { b.force = Vector2.zero; continue; }
+				if (b.isKinematic || b.gameObject.isAsset || !b.gameObject.activeInHierarchy) { b.force = Vector2.zero; b.torqueSum = 0f; continue; }
 				b.velocity += (Physics2D.gravity * b.gravityScale + b.force / b.mass) * dt;
+				b.angularVelocity += b.torqueSum / b.mass * dt * Mathf.Rad2Deg;
 				b.force = Vector2.zero;
+				b.torqueSum = 0f;
 				b.transform.position += (Vector3)(b.velocity * dt);
+				if (!b.fixedAngle && b.angularVelocity != 0f) b.transform.Rotate(0f, 0f, b.angularVelocity * dt);
 			}
 		}
 	}
