@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine.StandIn
@@ -84,6 +85,7 @@ namespace UnityEngine.StandIn
 			Time.deltaTime = step * Time.timeScale;
 			Time.time += Time.deltaTime;
 
+			if (pending > 0 && posted.IsEmpty) arrived.WaitOne(TimeSpan.FromSeconds(step));
 			while (posted.TryDequeue(out var action)) Run(action);
 			CallStart();
 			fixedAccumulator += Time.deltaTime;
@@ -119,7 +121,24 @@ namespace UnityEngine.StandIn
 		public static event Action FixedStep;
 
 		/// <summary>Runs an action on the frame loop, from any thread (as Unity's main-thread dispatchers do).</summary>
-		public static void Post(Action action) => posted.Enqueue(action);
+		public static void Post(Action action)
+		{
+			posted.Enqueue(action);
+			arrived.Set();
+		}
+
+		static int pending;
+		static readonly AutoResetEvent arrived = new AutoResetEvent(false);
+
+		/// <summary>Work in flight on another thread (a web request): while there is some, a frame waits up to its own length of real time for a result.</summary>
+		public static void BeginWork() => Interlocked.Increment(ref pending);
+
+		/// <summary>Ends such work, posting its result to the frame loop.</summary>
+		public static void EndWork(Action result)
+		{
+			Interlocked.Decrement(ref pending);
+			Post(result);
+		}
 
 		static void Run(Action action)
 		{
