@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.StandIn;
+using Utilities.Jallerio;
 
 namespace Jallerio.Host
 {
@@ -17,6 +18,8 @@ namespace Jallerio.Host
 			Console.InputEncoding = new UTF8Encoding(false);
 			string data = Option(args, "--data", "JALLERIO_DATA");
 			if (data != null) Engine.DataFolder = Path.GetFullPath(data);
+			string server = Option(args, "--server", "JALLERIO_SERVER");
+			if (server != null) PointAt(server);
 			Start();
 			string line;
 			while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -33,6 +36,14 @@ namespace Jallerio.Host
 			if (i >= 0 && i + 1 < args.Length) return args[i + 1];
 			string value = Environment.GetEnvironmentVariable(environment);
 			return string.IsNullOrEmpty(value) ? null : value;
+		}
+
+		/// <summary>Points the game's hosts (production, staging, development; JA and EN) at a server, e.g. 127.0.0.1:8080.</summary>
+		public static void PointAt(string server)
+		{
+			Config.HostaddressJA = Config.HostaddressEN = server;
+			Config.HostaddressStagingJA = Config.HostaddressStagingEN = server;
+			Config.HostaddressDevelopmentJA = Config.HostaddressDevelopmentEN = Config.HostaddressDevelopment = server;
 		}
 
 		/// <summary>Registers the scenes and loads the first one.</summary>
@@ -63,7 +74,7 @@ namespace Jallerio.Host
 					return !Engine.QuitRequested;
 				case "send":
 					if (words.Length < 3) { output.WriteLine("usage: send <object path> <method> [arg]"); return true; }
-					var target = GameObject.Find(words[1]);
+					var target = Commands.Find(words[1]);
 					if (target == null) output.WriteLine("no active object " + words[1]);
 					else target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.RequireReceiver);
 					return !Engine.QuitRequested;
@@ -72,6 +83,13 @@ namespace Jallerio.Host
 					return true;
 				case "quit":
 					return false;
+				case "key":
+					if (words.Length < 2 || !Enum.TryParse(words[1], out KeyCode key)) { output.WriteLine("usage: key Escape"); return true; }
+					Input.Press(key);
+					return Command("frames 1", output);
+				case "call":
+					Commands.Call(line, output);
+					return !Engine.QuitRequested;
 				default:
 					output.WriteLine("commands: frames N | send <object path> <method> [arg] | dump [path] | quit");
 					return true;
@@ -82,7 +100,7 @@ namespace Jallerio.Host
 		{
 			if (path != null)
 			{
-				var go = GameObject.Find(path);
+				var go = Commands.Find(path);
 				if (go == null) output.WriteLine("no active object " + path);
 				else Dump(output, go.transform, 0);
 				return;
