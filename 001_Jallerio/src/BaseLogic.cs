@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 //----------------------------------------------------------------------------
@@ -22,5 +23,32 @@ public class BaseLogic : MonoBehaviour
     public void myLoadLevel(string level, float time, Utilities.Jallerio.VoidDelegate completion = null, InterstitialAdConfig interstitialAdConfig = null)
     {
         SceneHelper.LoadScene(level, time, completion, interstitialAdConfig);
+    }
+
+    //----------------------------------------------------------------------------
+    //	ログイン(終わったらcompletion)
+    //----------------------------------------------------------------------------
+    public void DoLogin(System.Action completion)
+    {
+        GameMaster.Login(this, completion);
+    }
+
+    //----------------------------------------------------------------------------
+    //	アイテムボックスの復元(サーバーにある所有パーツを戻す)
+    //----------------------------------------------------------------------------
+    public void RestoreItemBox(System.Action completion)
+    {
+        var param = new Dictionary<string, string> { { "access_token", "" + GameMaster.Instance.access_token } };
+        ApiManager.Request(this, "/items/itembox", param, (WWW response) =>
+        {
+            var root = MiniJsonUtils.ParseToDictionary(response.text);
+            GameMaster.Instance.access_token = root.GetString("access_token");
+            foreach (Dictionary<string, object> item in root.GetList("items"))
+            {
+                PartsManager.AddMyParts(Utilities.Jallerio.Common.GetItemPartsKeyByItemID(item.GetString("item_id")), item.GetInt("volume").Value);
+            }
+            GameMaster.SetSaveData();
+            if (completion != null) completion();
+        });
     }
 }

@@ -1,11 +1,13 @@
+using System;
 using System.Collections.Generic;
+using UniRx;
 using UnityEngine;
 using Utilities.Jallerio;
 
 /// <summary>
 /// ゲーム全体の状態とセーブデータ(initGameのGameMasterにアタッチ、シーンをまたいで残る)
 /// </summary>
-public class GameMaster : SingletonMonoBehaviour<GameMaster>
+public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContainer
 {
     // セーブデータを保存するPlayerPrefsのキー
     private const string SaveDataKey = "SaveData";
@@ -112,4 +114,154 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>
     /// アイテムマスタ(item_id → 項目)
     /// </summary>
     public Dictionary<string, object> ItemList = new Dictionary<string, object>();
+
+    //----------------------------------------------------------------------------
+    //	端末の鍵とログイン
+    //----------------------------------------------------------------------------
+    public string device_id
+    {
+        get { return saveData.device_id; }
+        set { saveData.device_id = value; }
+    }
+
+    public string secret_key
+    {
+        get { return saveData.secret_key; }
+        set { saveData.secret_key = value; }
+    }
+
+    public string udid
+    {
+        get { return saveData.udid; }
+        set { saveData.udid = value; }
+    }
+
+    // 登録で送る鍵(登録できたら保存する)
+    public string new_secret_key = string.Empty;
+    public string new_udid = string.Empty;
+
+    string IAccessTokenContainer.AccessToken
+    {
+        get { return access_token; }
+        set { access_token = value; }
+    }
+
+    public static bool IsLogin;
+
+    /// <summary>
+    /// オフラインモード(ApiManagerは何も送らない)
+    /// </summary>
+    public bool isOfflineMode;
+
+    /// <summary>
+    /// バージョンチェックで送るバージョン
+    /// </summary>
+    public float BundleVersion
+    {
+        get { return float.Parse(Application.version, System.Globalization.CultureInfo.InvariantCulture); }
+    }
+
+    /// <summary>
+    /// ログインで受け取ったユーザー情報(login_serial_days など)
+    /// </summary>
+    public Dictionary<string, object> UserData = new Dictionary<string, object>();
+
+    /// <summary>
+    /// 登録できたユーザーを保存する(仮ユーザーでなくなる)
+    /// </summary>
+    public static void RegistedUserData(long id, string name, string token, string deviceId)
+    {
+        saveData.isProvisional = false;
+        saveData.id = id;
+        if (name.Length > 0) saveData.name = name;
+        saveData.auth_token = token;
+        saveData.device_id = deviceId;
+        saveData.secret_key = Instance.new_secret_key;
+        saveData.udid = Instance.new_udid;
+        SetSaveData();
+    }
+
+    /// <summary>
+    /// ログイン(端末の鍵を送り、トークンとユーザー情報を受け取る)
+    /// </summary>
+    public static void Login(MonoBehaviour parent, Action completion)
+    {
+        var param = new Dictionary<string, string>
+        {
+            { "device_id", Instance.device_id },
+            { "secret_key", Instance.secret_key },
+            { "udid", Instance.udid },
+        };
+        ApiManager.Request(parent, "/users/login", param, (WWW response) =>
+        {
+            var root = MiniJsonUtils.ParseToDictionary(response.text);
+            Instance.access_token = root.GetString("access_token");
+            Instance.UserData = root.GetDictionary("user_data");
+            Instance.id = long.Parse(Instance.UserData.GetString("user_id"));
+            IsLogin = true;
+            SetSaveData();
+            if (completion != null) completion();
+        });
+    }
+
+    /// <summary>
+    /// 引き継いだアカウントで始める(受け取った鍵とトークンを保存)
+    /// </summary>
+    public static void GameSetUp()
+    {
+        SetSaveData();
+    }
+
+    // 名前に使えない言葉
+    static readonly string[] NGWords = { "死ね", "殺す", "fuck", "shit" };
+
+    /// <summary>
+    /// 名前にNGワードがなければtrue
+    /// </summary>
+    public static bool CheckNGWorld(string text)
+    {
+        foreach (var word in NGWords)
+        {
+            if (text.IndexOf(word, StringComparison.OrdinalIgnoreCase) >= 0) return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// ヘッダー(DefaultUIの子)の表示切り替え
+    /// </summary>
+    public static void SetHeader(bool isShow)
+    {
+        var defaultUI = GameObject.Find("DefaultUI");
+        var header = defaultUI != null ? defaultUI.transform.Find("Header") : null;
+        if (header != null) header.gameObject.SetActive(isShow);
+    }
+
+    //----------------------------------------------------------------------------
+    //	コイン(サーバーが受け付けたら手元の値を変えて保存)
+    //----------------------------------------------------------------------------
+    public IObservable<ObservableApis.AddCoinsResult> AddFreeCoinsAsync(int coins)
+    {
+        return ObservableApis.AddCoins(this, 0, coins).Do(_ => { Coin += coins; SetSaveData(); });
+    }
+
+    public IObservable<ObservableApis.ConsumeCoinsResult> ConsumeCoinsAsync(int coins, string reason)
+    {
+        return ObservableApis.ConsumeCoins(this, coins, reason).Do(_ => { Coin -= coins; SetSaveData(); });
+    }
+
+    public IObservable<ObservableApis.RestoreStaminaResult> RestoreStaminaAsync(int coins)
+    {
+        return ObservableApis.RestoreStamina(this, coins).Do(_ => { Coin -= coins; Stamina = Config.MaxStamina; SetSaveData(); });
+    }
+
+    public IObservable<ObservableApis.CoinsNode> BuyStageSlotAsync()
+    {
+        return ObservableApis.BuyStageSlot(this).Do(_ =>
+        {
+            Coin -= StageLevelUtils.LevelUpCost(saveData.stage_level);
+            saveData.stage_level++;
+            SetSaveData();
+        });
+    }
 }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
-using Candies;
-using ItemModel;
 
 /// <summary>
 /// Observable api access function.

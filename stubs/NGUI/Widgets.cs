@@ -61,6 +61,7 @@ public class UI2DSprite : UIBasicSprite
 
 public class UITexture : UIBasicSprite
 {
+	public Texture mainTexture { get; set; }
 }
 
 public class UILabel : UIWidget

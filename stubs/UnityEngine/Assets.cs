@@ -11,4 +11,12 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 	}
+
+	public class Texture : Object
+	{
+	}
+
+	public class Texture2D : Texture
+	{
+	}
 }

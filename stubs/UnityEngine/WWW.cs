@@ -1,4 +1,5 @@
-// Unity's WWW as the game's callbacks receive it: a finished request's text and error (WWWKit makes the requests).
+// Unity's WWW as the game's callbacks receive it: a finished request's text and error, and its texture as a
+// blank placeholder (nothing is drawn). WWWKit makes the requests.
 namespace UnityEngine
 {
 	public class WWW
@@ -13,5 +14,6 @@ namespace UnityEngine
 		public string url { get; }
 		public string text { get; }
 		public string error { get; }
+		public Texture2D texture => new Texture2D { name = url };
 	}
 }

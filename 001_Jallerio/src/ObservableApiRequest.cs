@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using UniRx;
+using UnityEngine;
+
+/// <summary>
+/// 購読するとApiManager.Requestで送り、応答のWWWを一つ流して完了する(失敗はApiErrorException)
+/// </summary>
+public class ObservableApiRequest : IObservable<WWW>
+{
+	readonly string path;
+	readonly Dictionary<string, string> param;
+
+	public ObservableApiRequest(string path, Dictionary<string, string> param)
+	{
+		this.path = path;
+		this.param = param;
+	}
+
+	public IDisposable Subscribe(IObserver<WWW> observer)
+	{
+		// エラーダイアログのリトライで後から届いた応答は流さない
+		bool finished = false;
+		ApiManager.Request(SingletonMonoBehaviour<GameMaster>.Instance, path, param, (www) => {
+			if (finished) return;
+			finished = true;
+			observer.OnNext(www);
+			observer.OnCompleted();
+		}, (error) => {
+			if (finished) return;
+			finished = true;
+			observer.OnError(new ApiErrorException(path, error));
+		});
+		return Disposable.Empty;
+	}
+}
