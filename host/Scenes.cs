@@ -12,6 +12,8 @@ namespace Jallerio.Host
 			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
+			// MyPage: so far only its takeover panel (the title's takeover button shows it)
+			Engine.RegisterScene("MyPage", () => Logic<TakeoverPanel>());
 		}
 
 		/// <summary>The first scene: GameMaster and DefaultUI (kept by initLogic) and the object carrying initLogic with its camera.</summary>

@@ -19,18 +19,10 @@ public class ObservableApiRequest : IObservable<WWW>
 
 	public IDisposable Subscribe(IObserver<WWW> observer)
 	{
-		// エラーダイアログのリトライで後から届いた応答は流さない
-		bool finished = false;
 		ApiManager.Request(SingletonMonoBehaviour<GameMaster>.Instance, path, param, (www) => {
-			if (finished) return;
-			finished = true;
 			observer.OnNext(www);
 			observer.OnCompleted();
-		}, (error) => {
-			if (finished) return;
-			finished = true;
-			observer.OnError(new ApiErrorException(path, error));
-		});
+		}, (error) => observer.OnError(new ApiErrorException(path, error)));
 		return Disposable.Empty;
 	}
 }
