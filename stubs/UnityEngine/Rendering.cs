@@ -4,14 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Texture : Object
-	{
-	}
-
-	public class Texture2D : Texture
-	{
-	}
-
 	public class Shader : Object
 	{
 		public static Shader Find(string name) => new Shader { name = name };
