@@ -1,5 +1,4 @@
 using UnityEngine;
-//TEMP using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// ステージデータ(StageData.data)からステージのパーツを並べる(StageContainerにアタッチ)
+/// ステージデータ(StageData.data)からステージのパーツをstageContainerの下に並べる
 /// データはパーツキーの格子：上の行から改行区切り、行の中はカンマ区切り。"0"(消しゴム)と空は何も置かない
 /// パーツは Resources の Parts/パーツキー から作り、名前はパーツキーにする
 /// リトライの時はキャッシュしたステージから、取っていないコインだけを戻して作る
@@ -11,13 +11,15 @@ public class MapGenerator : MonoBehaviour
 {
     public const float CellSize = 1f;
 
+    public GameObject stageContainer;
+
     [HideInInspector] public float xMax;
     [HideInInspector] public float yMax;
 
     void Awake()
     {
         var manager = GameManager.InstanceReference;
-        if (manager.Retry && GameManager.LoadingStageCache(gameObject))
+        if (manager.Retry && GameManager.LoadingStageCache(stageContainer))
         {
             foreach (Transform part in GameManager.GetStageCache().transform)
             {
@@ -32,7 +34,7 @@ public class MapGenerator : MonoBehaviour
         {
             Generate(WorldManager.GetStageData());
             GameManager.RemoveStageCache();
-            GameManager.SetStageCache(gameObject);
+            GameManager.SetStageCache(stageContainer);
         }
     }
 
@@ -66,7 +68,7 @@ public class MapGenerator : MonoBehaviour
 
     GameObject Place(GameObject original, string key, Vector3 localPosition)
     {
-        var part = (GameObject)Instantiate(original, transform);
+        var part = (GameObject)Instantiate(original, stageContainer.transform);
         part.name = key;
         part.transform.localPosition = localPosition;
         return part;

@@ -20,7 +20,7 @@ public static class Library_SpriteStudio
 }
 
 /// <summary>The animations of a root, numbered in the order their names are first asked for.</summary>
-public class Script_SpriteStudio_DataAnimation
+public class Script_SpriteStudio_DataAnimation : ScriptableObject
 {
 	internal readonly List<string> names = new List<string>();
 
