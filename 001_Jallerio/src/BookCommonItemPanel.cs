@@ -18,7 +18,7 @@ public sealed class BookCommonItemPanel : MonoBehaviour
 
   GameObject preview;
 
-  public UniRx.IObservable<UniRx.Unit> CloseClickAsObservable()
+  public System.IObservable<UniRx.Unit> CloseClickAsObservable()
   {
     return closeButton.onClick.AsObservable();
   }

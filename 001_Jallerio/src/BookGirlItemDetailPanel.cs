@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UniRx;
 
@@ -28,7 +29,7 @@ public sealed class BookGirlItemDetailPanel : MonoBehaviour
     Unfavorite = 1,
   }
 
-  public UniRx.IObservable<UniRx.Unit> CloseClickAsObservable()
+  public System.IObservable<UniRx.Unit> CloseClickAsObservable()
   {
     return closeButton.onClick.AsObservable();
   }
@@ -41,7 +42,7 @@ public sealed class BookGirlItemDetailPanel : MonoBehaviour
     return Observable.Merge(favoriteClick, unfavoriteClick);
   }
 
-  public UniRx.IObservable<UniRx.Unit> CloseDetailClickAsObservable()
+  public System.IObservable<UniRx.Unit> CloseDetailClickAsObservable()
   {
     return closeDetailButton.onClick.AsObservable();
   }

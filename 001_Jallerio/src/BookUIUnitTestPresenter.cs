@@ -100,7 +100,7 @@ public sealed class BookUIUnitTestPresenter : MonoBehaviour
                 // charaID 2. A non-numeric name throws FormatException.
                 ui.girlItemPanel.charaID = int.Parse(item.Name) - 1001;
                 ui.girlItemPanel.SetDescription(item.Description);
-                ui.girlItemPanel.SelectFavoriteButton(item.Favorited ? BookGirlItemPanel.FavoriteButton.On : BookGirlItemPanel.FavoriteButton.Off);
+                ui.girlItemPanel.SelectFavoriteButton(item.Favorited ? BookGirlItemPanel.FavoriteButton.Unfavorite : BookGirlItemPanel.FavoriteButton.Favorite);
                 ui.girlItemPanel.CloseClickAsObservable()
                     .Subscribe(_ => ui.SetGirlItemPanelVisible(false));
                 // Voice clip name is built as prefix, character name, and a four-digit one-based
@@ -110,7 +110,7 @@ public sealed class BookUIUnitTestPresenter : MonoBehaviour
                 ui.girlItemPanel.FavoriteClickAsObservable()
                     .Subscribe((bool favorited) => {
                         ui.girlItemPanel.SetFavoriteVisible(favorited);
-                        ui.girlItemPanel.SelectFavoriteButton(favorited ? BookGirlItemPanel.FavoriteButton.On : BookGirlItemPanel.FavoriteButton.Off);
+                        ui.girlItemPanel.SelectFavoriteButton(favorited ? BookGirlItemPanel.FavoriteButton.Unfavorite : BookGirlItemPanel.FavoriteButton.Favorite);
                     });
                 ui.SetGirlItemPanelVisible(true);
             });
