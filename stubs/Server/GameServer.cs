@@ -33,11 +33,14 @@ namespace Jallerio.Server
 			new object[] { "news_id", "1", "date", "2017.04.01", "title", "Welcome", "url", "", "message", "Build a stage and share it." },
 			new object[] { "news_id", "2", "date", "2017.04.08", "title", "Ranking", "url", "", "message", "The weekly like ranking has started." },
 		};
-		// 実績(id, type, name, num, reward_num): type 1 クリアしたワールド数 2 イイネした数 5 受け取ったプレゼント数 99 チュートリアル
+		// 実績(id, type, name, num, reward_num, order): type 1 クリアしたワールド数 2 イイネした数 3 公開したワールド数 4 見た動画の数
+		// (暗号化された報告しかないので数えない) 5 受け取ったプレゼント数 99 チュートリアル。name はゲームの文言キー、order 100 未満はデイリー(答えの type 2)
 		static readonly object[][] Achievements =
 		{
-			new object[] { 1, 99, "Tutorial", 1, 300 }, new object[] { 2, 1, "Clear1", 1, 100 }, new object[] { 3, 1, "Clear10", 10, 500 },
-			new object[] { 4, 2, "Like1", 1, 100 }, new object[] { 5, 5, "Present1", 1, 100 },
+			new object[] { 1, 1, "achievement_play", 1, 100, 1 }, new object[] { 2, 2, "achievement_like", 1, 100, 2 },
+			new object[] { 3, 4, "achievement_movie", 1, 100, 3 }, new object[] { 4, 99, "achievement_tutorial", 1, 300, 100 },
+			new object[] { 5, 1, "achievement_play", 10, 500, 101 }, new object[] { 6, 3, "achievement_publish", 1, 300, 102 },
+			new object[] { 7, 5, "achievement_coin", 1, 100, 103 },
 		};
 
 		sealed class Refusal : Exception
@@ -492,6 +495,7 @@ namespace Jallerio.Server
 			{
 				case 1: return worlds.Count(w => w.Clears.Any(c => c.UserId == u.Id));
 				case 2: return worlds.Count(w => w.Likes.ContainsKey(u.Id));
+				case 3: return worlds.Count(w => w.UserId == u.Id);
 				case 5: return presents.Count(p => p.UserId == u.Id && p.Received);
 				case 99: return 1;
 			}
@@ -502,7 +506,7 @@ namespace Jallerio.Server
 		{
 			int id = (int)a[0], progress = Math.Min(Progress(u, (int)a[1]), (int)a[3]);
 			string status = u.Claimed.Contains(id) ? "2" : progress >= (int)a[3] ? "1" : "0";
-			return Obj("id", id, "type", a[1], "name", a[2], "progress", progress, "num", a[3], "status", status, "reward", "Coin", "reward_num", a[4], "order", id);
+			return Obj("id", id, "type", (int)a[5] < 100 ? 2 : 1, "name", a[2], "progress", progress, "num", a[3], "status", status, "reward", CoinItem, "reward_num", a[4], "order", a[5]);
 		}
 
 		object CompleteAchievement(User u, Dictionary<string, string> f)
