@@ -21,6 +21,11 @@ namespace Jallerio.Host
 			var logic = Engine.NewSceneObject("initLogic", typeof(Camera), typeof(initLogic));
 			logic.GetComponent<initLogic>().WhiteCamera = logic.GetComponent<Camera>();
 			Engine.Activate(logic);
+
+			// Remote Config and Adbrix ride on the kept GameMaster, so they live from the start on
+			var gameMaster = GameObject.Find("GameMaster");
+			gameMaster.AddComponent<RemoteConfig>();
+			gameMaster.AddComponent<AdbrixManager>();
 		}
 
 		static T Logic<T>() where T : MonoBehaviour

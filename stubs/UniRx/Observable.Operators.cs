@@ -95,5 +95,25 @@ namespace UniRx
 		public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component target) => TakeUntilDestroy(source, target == null ? null : target.gameObject);
 
 		public static ObservableYieldInstruction<T> ToYieldInstruction<T>(this IObservable<T> source) => new ObservableYieldInstruction<T>(source);
+
+		/// <summary>Gathers the values of one frame and delivers them together at the start of the next.</summary>
+		public static IObservable<IList<T>> BatchFrame<T>(this IObservable<T> source)
+		{
+			return Create<IList<T>>(observer =>
+			{
+				List<T> batch = null;
+				var subscription = new SingleAssignmentDisposable();
+				subscription.Disposable = source.Subscribe(v =>
+				{
+					if (batch == null)
+					{
+						var gathered = batch = new List<T>();
+						Engine.Post(() => { batch = null; if (!subscription.IsDisposed) observer.OnNext(gathered); });
+					}
+					batch.Add(v);
+				}, observer.OnError, observer.OnCompleted);
+				return subscription;
+			});
+		}
 	}
 }

@@ -1,7 +1,10 @@
 // Stand-in for UnityEngine.Resources: there are no assets, so a load gives a blank placeholder named after
 // the path's last part (a prefab carries the game's MonoBehaviour of that name where there is one).
+// LoadAll(folder) gives one per asset that the game's listing "Resources.txt" (embedded in its assembly) names.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.StandIn;
 
@@ -30,7 +33,34 @@ namespace UnityEngine
 			return asset;
 		}
 
-		public static Object[] LoadAll(string path) => new Object[0];
+		public static Object[] LoadAll(string path)
+		{
+			return Listing().Where(p => p.StartsWith(path.TrimEnd('/') + "/", StringComparison.Ordinal) && AssetType(p) != null)
+				.Select(p => Load(p.Substring(0, p.Length - Path.GetExtension(p).Length), AssetType(p))).ToArray();
+		}
+
+		static Type AssetType(string file)
+		{
+			switch (Path.GetExtension(file))
+			{
+				case ".ogg": case ".wav": case ".mp3": return typeof(AudioClip);
+				default: return null;
+			}
+		}
+
+		static List<string> listing;
+
+		/// <summary>The asset paths that a loaded assembly lists in its embedded "Resources.txt" (one a line, '#' comments).</summary>
+		static List<string> Listing()
+		{
+			if (listing != null) return listing;
+			listing = new List<string>();
+			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
+				using (var stream = assembly.GetManifestResourceStream("Resources.txt"))
+					if (stream != null)
+						listing.AddRange(new StreamReader(stream).ReadToEnd().Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && l[0] != '#'));
+			return listing;
+		}
 
 		internal static void Forget() => loaded.Clear();
 	}
