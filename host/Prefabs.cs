@@ -1,0 +1,57 @@
+// Unity's part for the prefabs: there are no prefab files, so the blank fill gives each prefab its serialized
+// fields; what a prefab carries beyond them (components the code finds by GetComponent, the inspector's event
+// wiring) is set here, per component type, as the prefab would carry it.
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Jallerio.Host
+{
+	public static class Prefabs
+	{
+		public static void Register()
+		{
+			Engine.RegisterPrefab<DefaultDialog>(d => ScaleTween(d.dialogBody, d));
+			Engine.RegisterPrefab<DefaultDialogButton>(b => Button(b, "OnClickButton"));
+			Engine.RegisterPrefab<DialogAgeInput>(d =>
+			{
+				ScaleTween(d.dialogBody, d);
+				d.dialogBody.AddComponent<UISprite>();
+				foreach (var label in new[] { d.lblYear, d.lblMonth, d.lblDay }) Input(label, d, "ChangedValue");
+			});
+		}
+
+		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>
+		static void ScaleTween(GameObject body, MonoBehaviour dialog)
+		{
+			var tween = body.AddComponent<TweenScale>();
+			tween.from = Vector3.zero;
+			tween.to = Vector3.one;
+			tween.duration = 0.2f;
+			tween.enabled = false;
+			tween.onFinished.Add(new EventDelegate(dialog, "ShowFinished"));
+		}
+
+		/// <summary>A UIInput typing into the label, whose change calls the method with the input.</summary>
+		static void Input(UILabel label, MonoBehaviour target, string method)
+		{
+			var input = label.gameObject.AddComponent<UIInput>();
+			input.label = label;
+			input.onChange.Add(Call(target, method, input));
+		}
+
+		/// <summary>A collider and a UIButton whose click calls the method with the button.</summary>
+		static void Button(MonoBehaviour target, string method)
+		{
+			target.gameObject.AddComponent<BoxCollider>();
+			var button = target.gameObject.AddComponent<UIButton>();
+			button.onClick.Add(Call(target, method, button));
+		}
+
+		static EventDelegate Call(MonoBehaviour target, string method, Object argument)
+		{
+			var call = new EventDelegate(target, method);
+			call.parameters[0].obj = argument;
+			return call;
+		}
+	}
+}
