@@ -66,6 +66,10 @@ namespace Jallerio.Host
 		static object Convert(string word, Type type)
 		{
 			if (type.IsEnum) return Enum.Parse(type, word);
+			if (type == typeof(GameObject)) return Find(word);
+			// Type.Method: what a game type's static method without parameters returns, e.g. AdConfig+Interstitial.GameClear
+			var factory = !type.IsPrimitive && type != typeof(string) && word.LastIndexOf('.') > 0 ? typeof(DialogManager).Assembly.GetType(word.Substring(0, word.LastIndexOf('.')))?.GetMethod(word.Substring(word.LastIndexOf('.') + 1), Type.EmptyTypes) : null;
+			if (factory != null && factory.IsStatic && type.IsAssignableFrom(factory.ReturnType)) return factory.Invoke(null, null);
 			return System.Convert.ChangeType(word, type, System.Globalization.CultureInfo.InvariantCulture);
 		}
 

@@ -1,6 +1,7 @@
 // Unity's part for the prefabs: there are no prefab files, so the blank fill gives each prefab its serialized
 // fields; what a prefab carries beyond them (components the code finds by GetComponent, the inspector's event
 // wiring) is set here, per component type, as the prefab would carry it.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -18,6 +19,15 @@ namespace Jallerio.Host
 				d.dialogBody.AddComponent<UISprite>();
 				foreach (var label in new[] { d.lblYear, d.lblMonth, d.lblDay }) Input(label, d, "ChangedValue");
 			});
+			Engine.RegisterPrefab<DialogShare>(d => ScaleTween(d.dialogBody, d));
+			Engine.RegisterPrefab<WebViewPanel>(w =>
+			{
+				w.gameObject.AddComponent<UniWebView>();
+				w.btnClose.onClick.Add(new EventDelegate(w, "OnClickWebClose"));
+			});
+			// one character (a SpriteStudio prefab) per Config.CharaName
+			Engine.RegisterPrefab<VideoRewardDialog>(d => d.charas = Utilities.Jallerio.Config.CharaName
+				.Select(name => Resources.Load<Script_SpriteStudio_Root>("Dialogs/VideoRewardDialog/" + name).gameObject).ToArray());
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

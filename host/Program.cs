@@ -121,6 +121,8 @@ namespace Jallerio.Host
 			{
 				var text = c.GetType().GetProperty("text", typeof(string));
 				if (text != null && text.CanRead) sb.Append(" \"").Append(text.GetValue(c, null)).Append('"');
+				if (c is AudioSource audio && audio.isPlaying) sb.Append(" playing ").Append(audio.clip.name);
+				if (c is UIProgressBar bar) sb.Append(" value ").Append(bar.value);
 			}
 			output.WriteLine(sb);
 			foreach (Transform child in t) Dump(output, child, depth + 1);

@@ -12,8 +12,8 @@ namespace Jallerio.Host
 			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
-			// MyPage: so far only its takeover panel (the title's takeover button shows it)
-			Engine.RegisterScene("MyPage", () => Logic<TakeoverPanel>());
+			// MyPage: so far only its takeover panel (the title's takeover button shows it) and the options panel
+			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); });
 		}
 
 		/// <summary>The first scene: GameMaster and DefaultUI (kept by initLogic) and the object carrying initLogic with its camera.</summary>
@@ -29,6 +29,14 @@ namespace Jallerio.Host
 			var gameMaster = GameObject.Find("GameMaster");
 			gameMaster.AddComponent<RemoteConfig>();
 			gameMaster.AddComponent<AdbrixManager>();
+			// DefaultUI is the dialogs' UI root (layer 18), with the camera that web views take their size from
+			var ui = GameObject.Find("DefaultUI");
+			ui.layer = 18;
+			ui.AddComponent<UIRoot>();
+			var uiCamera = Engine.NewSceneObject("Camera", typeof(Camera), typeof(UICamera));
+			uiCamera.tag = "DefaultUICamera";
+			uiCamera.transform.SetParent(ui.transform, false);
+			Engine.Activate(uiCamera);
 		}
 
 		static T Logic<T>() where T : MonoBehaviour

@@ -86,4 +86,14 @@ public class DialogManager : SingletonMonoBehaviour<DialogManager>
     {
         get { return Instance.loadingAnime != null; }
     }
+
+    /// <summary>
+    /// parentの下にWebViewを出してurlを開く(sourceSizeがあればその枠に合わせる)
+    /// </summary>
+    public static WebViewPanel ShowHelpWebView(string url, GameObject parent, int close_show = 1, Utilities.Jallerio.VoidDelegate closed = null, WebViewSizeSource sourceSize = null)
+    {
+        var panel = NGUITools.AddChild(parent, Resources.Load<GameObject>("Dialogs/WebViewPanel")).GetComponent<WebViewPanel>();
+        panel.ShowWeb(url, close_show, closed, WebViewPanel.ShowType.HELP, sourceSize);
+        return panel;
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using UniRx;
 using UnityEngine;
 
 /// <summary>
@@ -30,7 +31,7 @@ public static class FadeManager
     {
         if (IsFading) return;
         runner = SingletonMonoBehaviour<GameMaster>.Instance;
-        runner.StartCoroutine(Fade(time, () => UnityEngine.SceneManagement.SceneManager.LoadScene(level), completion));
+        runner.StartCoroutine(Fade(time, () => UnityEngine.SceneManagement.SceneManager.LoadScene(level), completion, interstitialAdConfig));
     }
 
     /// <summary>
@@ -43,7 +44,7 @@ public static class FadeManager
         runner.StartCoroutine(Fade(time, action, null));
     }
 
-    static IEnumerator Fade(float time, Action action, Utilities.Jallerio.VoidDelegate completion)
+    static IEnumerator Fade(float time, Action action, Utilities.Jallerio.VoidDelegate completion, InterstitialAdConfig interstitialAdConfig = null)
     {
         for (float t = 0f; t < time; t += Time.unscaledDeltaTime)
         {
@@ -51,6 +52,17 @@ public static class FadeManager
             yield return null;
         }
         Alpha = 1f;
+        // 真っ暗なうちに、設定の順番が来ていればインタースティシャル広告を出して閉じるまで待つ
+        if (interstitialAdConfig != null)
+        {
+            if (interstitialAdConfig.CanShow())
+            {
+                yield return new ObservableInterstitialAd(interstitialAdConfig.AdUnitId)
+                    .CatchIgnore((Exception e) => Debug.Log("Interstitial ad failed: " + e.Message))
+                    .ToYieldInstruction();
+            }
+            interstitialAdConfig.Update();
+        }
         action();
         // ロードはフレームの終わりに行われる
         yield return null;

@@ -264,4 +264,19 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             SetSaveData();
         });
     }
+
+    //----------------------------------------------------------------------------
+    //	ゲームモードとワールド一覧のキャッシュ
+    //----------------------------------------------------------------------------
+    private static GameMode gameMode = GameMode.Main;
+
+    public static GameMode GetGameMode()
+    {
+        return gameMode;
+    }
+
+    /// <summary>
+    /// お気に入りワールド一覧のキャッシュ(nullにすると次に取り直す)
+    /// </summary>
+    public static List<WorldData> WorldListFavorite;
 }

@@ -193,8 +193,6 @@ public class OptionsSettingPanel : MonoBehaviour
     {
         sliderBGM.value = SoundManager.VolumeBGM;
         sliderSE.value = SoundManager.VolumeSE;
-        // The SE slider is overwritten with the voice volume, so it ends up showing that value.
-        sliderSE.value = SoundManager.VolumeVoice;
 
         // コントローラーの設定
         var intC_r = PlayerPrefs.GetInt (KeyControllerRange, 0);

@@ -1,4 +1,7 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Utilities.Jallerio;
 
 /// <summary>
@@ -93,5 +96,21 @@ public static class WorldManager
     {
         GameMaster.GetSaveData().MyStageDatas.Add(JsonMapper.ToObject<StageData>(JsonMapper.ToJson(stageData)));
         GameMaster.SetSaveData();
+    }
+
+    /// <summary>
+    /// ユーザーをフォロー(followがfalseなら解除)して、サーバーが受け付けたらsuccessを呼ぶ
+    /// </summary>
+    public static void UserFollow(MonoBehaviour parent, bool follow, UIButton button, string userId, VoidDelegate success, string userName, StringDelegate error = null)
+    {
+        var param = new Dictionary<string, string>();
+        param.Add("access_token", string.Empty + SingletonMonoBehaviour<GameMaster>.Instance.access_token);
+        param.Add("user_id", userId);
+        param.Add("follow", follow ? "1" : "0");
+        ApiManager.Request(parent, "/users/follow", param, (WWW response) => {
+            IDictionary json = (IDictionary)Json.Deserialize(response.text);
+            SingletonMonoBehaviour<GameMaster>.Instance.access_token = (string)json["access_token"];
+            if (success != null) success();
+        }, error);
     }
 }

@@ -179,6 +179,9 @@ public class UIDragScrollView : MonoBehaviour
 public class UICamera : MonoBehaviour
 {
 	public bool allowMultiTouch = true;
+
+	/// <summary>Where the last touch hit (nothing is hit-tested here).</summary>
+	public static RaycastHit lastHit;
 }
 
 /// <summary>Shows the text of its key on the label of its object (on enable and on OnLocalize).</summary>

@@ -73,6 +73,13 @@ public class UILabel : UIWidget
 
 	public string text { get => mText; set => mText = value ?? ""; }
 	public Effect effectStyle { get => mEffectStyle; set => mEffectStyle = value; }
+
+	/// <summary>The link ([url=...]) under the point: with no glyph layout here, a touch on the label hits its first link.</summary>
+	public string GetUrlAtPosition(Vector3 worldPos)
+	{
+		var link = System.Text.RegularExpressions.Regex.Match(mText, @"\[url=([^\]]*)\]");
+		return link.Success ? link.Groups[1].Value : null;
+	}
 }
 
 public class UIPanel : UIRect

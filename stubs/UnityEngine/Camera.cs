@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Camera: a component that keeps what the code sets; nothing is rendered.
+// Stand-in for UnityEngine.Camera: a component that keeps what the code sets; nothing is rendered. It maps
+// world points to the screen as an orthographic camera looking along z does.
 namespace UnityEngine
 {
 	public class Camera : Behaviour
@@ -15,5 +16,19 @@ namespace UnityEngine
 				return null;
 			}
 		}
+
+		public float orthographicSize { get; set; } = 1f;
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			float pixels = Screen.height / 2f / orthographicSize;
+			var p = position - transform.position;
+			return new Vector3(Screen.width / 2f + p.x * pixels, Screen.height / 2f + p.y * pixels, p.z);
+		}
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
 	}
 }

@@ -1,18 +1,25 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading;
+using GoogleMobileAds.Api;
 using Jallerio.Host;
+using UniRx;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using GameServer = Jallerio.Server.GameServer;
 
 namespace Jallerio.Tests
 {
 	public class SoundAdsTests : Game
 	{
-		/// <summary>The start, then frames until Remote Config has set its defaults (its SDK answers off the main thread).</summary>
+		/// <summary>The start up to MyPage, then frames until Remote Config has set its defaults (its SDK answers off the main thread).</summary>
 		static void StartGame()
 		{
 			Program.Start();
+			Engine.Frames(70);
 			for (int i = 0; i < 200 && RemoteConfig.VideoKanbanKaburinAdsPerCooldown() == 0; i++)
 			{
 				Engine.Frame();
@@ -20,10 +27,38 @@ namespace Jallerio.Tests
 			}
 		}
 
+		/// <summary>The start against a stand-in server, logged in as a new user.</summary>
+		static GameServer StartOnline()
+		{
+			var server = GameServer.Start(0, TextWriter.Null);
+			Program.PointAt("127.0.0.1:" + server.Port);
+			StartGame();
+			bool loggedIn = false;
+			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
+			Run(() => loggedIn);
+			return server;
+		}
+
+		static void Run(Func<bool> until)
+		{
+			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
+			Assert.True(until());
+		}
+
+		static string Output(Action run)
+		{
+			var console = Console.Out;
+			var output = new StringWriter();
+			Console.SetOut(output);
+			try { run(); }
+			finally { Console.SetOut(console); }
+			return output.ToString();
+		}
+
 		[Fact]
 		public void PlayBGMPlaysTheClipOfTheLogicalNameAndFadesOverToAnother()
 		{
-			Program.Start();
+			StartGame();
 			SoundManager.Loading(true);
 			var bgm = GameObject.Find("GameMaster").GetComponents<AudioSource>()[0];
 
@@ -43,7 +78,55 @@ namespace Jallerio.Tests
 			Assert.True(bgm.isPlaying);
 			Assert.Equal("bgm_out_001", bgm.clip.name);
 		}
-	
+
+		[Fact]
+		public void OptionVolumesAreKeptAndReadBackAfterARestart()
+		{
+			StartGame();
+			var panel = UnityEngine.Object.FindObjectOfType<OptionsSettingPanel>();
+			panel.sliderBGM.value = 0.2f;
+			panel.OnValueChangeBGM();
+			panel.sliderSE.value = 0.3f;
+			panel.OnValueChangeSE();
+			Program.Stop();
+
+			Engine.Reset();
+			StartGame();
+			panel = UnityEngine.Object.FindObjectOfType<OptionsSettingPanel>();
+			panel.Show();
+			Assert.Equal(0.2f, panel.sliderBGM.value);
+			Assert.Equal(0.3f, panel.sliderSE.value);
+			Assert.Equal(0.2f, GameObject.Find("GameMaster").GetComponents<AudioSource>()[0].volume);
+		}
+
+		[Fact]
+		public void ARewardedVideoThroughItsDialogPaysOnlyWhenTheAdReportsAReward()
+		{
+			using (var server = StartOnline())
+			{
+				Reward Watch(bool ok)
+				{
+					Reward paid = null;
+					bool done = false;
+					var dialog = VideoRewardDialog.Create(0, "ad_001_Agira", "video_kanban_ok", "video_kanban_cancel");
+					VideoAd.ShowAsync(VideoAdConfig.Ads.LoadHome(), dialog).SingleOrDefault().Subscribe(r => { paid = r; done = true; });
+					Engine.Frames(40);
+					(ok ? dialog.okButton : dialog.cancelButton).SendMessage("OnClick");
+					Run(() => done);
+					return paid;
+				}
+
+				Assert.Null(Watch(true));
+				RewardBasedVideoAd.Instance.RewardNextShow(new Reward());
+				Assert.Null(Watch(false));
+				string log = Output(() => Assert.NotNull(Watch(true)));
+				Assert.Contains("FirebaseAnalytics.LogEvent: video_kanban_ok", log);
+				Assert.Single(server.Requests, r => r == "POST /achievements/progress [datas]");
+				Assert.Equal(1f, AudioListener.volume);
+				Assert.Empty(DialogManager.Instance.dialogContainer);
+			}
+		}
+
 		[Fact]
 		public void TheVideoCooldownRefusesAViewPastItsCountUntilItsTimePasses()
 		{
@@ -69,6 +152,83 @@ namespace Jallerio.Tests
 			Assert.Equal(3, timer.AvailableCount);
 			Assert.True(timer.LastTime > DateTime.UtcNow.AddMinutes(-2));
 			timer.Dispose();
+		}
+
+		[Fact]
+		public void TheGameClearInterstitialShowsOnTheThirdSceneChangeOnlyAndAFailedLoadStillChangesTheScene()
+		{
+			StartGame();
+			var shown = new List<int>();
+			int completed = 0;
+			for (int change = 1; change <= 6; change++)
+			{
+				if (change == 6) InterstitialAd.FailNextLoad("no fill");
+				string log = Output(() =>
+				{
+					SceneHelper.LoadScene("MyPage", 0.3f, () => completed++, AdConfig.Interstitial.GameClear());
+					Engine.Frames(30);
+				});
+				if (log.Contains("InterstitialAd.Show")) shown.Add(change);
+			}
+			Assert.Equal(new[] { 3 }, shown);
+			Assert.Equal(6, completed);
+		}
+
+		[Fact]
+		public void TheTokushoPageOpensInAWebViewAndAnOpenUrlMessageGoesToTheBrowser()
+		{
+			StartGame();
+			var tokusho = Engine.Activate(Engine.NewSceneObject("TokushoButton", typeof(TokushoButton))).GetComponent<TokushoButton>();
+			Engine.Frame();
+			string log = Output(() =>
+			{
+				tokusho.button.SendMessage("OnClick");
+				Engine.Frames(3);
+			});
+			Assert.Contains("UniWebView.Load: " + S3Urls.Tokusho(), log);
+			var webView = UnityEngine.Object.FindObjectOfType<UniWebView>();
+			Assert.True(webView.GetComponent<WebViewPanel>().btnClose.gameObject.activeSelf);
+
+			log = Output(() =>
+			{
+				webView.SendMessage("ReceivedMessage", "uniwebview://open_url?url=" + Uri.EscapeDataString("https://example.org/law.html"));
+				Engine.Frames(2);
+			});
+			Assert.Contains("Application.OpenURL: https://example.org/law.html", log);
+			Assert.True(webView == null);
+		}
+
+		[Fact]
+		public void DialogShareLikeAndReportCallTheirServerPathsAndAReportedWorldIsNotReportedAgain()
+		{
+			using (var server = StartOnline())
+			{
+				string gameId = null;
+				ObservableApis.RequestWithAccessToken("/games/upload", new Dictionary<string, string> { { "name", "World" }, { "games", "[]" } }, GameMaster.Instance)
+					.Subscribe(r => gameId = r.GetString("game_id"));
+				Run(() => gameId != null);
+				WorldManager.SetWorldData(new WorldData { id = gameId, name = "World", user_id = "2" });
+				var share = Engine.Activate(Engine.NewSceneObject("DialogShare", typeof(DialogShare))).GetComponent<DialogShare>();
+				share.Show();
+				Engine.Frames(10);
+
+				share.btnFavorite.SendMessage("OnClick");
+				Run(() => WorldManager.GetWorldData().favorite == "1");
+				Assert.Equal("Share_Text_Favorite_Done", share.btnFavorite.lblButtonTitle.text);
+
+				share.btnBad.SendMessage("OnClick");
+				Engine.Frames(10);
+				var confirm = DialogManager.Instance.dialogContainer.Last().GetComponent<DefaultDialog>();
+				Assert.Equal("Report_Conf_Title", confirm.subject.text);
+				confirm.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().Last().SendMessage("OnClick");
+				Run(() => WorldManager.GetWorldData().bad == "1");
+				share.btnBad.SendMessage("OnClick");
+				Engine.Frames(10);
+
+				Assert.Equal(new[] { "POST /games/like [access_token, game_id]", "POST /games/bad [access_token, game_id]" },
+					server.Requests.Where(r => r.Contains("/games/like") || r.Contains("/games/bad")));
+				Assert.Equal("DialogMessage_AlreadyBad", DialogManager.Instance.dialogContainer.Last().GetComponent<DefaultDialog>().body1.text);
+			}
 		}
 	}
 }

@@ -125,5 +125,20 @@ namespace Utilities.Jallerio {
 		public static string GetThumbnailAreaName(int areaTypeNo) {
 			return "thumbnail_area_" + Mathf.Max(areaTypeNo, 1);
 		}
+
+		/// <summary>
+		/// 遊んでいるワールドをハッシュタグ付きでツイートする画面を開く
+		/// </summary>
+		public static void ShareGame(string type = null) {
+			string text = WorldManager.GetWorldData().name + " " + (Config.IsLocalJapane ? Config.HashTagJA : Config.HashTagEN);
+			Application.OpenURL("https://twitter.com/intent/tweet?text=" + Uri.EscapeDataString(text));
+		}
+
+		/// <summary>
+		/// エラーメッセージ(ローカライズのキー)をOKだけのダイアログで出す
+		/// </summary>
+		public static void ShowErrorDialog(string key) {
+			DefaultDialog.ShowDialog(Localization.Get(key), string.Empty);
+		}
 	}
 }
