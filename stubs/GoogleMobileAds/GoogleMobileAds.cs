@@ -24,17 +24,33 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
-	public class RewardBasedVideoAd
+	/// <summary>What both kinds of ad share: a load answered on the next frame, and closing on the next frame.</summary>
+	public abstract class Ad
+	{
+		public event EventHandler<EventArgs> OnAdLoaded;
+		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<EventArgs> OnAdClosed;
+
+		protected void Load(string failure)
+		{
+			Engine.Post(() =>
+			{
+				if (failure != null) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = failure });
+				else OnAdLoaded?.Invoke(this, EventArgs.Empty);
+			});
+		}
+
+		protected void Close() => Engine.Post(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+	}
+
+	public class RewardBasedVideoAd : Ad
 	{
 		public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
 
 		Reward nextReward;
 		string nextLoadFailure;
 
-		public event EventHandler<EventArgs> OnAdLoaded;
-		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 		public event EventHandler<Reward> OnAdRewarded;
-		public event EventHandler<EventArgs> OnAdClosed;
 
 		/// <summary>The next shown video pays this reward (a test's call; by default a video pays nothing).</summary>
 		public void RewardNextShow(Reward reward) => nextReward = reward;
@@ -44,13 +60,8 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request, string adUnitId)
 		{
-			string failure = nextLoadFailure;
+			Load(nextLoadFailure);
 			nextLoadFailure = null;
-			Engine.Post(() =>
-			{
-				if (failure != null) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = failure });
-				else OnAdLoaded?.Invoke(this, EventArgs.Empty);
-			});
 		}
 
 		public void Show()
@@ -58,22 +69,15 @@ namespace GoogleMobileAds.Api
 			Debug.Log("RewardBasedVideoAd.Show");
 			var reward = nextReward;
 			nextReward = null;
-			Engine.Post(() =>
-			{
-				if (reward != null) OnAdRewarded?.Invoke(this, reward);
-				OnAdClosed?.Invoke(this, EventArgs.Empty);
-			});
+			if (reward != null) Engine.Post(() => OnAdRewarded?.Invoke(this, reward));
+			Close();
 		}
 	}
 
-	public class InterstitialAd
+	public class InterstitialAd : Ad
 	{
 		static string nextLoadFailure;
 		readonly string adUnitId;
-
-		public event EventHandler<EventArgs> OnAdLoaded;
-		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-		public event EventHandler<EventArgs> OnAdClosed;
 
 		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
@@ -82,19 +86,14 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
-			string failure = nextLoadFailure;
+			Load(nextLoadFailure);
 			nextLoadFailure = null;
-			Engine.Post(() =>
-			{
-				if (failure != null) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = failure });
-				else OnAdLoaded?.Invoke(this, EventArgs.Empty);
-			});
 		}
 
 		public void Show()
 		{
 			Debug.Log("InterstitialAd.Show: " + adUnitId);
-			Engine.Post(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+			Close();
 		}
 
 		public void Destroy()
