@@ -266,18 +266,26 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     }
 
     //----------------------------------------------------------------------------
-    //	ステージのプレイ
+    //	ゲームモードとワールド一覧のキャッシュ
     //----------------------------------------------------------------------------
-    public static GameMaster InstanceReference
-    {
-        get { return Instance; }
-    }
-
     private static GameMode gameMode = GameMode.Main;
 
     public static GameMode GetGameMode()
     {
         return gameMode;
+    }
+
+    /// <summary>
+    /// お気に入りワールド一覧のキャッシュ(nullにすると次に取り直す)
+    /// </summary>
+    public static List<WorldData> WorldListFavorite;
+
+    //----------------------------------------------------------------------------
+    //	ステージのプレイ
+    //----------------------------------------------------------------------------
+    public static GameMaster InstanceReference
+    {
+        get { return Instance; }
     }
 
     public static void SetGameMode(GameMode mode)
