@@ -28,6 +28,11 @@ namespace Jallerio.Host
 			// one character (a SpriteStudio prefab) per Config.CharaName
 			Engine.RegisterPrefab<VideoRewardDialog>(d => d.charas = Utilities.Jallerio.Config.CharaName
 				.Select(name => Resources.Load<Script_SpriteStudio_Root>("Dialogs/VideoRewardDialog/" + name).gameObject).ToArray());
+			Engine.RegisterPrefab<Shadow>(s =>
+			{
+				s.makimono.AddComponent<Rigidbody2D>();
+				foreach (var sprite in new[] { s.makimono, s.nindo, s.nazuna }) sprite.AddComponent<SpriteRenderer>();
+			});
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

@@ -95,6 +95,10 @@ namespace Jallerio.Host
 						output.WriteLine("usage: contact <object path> <object path> [exit] (two active objects with 2D colliders)");
 					else Physics2D.Contact(a.GetComponent<Collider2D>(), b.GetComponent<Collider2D>(), line.TrimEnd().EndsWith(" exit"));
 					return !Engine.QuitRequested;
+				case "play":
+					if (words.Length < 2 || !File.Exists(words[1])) { output.WriteLine("usage: play <world json file> [GameMode]"); return true; }
+					Play(File.ReadAllText(words[1]), words.Length > 2 ? (GameMode)Enum.Parse(typeof(GameMode), words[2]) : GameMode.PlayUser);
+					return !Engine.QuitRequested;
 				case "inspect":
 					if (words.Length < 2) { output.WriteLine("usage: inspect <object path>"); return true; }
 					Inspect(output, words[1]);
@@ -105,7 +109,7 @@ namespace Jallerio.Host
 					Commands.Call(line, output);
 					return !Engine.QuitRequested;
 				default:
-					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | contact <path> <path> [exit] | dump [path] | inspect <path> | call <Type>.<Method> [args] | quit");
+					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | contact <path> <path> [exit] | play <world json> [GameMode] | dump [path] | inspect <path> | call <Type>.<Method> [args] | quit");
 					return true;
 			}
 		}
@@ -121,6 +125,20 @@ namespace Jallerio.Host
 			}
 			output.WriteLine("scene " + Application.loadedLevelName);
 			foreach (var root in Engine.Roots()) Dump(output, root.transform, 0);
+		}
+
+		/// <summary>
+		/// What the Select scene does when a world's play button is pressed (until that scene is in the build): the
+		/// world (WorldData as JSON, as /games/detail sends it) is selected, the game mode set, the world started and
+		/// the Level scene loaded.
+		/// </summary>
+		public static void Play(string worldJson, GameMode mode)
+		{
+			WorldManager.SetWorldData(LitJson.JsonMapper.ToObject<WorldData>(worldJson));
+			GameMaster.SetGameMode(mode);
+			GameManager.WorldStart();
+			GameManager.InstanceReference.Retry = false;
+			SceneHelper.LoadScene("Level");
 		}
 
 		/// <summary>An object's position and the plain public fields and properties of each of its components.</summary>

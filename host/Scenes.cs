@@ -1,5 +1,7 @@
 // Unity's part of the start: the scenes are not written, so each scene is built here as the engine would
 // load it, one root object named after the scene's logic class, carrying it.
+using System.Linq;
+using Assets.Scripts.Common;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -14,12 +16,13 @@ namespace Jallerio.Host
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
 			// MyPage: so far only its takeover panel (the title's takeover button shows it) and the options panel
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); });
+			Engine.RegisterScene("Level", Level);
 		}
 
-		/// <summary>The first scene: GameMaster and DefaultUI (kept by initLogic) and the object carrying initLogic with its camera.</summary>
+		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
 		static void InitGame()
 		{
-			Engine.Activate(Engine.NewSceneObject("GameMaster", typeof(GameMaster), typeof(SoundManager)));
+			Engine.Activate(Engine.NewSceneObject("GameMaster", typeof(GameMaster), typeof(SoundManager), typeof(GameManager)));
 			Engine.Activate(Engine.NewSceneObject("DefaultUI", typeof(DialogManager)));
 			var logic = Engine.NewSceneObject("initLogic", typeof(Camera), typeof(initLogic));
 			logic.GetComponent<initLogic>().WhiteCamera = logic.GetComponent<Camera>();
@@ -37,6 +40,130 @@ namespace Jallerio.Host
 			uiCamera.tag = "DefaultUICamera";
 			uiCamera.transform.SetParent(ui.transform, false);
 			Engine.Activate(uiCamera);
+		}
+
+		/// <summary>
+		/// The stage: the cameras and the background, the walls, the stage container (built by MapGenerator), the
+		/// player with its body, attack, sensors and nine characters, the on-screen controls, and StageLogic with
+		/// the loading panel (skin buttons), the status header, the result panels, the boss warning and the black
+		/// screen of a character change. GameManager stays on GameMaster from initGame.
+		/// </summary>
+		static void Level()
+		{
+			Part<Coin>(DefaultPartsKey.Coin);
+			Part<Goal>(DefaultPartsKey.Goal);
+
+			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(TrackingCamera));
+			camera.tag = "MainCamera";
+			Engine.Activate(camera);
+			var sky = Engine.NewSceneObject("SkyBoxCamera", typeof(Camera), typeof(Skybox));
+			sky.tag = "SkyBoxCamera";
+			sky.GetComponent<Skybox>().material = new Material();
+			Engine.Activate(sky);
+			Engine.Activate(Engine.NewSceneObject("StageMaterial", typeof(StageMaterial)));
+			Engine.Activate(Engine.NewSceneObject("FrontView"));
+			Engine.Activate(Engine.NewSceneObject("GameWallLeft", typeof(BoxCollider2D)));
+			foreach (var name in new[] { "BossWall", "BossWall2" })
+			{
+				var wall = Engine.NewSceneObject(name, typeof(BoxCollider2D));
+				wall.GetComponent<BoxCollider2D>().enabled = false;
+				Engine.Activate(wall);
+			}
+			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
+			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
+			Engine.Activate(map);
+			var controls = Controls();
+			Engine.Activate(Player(controls.GetComponent<InputController>()));
+			Engine.Activate(controls);
+
+			var logic = Engine.NewSceneObject("StageLogic", typeof(StageLogic));
+			var stage = logic.GetComponent<StageLogic>();
+			var loading = Child(logic, "LoadingPanel", typeof(StageLoading));
+			stage.loadingPanel = loading.GetComponent<StageLoading>();
+			var skins = new[] { "Skin1", "Skin2", "Skin3" }.Select(name => Child(loading, name, typeof(UIEventTrigger), typeof(BoxCollider), typeof(UISprite))).ToArray();
+			foreach (var skin in skins) Child(skin, "Price", typeof(UILabel));
+			stage.attackButton = skins[0].GetComponent<UIEventTrigger>();
+			stage.dashButton = skins[1].GetComponent<UIEventTrigger>();
+			stage.jumpButton = skins[2].GetComponent<UIEventTrigger>();
+			stage.textures = skins.Select(skin => Child(skin, "Texture", typeof(UITexture)).GetComponent<UITexture>()).ToArray();
+			stage.favarite = Child(Child(loading, "Favorite", typeof(UIEventTrigger), typeof(BoxCollider), typeof(UISprite)), "Texture", typeof(UITexture)).GetComponent<UITexture>();
+			var header = Child(logic, "StatusHeader", typeof(GameStatusHeader)).GetComponent<GameStatusHeader>();
+			header.lifes = new[] { "Life1", "Life2", "Life3" }.Select(name => Child(header.gameObject, name, typeof(UISprite)).GetComponent<UISprite>()).ToArray();
+			header.lblTime = Child(Child(header.gameObject, "Timer", typeof(UISprite)), "Time", typeof(UILabel)).GetComponent<UILabel>();
+			stage.statusHeader = header;
+			var result = Child(logic, "ResultPanels", typeof(GameResultPanels)).GetComponent<GameResultPanels>();
+			result.failurePanel = Child(result.gameObject, "FailurePanel", typeof(StageFailurePanel)).GetComponent<StageFailurePanel>();
+			result.failurePanel.gameObject.SetActive(false);
+			result.statusPanel = Child(result.gameObject, "StatusPanel");
+			result.statusPanel.SetActive(false);
+			stage.resultPanel = result;
+			stage.bossWarningPanel = Child(logic, "BossWarning", typeof(BossWarning)).GetComponent<BossWarning>();
+			stage.bossWarningPanel.gameObject.SetActive(false);
+			stage.Black = Child(logic, "Black", typeof(UISprite), typeof(TweenAlpha));
+			stage.Black.SetActive(false);
+			Engine.Activate(logic);
+		}
+
+		/// <summary>The player: body (with its foot), attack with its three weapons, ground and front sensors, and the nine characters, each under its own holder.</summary>
+		static GameObject Player(InputController controls)
+		{
+			var player = Engine.NewSceneObject("Player", typeof(Rigidbody2D), typeof(CapsuleCollider2D), typeof(PlayerControl));
+			player.tag = "Player";
+			var control = player.GetComponent<PlayerControl>();
+			control.rigid = player.GetComponent<Rigidbody2D>();
+			control.isUseTimeCount = true;
+			control.inputController = controls;
+			var body = Child(player, "Body", typeof(CapsuleCollider2D), typeof(PlayerBody));
+			body.tag = "PlayerBody";
+			body.GetComponent<CapsuleCollider2D>().isTrigger = true;
+			control.playerBody = body.GetComponent<PlayerBody>();
+			control.playerBody.bodyCollider = body.GetComponent<CapsuleCollider2D>();
+			control.playerBody.footCollider = Child(body, "Foot", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>();
+			control.playerAttack = Child(player, "Attack", typeof(PlayerAttack)).GetComponent<PlayerAttack>();
+			control.playerAttack.weapons = new[] { "Zetton", "Zangeki", "Shuriken" }.Select(Weapon).ToList();
+			control.playerGround = Child(player, "Ground", typeof(CircleCollider2D), typeof(PlayerGround)).GetComponent<PlayerGround>();
+			control.playerFront = Child(player, "Front", typeof(BoxCollider2D), typeof(PlayerFront)).GetComponent<PlayerFront>();
+			control.playerGround.GetComponent<Collider2D>().isTrigger = control.playerFront.GetComponent<Collider2D>().isTrigger = true;
+			foreach (var field in new[] { "Agira", "Pigumon", "Mikulas", "Redking", "Eleking", "Gomora", "Windum", "Zetton", "Zandurius" })
+				typeof(PlayerControl).GetField(field).SetValue(control, Child(Child(player, field), "Root", typeof(Script_SpriteStudio_Root)).GetComponent<Script_SpriteStudio_Root>());
+			control.ssPartsRoot = control.Agira;
+			control.dashEffectPref = Resources.Load<GameObject>("Effects/DashEffect");
+			if (control.dashEffectPref.GetComponentInChildren<ParticleSystem>(true) == null)
+				new GameObject("Particle", typeof(ParticleSystem)).transform.SetParent(control.dashEffectPref.transform, false);
+			return player;
+		}
+
+		static GameObject Weapon(string name)
+		{
+			var weapon = Resources.Load<GameObject>("PlayItem/" + name);
+			if (weapon.GetComponent<Rigidbody2D>() == null) weapon.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			return weapon;
+		}
+
+		/// <summary>The on-screen controls: left, right, attack and jump buttons.</summary>
+		static GameObject Controls()
+		{
+			var go = Engine.NewSceneObject("InputController", typeof(InputController));
+			foreach (var field in new[] { "leftButton", "rightButton", "attackButton", "jumpButton" })
+				typeof(InputController).GetField(field).SetValue(go.GetComponent<InputController>(), Child(go, field, typeof(UIButton), typeof(UIEventTrigger), typeof(BoxCollider), typeof(UISprite)));
+			return go;
+		}
+
+		/// <summary>The stage part prefab Parts/key carries T, with a trigger collider, as the project's prefab would.</summary>
+		static void Part<T>(string key) where T : Component
+		{
+			var prefab = Resources.Load<GameObject>("Parts/" + key);
+			if (prefab.GetComponent<T>() != null) return;
+			prefab.AddComponent<T>();
+			prefab.AddComponent<BoxCollider2D>().isTrigger = true;
+		}
+
+		static GameObject Child(GameObject parent, string name, params System.Type[] components)
+		{
+			var go = Engine.NewSceneObject(name, components);
+			go.transform.SetParent(parent.transform, false);
+			go.SetActive(true);
+			return go;
 		}
 
 		static T Logic<T>() where T : MonoBehaviour

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Utilities.Jallerio;
 using UniRx;
 using System;
-//TEMP using static ObservableApis;
+using static ObservableApis;
 
 public class StageLogic : BaseLogic {
     private GameObject playerShadow;
