@@ -43,10 +43,12 @@ namespace UnityEngine
 		public Rigidbody2D() { bodies.Add(this); }
 
 		public Vector2 velocity { get; set; }
-		public float gravityScale { get; set; } = 1f;
-		public float mass { get; set; } = 1f;
-		public bool isKinematic { get; set; }
-		public bool fixedAngle { get; set; }
+		[SerializeField] float m_GravityScale = 1f, m_Mass = 1f;
+		[SerializeField] bool m_IsKinematic, m_FixedAngle;
+		public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
+		public float mass { get => m_Mass; set => m_Mass = value; }
+		public bool isKinematic { get => m_IsKinematic; set => m_IsKinematic = value; }
+		public bool fixedAngle { get => m_FixedAngle; set => m_FixedAngle = value; }
 		/// <summary>Degrees per second about z; turns the body where its angle is not fixed.</summary>
 		public float angularVelocity { get; set; }
 		public Vector2 position => transform.position;
@@ -73,24 +75,29 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger { get; set; }
-		public Vector2 offset { get; set; }
+		[SerializeField] bool m_IsTrigger;
+		[SerializeField] Vector2 m_Offset;
+		public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
+		public Vector2 offset { get => m_Offset; set => m_Offset = value; }
 		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 	}
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size { get; set; } = Vector2.one;
+		[SerializeField] Vector2 m_Size = Vector2.one;
+		public Vector2 size { get => m_Size; set => m_Size = value; }
 	}
 
 	public class CircleCollider2D : Collider2D
 	{
-		public float radius { get; set; } = 0.5f;
+		[SerializeField] float m_Radius = 0.5f;
+		public float radius { get => m_Radius; set => m_Radius = value; }
 	}
 
 	public class CapsuleCollider2D : Collider2D
 	{
-		public Vector2 size { get; set; } = Vector2.one;
+		[SerializeField] Vector2 m_Size = Vector2.one;
+		public Vector2 size { get => m_Size; set => m_Size = value; }
 	}
 
 	public class PolygonCollider2D : Collider2D
