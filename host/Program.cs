@@ -38,12 +38,13 @@ namespace Jallerio.Host
 			return string.IsNullOrEmpty(value) ? null : value;
 		}
 
-		/// <summary>Points the game's hosts (production, staging, development; JA and EN) at a server, e.g. 127.0.0.1:8080.</summary>
+		/// <summary>Points the game's hosts (production, staging, development; JA and EN) and its S3 buckets at a server, e.g. 127.0.0.1:8080.</summary>
 		public static void PointAt(string server)
 		{
 			Config.HostaddressJA = Config.HostaddressEN = server;
 			Config.HostaddressStagingJA = Config.HostaddressStagingEN = server;
 			Config.HostaddressDevelopmentJA = Config.HostaddressDevelopmentEN = Config.HostaddressDevelopment = server;
+			S3Urls.PROD_BUCKET = S3Urls.DEV_BUCKET = "http://" + server + "/";
 		}
 
 		/// <summary>Registers the scenes and loads the first one.</summary>

@@ -51,4 +51,16 @@ public class BaseLogic : MonoBehaviour
             if (completion != null) completion();
         });
     }
+
+    //----------------------------------------------------------------------------
+    //	アイテムマスタの取得(GameMaster.ItemList、item_id → 項目)
+    //----------------------------------------------------------------------------
+    public void GetItemMaster(System.Action completion)
+    {
+        ApiManager.Request(this, "/files/product.json", null, (WWW response) =>
+        {
+            GameMaster.Instance.ItemList = MiniJsonUtils.ParseToDictionary(response.text).GetDictionary("products");
+            if (completion != null) completion();
+        });
+    }
 }

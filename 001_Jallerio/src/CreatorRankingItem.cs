@@ -1,5 +1,10 @@
 using UnityEngine;
 
+/// <summary>
+/// ランキングの行を選んだ時(その行のデータ)
+/// </summary>
+public delegate void CreatorRankingDataDelegate(System.Collections.IDictionary rankingData);
+
 public class CreatorRankingItem : MonoBehaviour
 {
 	public UILabel lblRank;

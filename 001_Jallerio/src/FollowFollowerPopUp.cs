@@ -30,7 +30,7 @@ public class FollowFollowerPopUp : MonoBehaviour
     private IList rawDataList;
     private string selectedUserId = string.Empty;
 
-    public UniRx.IObservable<Unit> CloseClickAsObservable()
+    public System.IObservable<Unit> CloseClickAsObservable()
     {
         return this.closeButton.onClick.AsObservable();
     }

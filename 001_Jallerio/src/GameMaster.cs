@@ -198,6 +198,7 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             Instance.access_token = root.GetString("access_token");
             Instance.UserData = root.GetDictionary("user_data");
             Instance.id = long.Parse(Instance.UserData.GetString("user_id"));
+            Coin = Instance.UserData.GetInt("paid_coin").GetValueOrDefault() + Instance.UserData.GetInt("free_coin").GetValueOrDefault();
             IsLogin = true;
             SetSaveData();
             if (completion != null) completion();

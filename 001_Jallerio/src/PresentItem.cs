@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
+/// プレゼントを選んだ時(プレゼントのデータ)
+/// </summary>
+public delegate void PresentDataDelegate(Dictionary<string, string> presentData);
+
+/// <summary>
 /// プレゼントの表示と期限までの時間を計算するクラス
 /// </summary>
 public class PresentItem : MonoBehaviour {

@@ -3,9 +3,9 @@ using System;
 using UnityEngine;
 public static class S3Urls
 {
-	public static readonly string PROD_BUCKET = "https://s3-ap-northeast-1.amazonaws.com/example-bucket/";
+	public static string PROD_BUCKET = "https://s3-ap-northeast-1.amazonaws.com/example-bucket/";
 
-	public static readonly string DEV_BUCKET = "https://s3-ap-northeast-1.amazonaws.com/example-bucket/";
+	public static string DEV_BUCKET = "https://s3-ap-northeast-1.amazonaws.com/example-bucket/";
 
 	public static string HelpUrl(string timestamp)
 	{

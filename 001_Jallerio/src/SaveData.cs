@@ -21,7 +21,7 @@ public class SaveData
     /// <summary>
     /// This is the default character appearance for a new save.
     /// </summary>
-    public  int     character_id      = 33;                   //!< ぽんすけ姿
+    public  int     character_id      = 0;                    //!< アギラ
     public  string  name              = string.Empty;         //!< 名前
 	public string term_code = "";						      //!< 利用規約のハッシュ登録
     public  string  auth_token        = string.Empty;         //!< 認証トークン

@@ -27,6 +27,10 @@ namespace Jallerio.Server
 
 		static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
 		static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+		// アイテムマスタ(/files/product.json): コインと7日分のログインボーナス
+		static readonly object[][] Items = new[] { CoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString())).Select(id => new object[] {
+			"id", id, "item_id", id, "category_id", "9", "parts_key", "", "cost_coin", "0", "buy_coin", id == CoinItem ? "1" : "100", "buy_dia", "0",
+			"sort", id, "max_size", "0", "is_show", "0" }).ToArray();
 		static readonly object[][] Banners = { new object[] { "event_id", "1", "type", "1" }, new object[] { "event_id", "2", "type", "4" } };
 		static readonly object[][] News =
 		{
@@ -126,6 +130,29 @@ namespace Jallerio.Server
 			}
 		}
 
+		/// <summary>Moves all the times the server has recorded that many days back, as if the days had gone by.</summary>
+		public void Age(int days)
+		{
+			var by = TimeSpan.FromDays(days);
+			lock (gate)
+			{
+				foreach (var u in users)
+				{
+					if (u.LastLogin != default(DateTime)) u.LastLogin -= by;
+					foreach (var id in u.Follows.Keys.ToList()) u.Follows[id] -= by;
+				}
+				foreach (var w in worlds)
+				{
+					w.Created -= by;
+					w.Updated -= by;
+					foreach (var votes in new[] { w.Likes, w.Bads })
+						foreach (var id in votes.Keys.ToList()) votes[id] -= by;
+					foreach (var c in w.Clears) c.When -= by;
+				}
+				foreach (var p in presents) p.Created -= by;
+			}
+		}
+
 		public void Dispose()
 		{
 			try { listener.Close(); } catch (ObjectDisposedException) { }
@@ -201,7 +228,7 @@ namespace Jallerio.Server
 			{
 				case "/services/check": return Obj("status", Status, "update", Update, "version", Version, "message", Message);
 				case "/asset_bundles/check": return Obj();
-				case "/files/product.json": return Obj("products", new List<object>());
+				case "/files/product.json": return Obj("products", Items.ToDictionary(i => (string)i[1], Obj));
 				case "/banners/all": return Obj("banners", Banners.Select(Obj).ToList());
 				case "/users/register": return Answer(NewUser());
 				case "/users/login": return Login(f);
@@ -374,9 +401,12 @@ namespace Jallerio.Server
 
 		object Ranking(User u, Func<User, int> score)
 		{
-			Func<User, Dictionary<string, object>> row = x => Obj("rank", 1 + users.Count(y => score(y) > score(x)), "username", x.Nickname,
+			// 点のない人は圏外(0)。一覧の順位は数で、自分の順位は文字で返す(ゲームはそう読む)
+			Func<User, long> rank = x => score(x) == 0 ? 0 : 1 + users.Count(y => score(y) > score(x));
+			Func<User, Dictionary<string, object>> row = x => Obj("rank", rank(x), "username", x.Nickname,
 				"follow_count", Followers(x), "total_play_count", TotalPlays(x), "user_id", x.Id);
-			return Answer(u, Obj("my_ranking", row(u), "rankings", users.OrderByDescending(score).ThenBy(x => x.Id).Take(100).Select(row).ToList()));
+			var rows = users.Where(x => rank(x) > 0).OrderBy(rank).ThenBy(x => x.Id).Take(100).Select(x => { var r = row(x); r["rank"] = rank(x); return r; });
+			return Answer(u, Obj("my_ranking", row(u), "rankings", rows.ToList()));
 		}
 
 		static Dictionary<string, object> Coins(User u) => Obj("paid_coin", u.Paid, "free_coin", u.Free);

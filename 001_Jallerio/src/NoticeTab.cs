@@ -1,0 +1,8 @@
+/// <summary>
+/// お知らせパネルのタブ(お知らせ、ログ)
+/// </summary>
+public enum NoticeTab
+{
+	Information,
+	Log
+}
