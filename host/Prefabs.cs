@@ -18,6 +18,46 @@ namespace Jallerio.Host
 				d.dialogBody.AddComponent<UISprite>();
 				foreach (var label in new[] { d.lblYear, d.lblMonth, d.lblDay }) Input(label, d, "ChangedValue");
 			});
+
+			// the panels home opens: tabs and buttons wired as in the inspector, rows that are prefabs of their own
+			Engine.RegisterPrefab<FollowFollowerPopUp>(p =>
+			{
+				p.gameObject.AddComponent<UIScrollView>();
+				Object.Destroy(p.FollowSelectItemPrefab);
+				p.FollowSelectItemPrefab = Resources.Load<GameObject>("Prefabs/MyPageFollowingSelectItem");
+				p.FollowButton.onClick.Add(new EventDelegate(p, "SetFollow"));
+				p.FollowerButton.onClick.Add(new EventDelegate(p, "SetFollower"));
+			});
+			Engine.RegisterPrefab<CreatorRankingPanel>(p =>
+			{
+				foreach (var name in new[] { "btnFollower", "btnTotalPlay" })
+				{
+					var go = new GameObject(name);
+					go.transform.SetParent(p.transform, false);
+					go.AddComponent<UISprite>();
+					go.AddComponent<BoxCollider>();
+					var button = go.AddComponent<UIButton>();
+					button.onClick.Add(Call(p, "OnClickSwitch", button));
+					p.btnSwitches.Add(button);
+				}
+			});
+			Engine.RegisterPrefab<PresentItem>(i =>
+			{
+				i.imgItem.gameObject.AddComponent<UISprite>();
+				i.btnGet.onClick.Add(new EventDelegate(i, "OnClickGet"));
+			});
+			Engine.RegisterPrefab<DailyBonusPanel>(p =>
+			{
+				p.twPosMain.onFinished.Add(new EventDelegate(p, "OnFinishShowPanel"));
+				for (int i = 0; i < 7; i++)
+					p.imgStamps.Add(NGUITools.AddChild(p.gameObject, Resources.Load<GameObject>("Prefabs/DailyBonusItem")).GetComponent<DailyBonusItem>());
+			});
+			Engine.RegisterPrefab<DailyBonusItem>(d =>
+			{
+				d.imgStamp.AddComponent<UISprite>();
+				d.imgStamp.AddComponent<TweenScale>().enabled = false;
+				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
+			});
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

@@ -12,8 +12,8 @@ namespace Jallerio.Host
 			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
-			// MyPage: so far only its takeover panel (the title's takeover button shows it)
-			Engine.RegisterScene("MyPage", () => Logic<TakeoverPanel>());
+			// MyPage: so far its takeover panel (the title's takeover button shows it) and the panels home opens
+			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); HomePanels(); });
 		}
 
 		/// <summary>The first scene: GameMaster and DefaultUI (kept by initLogic) and the object carrying initLogic with its camera.</summary>
@@ -21,6 +21,7 @@ namespace Jallerio.Host
 		{
 			Engine.Activate(Engine.NewSceneObject("GameMaster", typeof(GameMaster), typeof(SoundManager)));
 			Engine.Activate(Engine.NewSceneObject("DefaultUI", typeof(DialogManager)));
+			DefaultUIHeader();
 			var logic = Engine.NewSceneObject("initLogic", typeof(Camera), typeof(initLogic));
 			logic.GetComponent<initLogic>().WhiteCamera = logic.GetComponent<Camera>();
 			Engine.Activate(logic);
@@ -29,6 +30,21 @@ namespace Jallerio.Host
 		static T Logic<T>() where T : MonoBehaviour
 		{
 			return Engine.Activate(Engine.NewSceneObject(typeof(T).Name, typeof(T))).GetComponent<T>();
+		}
+
+		/// <summary>DefaultUI's header, as much of it as is in the build (the present box and the notice badge).</summary>
+		static void DefaultUIHeader()
+		{
+			var header = Engine.NewSceneObject("Header", typeof(Header));
+			header.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
+			Engine.Activate(header);
+		}
+
+		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>
+		static void HomePanels()
+		{
+			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
+				Engine.Activate(Engine.NewSceneObject(type.Name, type));
 		}
 	}
 }

@@ -198,7 +198,7 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             Instance.access_token = root.GetString("access_token");
             Instance.UserData = root.GetDictionary("user_data");
             Instance.id = long.Parse(Instance.UserData.GetString("user_id"));
-            Coin = Instance.UserData.GetInt("paid_coin").GetValueOrDefault() + Instance.UserData.GetInt("free_coin").GetValueOrDefault();
+            Coin = int.Parse(Instance.UserData.GetString("paid_coin")) + int.Parse(Instance.UserData.GetString("free_coin"));
             IsLogin = true;
             SetSaveData();
             if (completion != null) completion();
@@ -264,5 +264,17 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             saveData.stage_level++;
             SetSaveData();
         });
+    }
+
+    //----------------------------------------------------------------------------
+    //	ヘッダー(DefaultUIのHeader、プレゼントとお知らせのパネルが使う)
+    //----------------------------------------------------------------------------
+    public static Header Header
+    {
+        get
+        {
+            var defaultUI = GameObject.Find("DefaultUI");
+            return defaultUI != null ? defaultUI.GetComponentInChildren<Header>(true) : null;
+        }
     }
 }

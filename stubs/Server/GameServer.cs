@@ -396,7 +396,7 @@ namespace Jallerio.Server
 			var begin = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
 			Func<User, int> likes = x => worlds.Where(w => w.UserId == x.Id).Sum(w => w.Likes.Values.Count(t => t >= begin));
 			int mine = likes(u);
-			return Answer(u, Obj("my_ranking", new List<object> { Obj("weekly_likes", mine, "rank", 1 + users.Count(x => likes(x) > mine)) }, "begin", Date(begin)));
+			return Answer(u, Obj("my_ranking", new List<object> { Obj("weekly_likes", mine, "rank", 1 + users.Count(x => likes(x) > mine)) }, "begin", begin.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)));
 		}
 
 		object Ranking(User u, Func<User, int> score)

@@ -1,0 +1,175 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Jallerio.Host;
+using Jallerio.Scripts.UI.Panel;
+using GameServer = Jallerio.Server.GameServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Jallerio.Tests
+{
+	public class PanelTests : Game
+	{
+		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
+
+		/// <summary>
+		/// Three players: the first (the one this device takes over) follows the second, the third follows the
+		/// first and the second.
+		/// </summary>
+		public PanelTests()
+		{
+			Program.PointAt("127.0.0.1:" + server.Port);
+			GameMaster.IsLogin = false;
+			Program.Start();
+			Engine.Frames(70);
+			var tokens = Enumerable.Range(0, 3).Select(_ => (string)Post("/users/register", "datas", "x")["access_token"]).ToArray();
+			Follow(tokens[0], 2);
+			Follow(tokens[2], 2);
+			Follow(tokens[2], 1);
+
+			var takeover = Object.FindObjectOfType<TakeoverPanel>();
+			var code = server.TakeoverCode(1);
+			takeover.inputCode.value = code[0];
+			takeover.inputPassword.value = code[1];
+			takeover.OnClickDone();
+			Run(() => !takeover.gameObject.activeSelf);
+			bool items = false;
+			GameMaster.Header.GetItemMaster(() => items = true);
+			Run(() => items);
+		}
+
+		public override void Dispose()
+		{
+			server.Dispose();
+			base.Dispose();
+		}
+
+		IDictionary Post(string path, params string[] fields)
+		{
+			using (var client = new WebClient())
+			{
+				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
+				var form = new System.Collections.Specialized.NameValueCollection();
+				for (int i = 0; i < fields.Length; i += 2) form.Add(fields[i], fields[i + 1]);
+				return (IDictionary)Json.Deserialize(System.Text.Encoding.UTF8.GetString(client.UploadValues("http://127.0.0.1:" + server.Port + path, form)));
+			}
+		}
+
+		void Follow(string token, int userId) => Post("/users/follow", "access_token", token, "user_id", userId.ToString(), "follow", "1");
+
+		static void Run(Func<bool> until)
+		{
+			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
+			Assert.True(until());
+		}
+
+		static void ClickOk()
+		{
+			DefaultDialog dialog = null;
+			Run(() => (dialog = DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).LastOrDefault(d => d != null)) != null);
+			Assert.Equal("gift_receiving_screen", dialog.body1.text);
+			dialog.gridButtonsContainer.GetComponentInChildren<DefaultDialogButton>().SendMessage("OnClick");
+		}
+
+		static T[] Rows<T>(UIGrid grid) where T : Component => grid.GetComponentsInChildren<T>();
+
+		[Fact]
+		public void ProfileShowsTheNameTheFollowAndFollowerCountsAndTheWeeklyLikes()
+		{
+			var profile = Object.FindObjectOfType<NewMyPagePanel>();
+			profile.Show();
+			Run(() => profile._playerName.text != "");
+			Assert.Equal(new[] { "Player1", "1", "1", "0", "1" },
+				new[] { profile._playerName.text, profile._followNumber.text, profile._followerNumber.text, profile.weeklyLike.text, profile.rankLabel.text });
+			var begin = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+			Assert.Equal(begin.ToString("yyyy-MM-dd") + "~" + begin.AddDays(7).ToString("yyyy-MM-dd"), profile.rankDate.text);
+		}
+
+		[Fact]
+		public void FollowListFromTheProfileShowsWhoThePlayerFollowsAndTheFollowerTabWhoFollowsThePlayer()
+		{
+			var profile = Object.FindObjectOfType<NewMyPagePanel>();
+			profile.friendDetailButton.SendMessage("OnClick");
+			var popup = profile.GetComponentsInChildren<FollowFollowerPopUp>().Last();
+			Run(() => Rows<MyPageFollowingSelectItem>(popup.ScrollView).Length == 1);
+			var row = Rows<MyPageFollowingSelectItem>(popup.ScrollView).Single();
+			Assert.Equal(new[] { "Player2", "0", "2" }, new[] { row.lblName.text, row.lblStageCount.text, row.lblFollowCount.text });
+
+			popup.FollowerButton.SendMessage("OnClick");
+			Run(() => Rows<MyPageFollowingSelectItem>(popup.ScrollView).Any(r => r.IsFollower));
+			Assert.Equal("Player3", Rows<MyPageFollowingSelectItem>(popup.ScrollView).Single().lblName.text);
+
+			popup.closeButton.SendMessage("OnClick");
+			Engine.Frame();
+			Assert.True(popup == null);
+		}
+
+		[Fact]
+		public void CreatorRankingShowsRankOneFirstInYellowAndOutOfRankingForRankZero()
+		{
+			var ranking = Object.FindObjectOfType<CreatorRankingPanel>();
+			ranking.Show();
+			Run(() => Rows<CreatorRankingItem>(ranking.gridContents).Length == 2);
+			var rows = Rows<CreatorRankingItem>(ranking.gridContents);
+			Assert.Equal(new[] { "[FFFF00]1Ranking_Suffix[-]", "[FFFF00]Player2[-]", "2" }, new[] { rows[0].lblRank.text, rows[0].lblUserName.text, rows[0].lblFollower.text });
+			Assert.Equal(UILabel.Effect.Outline, rows[0].lblUserName.effectStyle);
+			Assert.Equal(new[] { "2Ranking_Suffix", "[000000]Player1[-]" }, new[] { rows[1].lblRank.text, rows[1].lblUserName.text });
+			Assert.Equal("2Ranking_Suffix", ranking.lblCurrentRankings.text);
+
+			ranking.btnSwitches[1].SendMessage("OnClick");
+			Run(() => ranking.lblCurrentRankings.text == "Zeni_Weekly_Ranking_Out");
+			Engine.Frame();
+			Assert.Empty(Rows<CreatorRankingItem>(ranking.gridContents));
+			Assert.Equal(Color.grey, ranking.btnSwitches[1].defaultColor);
+		}
+
+		[Fact]
+		public void ClaimingOnePresentAndThenAllEmptiesTheBoxAndTheCoinsRise()
+		{
+			var box = GameMaster.Header.presentPanel;
+			GameMaster.Header.OnClickPresent();
+			Run(() => Rows<PresentItem>(box.gridContents).Length == 2);
+			Assert.Equal(new[] { "NewRegisterBonus", "LoginBonus1" }, Rows<PresentItem>(box.gridContents).Select(r => r.lblTitle.text));
+			Assert.Equal("Coin", Rows<PresentItem>(box.gridContents)[0].lblName.text);
+			Assert.Equal(0, GameMaster.Coin);
+
+			Rows<PresentItem>(box.gridContents)[0].btnGet.SendMessage("OnClick");
+			ClickOk();
+			Run(() => GameMaster.Coin == 300 && Rows<PresentItem>(box.gridContents).Length == 1);
+
+			box.OnClickAllPresent();
+			ClickOk();
+			Run(() => GameMaster.Coin == 400 && Rows<PresentItem>(box.gridContents).Length == 0);
+			Assert.Equal(new[] { "/boxes/get [access_token, present_ids]", "/achievements/progress [datas]", "/boxes/get [access_token, present_ids]" },
+				server.Requests.Select(r => r.Substring(r.IndexOf(' ') + 1)).Where(r => r.StartsWith("/boxes/get") || r.StartsWith("/achievements")));
+		}
+
+		[Fact]
+		public void DailyBonusCardStampsTheLoginDayOncePerDay()
+		{
+			var card = Object.FindObjectOfType<DailyBonusPanel>();
+			Assert.True(DailyBonusPanel.ShowDay());
+			card.Show();
+			Engine.Frames(5);
+			Assert.Equal(new[] { true, false, false, false, false, false, false }, card.imgStamps.Select(s => s.imgStamp.activeSelf));
+			Assert.True(card.imgStamps[0].imgStamp.GetComponent<TweenScale>().enabled);
+			Assert.False(DailyBonusPanel.ShowDay());
+
+			server.Age(1);
+			bool loggedIn = false;
+			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
+			Run(() => loggedIn);
+			Assert.True(DailyBonusPanel.ShowDay());
+			card.Show();
+			Engine.Frames(5);
+			Assert.Equal(new[] { true, true, false, false, false, false, false }, card.imgStamps.Select(s => s.imgStamp.activeSelf));
+			Assert.True(card.imgStamps[1].imgStamp.GetComponent<TweenScale>().enabled);
+		}
+	}
+}
