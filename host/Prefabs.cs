@@ -56,6 +56,7 @@ namespace Jallerio.Host
 				i.imgItem.gameObject.AddComponent<UISprite>();
 				i.btnGet.onClick.Add(new EventDelegate(i, "OnClickGet"));
 			});
+			Engine.RegisterPrefab<NoticePanel>(p => p.noticeDetailPanel.gameObject.SetActive(false));
 			Engine.RegisterPrefab<DailyBonusPanel>(p =>
 			{
 				p.twPosMain.onFinished.Add(new EventDelegate(p, "OnFinishShowPanel"));

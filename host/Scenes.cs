@@ -57,7 +57,7 @@ namespace Jallerio.Host
 		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>
 		static void HomePanels()
 		{
-			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
+			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
 		}
 	}

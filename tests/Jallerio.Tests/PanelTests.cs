@@ -17,6 +17,7 @@ namespace Jallerio.Tests
 	public class PanelTests : Game
 	{
 		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
+		readonly string[] tokens;
 
 		/// <summary>
 		/// Three players: the first (the one this device takes over) follows the second, the third follows the
@@ -28,7 +29,7 @@ namespace Jallerio.Tests
 			GameMaster.IsLogin = false;
 			Program.Start();
 			Engine.Frames(70);
-			var tokens = Enumerable.Range(0, 3).Select(_ => (string)Post("/users/register", "datas", "x")["access_token"]).ToArray();
+			tokens = Enumerable.Range(0, 3).Select(_ => (string)Post("/users/register", "datas", "x")["access_token"]).ToArray();
 			Follow(tokens[0], 2);
 			Follow(tokens[2], 2);
 			Follow(tokens[2], 1);
@@ -130,6 +131,38 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void NoticesShowTheNewsWithReadFlagsKeptAfterARestartAndALogOfTheLastSevenDays()
+		{
+			var notices = Object.FindObjectOfType<NoticePanel>();
+			notices.Show();
+			Run(() => Rows<NoticeItem>(notices.gridContents).Length == 2);
+			var news = Rows<NoticeItem>(notices.gridContents);
+			Assert.Equal(new[] { "Ranking", "Welcome" }, news.Select(n => n.lblTitle.text));
+			Assert.Equal(new[] { "1", "1" }, news.Select(n => n.NoticeData["new"]));
+			news[1].OnClickNotice();
+			Assert.True(notices.noticeDetailPanel.gameObject.activeSelf);
+			Assert.Equal("Welcome", notices.noticeDetailPanel.subjectLabel.text);
+			Assert.False(GameMaster.Header.Notice.badge.activeSelf);
+
+			Program.Stop();
+			Engine.Reset();
+			Program.Start();
+			Engine.Frames(70);
+			notices = Object.FindObjectOfType<NoticePanel>();
+			notices.Show();
+			Run(() => Rows<NoticeItem>(notices.gridContents).Length == 2);
+			Assert.Equal(new[] { "1", "0" }, Rows<NoticeItem>(notices.gridContents).Select(n => n.NoticeData["new"]));
+
+			server.Age(8);
+			Follow(tokens[1], 1);
+			notices.ShowLog();
+			Run(() => Rows<LogItem>(notices.gridContents).Length > 0);
+			Engine.Frames(10);
+			var log = Rows<LogItem>(notices.gridContents).Single();
+			Assert.Equal(new[] { "0分前", "Log_Follower_Done" }, new[] { log.lblDate.text, log.lblTitle.text });
+		}
+
+		[Fact]
 		public void ClaimingOnePresentAndThenAllEmptiesTheBoxAndTheCoinsRise()
 		{
 			var box = GameMaster.Header.presentPanel;
@@ -170,6 +203,18 @@ namespace Jallerio.Tests
 			Engine.Frames(5);
 			Assert.Equal(new[] { true, true, false, false, false, false, false }, card.imgStamps.Select(s => s.imgStamp.activeSelf));
 			Assert.True(card.imgStamps[1].imgStamp.GetComponent<TweenScale>().enabled);
+		}
+
+		[Fact]
+		public void DailyBonusDayIsTheStreakWithinItsWeekAndNoStreakShowsNoCard()
+		{
+			foreach (var (days, day) in new[] { ("", 0), ("0", 0), ("8", 1), ("14", 7) })
+			{
+				GameMaster.Instance.UserData["login_serial_days"] = days;
+				PlayerPrefs.DeleteKey("ShowLoginBonusKey");
+				Assert.Equal(day > 0, DailyBonusPanel.ShowDay());
+				if (day > 0) Assert.Equal(day, DailyBonusPanel.ShowDayIndex);
+			}
 		}
 	}
 }
