@@ -12,7 +12,7 @@ public class Header : BaseLogic
     public GameObject presentFrame;
     public PresentPanel presentPanel;
 
-	public Notice Notice;
+    public Notice Notice;
 
     public void OnClickPresent()
     {
@@ -21,9 +21,9 @@ public class Header : BaseLogic
         this.presentPanel.Show();
     }
 
-	public IObservable<Dictionary<string, object>> FetchAllGiftsAsync()
-	{
-		return ObservableApis.FetchAllGifts(SingletonMonoBehaviour<GameMaster>.Instance)
-			.CatchIgnore((ApiErrorException e) => { });
-	}
+    public IObservable<Dictionary<string, object>> FetchAllGiftsAsync()
+    {
+        return ObservableApis.FetchAllGifts(SingletonMonoBehaviour<GameMaster>.Instance)
+            .CatchIgnore((ApiErrorException e) => { });
+    }
 }
