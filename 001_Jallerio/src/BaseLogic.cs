@@ -45,7 +45,7 @@ public class BaseLogic : MonoBehaviour
             GameMaster.Instance.access_token = root.GetString("access_token");
             foreach (Dictionary<string, object> item in root.GetList("items"))
             {
-                PartsManager.AddMyParts(Utilities.Jallerio.Common.GetItemPartsKeyByItemID(item.GetString("item_id")), item.GetInt("volume").Value);
+                PartsManager.AddMyParts(Utilities.Jallerio.Common.GetItemPartsKeyByItemID(item.GetString("item_id")), int.Parse(item.GetString("volume")));
             }
             GameMaster.SetSaveData();
             if (completion != null) completion();
