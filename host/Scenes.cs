@@ -14,8 +14,9 @@ namespace Jallerio.Host
 			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
-			// MyPage: so far only its takeover panel (the title's takeover button shows it) and the options panel
-			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); });
+			// MyPage: so far its takeover panel (the title's takeover button shows it), the options panel and the panels
+			// home opens
+			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
 		}
 
@@ -40,6 +41,7 @@ namespace Jallerio.Host
 			uiCamera.tag = "DefaultUICamera";
 			uiCamera.transform.SetParent(ui.transform, false);
 			Engine.Activate(uiCamera);
+			DefaultUIHeader();
 		}
 
 		/// <summary>
@@ -169,6 +171,21 @@ namespace Jallerio.Host
 		static T Logic<T>() where T : MonoBehaviour
 		{
 			return Engine.Activate(Engine.NewSceneObject(typeof(T).Name, typeof(T))).GetComponent<T>();
+		}
+
+		/// <summary>DefaultUI's header, as much of it as is in the build (the present box and the notice badge).</summary>
+		static void DefaultUIHeader()
+		{
+			var header = Engine.NewSceneObject("Header", typeof(Header));
+			header.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
+			Engine.Activate(header);
+		}
+
+		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>
+		static void HomePanels()
+		{
+			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
+				Engine.Activate(Engine.NewSceneObject(type.Name, type));
 		}
 	}
 }

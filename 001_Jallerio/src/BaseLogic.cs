@@ -45,9 +45,21 @@ public class BaseLogic : MonoBehaviour
             GameMaster.Instance.access_token = root.GetString("access_token");
             foreach (Dictionary<string, object> item in root.GetList("items"))
             {
-                PartsManager.AddMyParts(Utilities.Jallerio.Common.GetItemPartsKeyByItemID(item.GetString("item_id")), item.GetInt("volume").Value);
+                PartsManager.AddMyParts(Utilities.Jallerio.Common.GetItemPartsKeyByItemID(item.GetString("item_id")), int.Parse(item.GetString("volume")));
             }
             GameMaster.SetSaveData();
+            if (completion != null) completion();
+        });
+    }
+
+    //----------------------------------------------------------------------------
+    //	アイテムマスタの取得(GameMaster.ItemList、item_id → 項目)
+    //----------------------------------------------------------------------------
+    public void GetItemMaster(System.Action completion)
+    {
+        ApiManager.Request(this, "/files/product.json", null, (WWW response) =>
+        {
+            GameMaster.Instance.ItemList = MiniJsonUtils.ParseToDictionary(response.text).GetDictionary("products");
             if (completion != null) completion();
         });
     }
