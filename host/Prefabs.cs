@@ -74,6 +74,11 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenScale>().enabled = false;
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
+			// the shop's stamina panel: its buttons' captions
+			Engine.RegisterPrefab<Jallerio.Remake.UI.StaminaPanel>(p =>
+			{
+				foreach (var button in new[] { p.videoButton, p.coinButton }) new GameObject("Label", typeof(UILabel)).transform.SetParent(button.transform, false);
+			});
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

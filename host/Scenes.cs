@@ -1,6 +1,8 @@
 // Unity's part of the start: the scenes are not written, so each scene is built here as the engine would
 // load it, one root object named after the scene's logic class, carrying it.
 using System.Linq;
+using System.Reflection;
+using Jallerio.Remake.UI;
 using Assets.Scripts.Common;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -18,6 +20,7 @@ namespace Jallerio.Host
 			// home opens
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
+			Engine.RegisterScene("Shop", Shop);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -186,6 +189,40 @@ namespace Jallerio.Host
 		{
 			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
+		}
+
+		/// <summary>
+		/// The shop: ShopLogic switches between its lineups, the gem packs and what coins buy (a top panel, the
+		/// stamina and the stage slot panels, switched by their own manager); its tabs, back button and the top
+		/// panel's buttons call its handlers.
+		/// </summary>
+		static void Shop()
+		{
+			var logic = Engine.NewSceneObject("ShopLogic", typeof(ShopLogic), typeof(UiChangeManager));
+			var money = Child(logic, "MoneyPanel", typeof(UiChanger));
+			var coins = Child(logic, "GameCurrencyPanel", typeof(UiChanger), typeof(UiChangeManager));
+			var top = Child(coins, "TopPanel", typeof(UiChanger));
+			var stamina = Child(coins, "StaminaPanel", typeof(StaminaPanel)).GetComponent<StaminaPanel>();
+			var stage = Child(coins, "StagePanel", typeof(StagePanel)).GetComponent<StagePanel>();
+			UiChangeManager lineup = logic.GetComponent<UiChangeManager>(), main = coins.GetComponent<UiChangeManager>();
+			Set(lineup, "_uiList", new[] { money, coins }.Select(p => p.GetComponent<UiChanger>()).ToList());
+			Set(main, "_uiList", new[] { top, stamina.gameObject, stage.gameObject }.Select(p => p.GetComponent<UiChanger>()).ToList());
+			var shop = logic.GetComponent<ShopLogic>();
+			foreach (var (field, value) in new (string, Object)[] { ("lineupPanel", lineup), ("moneyPanel", money.GetComponent<UiChanger>()),
+				("gameCurrencyPanel", coins.GetComponent<UiChanger>()), ("mainPanel", main), ("topPanel", top.GetComponent<UiChanger>()), ("staminaPanel", stamina), ("stagePanel", stage) })
+				Set(shop, field, value);
+			stamina._mainPanel = main;
+			stamina._topPanel = top.GetComponent<UiChanger>();
+			foreach (var (field, value) in new (string, Object)[] { ("_mainPanel", main), ("_topPanel", top.GetComponent<UiChanger>()), ("_changeManager", lineup), ("_moneyChanger", money.GetComponent<UiChanger>()) })
+				Set(stage, field, value);
+			foreach (var (parent, name) in new[] { (logic, "Money"), (logic, "GameCurrency"), (logic, "Back"), (top, "Stamina"), (top, "Stage") })
+				Child(parent, "btn" + name, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(shop, "OnClick" + name));
+			Engine.Activate(logic);
+		}
+
+		static void Set(Object target, string field, object value)
+		{
+			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 		}
 	}
 }

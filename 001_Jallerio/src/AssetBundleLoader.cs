@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using AssetBundles;
+using System;
+using Object = UnityEngine.Object;
 using UniRx;
 
 public class AssetBundleLoader : MonoBehaviour

@@ -371,4 +371,23 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// </summary>
     public System.DateTime StaminaLastRecover = System.DateTime.Now;
     public float RecoverTime;
+
+    //----------------------------------------------------------------------------
+    //	ショップ
+    //----------------------------------------------------------------------------
+    /// <summary>
+    /// 宝玉(サーバーのdia): コインと同じ残高
+    /// </summary>
+    public static int Gem
+    {
+        get { return Coin; }
+    }
+
+    /// <summary>
+    /// ステージ枠のレベル(StageLevelUtils)
+    /// </summary>
+    public static int StageLevel
+    {
+        get { return saveData.stage_level; }
+    }
 }

@@ -7,7 +7,7 @@ using Utilities.Jallerio;
 /// <summary>
 /// パーツの管理(アイテムマスタ、所有パーツ、パーツ素材)
 /// </summary>
-public static class PartsManager
+public class PartsManager : SingletonMonoBehaviour<PartsManager>
 {
     public enum PartsCategory
     {
@@ -105,6 +105,14 @@ public static class PartsManager
         var itemMaster = ItemMasterByPartsKey(partsKey);
         if (itemMaster != null) parts.JoinItemMaster(itemMaster);
         return parts;
+    }
+
+    /// <summary>
+    /// アイテムマスタの全項目
+    /// </summary>
+    public List<ItemMaster> AllItemMasters()
+    {
+        return ItemMasters.Values.ToList();
     }
 
     public static Sprite GetSprite(string partsKey)

@@ -41,6 +41,8 @@ namespace UnityEngine
 			Engine.QuitRequested = true;
 		}
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+		// the files shipped with the app (none here): beside the program
+		public static string streamingAssetsPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
 	}
 
 	public static class Screen
