@@ -1,0 +1,129 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Jallerio.Host;
+using Jallerio.Remake.UI;
+using GameServer = Jallerio.Server.GameServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Jallerio.Tests
+{
+	public class ShopDebugTests : Game
+	{
+		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
+		readonly GameMaster gm;
+
+		/// <summary>A registered player whose token this device holds, at home.</summary>
+		public ShopDebugTests()
+		{
+			Program.PointAt("127.0.0.1:" + server.Port);
+			GameMaster.IsLogin = false;
+			Program.Start();
+			Engine.Frames(70);
+			gm = GameMaster.Instance;
+			using (var client = new WebClient())
+			{
+				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
+				var answer = client.UploadValues("http://127.0.0.1:" + server.Port + "/users/register", new System.Collections.Specialized.NameValueCollection { { "datas", "x" } });
+				gm.access_token = (string)((IDictionary)Json.Deserialize(System.Text.Encoding.UTF8.GetString(answer)))["access_token"];
+			}
+		}
+
+		public override void Dispose()
+		{
+			server.Dispose();
+			base.Dispose();
+		}
+
+		static void Run(Func<bool> until)
+		{
+			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
+			Assert.True(until());
+		}
+
+		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
+
+		static void Click(string title)
+			=> Dialogs.SelectMany(d => d.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()).First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
+
+		static void Click(Component button) => button.SendMessage("OnClick");
+
+		static T Shop<T>(ShopLogic.ShopLineupEnum lineup) where T : Component
+		{
+			ShopLogic.DefaultShopLineupEnum = lineup;
+			SceneHelper.LoadScene("Shop", 0);
+			Engine.Frames(2);
+			return UnityEngine.Object.FindObjectOfType<T>();
+		}
+
+		/// <summary>The paths this device sent (the registration was another's).</summary>
+		IEnumerable<string> Paths => server.Requests.Skip(1).Select(r => r.Split(' ')[1]).Where(p => p != "/services/check");
+
+		[Fact]
+		public void StaminaRefillForCoinsFillsStaminaAndTakesTheCoins()
+		{
+			GameMaster.Coin = 1500;
+			gm.Stamina = 2;
+			var panel = Shop<StaminaPanel>(ShopLogic.ShopLineupEnum.Stamina);
+			Assert.Equal("2", panel._nowCountLabel.text);
+			Click(panel.coinButton);
+			Click("generic_button_1");
+			Run(() => gm.Stamina == 6);
+			Assert.Equal(500, GameMaster.Coin);
+			Assert.Equal(new[] { "/items/stamina" }, Paths);
+			Run(() => GameObject.Find("ShopLogic/GameCurrencyPanel/TopPanel") != null);
+			Assert.False(panel.gameObject.activeSelf);
+
+			// full stamina, or too few coins for another refill: the buttons are off
+			Click(GameObject.Find("ShopLogic/GameCurrencyPanel/TopPanel/btnStamina").GetComponent<UIButton>());
+			Engine.Frame();
+			Assert.False(panel.coinButton.isEnabled || panel.videoButton.isEnabled);
+			gm.Stamina = 5;
+			Engine.Frame();
+			Assert.False(panel.coinButton.isEnabled);
+			Assert.True(panel.videoButton.isEnabled);
+		}
+
+		[Fact]
+		public void AStageSlotFor2000CoinsRaisesTheStageLevel()
+		{
+			GameMaster.Coin = 2500;
+			Shop<ShopLogic>(ShopLogic.ShopLineupEnum.GameCurrency);
+			Click(GameObject.Find("ShopLogic/GameCurrencyPanel/TopPanel/btnStage").GetComponent<UIButton>());
+			var panel = UnityEngine.Object.FindObjectOfType<StagePanel>();
+			Engine.Frame();
+			Click(GameObject.Find("ShopLogic/GameCurrencyPanel/StagePanel/_okButton").GetComponent<UIButton>());
+			Run(() => Dialogs.Any(d => d.body1.text == "add_stage_num"));
+			Assert.Equal(1, GameMaster.StageLevel);
+			Assert.Equal(500, GameMaster.Coin);
+			Assert.Equal(new[] { "/items/stagebox" }, Paths);
+			Click("generic_button_1");
+			Engine.Frames(2);
+			Assert.Equal("3", GameObject.Find("ShopLogic/GameCurrencyPanel/StagePanel/_currentWorldSlot").GetComponent<UILabel>().text);
+			Assert.False(GameObject.Find("ShopLogic/GameCurrencyPanel/StagePanel/_okButton").GetComponent<UIButton>().isEnabled);
+		}
+
+		[Fact]
+		public void WithTooFewCoinsTheNotEnoughDialogShowsAndLeadsToTheCoinPacks()
+		{
+			GameMaster.Coin = 2000;
+			Shop<ShopLogic>(ShopLogic.ShopLineupEnum.GameCurrency);
+			Click(GameObject.Find("ShopLogic/GameCurrencyPanel/TopPanel/btnStage").GetComponent<UIButton>());
+			Engine.Frame();
+			// the coins went down before the panel's next check
+			GameMaster.Coin = 1999;
+			Click(GameObject.Find("ShopLogic/GameCurrencyPanel/StagePanel/_okButton").GetComponent<UIButton>());
+			Assert.Equal("gacha_purchase_screen_4", Dialogs.Single().body1.text);
+			Click("generic_button_1");
+			Engine.Frames(2);
+			Assert.NotNull(GameObject.Find("ShopLogic/MoneyPanel"));
+			Assert.Null(GameObject.Find("ShopLogic/GameCurrencyPanel"));
+			Assert.Empty(Paths);
+		}
+	}
+}
