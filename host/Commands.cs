@@ -42,7 +42,8 @@ namespace Jallerio.Host
 				.FirstOrDefault(m => m.Name == words[0].Substring(dot + 1) && m.GetParameters().Length >= words.Length - 1
 					&& m.GetParameters().Skip(words.Length - 1).All(p => p.IsOptional || IsCallback(p.ParameterType)));
 			if (method == null) { output.WriteLine("usage: call <Type>.<Method> [args] (a public method of a game type)"); return; }
-			var target = method.IsStatic ? null : UnityEngine.Object.FindObjectOfType(type);
+			// an instance method of a type that is no component runs on the type's static Current (SROptions, the debug panel's options)
+			var target = method.IsStatic ? null : typeof(Component).IsAssignableFrom(type) ? UnityEngine.Object.FindObjectOfType(type) : type.GetProperty("Current", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
 			if (!method.IsStatic && target == null) { output.WriteLine("no active " + type.Name); return; }
 			var args = method.GetParameters().Select((p, i) =>
 				IsCallback(p.ParameterType) ? Callback(p.ParameterType, p.Name, output)
