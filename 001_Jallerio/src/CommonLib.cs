@@ -372,7 +372,7 @@ public static class CommonLib
 		return direction * (Mathf.PingPong(Time.time * Mathf.Abs(moveForce) / duration, Mathf.Abs(moveForce)) + offset);
 	}
 	
-	public static float PingPong2(float moveForce, float duration, float offset, int direction)
+	public static float PingPong2(float moveForce, float duration, float offset, int direction = 1)
 	{
 		return direction * Mathf.PingPong(Time.time * Mathf.Abs(moveForce) / duration, Mathf.Abs(moveForce));
 	}

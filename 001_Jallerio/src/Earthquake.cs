@@ -1,7 +1,6 @@
 using UniRx;
 using UnityEngine;
 using System.Collections;
-using SharedUnity;
 using System;
 
 /// <summary>

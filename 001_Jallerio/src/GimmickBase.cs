@@ -77,14 +77,10 @@ public class GimmickBase : ChildColliderFireBase {
         if(FindObjectOfType<GameMaster>() != null) {
             // editor mode
             if(editorSprite != null) {
-                // The second SetActive overrides the first, so editorSprite always ends up
-                // inactive and bodySprite always ends up active.
                 editorSprite.SetActive(GameMaster.GetGameMode() == GameMode.PlayEdit);
-                editorSprite.SetActive(false);
             }
             if(bodySprite != null) {
                 bodySprite.SetActive(!(GameMaster.GetGameMode() == GameMode.PlayEdit));
-                bodySprite.SetActive(true);
             }
             if(ssSprite != null)
                 ssSprite.gameObject.SetActive(false);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CommonLib;
+using static CommonLib;
 
 public class OneSideBlock : GimmickBase
 {

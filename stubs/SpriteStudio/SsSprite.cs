@@ -59,3 +59,31 @@ public class SsSprite : MonoBehaviour
 		if (AnimationFinished != null) AnimationFinished(this);
 	}
 }
+
+// The SpriteStudio 4 key frame types that the player's interpolation (SsInterpolation, SsKeyAttrDesc) reads.
+public enum SsInterpolationType { None, Linear, Hermite, Bezier }
+
+public class SsCurveParams
+{
+	public SsInterpolationType Type;
+	public float StartT, StartV, EndT, EndV;
+	public bool IsNone => Type == SsInterpolationType.None;
+}
+
+public interface SsKeyFrameInterface
+{
+	int Time { get; }
+	SsCurveParams Curve { get; }
+	object ObjectValue { get; }
+}
+
+public interface SsInterpolatable
+{
+	SsInterpolatable GetInterpolated(SsCurveParams curve, float time, SsInterpolatable start, SsInterpolatable end, int startTime, int endTime);
+}
+
+public enum SsKeyAttr { }
+
+public enum SsKeyValueType { Param, User, Sound }
+
+public enum SsKeyCastType { }

@@ -123,4 +123,26 @@ namespace UniRx
 			});
 		}
 	}
+
+	public static class ObserveExtensions
+	{
+		/// <summary>The value now, then each change of it, looked at after every Update; ends when the source object is destroyed.</summary>
+		public static IObservable<TProperty> ObserveEveryValueChanged<TSource, TProperty>(this TSource source, Func<TSource, TProperty> propertySelector, FrameCountType frameCountType = FrameCountType.Update, bool fastDestroyCheck = false) where TSource : class
+			=> Observable.FromCoroutine<TProperty>(observer => EveryValueChanged(source, propertySelector, observer));
+
+		static IEnumerator EveryValueChanged<TSource, TProperty>(TSource source, Func<TSource, TProperty> selector, IObserver<TProperty> observer)
+		{
+			var last = selector(source);
+			observer.OnNext(last);
+			while (true)
+			{
+				yield return null;
+				if (source is UnityEngine.Object o && o == null) { observer.OnCompleted(); yield break; }
+				var value = selector(source);
+				if (System.Collections.Generic.EqualityComparer<TProperty>.Default.Equals(value, last)) continue;
+				last = value;
+				observer.OnNext(value);
+			}
+		}
+	}
 }

@@ -25,10 +25,24 @@ namespace UnityEngine
 			var p = position - transform.position;
 			return new Vector3(Screen.width / 2f + p.x * pixels, Screen.height / 2f + p.y * pixels, p.z);
 		}
+
+		/// <summary>The ray through a screen point, as WorldToScreenPoint maps it back, looking along z.</summary>
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			float pixels = Screen.height / 2f / orthographicSize;
+			return new Ray(transform.position + new Vector3((position.x - Screen.width / 2f) / pixels, (position.y - Screen.height / 2f) / pixels, 0f), Vector3.forward);
+		}
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
+	}
+
+	public struct Ray
+	{
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+		public Vector3 origin { get; set; }
+		public Vector3 direction { get; set; }
 	}
 }

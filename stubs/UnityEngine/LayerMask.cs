@@ -16,5 +16,10 @@ namespace UnityEngine
 			names.Add(layerName);
 			return names.Count - 1;
 		}
+
+		int mask;
+		public int value => mask;
+		public static implicit operator int(LayerMask mask) => mask.mask;
+		public static implicit operator LayerMask(int intVal) => new LayerMask { mask = intVal };
 	}
 }

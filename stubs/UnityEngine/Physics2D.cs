@@ -22,6 +22,7 @@ namespace UnityEngine
 			string message = "On" + (trigger ? "Trigger" : "Collision") + (exit ? "Exit" : "Enter") + "2D";
 			Send(a, b, message, trigger);
 			Send(b, a, message, trigger);
+			Touching(a, b, exit);
 		}
 
 		static void Send(Collider2D self, Collider2D other, string message, bool trigger)
@@ -31,6 +32,33 @@ namespace UnityEngine
 			var body = self.attachedRigidbody;
 			if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
+
+		// Contacts last until reported gone: each fixed step sends the Stay message of every pair still touching
+		// (both active and enabled), as the engine does. Rays hit nothing.
+		static readonly List<Collider2D[]> touching = new List<Collider2D[]>();
+
+		static Physics2D() { Engine.FixedStep += Stay; }
+
+		static void Touching(Collider2D a, Collider2D b, bool exit)
+		{
+			touching.RemoveAll(p => p[0] == a && p[1] == b || p[0] == b && p[1] == a);
+			if (!exit) touching.Add(new[] { a, b });
+		}
+
+		static void Stay()
+		{
+			touching.RemoveAll(p => p[0] == null || p[1] == null);
+			foreach (var p in touching.ToArray())
+				if (p[0].enabled && p[1].enabled && p[0].gameObject.activeInHierarchy && p[1].gameObject.activeInHierarchy)
+				{
+					bool trigger = p[0].isTrigger || p[1].isTrigger;
+					string message = "On" + (trigger ? "Trigger" : "Collision") + "Stay2D";
+					Send(p[0], p[1], message, trigger);
+					Send(p[1], p[0], message, trigger);
+				}
+		}
+
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default(RaycastHit2D);
 	}
 
 	public class Rigidbody2D : Component
@@ -112,5 +140,12 @@ namespace UnityEngine
 		public GameObject gameObject => collider.gameObject;
 		public Transform transform => collider.transform;
 		public Rigidbody2D rigidbody => collider.attachedRigidbody;
+	}
+
+	/// <summary>A ray's hit: none here (no collider), which reads as false.</summary>
+	public struct RaycastHit2D
+	{
+		public Collider2D collider { get; }
+		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 }

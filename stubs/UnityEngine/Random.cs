@@ -6,5 +6,7 @@ namespace UnityEngine
 		static readonly System.Random random = new System.Random();
 
 		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
+
+		public static float value => (float)random.NextDouble();
 	}
 }

@@ -56,6 +56,7 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Color color { get; set; } = Color.white;
+		public Sprite sprite { get; set; }
 	}
 
 	public class Skybox : Behaviour
@@ -72,5 +73,23 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
+	}
+
+	public class LineRenderer : Renderer
+	{
+	}
+
+	public class Mesh : Object
+	{
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh;
+	}
+
+	public static class GUILayout
+	{
+		public static void Label(string text) { }
 	}
 }
