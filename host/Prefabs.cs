@@ -74,6 +74,31 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenScale>().enabled = false;
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
+
+			// stage gimmicks: the colliders the engine reports contacts on (triggers where the part is passed
+			// through), and on the blocks that are ridden, the trigger their riders' feet touch
+			Engine.RegisterPrefab<JumpBlock>(j => Collider(j.gameObject, true));
+			Engine.RegisterPrefab<MoveBlock>(m => Ridden<MoveBlockChild>(m));
+			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
+			Engine.RegisterPrefab<ChangeCoinGimmick>(g => g.collider = Collider(g.gameObject, true));
+			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
+		}
+
+		static BoxCollider2D Collider(GameObject go, bool trigger)
+		{
+			var collider = go.AddComponent<BoxCollider2D>();
+			collider.isTrigger = trigger;
+			return collider;
+		}
+
+		/// <summary>A solid block with a child trigger T on its top.</summary>
+		static void Ridden<T>(Component block) where T : SpecialBlockTriger
+		{
+			Collider(block.gameObject, false);
+			var top = new GameObject("Top");
+			top.transform.SetParent(block.transform, false);
+			top.AddComponent<T>();
+			Collider(top, true);
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

@@ -54,6 +54,7 @@ namespace Jallerio.Host
 		{
 			Part<Coin>(DefaultPartsKey.Coin);
 			Part<Goal>(DefaultPartsKey.Goal);
+			OneSidePart("OneSide");
 
 			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(TrackingCamera));
 			camera.tag = "MainCamera";
@@ -73,10 +74,11 @@ namespace Jallerio.Host
 			}
 			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
 			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
-			Engine.Activate(map);
 			var controls = Controls();
 			Engine.Activate(Player(controls.GetComponent<InputController>()));
 			Engine.Activate(controls);
+			// the parts find the player as they wake, as in a loaded scene
+			Engine.Activate(map);
 
 			var logic = Engine.NewSceneObject("StageLogic", typeof(StageLogic));
 			var stage = logic.GetComponent<StageLogic>();
@@ -120,7 +122,10 @@ namespace Jallerio.Host
 			body.GetComponent<CapsuleCollider2D>().isTrigger = true;
 			control.playerBody = body.GetComponent<PlayerBody>();
 			control.playerBody.bodyCollider = body.GetComponent<CapsuleCollider2D>();
-			control.playerBody.footCollider = Child(body, "Foot", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>();
+			control.playerFoot = Child(body, "Foot", typeof(CircleCollider2D));
+			control.playerFoot.tag = "PlayerFoot";
+			control.playerBody.footCollider = control.playerFoot.GetComponent<CircleCollider2D>();
+			control.playerBody.footCollider.isTrigger = true;
 			control.playerAttack = Child(player, "Attack", typeof(PlayerAttack)).GetComponent<PlayerAttack>();
 			control.playerAttack.weapons = new[] { "Zetton", "Zangeki", "Shuriken" }.Select(Weapon).ToList();
 			control.playerGround = Child(player, "Ground", typeof(CircleCollider2D), typeof(PlayerGround)).GetComponent<PlayerGround>();
@@ -158,6 +163,16 @@ namespace Jallerio.Host
 			if (prefab.GetComponent<T>() != null) return;
 			prefab.AddComponent<T>();
 			prefab.AddComponent<BoxCollider2D>().isTrigger = true;
+		}
+
+		/// <summary>The one-sided block's part Parts/key: the block, a trigger, is a child at the part's origin (it moves its part when touched).</summary>
+		static void OneSidePart(string key)
+		{
+			var prefab = Resources.Load<GameObject>("Parts/" + key);
+			if (prefab.transform.childCount > 0) return;
+			var block = Resources.Load<OneSideBlock>("Parts/" + key + "/OneSideBlock");
+			block.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+			block.transform.SetParent(prefab.transform, false);
 		}
 
 		static GameObject Child(GameObject parent, string name, params System.Type[] components)

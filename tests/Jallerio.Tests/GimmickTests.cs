@@ -1,0 +1,115 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Jallerio.Tests
+{
+	public class GimmickTests : Game
+	{
+		// One stage: a coin, then the gimmicks in a row above the ground (part keys naming their class; the
+		// one-sided block's part is OneSide), the goal at the end.
+		const string World = "{\"id\":\"101\",\"name\":\"World\",\"StageDatas\":[{\"name\":\"1\",\"time\":300,\"start_x\":1,\"start_y\":2,\"data\":\""
+			+ "8,0,0,0,0,0,0,0,0\\n0,JumpBlock,MoveBlock,LittleFallBlock,OneSide,ChangeCoinGimmick,ChangeCoinBlock,ChangeCoinBlock,9\\n1,1,1,1,1,1,1,1,1\"}]}";
+
+		static GameObject Part(string path) => GameObject.Find("StageContainer/" + path);
+		static Collider2D Foot => StageTests.Player.playerBody.footCollider;
+		static Collider2D Body => StageTests.Player.playerBody.bodyCollider;
+
+		static void StepOn(string path, bool off = false) => Physics2D.Contact(Foot, Part(path).GetComponent<Collider2D>(), off);
+
+		[Fact]
+		public void AJumpBlockLaunchesThePlayerUpwardWhenSteppedOn()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World);
+			var rigid = StageTests.Player.rigid;
+			Assert.True(rigid.velocity.y <= 0f);
+			StepOn("JumpBlock");
+			StageTests.Run(() => rigid.velocity.y > 5f, 60);
+			Assert.Equal("Tach", Part("JumpBlock").GetComponent<JumpBlock>().ssPartsRoot.NameAnimation);
+		}
+
+		[Fact]
+		public void AMovingBlockCarriesThePlayerWhileStoodOn()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World);
+			var block = Part("MoveBlock").GetComponent<MoveBlock>();
+			Assert.False(block.editorSprite.activeSelf || !block.bodySprite.activeSelf || block.GetComponent<Collider2D>().isTrigger);
+			block.type = MoveBlock.Type.LeftToRight;
+			var player = StageTests.Player.transform;
+			StepOn("MoveBlock/Top");
+			float blockX = block.transform.position.x, playerX = player.position.x;
+			Engine.Frames(15);
+			Assert.Same(block.transform, player.parent);
+			Assert.NotEqual(blockX, block.transform.position.x);
+			Assert.Equal(block.transform.position.x - blockX, player.position.x - playerX, 3);
+
+			StepOn("MoveBlock/Top", off: true);
+			playerX = player.position.x;
+			Engine.Frames(15);
+			Assert.Null(player.parent);
+			Assert.Equal(playerX, player.position.x, 3);
+		}
+
+		[Fact]
+		public void ALittleFallBlockSinksOnlyWhileStoodOnAfterAShortWhile()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World);
+			var block = Part("LittleFallBlock").transform;
+			StepOn("LittleFallBlock/Top");
+			Engine.Frames(5);
+			Assert.Equal(1f, block.position.y);
+			Engine.Frames(30);
+			Assert.True(block.position.y < 0f);
+
+			StepOn("LittleFallBlock/Top", off: true);
+			float y = block.position.y;
+			Engine.Frames(30);
+			Assert.Equal(y, block.position.y);
+		}
+
+		[Fact]
+		public void AOneSidedBlockClosesOnceWhenPassed()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World);
+			var part = Part("OneSide").transform;
+			var block = Part("OneSide/OneSideBlock").GetComponent<Collider2D>();
+			Assert.True(block.isTrigger);
+			Physics2D.Contact(Body, block);
+			Engine.Frame();
+			Assert.Equal("Close", block.GetComponent<OneSideBlock>().ssPartsRoot.NameAnimation);
+			StageTests.Run(() => part.position.y == 0f, 90);
+
+			Physics2D.Contact(Body, block, true);
+			Physics2D.Contact(Body, block);
+			Engine.Frames(90);
+			Assert.Equal(0f, part.position.y);
+		}
+
+		[Fact]
+		public void ChangeCoinGimmickTurnsTheCoinBlocksIntoCoins()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World);
+			Physics2D.Contact(Body, Part("ChangeCoinGimmick").GetComponent<Collider2D>());
+			Engine.Frames(20);
+			Assert.Empty(Object.FindObjectsOfType<ChangeCoinBlock>());
+			Assert.Null(Part("ChangeCoinGimmick"));
+			var coins = Object.FindObjectsOfType<Coin>().Where(c => c.transform.position.y == 1f).ToList();
+			Assert.Equal(new[] { 6f, 7f }, coins.Select(c => c.transform.position.x).OrderBy(x => x));
+
+			// a coin that was a block is no coin of the stage's own: taking it leaves the stage's coins to come back on a retry
+			Physics2D.Contact(Body, coins[0].GetComponent<Collider2D>());
+			Assert.Equal(1, GameManager.StageGetCoin());
+			Assert.Equal(new[] { 0 }, GameManager.InstanceReference.StageCoinList);
+		}
+
+		[Fact]
+		public void InEditModeGimmicksShowTheirEditorSpriteAndOnlyTrigger()
+		{
+			StageTests.Play(GameMode.PlayEdit, world: World);
+			var block = Part("MoveBlock").GetComponent<MoveBlock>();
+			Assert.True(block.editorSprite.activeSelf && !block.bodySprite.activeSelf);
+			Assert.All(block.GetComponentsInChildren<Collider2D>(), c => Assert.True(c.isTrigger));
+		}
+	}
+}
