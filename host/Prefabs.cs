@@ -77,11 +77,31 @@ namespace Jallerio.Host
 
 			// stage gimmicks: the colliders the engine reports contacts on (triggers where the part is passed
 			// through), and on the blocks that are ridden, the trigger their riders' feet touch
-			Engine.RegisterPrefab<JumpBlock>(j => Collider(j.gameObject, true));
+			Engine.RegisterPrefab<JumpBlock>(j => { Collider(j.gameObject, true); Held(j.ssPartsRoot); });
+			Engine.RegisterPrefab<JellyBlock>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<JumpBlockX>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<LaunchBlock>(l => { Held(l.ssPartsRoot); l.launchPref.AddComponent<Rigidbody2D>(); });
+			Engine.RegisterPrefab<OldLaunchBlock>(l => l.launchPref.AddComponent<Rigidbody2D>());
+			Engine.RegisterPrefab<OneSideBlock>(o => Held(o.ssPartsRoot));
 			Engine.RegisterPrefab<MoveBlock>(m => Ridden<MoveBlockChild>(m));
 			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
-			Engine.RegisterPrefab<ChangeCoinGimmick>(g => g.collider = Collider(g.gameObject, true));
+			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
 			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
+			Engine.RegisterPrefab<ProperaTub>(p => p.gameObject.AddComponent<Rigidbody2D>());
+			// scene effects and decorations wake on a touch of their own trigger
+			Engine.RegisterPrefab<Disco>(d => d.collider = Collider(d.gameObject, true));
+			Engine.RegisterPrefab<Earthquake>(e => e.collider = Collider(e.gameObject, true));
+			Engine.RegisterPrefab<DrunkCamera>(d => Collider(d.gameObject, true));
+			Engine.RegisterPrefab<SearchLight>(l => l.appearCollider = Collider(l.gameObject, true));
+			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
+		}
+
+		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
+		static void Held(Component root)
+		{
+			var holder = new GameObject("Holder");
+			holder.transform.SetParent(root.transform.parent, false);
+			root.transform.SetParent(holder.transform, false);
 		}
 
 		static BoxCollider2D Collider(GameObject go, bool trigger)
