@@ -1,4 +1,4 @@
-using CommonLib;
+using static CommonLib;
 using UnityEngine;
 
 /// <summary>

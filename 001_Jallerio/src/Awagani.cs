@@ -314,7 +314,7 @@ public class Awagani : EnemyBase
 
                 if (bubbleScalingTimer.Update())
                 {
-                    Bubble b = bubble.GetComponent<Bubble>();
+                    global::Bubble b = bubble.GetComponent<global::Bubble>();
                     b.Float(new Vector3(0, this.BubbleUpSpeed, 0), BubbleDestroyTime);
 
                     roop = false;

@@ -542,7 +542,7 @@ public class EnemyBase : MonoBehaviour
     }
     
 
-    protected virtual bool ChangeAnime(string name, int timesPlay, bool isForce = false)
+    protected virtual bool ChangeAnime(string name, int timesPlay = 0, bool isForce = false)
     {
         // Returns false without restarting when the requested animation is already playing, unless
         // isForce is true.

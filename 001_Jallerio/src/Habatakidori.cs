@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CommonLib;
+using static CommonLib;
 
 /// <summary>
 /// Enemy that bobs in place, and when the player's head enters its trigger, blows wind shots for

@@ -4,7 +4,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public static class Library_SpriteStudio
+namespace Library_SpriteStudio
 {
 	public delegate bool FunctionCallBackPlayEnd(Script_SpriteStudio_Root InstanceRoot, GameObject ObjectControl);
 

@@ -132,5 +132,12 @@ namespace UnityEngine
 		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+
+		/// <summary>Unity's old call: the object and every object under it set active or inactive.</summary>
+		public void SetActiveRecursively(bool state)
+		{
+			foreach (Transform child in transform) child.gameObject.SetActiveRecursively(state);
+			SetActive(state);
+		}
 	}
 }

@@ -31,6 +31,9 @@ namespace UnityEngine
 			var body = self.attachedRigidbody;
 			if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
+
+		/// <summary>There are no shapes to hit: every cast answers "no hit".</summary>
+		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = -1) => new RaycastHit2D();
 	}
 
 	public class Rigidbody2D : Component
@@ -112,5 +115,11 @@ namespace UnityEngine
 		public GameObject gameObject => collider.gameObject;
 		public Transform transform => collider.transform;
 		public Rigidbody2D rigidbody => collider.attachedRigidbody;
+	}
+
+	public struct RaycastHit2D
+	{
+		public Collider2D collider { get; set; }
+		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 }

@@ -51,11 +51,14 @@ namespace UnityEngine
 			get => own ?? (own = new Material(sharedMaterial));
 			set => own = shared = value;
 		}
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingOrder { get; set; }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Color color { get; set; } = Color.white;
+		public Sprite sprite { get; set; }
 	}
 
 	public class Skybox : Behaviour
@@ -72,5 +75,12 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
+	}
+
+	public class LineRenderer : Renderer
+	{
+		readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
+		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+		public Vector3 GetPosition(int index) => positions.TryGetValue(index, out var p) ? p : Vector3.zero;
 	}
 }

@@ -163,3 +163,8 @@ namespace UnityEngine
 		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 }
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+}
