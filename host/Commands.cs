@@ -52,7 +52,8 @@ namespace Jallerio.Host
 			var observable = result?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IObservable<>));
 			if (observable != null) typeof(Commands).GetMethod(nameof(Print), BindingFlags.NonPublic | BindingFlags.Static)
 				.MakeGenericMethod(observable.GetGenericArguments()).Invoke(null, new[] { result, words[0], output });
-			else if (method.ReturnType != typeof(void)) output.WriteLine(words[0] + " -> " + (result ?? "null"));
+			else if (method.ReturnType != typeof(void)) output.WriteLine(words[0] + " -> " + (result is System.Collections.IDictionary d
+				? "{" + string.Join(", ", d.Keys.Cast<object>().Select(k => k + "=" + d[k])) + "}" : result ?? "null"));
 		}
 
 		static bool IsCallback(Type type) => typeof(Delegate).IsAssignableFrom(type) && type.GetMethod("Invoke").GetParameters().Length == 0;

@@ -2,6 +2,7 @@
 // fields; what a prefab carries beyond them (components the code finds by GetComponent, the inspector's event
 // wiring) is set here, per component type, as the prefab would carry it.
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -74,6 +75,74 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenScale>().enabled = false;
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
+
+			// enemies (stage parts named after their class, e.g. Parts/WallkingSmallEnemy) and their attacks
+			foreach (var type in typeof(EnemyBase).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t)))
+			{
+				if (typeof(EnemyBase).IsAssignableFrom(type)) Engine.RegisterPrefab(type, c => Enemy((EnemyBase)c));
+				else if (typeof(EnemyAttackBase).IsAssignableFrom(type) || typeof(NoDamageAttack).IsAssignableFrom(type) || type == typeof(Arrow))
+					Engine.RegisterPrefab(type, Attack);
+			}
+		}
+
+		/// <summary>What each enemy fires: its prefab field and the attack that prefab carries.</summary>
+		static readonly (string type, string field, string attack)[] Weapons =
+		{
+			("Tobiyumibushi", "weaponObject", "Arrow"), ("Yuminabe", "weaponObject", "Arrow"), ("Teponabe", "weaponObject", "NabeWater"),
+			("Mizugame", "weaponObject", "MizugameWater"), ("Habatakidori", "weaponObject", "NoDamageAttack"), ("Kaenneko", "weaponPref", "Flame"),
+			("Zandorias", "weaponPref", "Flame"), ("ThrowingAttackEnemy", "weaponPref", "FireBall"), ("Hanabineko", "weaponPref", "Fireworks"),
+			("BossJumping", "attackObject", "PowerWave"), ("BossWarp", "attackObject", "Laser"), ("ExplosionEnemy", "bombEffectPref", "EnemyExplosion"),
+			("Awagani", "bubbleObject", "Bubble"),
+		};
+
+		/// <summary>
+		/// An enemy: a solid body tagged Enemy (EnemyBoss for the bosses) with its rigidbody, the trigger body (EnemyBody,
+		/// which walls turn) and the head a stomp lands on (FootCollision) under it, the SpriteStudio root under a holder
+		/// of its own (hidden with the holder off screen), a ghost's sprite, the colliders a diving boss turns off, and the
+		/// prefab of what it fires.
+		/// </summary>
+		static void Enemy(EnemyBase enemy)
+		{
+			var go = enemy.gameObject;
+			go.tag = enemy.GetType().Name.StartsWith("Boss") ? "EnemyBoss" : "Enemy";
+			if (go.GetComponent<Rigidbody2D>() == null) go.AddComponent<Rigidbody2D>().fixedAngle = true;
+			go.AddComponent<BoxCollider2D>();
+			var body = enemy.GetComponentInChildren<EnemyBody>(true)?.gameObject ?? Child(go, "Body", typeof(EnemyBody));
+			body.tag = "EnemyBody";
+			body.AddComponent<BoxCollider2D>().isTrigger = true;
+			Child(go, "Head", typeof(FootCollision), typeof(BoxCollider2D)).GetComponent<Collider2D>().isTrigger = true;
+			if (enemy.ssPartsRoot != null && enemy.ssPartsRoot.transform.parent == go.transform)
+				enemy.ssPartsRoot.transform.SetParent(Child(go, "Sprite").transform, false);
+			if (enemy is TrackingEnemy) Child(go, "Ghost", typeof(SpriteRenderer));
+			if (enemy is BossDive dive) dive.collider = go.GetComponentsInChildren<BoxCollider2D>(true);
+			foreach (var (type, field, attack) in Weapons.Where(w => w.type == enemy.GetType().Name))
+			{
+				var info = enemy.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				Object.Destroy((Object)info.GetValue(enemy));
+				info.SetValue(enemy, Resources.Load<GameObject>("Enemies/" + attack));
+			}
+		}
+
+		/// <summary>An attack: a trigger that moves by its rigidbody (only an arrow falls), tagged as the player's body takes it, breaking where its own body meets a wall or the player.</summary>
+		static void Attack(Component attack)
+		{
+			var body = attack.gameObject.AddComponent<Rigidbody2D>();
+			body.gravityScale = attack is Arrow ? 1f : 0f;
+			attack.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+			attack.gameObject.tag = attack is NoDamageAttack ? "NoDamageAttack" : "EnemyAttack";
+			if (attack is EnemyAttackBase a)
+			{
+				Object.Destroy(a.attackBody.gameObject);
+				a.attackBody = attack.gameObject.AddComponent<EnemyAttackBody>();
+			}
+		}
+
+		static GameObject Child(GameObject parent, string name, params System.Type[] components)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			foreach (var type in components) go.AddComponent(type);
+			return go;
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

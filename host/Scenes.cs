@@ -54,6 +54,7 @@ namespace Jallerio.Host
 		{
 			Part<Coin>(DefaultPartsKey.Coin);
 			Part<Goal>(DefaultPartsKey.Goal);
+			EnemyStage();
 
 			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(TrackingCamera));
 			camera.tag = "MainCamera";
@@ -71,12 +72,12 @@ namespace Jallerio.Host
 				wall.GetComponent<BoxCollider2D>().enabled = false;
 				Engine.Activate(wall);
 			}
-			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
-			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
-			Engine.Activate(map);
 			var controls = Controls();
 			Engine.Activate(Player(controls.GetComponent<InputController>()));
 			Engine.Activate(controls);
+			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
+			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
+			Engine.Activate(map);
 
 			var logic = Engine.NewSceneObject("StageLogic", typeof(StageLogic));
 			var stage = logic.GetComponent<StageLogic>();
@@ -106,6 +107,21 @@ namespace Jallerio.Host
 			Engine.Activate(logic);
 		}
 
+		/// <summary>
+		/// What enemies meet in the stage: the plain block part as a solid wall on the Ground layer (walkers turn at
+		/// walls, shots break on them), and the views that bubbles, tears and the sea snake's attack are drawn in.
+		/// </summary>
+		static void EnemyStage()
+		{
+			Engine.Activate(Engine.NewSceneObject("LevelView"));
+			Engine.Activate(Engine.NewSceneObject("BGView", typeof(Script_SpriteStudio_ManagerDraw)));
+			var block = Resources.Load<GameObject>("Parts/" + DefaultPartsKey.Block);
+			if (block.GetComponent<Collider2D>() != null) return;
+			block.AddComponent<BoxCollider2D>();
+			block.tag = "Wall";
+			block.layer = LayerMask.NameToLayer("Ground");
+		}
+
 		/// <summary>The player: body (with its foot), attack with its three weapons, ground and front sensors, and the nine characters, each under its own holder.</summary>
 		static GameObject Player(InputController controls)
 		{
@@ -117,7 +133,6 @@ namespace Jallerio.Host
 			control.inputController = controls;
 			var body = Child(player, "Body", typeof(CapsuleCollider2D), typeof(PlayerBody));
 			body.tag = "PlayerBody";
-			body.GetComponent<CapsuleCollider2D>().isTrigger = true;
 			control.playerBody = body.GetComponent<PlayerBody>();
 			control.playerBody.bodyCollider = body.GetComponent<CapsuleCollider2D>();
 			control.playerBody.footCollider = Child(body, "Foot", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>();
@@ -139,6 +154,8 @@ namespace Jallerio.Host
 		{
 			var weapon = Resources.Load<GameObject>("PlayItem/" + name);
 			if (weapon.GetComponent<Rigidbody2D>() == null) weapon.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			if (weapon.GetComponent<Collider2D>() == null) weapon.AddComponent<BoxCollider2D>().isTrigger = true;
+			weapon.tag = "PlayerAttack";
 			return weapon;
 		}
 

@@ -183,6 +183,7 @@ public class BossDive : WallkingSmallEnemy
         GetComponent<Rigidbody2D>().isKinematic = false;
         base.Death();
         SoundManager.PlaySE("EnemyAttack014_3");
+        GameManager.BossCrushing(2f);
     }
 
     /// <summary>

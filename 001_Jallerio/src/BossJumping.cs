@@ -151,6 +151,7 @@ public class BossJumping : WallkingSmallEnemy
     {
         base.Death();
         SoundManager.PlaySE("EnemyAttack014_3");
+        GameManager.BossCrushing(2f);
     }
 
     protected override void Reversal()

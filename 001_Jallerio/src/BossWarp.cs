@@ -117,6 +117,7 @@ public class BossWarp : WallkingSmallEnemy
     {
         base.Death();
         SoundManager.PlaySE("EnemyAttack014_3");
+        GameManager.BossCrushing(2f);
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Head trigger of an enemy: a player's foot entering it counts as a stomp and removes the enemy.
+/// Head trigger of an enemy: a player's foot entering it counts as a stomp, kills the enemy and removes it.
 /// </summary>
 public class FootCollision : MonoBehaviour
 {
@@ -17,6 +17,8 @@ public class FootCollision : MonoBehaviour
                 if (col.gameObject == player.playerBody.footCollider.gameObject)
                 {
                     player.FeetStomping();
+                    EnemyBase enemy = GetComponentInParent<EnemyBase>();
+                    if (enemy != null) enemy.ForceDead();
                     // The parent is destroyed, so this trigger must sit on a child of the enemy
                     // root.
                     Destroy(transform.parent.gameObject);

@@ -3,6 +3,7 @@
 // OnTriggerEnter2D and the like as the engine would). The one thing done is
 // the plainest integration of each awake, non-kinematic body on the engine's fixed step (gravity and forces
 // into velocity, velocity into position), since the game moves its player and shots by setting velocities.
+// A contact lasts until its exit: the Stay messages follow on each fixed step.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 
@@ -20,9 +21,31 @@ namespace UnityEngine
 		{
 			bool trigger = a.isTrigger || b.isTrigger;
 			string message = "On" + (trigger ? "Trigger" : "Collision") + (exit ? "Exit" : "Enter") + "2D";
+			touching.RemoveAll(p => p.Key == a && p.Value == b || p.Key == b && p.Value == a);
+			if (!exit) touching.Add(new KeyValuePair<Collider2D, Collider2D>(a, b));
 			Send(a, b, message, trigger);
 			Send(b, a, message, trigger);
 		}
+
+		/// <summary>Colliders touching since their contact, until its exit or one of them is gone, disabled or inactive.</summary>
+		static readonly List<KeyValuePair<Collider2D, Collider2D>> touching = new List<KeyValuePair<Collider2D, Collider2D>>();
+
+		static Physics2D() { Engine.FixedStep += Stay; }
+
+		/// <summary>Each fixed step, OnTriggerStay2D or OnCollisionStay2D for each pair still touching.</summary>
+		static void Stay()
+		{
+			touching.RemoveAll(p => !Live(p.Key) || !Live(p.Value));
+			foreach (var p in touching.ToArray())
+			{
+				bool trigger = p.Key.isTrigger || p.Value.isTrigger;
+				string message = "On" + (trigger ? "Trigger" : "Collision") + "Stay2D";
+				Send(p.Key, p.Value, message, trigger);
+				Send(p.Value, p.Key, message, trigger);
+			}
+		}
+
+		static bool Live(Collider2D c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
 
 		static void Send(Collider2D self, Collider2D other, string message, bool trigger)
 		{

@@ -92,8 +92,8 @@ namespace UnityEngine.StandIn
 			while (fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
 			{
 				fixedAccumulator -= Time.fixedDeltaTime;
-				FixedStep?.Invoke();
 				Broadcast("FixedUpdate");
+				FixedStep?.Invoke();
 				Resume(typeof(WaitForFixedUpdate));
 			}
 			Broadcast("Update");
@@ -117,7 +117,7 @@ namespace UnityEngine.StandIn
 			if (requestedScene != null) LoadScene(requestedScene);
 		}
 
-		/// <summary>Called on each fixed step before FixedUpdate (the physics stand-in hooks in here).</summary>
+		/// <summary>Called on each fixed step after FixedUpdate, as Unity steps its physics (the physics stand-in hooks in here).</summary>
 		public static event Action FixedStep;
 
 		/// <summary>Runs an action on the frame loop, from any thread (as Unity's main-thread dispatchers do).</summary>
@@ -660,5 +660,6 @@ namespace UnityEngine.StandIn
 		/// the inspector's event wiring): the blank fill runs it on each T it fills.
 		/// </summary>
 		public static void RegisterPrefab<T>(Action<T> setup) where T : Component => prefabParts[typeof(T)] = c => setup((T)c);
+		public static void RegisterPrefab(Type type, Action<Component> setup) => prefabParts[type] = setup;
 	}
 }
