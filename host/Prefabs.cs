@@ -76,6 +76,26 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
 
+			// stage gimmicks: the colliders the engine reports contacts on (triggers where the part is passed
+			// through), and on the blocks that are ridden, the trigger their riders' feet touch
+			Engine.RegisterPrefab<JumpBlock>(j => { Collider(j.gameObject, true); Held(j.ssPartsRoot); });
+			Engine.RegisterPrefab<JellyBlock>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<JumpBlockX>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<LaunchBlock>(l => { Held(l.ssPartsRoot); l.launchPref.AddComponent<Rigidbody2D>(); });
+			Engine.RegisterPrefab<OldLaunchBlock>(l => l.launchPref.AddComponent<Rigidbody2D>());
+			Engine.RegisterPrefab<OneSideBlock>(o => Held(o.ssPartsRoot));
+			Engine.RegisterPrefab<MoveBlock>(m => Ridden<MoveBlockChild>(m));
+			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
+			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
+			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
+			Engine.RegisterPrefab<ProperaTub>(p => p.gameObject.AddComponent<Rigidbody2D>());
+			// scene effects and decorations wake on a touch of their own trigger
+			Engine.RegisterPrefab<Disco>(d => d.collider = Collider(d.gameObject, true));
+			Engine.RegisterPrefab<Earthquake>(e => e.collider = Collider(e.gameObject, true));
+			Engine.RegisterPrefab<DrunkCamera>(d => Collider(d.gameObject, true));
+			Engine.RegisterPrefab<SearchLight>(l => l.appearCollider = Collider(l.gameObject, true));
+			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
+
 			// enemies (stage parts named after their class, e.g. Parts/WallkingSmallEnemy) and their attacks
 			foreach (var type in typeof(EnemyBase).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t)))
 			{
@@ -83,6 +103,31 @@ namespace Jallerio.Host
 				else if (typeof(EnemyAttackBase).IsAssignableFrom(type) || typeof(NoDamageAttack).IsAssignableFrom(type) || type == typeof(Arrow))
 					Engine.RegisterPrefab(type, Attack);
 			}
+		}
+
+		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
+		static void Held(Component root)
+		{
+			var holder = new GameObject("Holder");
+			holder.transform.SetParent(root.transform.parent, false);
+			root.transform.SetParent(holder.transform, false);
+		}
+
+		static BoxCollider2D Collider(GameObject go, bool trigger)
+		{
+			var collider = go.AddComponent<BoxCollider2D>();
+			collider.isTrigger = trigger;
+			return collider;
+		}
+
+		/// <summary>A solid block with a child trigger T on its top.</summary>
+		static void Ridden<T>(Component block) where T : SpecialBlockTriger
+		{
+			Collider(block.gameObject, false);
+			var top = new GameObject("Top");
+			top.transform.SetParent(block.transform, false);
+			top.AddComponent<T>();
+			Collider(top, true);
 		}
 
 		/// <summary>What each enemy fires: its prefab field and the attack that prefab carries.</summary>
@@ -106,13 +151,12 @@ namespace Jallerio.Host
 			var go = enemy.gameObject;
 			go.tag = enemy.GetType().Name.StartsWith("Boss") ? "EnemyBoss" : "Enemy";
 			if (go.GetComponent<Rigidbody2D>() == null) go.AddComponent<Rigidbody2D>().fixedAngle = true;
-			go.AddComponent<BoxCollider2D>();
+			Collider(go, false);
 			var body = enemy.GetComponentInChildren<EnemyBody>(true)?.gameObject ?? Child(go, "Body", typeof(EnemyBody));
 			body.tag = "EnemyBody";
-			body.AddComponent<BoxCollider2D>().isTrigger = true;
-			Child(go, "Head", typeof(FootCollision), typeof(BoxCollider2D)).GetComponent<Collider2D>().isTrigger = true;
-			if (enemy.ssPartsRoot != null && enemy.ssPartsRoot.transform.parent == go.transform)
-				enemy.ssPartsRoot.transform.SetParent(Child(go, "Sprite").transform, false);
+			Collider(body, true);
+			Collider(Child(go, "Head", typeof(FootCollision)), true);
+			if (enemy.ssPartsRoot.transform.parent == go.transform) Held(enemy.ssPartsRoot);
 			if (enemy is TrackingEnemy) Child(go, "Ghost", typeof(SpriteRenderer));
 			if (enemy is BossDive dive) dive.collider = go.GetComponentsInChildren<BoxCollider2D>(true);
 			foreach (var (type, field, attack) in Weapons.Where(w => w.type == enemy.GetType().Name))
@@ -128,7 +172,7 @@ namespace Jallerio.Host
 		{
 			var body = attack.gameObject.AddComponent<Rigidbody2D>();
 			body.gravityScale = attack is Arrow ? 1f : 0f;
-			attack.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+			Collider(attack.gameObject, true);
 			attack.gameObject.tag = attack is NoDamageAttack ? "NoDamageAttack" : "EnemyAttack";
 			if (attack is EnemyAttackBase a)
 			{

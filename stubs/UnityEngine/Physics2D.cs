@@ -3,7 +3,6 @@
 // OnTriggerEnter2D and the like as the engine would). The one thing done is
 // the plainest integration of each awake, non-kinematic body on the engine's fixed step (gravity and forces
 // into velocity, velocity into position), since the game moves its player and shots by setting velocities.
-// A contact lasts until its exit: the Stay messages follow on each fixed step.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 
@@ -21,31 +20,10 @@ namespace UnityEngine
 		{
 			bool trigger = a.isTrigger || b.isTrigger;
 			string message = "On" + (trigger ? "Trigger" : "Collision") + (exit ? "Exit" : "Enter") + "2D";
-			touching.RemoveAll(p => p.Key == a && p.Value == b || p.Key == b && p.Value == a);
-			if (!exit) touching.Add(new KeyValuePair<Collider2D, Collider2D>(a, b));
 			Send(a, b, message, trigger);
 			Send(b, a, message, trigger);
+			Touching(a, b, exit);
 		}
-
-		/// <summary>Colliders touching since their contact, until its exit or one of them is gone, disabled or inactive.</summary>
-		static readonly List<KeyValuePair<Collider2D, Collider2D>> touching = new List<KeyValuePair<Collider2D, Collider2D>>();
-
-		static Physics2D() { Engine.FixedStep += Stay; }
-
-		/// <summary>Each fixed step, OnTriggerStay2D or OnCollisionStay2D for each pair still touching.</summary>
-		static void Stay()
-		{
-			touching.RemoveAll(p => !Live(p.Key) || !Live(p.Value));
-			foreach (var p in touching.ToArray())
-			{
-				bool trigger = p.Key.isTrigger || p.Value.isTrigger;
-				string message = "On" + (trigger ? "Trigger" : "Collision") + "Stay2D";
-				Send(p.Key, p.Value, message, trigger);
-				Send(p.Value, p.Key, message, trigger);
-			}
-		}
-
-		static bool Live(Collider2D c) => c != null && c.enabled && c.gameObject.activeInHierarchy;
 
 		static void Send(Collider2D self, Collider2D other, string message, bool trigger)
 		{
@@ -55,8 +33,33 @@ namespace UnityEngine
 			if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
 
-		/// <summary>There are no shapes to hit: every cast answers "no hit".</summary>
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = -1) => new RaycastHit2D();
+		// Contacts last until reported gone: each fixed step sends the Stay message of every pair still touching
+		// (both active and enabled), as the engine does. Rays hit nothing.
+		static readonly List<Collider2D[]> touching = new List<Collider2D[]>();
+
+		static Physics2D() { Engine.FixedStep += Stay; }
+
+		static void Touching(Collider2D a, Collider2D b, bool exit)
+		{
+			touching.RemoveAll(p => p[0] == a && p[1] == b || p[0] == b && p[1] == a);
+			if (!exit) touching.Add(new[] { a, b });
+		}
+
+		static void Stay()
+		{
+			touching.RemoveAll(p => p[0] == null || p[1] == null);
+			foreach (var p in touching.ToArray())
+				if (p[0].enabled && p[1].enabled && p[0].gameObject.activeInHierarchy && p[1].gameObject.activeInHierarchy)
+				{
+					bool trigger = p[0].isTrigger || p[1].isTrigger;
+					string message = "On" + (trigger ? "Trigger" : "Collision") + "Stay2D";
+					Send(p[0], p[1], message, trigger);
+					Send(p[1], p[0], message, trigger);
+				}
+		}
+
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default(RaycastHit2D);
+		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) => default(RaycastHit2D);
 	}
 
 	public class Rigidbody2D : Component
@@ -140,9 +143,10 @@ namespace UnityEngine
 		public Rigidbody2D rigidbody => collider.attachedRigidbody;
 	}
 
+	/// <summary>A ray's hit: none here (no collider), which reads as false.</summary>
 	public struct RaycastHit2D
 	{
-		public Collider2D collider { get; set; }
+		public Collider2D collider { get; }
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 }

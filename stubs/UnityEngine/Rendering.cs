@@ -81,6 +81,19 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
 		public void SetPosition(int index, Vector3 position) => positions[index] = position;
-		public Vector3 GetPosition(int index) => positions.TryGetValue(index, out var p) ? p : Vector3.zero;
+	}
+
+	public class Mesh : Object
+	{
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh;
+	}
+
+	public static class GUILayout
+	{
+		public static void Label(string text) { }
 	}
 }
