@@ -74,6 +74,16 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenScale>().enabled = false;
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
+
+			Engine.RegisterPrefab<ClickParts>(PaletteButton);
+		}
+
+		/// <summary>The stage editor's palette button: a button whose click picks the part (or turns the eraser on and off).</summary>
+		public static void PaletteButton(ClickParts parts)
+		{
+			if (parts.GetComponent<UIButton>() != null) return;
+			parts.gameObject.AddComponent<BoxCollider>();
+			parts.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(parts, "OnClickParts"));
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

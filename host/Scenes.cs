@@ -18,6 +18,8 @@ namespace Jallerio.Host
 			// home opens
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
+			Engine.RegisterScene("Main", MainScene);
+			Engine.RegisterScene("StageEdit", StageEdit);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -186,6 +188,65 @@ namespace Jallerio.Host
 		{
 			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
+		}
+
+		/// <summary>Main: the list of the player's worlds, a row per world and the add row, each from its prefab.</summary>
+		static void MainScene()
+		{
+			var go = Engine.NewSceneObject("MainLogic", typeof(MainLogic));
+			var logic = go.GetComponent<MainLogic>();
+			logic.grid = Child(go, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			logic.worldEditItemPrefab = Resources.Load<GameObject>("Prefabs/WorldEditItem");
+			logic.worldEditAddItemPrefab = Resources.Load<GameObject>("Prefabs/WorldEditAddItem");
+			Engine.Activate(go);
+		}
+
+		/// <summary>
+		/// StageEdit: the stage layer (built by MapGenerator) and the frame layer, the camera with its limits (left and
+		/// bottom where MovingMap starts, right and top from the map), the touch plane (EditItem), and "Logic" with the
+		/// palette (a frame that guards touches, the eraser first), the selected part, the trash, the start marker, the
+		/// time label and the time picker (kept off screen until shown).
+		/// </summary>
+		static void StageEdit()
+		{
+			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
+			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
+			Engine.Activate(map);
+			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(StageEditCamera));
+			camera.tag = "MainCamera";
+			var editCamera = camera.GetComponent<StageEditCamera>();
+			editCamera.mapGenerator = map.GetComponent<MapGenerator>();
+			editCamera.Left = Engine.Activate(Engine.NewSceneObject("Left")).transform;
+			editCamera.Left.position = new Vector3(10.7f, 0f, 0f);
+			editCamera.Bottom = Engine.Activate(Engine.NewSceneObject("Bottom")).transform;
+			editCamera.Bottom.position = new Vector3(0f, 3.95f, 0f);
+			editCamera.Right = Engine.Activate(Engine.NewSceneObject("Right")).transform;
+			editCamera.Top = Engine.Activate(Engine.NewSceneObject("Top")).transform;
+			Engine.Activate(camera);
+
+			var go = Engine.NewSceneObject("Logic", typeof(StageEditLogic));
+			var logic = go.GetComponent<StageEditLogic>();
+			logic.mapGenerator = map.GetComponent<MapGenerator>();
+			logic.frameContainer = Engine.Activate(Engine.NewSceneObject("FrameContainer"));
+			logic.editCamera = editCamera;
+			var palette = Child(go, "Palette", typeof(UIParts), typeof(BoxCollider));
+			logic.eraserParts = Child(palette, "Eraser", typeof(ClickParts)).GetComponent<ClickParts>();
+			logic.eraserParts.partsKey = DefaultPartsKey.Eraser;
+			Prefabs.PaletteButton(logic.eraserParts);
+			logic.deleteButton = logic.eraserParts.GetComponent<UIButton>();
+			logic.partsGrid = Child(palette, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			logic.partsPrefab = Resources.Load<GameObject>("Prefabs/ClickParts");
+			var time = Child(go, "TimePanel", typeof(TimePanel)).GetComponent<TimePanel>();
+			time.logic = logic;
+			time.transform.position = new Vector3(0f, 10000f, 0f);
+			logic.timePanel = time;
+			var touch = Engine.NewSceneObject("EditItem", typeof(BoxCollider), typeof(EditItem));
+			var editItem = touch.GetComponent<EditItem>();
+			editItem.logic = logic;
+			editItem.editCamera = editCamera;
+			editItem.trash = Child(go, "Trash", typeof(Trash), typeof(BoxCollider)).GetComponent<Trash>();
+			Engine.Activate(go);
+			Engine.Activate(touch);
 		}
 	}
 }

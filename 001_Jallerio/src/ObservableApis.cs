@@ -946,6 +946,29 @@ public static class ObservableApis
 	}
 
 	/// <summary>
+	/// Uploads the world: its stages go as the JSON that /games/detail gives back in "games", and a world that
+	/// has an id (uploaded before) is replaced.
+	/// </summary>
+	/// <param name="accessTokenContainer">Access token container.</param>
+	/// <param name="world">World.</param>
+	public static IObservable<Dictionary<string, object>> UploadWorld(
+		IAccessTokenContainer accessTokenContainer,
+		WorldData world
+	)
+	{
+		return
+			RequestWithAccessToken(
+				"/games/upload",
+				new Dictionary<string, string>()
+				{
+					{ "game_id", world.id },
+					{ "name", world.name },
+					{ "games", JsonMapper.ToJson(world) },
+				},
+				accessTokenContainer);
+	}
+
+	/// <summary>
 	/// Requests the with access token.
 	/// </summary>
 	/// <returns>The with access token.</returns>

@@ -31,6 +31,12 @@ namespace Jallerio.Server
 		static readonly object[][] Items = new[] { CoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString())).Select(id => new object[] {
 			"id", id, "item_id", id, "category_id", "9", "parts_key", "", "cost_coin", "0", "buy_coin", id == CoinItem ? "1" : "100", "buy_dia", "0",
 			"sort", id, "max_size", "0", "is_show", "0" }).ToArray();
+		// パーツ(item_id, parts_key, category_id 1:ブロック 2:敵 3:ギミック 5:その他 7:キャラクター): ステージのパーツはエディットのパレットに、
+		// 9人のキャラクターはステージの着せ替えに並ぶ
+		static readonly object[][] Parts = new[] { new[] { "201", "1", "1" }, new[] { "202", "2", "3" }, new[] { "203", "8", "5" }, new[] { "204", "9", "5" }, new[] { "205", "13", "2" } }
+			.Concat(Enumerable.Range(1001, 9).Select(n => new[] { n.ToString(), n.ToString(), "7" }))
+			.Select(p => new object[] { "id", p[0], "item_id", p[0], "category_id", p[2], "parts_key", p[1], "cost_coin", "0", "buy_coin", "0", "buy_dia", "0",
+				"sort", p[0], "max_size", "0", "is_show", "1" }).ToArray();
 		static readonly object[][] Banners = { new object[] { "event_id", "1", "type", "1" }, new object[] { "event_id", "2", "type", "4" } };
 		static readonly object[][] News =
 		{
@@ -231,7 +237,7 @@ namespace Jallerio.Server
 			{
 				case "/services/check": return Obj("status", Status, "update", Update, "version", Version, "message", Message);
 				case "/asset_bundles/check": return Obj();
-				case "/files/product.json": return Obj("products", Items.ToDictionary(i => (string)i[1], Obj));
+				case "/files/product.json": return Obj("products", Items.Concat(Parts).ToDictionary(i => (string)i[1], Obj));
 				case "/banners/all": return Obj("banners", Banners.Select(Obj).ToList());
 				case "/users/register": return Answer(NewUser());
 				case "/users/login": return Login(f);

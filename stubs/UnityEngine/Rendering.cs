@@ -73,4 +73,13 @@ namespace UnityEngine
 	public class AssetBundle : Object
 	{
 	}
+
+	/// <summary>An animator keeps the parameters the code sets; no clip plays.</summary>
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+
+		public void SetBool(string name, bool value) => bools[name] = value;
+		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
+	}
 }
