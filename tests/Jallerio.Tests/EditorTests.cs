@@ -27,12 +27,6 @@ namespace Jallerio.Tests
 			base.Dispose();
 		}
 
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
-
 		/// <summary>The start up to MyPage, then Main (where MyPage's edit button leads) with the item master as the server gives it.</summary>
 		static void OpenMain()
 		{

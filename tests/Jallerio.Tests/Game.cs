@@ -21,5 +21,12 @@ namespace Jallerio.Tests
 			Engine.Reset();
 			try { Directory.Delete(Engine.DataFolder, true); } catch (IOException) { }
 		}
+
+		/// <summary>Runs frames until the condition holds (at most the given number).</summary>
+		protected static void Run(Func<bool> until, int frames = 600)
+		{
+			for (int i = 0; i < frames && !until(); i++) Engine.Frame();
+			Assert.True(until());
+		}
 	}
 }

@@ -64,12 +64,6 @@ namespace Jallerio.Tests
 
 		void Follow(string token, int userId) => Post("/users/follow", "access_token", token, "user_id", userId.ToString(), "follow", "1");
 
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
-
 		static void ClickOk()
 		{
 			DefaultDialog dialog = null;

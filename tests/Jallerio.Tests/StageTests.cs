@@ -47,12 +47,6 @@ namespace Jallerio.Tests
 			return GameManager.IsPlaying();
 		}
 
-		static void Run(System.Func<bool> until, int frames = 600)
-		{
-			for (int i = 0; i < frames && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
-
 		static StageLogic Stage => Object.FindObjectOfType<StageLogic>();
 		static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
 		static Collider2D Body => Player.playerBody.bodyCollider;
