@@ -96,6 +96,8 @@ namespace Jallerio.Host
 			Engine.RegisterPrefab<SearchLight>(l => l.appearCollider = Collider(l.gameObject, true));
 			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
 
+			Engine.RegisterPrefab<ClickParts>(PaletteButton);
+
 			// enemies (stage parts named after their class, e.g. Parts/WallkingSmallEnemy) and their attacks
 			foreach (var type in typeof(EnemyBase).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t)))
 			{
@@ -128,6 +130,14 @@ namespace Jallerio.Host
 			top.transform.SetParent(block.transform, false);
 			top.AddComponent<T>();
 			Collider(top, true);
+		}
+
+		/// <summary>The stage editor's palette button: a button whose click picks the part (or turns the eraser on and off).</summary>
+		public static void PaletteButton(ClickParts parts)
+		{
+			if (parts.GetComponent<UIButton>() != null) return;
+			parts.gameObject.AddComponent<BoxCollider>();
+			parts.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(parts, "OnClickParts"));
 		}
 
 		/// <summary>What each enemy fires: its prefab field and the attack that prefab carries.</summary>
