@@ -20,6 +20,8 @@ namespace Jallerio.Host
 			// home opens
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
+			Engine.RegisterScene("Main", MainScene);
+			Engine.RegisterScene("StageEdit", StageEdit);
 			Engine.RegisterScene("Shop", Shop);
 		}
 
@@ -57,6 +59,7 @@ namespace Jallerio.Host
 		{
 			Part<Coin>(DefaultPartsKey.Coin);
 			Part<Goal>(DefaultPartsKey.Goal);
+			EnemyStage();
 			OneSidePart("OneSide");
 
 			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(TrackingCamera));
@@ -111,6 +114,21 @@ namespace Jallerio.Host
 			Engine.Activate(logic);
 		}
 
+		/// <summary>
+		/// What enemies meet in the stage: the plain block part as a solid wall on the Ground layer (walkers turn at
+		/// walls, shots break on them), and the views that bubbles, tears and the sea snake's attack are drawn in.
+		/// </summary>
+		static void EnemyStage()
+		{
+			Engine.Activate(Engine.NewSceneObject("LevelView"));
+			Engine.Activate(Engine.NewSceneObject("BGView", typeof(Script_SpriteStudio_ManagerDraw)));
+			var block = Resources.Load<GameObject>("Parts/" + DefaultPartsKey.Block);
+			if (block.GetComponent<Collider2D>() != null) return;
+			block.AddComponent<BoxCollider2D>();
+			block.tag = "Wall";
+			block.layer = LayerMask.NameToLayer("Ground");
+		}
+
 		/// <summary>The player: body (with its foot), attack with its three weapons, ground and front sensors, and the nine characters, each under its own holder.</summary>
 		static GameObject Player(InputController controls)
 		{
@@ -122,7 +140,6 @@ namespace Jallerio.Host
 			control.inputController = controls;
 			var body = Child(player, "Body", typeof(CapsuleCollider2D), typeof(PlayerBody));
 			body.tag = "PlayerBody";
-			body.GetComponent<CapsuleCollider2D>().isTrigger = true;
 			control.playerBody = body.GetComponent<PlayerBody>();
 			control.playerBody.bodyCollider = body.GetComponent<CapsuleCollider2D>();
 			control.playerFoot = Child(body, "Foot", typeof(CircleCollider2D));
@@ -147,6 +164,8 @@ namespace Jallerio.Host
 		{
 			var weapon = Resources.Load<GameObject>("PlayItem/" + name);
 			if (weapon.GetComponent<Rigidbody2D>() == null) weapon.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			if (weapon.GetComponent<Collider2D>() == null) weapon.AddComponent<BoxCollider2D>().isTrigger = true;
+			weapon.tag = "PlayerAttack";
 			return weapon;
 		}
 
@@ -204,6 +223,65 @@ namespace Jallerio.Host
 		{
 			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
+		}
+
+		/// <summary>Main: the list of the player's worlds, a row per world and the add row, each from its prefab.</summary>
+		static void MainScene()
+		{
+			var go = Engine.NewSceneObject("MainLogic", typeof(MainLogic));
+			var logic = go.GetComponent<MainLogic>();
+			logic.grid = Child(go, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			logic.worldEditItemPrefab = Resources.Load<GameObject>("Prefabs/WorldEditItem");
+			logic.worldEditAddItemPrefab = Resources.Load<GameObject>("Prefabs/WorldEditAddItem");
+			Engine.Activate(go);
+		}
+
+		/// <summary>
+		/// StageEdit: the stage layer (built by MapGenerator) and the frame layer, the camera with its limits (left and
+		/// bottom where MovingMap starts, right and top from the map), the touch plane (EditItem), and "Logic" with the
+		/// palette (a frame that guards touches, the eraser first), the selected part, the trash, the start marker, the
+		/// time label and the time picker (kept off screen until shown).
+		/// </summary>
+		static void StageEdit()
+		{
+			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
+			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
+			Engine.Activate(map);
+			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(StageEditCamera));
+			camera.tag = "MainCamera";
+			var editCamera = camera.GetComponent<StageEditCamera>();
+			editCamera.mapGenerator = map.GetComponent<MapGenerator>();
+			editCamera.Left = Engine.Activate(Engine.NewSceneObject("Left")).transform;
+			editCamera.Left.position = new Vector3(10.7f, 0f, 0f);
+			editCamera.Bottom = Engine.Activate(Engine.NewSceneObject("Bottom")).transform;
+			editCamera.Bottom.position = new Vector3(0f, 3.95f, 0f);
+			editCamera.Right = Engine.Activate(Engine.NewSceneObject("Right")).transform;
+			editCamera.Top = Engine.Activate(Engine.NewSceneObject("Top")).transform;
+			Engine.Activate(camera);
+
+			var go = Engine.NewSceneObject("Logic", typeof(StageEditLogic));
+			var logic = go.GetComponent<StageEditLogic>();
+			logic.mapGenerator = map.GetComponent<MapGenerator>();
+			logic.frameContainer = Engine.Activate(Engine.NewSceneObject("FrameContainer"));
+			logic.editCamera = editCamera;
+			var palette = Child(go, "Palette", typeof(UIParts), typeof(BoxCollider));
+			logic.eraserParts = Child(palette, "Eraser", typeof(ClickParts)).GetComponent<ClickParts>();
+			logic.eraserParts.partsKey = DefaultPartsKey.Eraser;
+			Prefabs.PaletteButton(logic.eraserParts);
+			logic.deleteButton = logic.eraserParts.GetComponent<UIButton>();
+			logic.partsGrid = Child(palette, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			logic.partsPrefab = Resources.Load<GameObject>("Prefabs/ClickParts");
+			var time = Child(go, "TimePanel", typeof(TimePanel)).GetComponent<TimePanel>();
+			time.logic = logic;
+			time.transform.position = new Vector3(0f, 10000f, 0f);
+			logic.timePanel = time;
+			var touch = Engine.NewSceneObject("EditItem", typeof(BoxCollider), typeof(EditItem));
+			var editItem = touch.GetComponent<EditItem>();
+			editItem.logic = logic;
+			editItem.editCamera = editCamera;
+			editItem.trash = Child(go, "Trash", typeof(Trash), typeof(BoxCollider)).GetComponent<Trash>();
+			Engine.Activate(go);
+			Engine.Activate(touch);
 		}
 
 		/// <summary>

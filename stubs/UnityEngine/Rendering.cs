@@ -51,6 +51,8 @@ namespace UnityEngine
 			get => own ?? (own = new Material(sharedMaterial));
 			set => own = shared = value;
 		}
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingOrder { get; set; }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -77,6 +79,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
+		readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
+		public void SetPosition(int index, Vector3 position) => positions[index] = position;
 	}
 
 	public class Mesh : Object
@@ -91,5 +95,14 @@ namespace UnityEngine
 	public static class GUILayout
 	{
 		public static void Label(string text) { }
+	}
+
+	/// <summary>An animator keeps the parameters the code sets; no clip plays.</summary>
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+
+		public void SetBool(string name, bool value) => bools[name] = value;
+		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 	}
 }
