@@ -38,6 +38,8 @@ namespace Jallerio.Host
 			var gameMaster = GameObject.Find("GameMaster");
 			gameMaster.AddComponent<RemoteConfig>();
 			gameMaster.AddComponent<AdbrixManager>();
+			// the parts' manager (what the debug panel's "release all parts" finds) rides on it too
+			gameMaster.AddComponent<PartsManager>();
 			// DefaultUI is the dialogs' UI root (layer 18), with the camera that web views take their size from
 			var ui = GameObject.Find("DefaultUI");
 			ui.layer = 18;
