@@ -74,6 +74,36 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenScale>().enabled = false;
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
+
+			// the world rows of the lists (play button, drag scrolling) and the world detail panel with its two video buttons
+			Engine.RegisterPrefab<WorldSelectItem>(i =>
+			{
+				i.gameObject.AddComponent<UIDragScrollView>();
+				PlayButton(i);
+			});
+			Engine.RegisterPrefab<Jallerio.Remake.StageSelect.Official.OfficialSelectItem>(PlayButton);
+			Engine.RegisterPrefab<WorldDetailPanel>(p =>
+			{
+				p.gameObject.AddComponent<UIPanel>();
+				p.gameObject.AddComponent<Jallerio.Remake.UI.UiChanger>();
+				foreach (var type in new[] { VideoRewardType.Zanki, VideoRewardType.Favarite })
+				{
+					var go = new GameObject(type + "VideoButton");
+					go.transform.SetParent(p.transform, false);
+					go.AddComponent<BoxCollider>();
+					var video = go.AddComponent<WorldDetailPanelVideoButton>();
+					video.type = type;
+					video.button = go.AddComponent<UIEventTrigger>();
+				}
+			});
+		}
+
+		static void PlayButton(MonoBehaviour item)
+		{
+			var go = new GameObject("PlayButton");
+			go.transform.SetParent(item.transform, false);
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<UIButton>().onClick.Add(new EventDelegate(item, "OnClickPlayButton"));
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

@@ -1,7 +1,10 @@
 // Unity's part of the start: the scenes are not written, so each scene is built here as the engine would
 // load it, one root object named after the scene's logic class, carrying it.
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Common;
+using Jallerio.Remake.StageSelect;
+using Jallerio.Remake.UI;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -18,6 +21,7 @@ namespace Jallerio.Host
 			// home opens
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
+			Engine.RegisterScene("Select", Select);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -82,6 +86,7 @@ namespace Jallerio.Host
 			var stage = logic.GetComponent<StageLogic>();
 			var loading = Child(logic, "LoadingPanel", typeof(StageLoading));
 			stage.loadingPanel = loading.GetComponent<StageLoading>();
+			stage.loadingPanel.worldDetailPanel = Child(loading, "WorldDetailPanel", typeof(WorldDetailPanel));
 			var skins = new[] { "Skin1", "Skin2", "Skin3" }.Select(name => Child(loading, name, typeof(UIEventTrigger), typeof(BoxCollider), typeof(UISprite))).ToArray();
 			foreach (var skin in skins) Child(skin, "Price", typeof(UILabel));
 			stage.attackButton = skins[0].GetComponent<UIEventTrigger>();
@@ -186,6 +191,51 @@ namespace Jallerio.Host
 		{
 			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
+		}
+
+		/// <summary>
+		/// The stage select: the official and user tabs, the sort and search buttons, the ID search input, the result
+		/// list (rows as prefabs, 30 a page as the scroll bar reaches the end) and the search dialog, hidden until the
+		/// search button shows it.
+		/// </summary>
+		static void Select()
+		{
+			var go = Engine.NewSceneObject("SearchManagement", typeof(SearchManagement));
+			var select = go.GetComponent<SearchManagement>();
+			foreach (var name in new[] { "userTab", "officialTab", "searchButton", "newButton", "likeButton", "recommendedButton", "idSearchButton", "backButton" })
+				typeof(SearchManagement).GetField(name).SetValue(select, Button(go, name));
+			var input = Child(go, "IdSearchInput", typeof(UILabel), typeof(UIInput));
+			select.idsearchLabel = input.GetComponent<UILabel>();
+			input.GetComponent<UIInput>().label = select.idsearchLabel;
+			select.offlineLogo = Child(go, "OfflineLogo");
+			select.offlineLogo.SetActive(false);
+
+			var list = Child(go, "ScrollView", typeof(UIScrollView), typeof(SearchScrollView), typeof(DataScroller));
+			select.scrollView = list.GetComponent<SearchScrollView>();
+			select.scrollView.scrollView = list.GetComponent<UIScrollView>();
+			select.scrollView.dataScroller = list.GetComponent<DataScroller>();
+			select.scrollView.grid = Child(list, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			select.scrollView.scrollBar = Child(go, "ScrollBar", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+			select.scrollView.scrollBar.onChange.Add(new EventDelegate(list.GetComponent<DataScroller>(), "OnChangeScrollEvent"));
+			select.scrollView.officialItemPrefab = Resources.Load<GameObject>("Prefabs/OfficialSelectItem");
+			select.scrollView.userItemPrefab = Resources.Load<GameObject>("Prefabs/WorldSelectItem");
+
+			var dialog = Child(go, "SearchDialog", typeof(UiChanger), typeof(SearchDialog));
+			typeof(UiChanger).GetField("_defaultHide", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dialog.GetComponent<UiChanger>(), true);
+			select.searchDialog = dialog.GetComponent<SearchDialog>();
+			select.searchDialog.uiChanger = dialog.GetComponent<UiChanger>();
+			foreach (var name in new[] { "newButton", "likeButton", "recommendedButton", "randomButton", "creatorButton", "favoriteButton", "historyButton", "followButton", "followerButton" })
+				typeof(SearchDialog).GetField(name).SetValue(select.searchDialog, Button(dialog, name));
+			select.searchButton.onClick.Add(new EventDelegate(select.searchDialog.uiChanger, "Show"));
+			Engine.Activate(go);
+		}
+
+		/// <summary>A button (sprite, collider) with its label, which shows its name.</summary>
+		static UIButton Button(GameObject parent, string name)
+		{
+			var button = Child(parent, name, typeof(UIButton), typeof(BoxCollider), typeof(UISprite));
+			Child(button, "Label", typeof(UILabel)).GetComponent<UILabel>().text = name;
+			return button.GetComponent<UIButton>();
 		}
 	}
 }

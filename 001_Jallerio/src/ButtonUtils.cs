@@ -7,4 +7,15 @@ public static class ButtonUtils
     {
         button.isEnabled = enabled;
     }
+
+    /// <summary>
+    /// ボタンの文字色の切り替え(選ばれているタブは白、ほかは灰色)
+    /// </summary>
+    public static void SetLabelColor(UIButton button, bool active)
+    {
+        foreach (var label in button.GetComponentsInChildren<UILabel>(true))
+        {
+            label.color = active ? UnityEngine.Color.white : UnityEngine.Color.gray;
+        }
+    }
 }

@@ -371,4 +371,17 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// </summary>
     public System.DateTime StaminaLastRecover = System.DateTime.Now;
     public float RecoverTime;
+
+    /// <summary>
+    /// 選んだワールドの/games/detailの答え(1件のリスト)
+    /// </summary>
+    public System.Collections.IList GameDetail;
+
+    /// <summary>
+    /// GameDetailのワールド情報(最後の1件)
+    /// </summary>
+    public System.Collections.IDictionary GameDetailData
+    {
+        get { return GameDetail == null || GameDetail.Count == 0 ? null : (System.Collections.IDictionary)GameDetail[GameDetail.Count - 1]; }
+    }
 }

@@ -1,12 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// マイページから開くワールド一覧パネル
+/// マイページから開くワールド一覧パネル(選んだワールドの詳細パネルつき)
 /// </summary>
-public class MyPageWorldListPanel : MonoBehaviour
+public class MyPageWorldListPanel : FollowerWorldListPanel
 {
-	public void DissmissNotSound()
-	{
-		Destroy(this.gameObject);
-	}
+	public WorldDetailPanel detailPanel;
 }

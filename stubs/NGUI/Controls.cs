@@ -53,10 +53,21 @@ public class UIEventTrigger : MonoBehaviour
 
 public class UIProgressBar : UIWidgetContainer
 {
+	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] float mValue = 1f;
 
-	/// <summary>0..1.</summary>
-	public float value { get => mValue; set => mValue = Mathf.Clamp01(value); }
+	/// <summary>0..1; a change runs onChange.</summary>
+	public float value
+	{
+		get => mValue;
+		set
+		{
+			value = Mathf.Clamp01(value);
+			if (mValue == value) return;
+			mValue = value;
+			EventDelegate.Execute(onChange);
+		}
+	}
 }
 
 public class UISlider : UIProgressBar

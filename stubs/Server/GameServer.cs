@@ -66,7 +66,7 @@ namespace Jallerio.Server
 
 		sealed class World
 		{
-			public string Id, Name, Games;
+			public string Id, Name, Games, Status = "1";
 			public long UserId;
 			public DateTime Created = DateTime.Now, Updated = DateTime.Now;
 			public int Plays;
@@ -254,9 +254,7 @@ namespace Jallerio.Server
 				case "/rankings/follow": return Ranking(u, x => Followers(x));
 				case "/rankings/play": return Ranking(u, x => TotalPlays(x));
 				case "/games/upload": return Upload(u, f);
-				case "/games/search":
-					string owner = f.ContainsKey("user_id") ? f["user_id"] : "";
-					return Answer(u, Obj("games", worlds.Where(w => owner == "" || w.UserId.ToString() == owner).OrderByDescending(w => w.Created).Select(WorldRow).ToList()));
+				case "/games/search": return Answer(u, Obj("games", Search(u, f).Select(WorldRow).ToList()));
 				case "/games/history":
 					var player = Target(f, u);
 					return Answer(u, Obj("games", worlds.Where(w => w.Players.Contains(player.Id)).Select(WorldRow).ToList()));
@@ -425,9 +423,44 @@ namespace Jallerio.Server
 		string Owner(World w) => users.First(x => x.Id == w.UserId).Nickname;
 
 		Dictionary<string, object> WorldRow(World w) => Obj(
-			"id", w.Id, "game_id", w.Id, "user_id", w.UserId, "username", Owner(w), "name", w.Name, "games", w.Games, "status", "1",
+			"id", w.Id, "game_id", w.Id, "user_id", w.UserId, "username", Owner(w), "name", w.Name, "games", w.Games, "status", w.Status,
 			"like_count", w.Likes.Count, "bad_count", w.Bads.Count, "play_count", w.Plays, "clear_count", w.Clears.Count,
 			"created", Date(w.Created), "updated", Date(w.Updated));
+
+		/// <summary>
+		/// /games/search: a creator's worlds (user_id), one world (game_id), or the worlds in the order search_type names:
+		/// like, recommended (likes less bads, then plays), random, creator (its creator's followers), favorite (liked
+		/// by the caller), follow and follower (by those the caller follows, by the caller's followers); else the newest first.
+		/// </summary>
+		IEnumerable<World> Search(User u, Dictionary<string, string> f)
+		{
+			string owner, id, type;
+			var found = worlds.OrderByDescending(w => w.Created).AsEnumerable();
+			if (f.TryGetValue("user_id", out owner)) found = found.Where(w => w.UserId.ToString() == owner);
+			if (f.TryGetValue("game_id", out id)) found = found.Where(w => w.Id == id);
+			switch (f.TryGetValue("search_type", out type) ? type : "")
+			{
+				case "like": return found.OrderByDescending(w => w.Likes.Count);
+				case "recommended": return found.OrderByDescending(w => w.Likes.Count - w.Bads.Count).ThenByDescending(w => w.Plays);
+				case "random": return found.OrderBy(w => random.Next());
+				case "creator": return found.OrderByDescending(w => Followers(users.First(x => x.Id == w.UserId)));
+				case "favorite": return found.Where(w => w.Likes.ContainsKey(u.Id));
+				case "follow": return found.Where(w => u.Follows.ContainsKey(w.UserId));
+				case "follower": return found.Where(w => users.Any(x => x.Id == w.UserId && x.Follows.ContainsKey(u.Id)));
+			}
+			return found;
+		}
+
+		/// <summary>Sets a world's status, as the service does: 0 withdrawn by its creator, 99 stopped for breaking the terms, 1 public.</summary>
+		public bool SetWorldStatus(string gameId, string status)
+		{
+			lock (gate)
+			{
+				var w = worlds.FirstOrDefault(x => x.Id == gameId);
+				if (w != null) w.Status = status;
+				return w != null;
+			}
+		}
 
 		object Upload(User u, Dictionary<string, string> f)
 		{

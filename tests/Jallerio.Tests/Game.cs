@@ -1,6 +1,9 @@
 // What every test starts from: an empty engine with its own data folder, as a fresh install.
 using System;
+using System.Collections;
 using System.IO;
+using System.Net;
+using GameServer = Jallerio.Server.GameServer;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -14,6 +17,18 @@ namespace Jallerio.Tests
 		{
 			Engine.Reset();
 			Engine.DataFolder = Path.Combine(Path.GetTempPath(), "jallerio-tests", Guid.NewGuid().ToString("N"));
+		}
+
+		/// <summary>A form POST to the stand-in server, as another device sends it; the answer's JSON.</summary>
+		protected static IDictionary Post(GameServer server, string path, params string[] fields)
+		{
+			using (var client = new WebClient())
+			{
+				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
+				var form = new System.Collections.Specialized.NameValueCollection();
+				for (int i = 0; i < fields.Length; i += 2) form.Add(fields[i], fields[i + 1]);
+				return (IDictionary)Json.Deserialize(System.Text.Encoding.UTF8.GetString(client.UploadValues("http://127.0.0.1:" + server.Port + path, form)));
+			}
 		}
 
 		public virtual void Dispose()

@@ -51,16 +51,7 @@ namespace Jallerio.Tests
 			base.Dispose();
 		}
 
-		IDictionary Post(string path, params string[] fields)
-		{
-			using (var client = new WebClient())
-			{
-				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
-				var form = new System.Collections.Specialized.NameValueCollection();
-				for (int i = 0; i < fields.Length; i += 2) form.Add(fields[i], fields[i + 1]);
-				return (IDictionary)Json.Deserialize(System.Text.Encoding.UTF8.GetString(client.UploadValues("http://127.0.0.1:" + server.Port + path, form)));
-			}
-		}
+		IDictionary Post(string path, params string[] fields) => Post(server, path, fields);
 
 		void Follow(string token, int userId) => Post("/users/follow", "access_token", token, "user_id", userId.ToString(), "follow", "1");
 

@@ -3,6 +3,7 @@ namespace Utilities.Jallerio {
 	public delegate void VoidDelegate();
 	public delegate void BoolDelegate(bool result);
 	public delegate void StringDelegate(string text);
+	public delegate void IntegerDelegate(int value);
 	// 通信の結果
 	public delegate void ResponseDelegate(UnityEngine.WWW response);
 }
