@@ -129,7 +129,7 @@ namespace Jallerio.Host
 		}
 
 		/// <summary>
-		/// What the Select scene does when a world's play button is pressed (until that scene is in the build): the
+		/// What the Select scene does when a world's play button is pressed, without its list and the server: the
 		/// world (WorldData as JSON, as /games/detail sends it) is selected, the game mode set, the world started and
 		/// the Level scene loaded.
 		/// </summary>

@@ -30,10 +30,11 @@ public class WorldSelectItem : MonoBehaviour
 	public SelectedDelegateEvent SelectedDelegate;
 
 	/// <summary>
-	/// ワールド情報(/games/search、/games/detailの1件)を設定
+	/// ワールド情報(/games/search、/games/detailの1件)を設定。詳細がまだない時(null)は何もしない
 	/// </summary>
 	public void SetWorldData(IDictionary detailData, TypeEnum type)
 	{
+		if (detailData == null) return;
 		this._worldData = new WorldData()
 		{
 			id = (string)detailData["game_id"],
