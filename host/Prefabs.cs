@@ -2,6 +2,7 @@
 // fields; what a prefab carries beyond them (components the code finds by GetComponent, the inspector's event
 // wiring) is set here, per component type, as the prefab would carry it.
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -75,6 +76,36 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
 
+			// stage gimmicks: the colliders the engine reports contacts on (triggers where the part is passed
+			// through), and on the blocks that are ridden, the trigger their riders' feet touch
+			Engine.RegisterPrefab<JumpBlock>(j => { Collider(j.gameObject, true); Held(j.ssPartsRoot); });
+			Engine.RegisterPrefab<JellyBlock>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<JumpBlockX>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<LaunchBlock>(l => { Held(l.ssPartsRoot); l.launchPref.AddComponent<Rigidbody2D>(); });
+			Engine.RegisterPrefab<OldLaunchBlock>(l => l.launchPref.AddComponent<Rigidbody2D>());
+			Engine.RegisterPrefab<OneSideBlock>(o => Held(o.ssPartsRoot));
+			Engine.RegisterPrefab<MoveBlock>(m => Ridden<MoveBlockChild>(m));
+			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
+			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
+			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
+			Engine.RegisterPrefab<ProperaTub>(p => p.gameObject.AddComponent<Rigidbody2D>());
+			// scene effects and decorations wake on a touch of their own trigger
+			Engine.RegisterPrefab<Disco>(d => d.collider = Collider(d.gameObject, true));
+			Engine.RegisterPrefab<Earthquake>(e => e.collider = Collider(e.gameObject, true));
+			Engine.RegisterPrefab<DrunkCamera>(d => Collider(d.gameObject, true));
+			Engine.RegisterPrefab<SearchLight>(l => l.appearCollider = Collider(l.gameObject, true));
+			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
+
+			Engine.RegisterPrefab<ClickParts>(PaletteButton);
+
+			// enemies (stage parts named after their class, e.g. Parts/WallkingSmallEnemy) and their attacks
+			foreach (var type in typeof(EnemyBase).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t)))
+			{
+				if (typeof(EnemyBase).IsAssignableFrom(type)) Engine.RegisterPrefab(type, c => Enemy((EnemyBase)c));
+				else if (typeof(EnemyAttackBase).IsAssignableFrom(type) || typeof(NoDamageAttack).IsAssignableFrom(type) || type == typeof(Arrow))
+					Engine.RegisterPrefab(type, Attack);
+			}
+
 			// the world rows of the lists (play button, drag scrolling) and the world detail panel with its two video buttons
 			Engine.RegisterPrefab<WorldSelectItem>(i =>
 			{
@@ -88,22 +119,108 @@ namespace Jallerio.Host
 				p.gameObject.AddComponent<Jallerio.Remake.UI.UiChanger>();
 				foreach (var type in new[] { VideoRewardType.Zanki, VideoRewardType.Favarite })
 				{
-					var go = new GameObject(type + "VideoButton");
-					go.transform.SetParent(p.transform, false);
-					go.AddComponent<BoxCollider>();
-					var video = go.AddComponent<WorldDetailPanelVideoButton>();
-					video.type = type;
-					video.button = go.AddComponent<UIEventTrigger>();
+					var video = Child(p.gameObject, type + "VideoButton", typeof(BoxCollider), typeof(WorldDetailPanelVideoButton), typeof(UIEventTrigger));
+					video.GetComponent<WorldDetailPanelVideoButton>().type = type;
+					video.GetComponent<WorldDetailPanelVideoButton>().button = video.GetComponent<UIEventTrigger>();
 				}
 			});
 		}
 
 		static void PlayButton(MonoBehaviour item)
 		{
-			var go = new GameObject("PlayButton");
-			go.transform.SetParent(item.transform, false);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<UIButton>().onClick.Add(new EventDelegate(item, "OnClickPlayButton"));
+			Child(item.gameObject, "PlayButton", typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(item, "OnClickPlayButton"));
+		}
+
+		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
+		static void Held(Component root)
+		{
+			var holder = new GameObject("Holder");
+			holder.transform.SetParent(root.transform.parent, false);
+			root.transform.SetParent(holder.transform, false);
+		}
+
+		static BoxCollider2D Collider(GameObject go, bool trigger)
+		{
+			var collider = go.AddComponent<BoxCollider2D>();
+			collider.isTrigger = trigger;
+			return collider;
+		}
+
+		/// <summary>A solid block with a child trigger T on its top.</summary>
+		static void Ridden<T>(Component block) where T : SpecialBlockTriger
+		{
+			Collider(block.gameObject, false);
+			var top = new GameObject("Top");
+			top.transform.SetParent(block.transform, false);
+			top.AddComponent<T>();
+			Collider(top, true);
+		}
+
+		/// <summary>The stage editor's palette button: a button whose click picks the part (or turns the eraser on and off).</summary>
+		public static void PaletteButton(ClickParts parts)
+		{
+			if (parts.GetComponent<UIButton>() != null) return;
+			parts.gameObject.AddComponent<BoxCollider>();
+			parts.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(parts, "OnClickParts"));
+		}
+
+		/// <summary>What each enemy fires: its prefab field and the attack that prefab carries.</summary>
+		static readonly (string type, string field, string attack)[] Weapons =
+		{
+			("Tobiyumibushi", "weaponObject", "Arrow"), ("Yuminabe", "weaponObject", "Arrow"), ("Teponabe", "weaponObject", "NabeWater"),
+			("Mizugame", "weaponObject", "MizugameWater"), ("Habatakidori", "weaponObject", "NoDamageAttack"), ("Kaenneko", "weaponPref", "Flame"),
+			("Zandorias", "weaponPref", "Flame"), ("ThrowingAttackEnemy", "weaponPref", "FireBall"), ("Hanabineko", "weaponPref", "Fireworks"),
+			("BossJumping", "attackObject", "PowerWave"), ("BossWarp", "attackObject", "Laser"), ("ExplosionEnemy", "bombEffectPref", "EnemyExplosion"),
+			("Awagani", "bubbleObject", "Bubble"),
+		};
+
+		/// <summary>
+		/// An enemy: a solid body tagged Enemy (EnemyBoss for the bosses) with its rigidbody, the trigger body (EnemyBody,
+		/// which walls turn) and the head a stomp lands on (FootCollision) under it, the SpriteStudio root under a holder
+		/// of its own (hidden with the holder off screen), a ghost's sprite, the colliders a diving boss turns off, and the
+		/// prefab of what it fires.
+		/// </summary>
+		static void Enemy(EnemyBase enemy)
+		{
+			var go = enemy.gameObject;
+			go.tag = enemy.GetType().Name.StartsWith("Boss") ? "EnemyBoss" : "Enemy";
+			if (go.GetComponent<Rigidbody2D>() == null) go.AddComponent<Rigidbody2D>().fixedAngle = true;
+			Collider(go, false);
+			var body = enemy.GetComponentInChildren<EnemyBody>(true)?.gameObject ?? Child(go, "Body", typeof(EnemyBody));
+			body.tag = "EnemyBody";
+			Collider(body, true);
+			Collider(Child(go, "Head", typeof(FootCollision)), true);
+			if (enemy.ssPartsRoot.transform.parent == go.transform) Held(enemy.ssPartsRoot);
+			if (enemy is TrackingEnemy) Child(go, "Ghost", typeof(SpriteRenderer));
+			if (enemy is BossDive dive) dive.collider = go.GetComponentsInChildren<BoxCollider2D>(true);
+			foreach (var (type, field, attack) in Weapons.Where(w => w.type == enemy.GetType().Name))
+			{
+				var info = enemy.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				Object.Destroy((Object)info.GetValue(enemy));
+				info.SetValue(enemy, Resources.Load<GameObject>("Enemies/" + attack));
+			}
+		}
+
+		/// <summary>An attack: a trigger that moves by its rigidbody (only an arrow falls), tagged as the player's body takes it, breaking where its own body meets a wall or the player.</summary>
+		static void Attack(Component attack)
+		{
+			var body = attack.gameObject.AddComponent<Rigidbody2D>();
+			body.gravityScale = attack is Arrow ? 1f : 0f;
+			Collider(attack.gameObject, true);
+			attack.gameObject.tag = attack is NoDamageAttack ? "NoDamageAttack" : "EnemyAttack";
+			if (attack is EnemyAttackBase a)
+			{
+				Object.Destroy(a.attackBody.gameObject);
+				a.attackBody = attack.gameObject.AddComponent<EnemyAttackBody>();
+			}
+		}
+
+		static GameObject Child(GameObject parent, string name, params System.Type[] components)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			foreach (var type in components) go.AddComponent(type);
+			return go;
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

@@ -51,11 +51,14 @@ namespace UnityEngine
 			get => own ?? (own = new Material(sharedMaterial));
 			set => own = shared = value;
 		}
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingOrder { get; set; }
 	}
 
 	public class SpriteRenderer : Renderer
 	{
 		public Color color { get; set; } = Color.white;
+		public Sprite sprite { get; set; }
 	}
 
 	public class Skybox : Behaviour
@@ -72,5 +75,34 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
+	}
+
+	public class LineRenderer : Renderer
+	{
+		readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
+		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+	}
+
+	public class Mesh : Object
+	{
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh;
+	}
+
+	public static class GUILayout
+	{
+		public static void Label(string text) { }
+	}
+
+	/// <summary>An animator keeps the parameters the code sets; no clip plays.</summary>
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+
+		public void SetBool(string name, bool value) => bools[name] = value;
+		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 	}
 }
