@@ -105,11 +105,35 @@ namespace Jallerio.Host
 				else if (typeof(EnemyAttackBase).IsAssignableFrom(type) || typeof(NoDamageAttack).IsAssignableFrom(type) || type == typeof(Arrow))
 					Engine.RegisterPrefab(type, Attack);
 			}
+
+			// the world rows of the lists (play button, drag scrolling) and the world detail panel with its two video buttons
+			Engine.RegisterPrefab<WorldSelectItem>(i =>
+			{
+				i.gameObject.AddComponent<UIDragScrollView>();
+				PlayButton(i);
+			});
+			Engine.RegisterPrefab<Jallerio.Remake.StageSelect.Official.OfficialSelectItem>(PlayButton);
+			Engine.RegisterPrefab<WorldDetailPanel>(p =>
+			{
+				p.gameObject.AddComponent<UIPanel>();
+				p.gameObject.AddComponent<Jallerio.Remake.UI.UiChanger>();
+				foreach (var type in new[] { VideoRewardType.Zanki, VideoRewardType.Favarite })
+				{
+					var video = Child(p.gameObject, type + "VideoButton", typeof(BoxCollider), typeof(WorldDetailPanelVideoButton), typeof(UIEventTrigger));
+					video.GetComponent<WorldDetailPanelVideoButton>().type = type;
+					video.GetComponent<WorldDetailPanelVideoButton>().button = video.GetComponent<UIEventTrigger>();
+				}
+			});
 			// the shop's stamina panel: its buttons' captions
 			Engine.RegisterPrefab<Jallerio.Remake.UI.StaminaPanel>(p =>
 			{
 				foreach (var button in new[] { p.videoButton, p.coinButton }) new GameObject("Label", typeof(UILabel)).transform.SetParent(button.transform, false);
 			});
+		}
+
+		static void PlayButton(MonoBehaviour item)
+		{
+			Child(item.gameObject, "PlayButton", typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(item, "OnClickPlayButton"));
 		}
 
 		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
