@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using Jallerio.Host;
 using Jallerio.Remake.UI;
 using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
+using UniRx;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -18,7 +18,7 @@ namespace Jallerio.Tests
 		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
 		readonly GameMaster gm;
 
-		/// <summary>A registered player whose token this device holds, at home.</summary>
+		/// <summary>A player registered from this device, at home.</summary>
 		public ShopDebugTests()
 		{
 			Program.PointAt("127.0.0.1:" + server.Port);
@@ -26,12 +26,9 @@ namespace Jallerio.Tests
 			Program.Start();
 			Engine.Frames(70);
 			gm = GameMaster.Instance;
-			using (var client = new WebClient())
-			{
-				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
-				var answer = client.UploadValues("http://127.0.0.1:" + server.Port + "/users/register", new System.Collections.Specialized.NameValueCollection { { "datas", "x" } });
-				gm.access_token = (string)((IDictionary)Json.Deserialize(System.Text.Encoding.UTF8.GetString(answer)))["access_token"];
-			}
+			new ObservableApiRequest("/users/register", new Dictionary<string, string>()).Subscribe(www =>
+				gm.access_token = (string)((IDictionary)Json.Deserialize(www.text))["access_token"]);
+			Run(() => !string.IsNullOrEmpty(gm.access_token));
 		}
 
 		public override void Dispose()
@@ -40,16 +37,11 @@ namespace Jallerio.Tests
 			base.Dispose();
 		}
 
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
+		static void Run(Func<bool> until) => StageTests.Run(until, 300);
 
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
+		static IEnumerable<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null);
 
-		static void Click(string title)
-			=> Dialogs.SelectMany(d => d.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()).First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
+		static void Click(string title) => Dialogs.SelectMany(d => d.GetComponentsInChildren<DefaultDialogButton>()).First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
 
 		static void Click(Component button) => button.SendMessage("OnClick");
 
@@ -61,8 +53,8 @@ namespace Jallerio.Tests
 			return UnityEngine.Object.FindObjectOfType<T>();
 		}
 
-		/// <summary>The paths this device sent (the registration was another's).</summary>
-		IEnumerable<string> Paths => server.Requests.Skip(1).Select(r => r.Split(' ')[1]).Where(p => p != "/services/check");
+		/// <summary>The paths sent after the registration.</summary>
+		IEnumerable<string> Paths => server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").Skip(1);
 
 		[Fact]
 		public void StaminaRefillForCoinsFillsStaminaAndTakesTheCoins()
