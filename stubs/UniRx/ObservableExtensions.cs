@@ -1,5 +1,5 @@
 // Stand-in for UniRx.ObservableExtensions (Subscribe forms; an unhandled OnError is thrown, as in UniRx)
-// and OptimizedObservableExtensions.
+// OptimizedObservableExtensions, and UnityEventExtensions (a UnityEvent's invocations as a stream).
 using System;
 using Rx = System.ObservableExtensions;
 
@@ -19,5 +19,11 @@ namespace UniRx
 	{
 		public static bool IsRequiredSubscribeOnCurrentThread<T>(this IObservable<T> source)
 			=> !(source is Operators.OperatorObservableBase<T> o) || o.IsRequiredSubscribeOnCurrentThread();
+	}
+
+	public static class UnityEventExtensions
+	{
+		public static IObservable<Unit> AsObservable(this UnityEngine.Events.UnityEvent unityEvent)
+			=> Observable.FromEvent<UnityEngine.Events.UnityAction>(h => new UnityEngine.Events.UnityAction(h), h => unityEvent.AddListener(h), h => unityEvent.RemoveListener(h));
 	}
 }

@@ -1,23 +1,12 @@
-// Stand-in for UniRx's small types: Tuple, Pair, EventPattern, CancellationToken, IScheduler and
-// Scheduler.MainThread (work runs on the engine's frame loop), ObservableYieldInstruction.
+// Stand-in for UniRx's small types (System.Tuple serves, as in UniRx on .NET 4.x): Pair, EventPattern,
+// CancellationToken, IScheduler and Scheduler.MainThread (work runs on the engine's frame loop),
+// ObservableYieldInstruction.
 using System;
 using System.Collections;
 using UnityEngine.StandIn;
 
 namespace UniRx
 {
-	public struct Tuple<T1, T2>
-	{
-		public Tuple(T1 item1, T2 item2) { Item1 = item1; Item2 = item2; }
-		public T1 Item1 { get; }
-		public T2 Item2 { get; }
-	}
-
-	public static class Tuple
-	{
-		public static Tuple<T1, T2> Create<T1, T2>(T1 item1, T2 item2) => new Tuple<T1, T2>(item1, item2);
-	}
-
 	public struct Pair<T>
 	{
 		public Pair(T previous, T current) { Previous = previous; Current = current; }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { None = 0, Escape = 27, RightArrow = 275, LeftArrow = 276 }
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 

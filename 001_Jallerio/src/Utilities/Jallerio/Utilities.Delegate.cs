@@ -5,4 +5,6 @@ namespace Utilities.Jallerio {
 	public delegate void StringDelegate(string text);
 	// 通信の結果
 	public delegate void ResponseDelegate(UnityEngine.WWW response);
+	public delegate void IntegerDelegate(int value);
+	public delegate void GameObjectDelegate(UnityEngine.GameObject target);
 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// イベントの詳細ポップアップ
+/// </summary>
+public class EventDetailPanel : MonoBehaviour
+{
+}
