@@ -1,8 +1,11 @@
 // Unity's part for the prefabs: there are no prefab files, so the blank fill gives each prefab its serialized
 // fields; what a prefab carries beyond them (components the code finds by GetComponent, the inspector's event
 // wiring) is set here, per component type, as the prefab would carry it.
+using System.Linq;
+using SimpleLocalize;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Jallerio.Host
 {
@@ -18,6 +21,46 @@ namespace Jallerio.Host
 				d.dialogBody.AddComponent<UISprite>();
 				foreach (var label in new[] { d.lblYear, d.lblMonth, d.lblDay }) Input(label, d, "ChangedValue");
 			});
+			Engine.RegisterResource("Sellaza/Tutorial/Tutorial_Home", TutorialHome);
+		}
+
+		/// <summary>
+		/// The home tutorial: the how-to carousel, the name input (its OK button sets the name, or shows the NG notice),
+		/// then the greeting lines that say the name; its close registers the player (HomeTutorialEnd).
+		/// </summary>
+		static void TutorialHome(GameObject root)
+		{
+			var tutorial = root.AddComponent<TutorialPrefab>();
+			var carousel = Part<TutorialCarousel>(root, "Carousel", true);
+			carousel.bodyKeys = new[] { "tutorial_home_1", "tutorial_home_2", "tutorial_home_3" };
+			carousel.pigmonFaces = new[] { 'a', 'b', 'c' };
+			carousel.dots = carousel.bodyKeys.Select(_ => Part<Image>(carousel.gameObject, "Dot", true)).ToArray();
+			var name = Part<NameInput>(root, "Name", false);
+			name.prefab = tutorial;
+			Part<Button>(name.gameObject, "OK", true).onClick.AddPersistentListener(name, "NameSet", false);
+			var message = Part<TutorialMessage>(root, "Message", false);
+			message.parent = tutorial;
+			message.prefab = new[] { Line(message, "Hello_a", "tutorial_home_hello_{name}", true), Line(message, "Start_b", "tutorial_home_start", false) };
+			message.prefab[0].AddComponent<NameView>();
+			Part<Button>(message.gameObject, "Next", true).onClick.AddPersistentListener(message, "Next");
+			tutorial.prefab = new[] { carousel.gameObject, name.gameObject, message.gameObject };
+			Engine.Activate(root);
+		}
+
+		static GameObject Line(Component page, string name, string key, bool active)
+		{
+			var line = Part<LocalizedText>(page.gameObject, name, active);
+			line.key = key;
+			return line.gameObject;
+		}
+
+		/// <summary>A part of a prefab, carrying a T.</summary>
+		static T Part<T>(GameObject parent, string name, bool active) where T : Component
+		{
+			var go = Engine.NewSceneObject(name, typeof(T));
+			go.transform.SetParent(parent.transform, false);
+			go.SetActive(active);
+			return go.GetComponent<T>();
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

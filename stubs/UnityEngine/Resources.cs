@@ -19,7 +19,7 @@ namespace UnityEngine
 			if (loaded.TryGetValue(key, out var cached) && cached != null) return cached;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			Object asset = null;
-			if (type == typeof(Object) || type == typeof(GameObject)) asset = Engine.Prefab(name, null);
+			if (type == typeof(Object) || type == typeof(GameObject)) asset = Engine.Resource(path, name);
 			else if (typeof(Component).IsAssignableFrom(type)) asset = Engine.Prefab(name, type).GetComponent(type);
 			else if (!type.IsAbstract && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{

@@ -659,5 +659,17 @@ namespace UnityEngine.StandIn
 		/// the inspector's event wiring): the blank fill runs it on each T it fills.
 		/// </summary>
 		public static void RegisterPrefab<T>(Action<T> setup) where T : Component => prefabParts[typeof(T)] = c => setup((T)c);
+
+		static readonly Dictionary<string, Action<GameObject>> resourceParts = new Dictionary<string, Action<GameObject>>();
+
+		/// <summary>What the prefab at a Resources path holds beneath its blank root (its parts and their wiring): its load builds it.</summary>
+		public static void RegisterResource(string path, Action<GameObject> build) => resourceParts[path] = build;
+
+		internal static GameObject Resource(string path, string name)
+		{
+			var go = Prefab(name, null);
+			if (resourceParts.TryGetValue(path, out var build)) build(go);
+			return go;
+		}
 	}
 }
