@@ -57,6 +57,9 @@ public class UISprite : UIBasicSprite
 
 public class UI2DSprite : UIBasicSprite
 {
+	[SerializeField] Sprite mSprite;
+
+	public Sprite sprite2D { get => mSprite; set => mSprite = value; }
 }
 
 public class UITexture : UIBasicSprite
