@@ -21,6 +21,15 @@ namespace Jallerio.Host
 				d.dialogBody.AddComponent<UISprite>();
 				foreach (var label in new[] { d.lblYear, d.lblMonth, d.lblDay }) Input(label, d, "ChangedValue");
 			});
+			Engine.RegisterPrefab<DialogShare>(d => ScaleTween(d.dialogBody, d));
+			Engine.RegisterPrefab<WebViewPanel>(w =>
+			{
+				w.gameObject.AddComponent<UniWebView>();
+				w.btnClose.onClick.Add(new EventDelegate(w, "OnClickWebClose"));
+			});
+			// one character (a SpriteStudio prefab) per Config.CharaName
+			Engine.RegisterPrefab<VideoRewardDialog>(d => d.charas = Utilities.Jallerio.Config.CharaName
+				.Select(name => Resources.Load<Script_SpriteStudio_Root>("Dialogs/VideoRewardDialog/" + name).gameObject).ToArray());
 			Engine.RegisterResource("Sellaza/Tutorial/Tutorial_Home", TutorialHome);
 		}
 
