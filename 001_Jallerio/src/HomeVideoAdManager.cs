@@ -16,7 +16,7 @@ public class HomeVideoAdManager : MonoBehaviour
     private VideoAdCooldownTimer cooldownTimer;
     private readonly Subject<int> trigger = new Subject<int>();
 
-    public UniRx.IObservable<int> AvailableCountChangedAsObservable()
+    public IObservable<int> AvailableCountChangedAsObservable()
     {
         return cooldownTimer.ObserveAvailableCountChanged();
     }
@@ -65,7 +65,7 @@ public class HomeVideoAdManager : MonoBehaviour
 
     static class Utils
     {
-        public static UniRx.IObservable<Reward> ShowVideoAd(int characterId)
+        public static IObservable<Reward> ShowVideoAd(int characterId)
         {
             var videoAd = VideoRewardDialog.Create(
                 characterId,
