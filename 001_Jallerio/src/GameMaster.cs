@@ -198,6 +198,7 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             Instance.access_token = root.GetString("access_token");
             Instance.UserData = root.GetDictionary("user_data");
             Instance.id = long.Parse(Instance.UserData.GetString("user_id"));
+            Coin = int.Parse(Instance.UserData.GetString("paid_coin")) + int.Parse(Instance.UserData.GetString("free_coin"));
             IsLogin = true;
             SetSaveData();
             if (completion != null) completion();
@@ -279,4 +280,16 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// お気に入りワールド一覧のキャッシュ(nullにすると次に取り直す)
     /// </summary>
     public static List<WorldData> WorldListFavorite;
+
+    //----------------------------------------------------------------------------
+    //	ヘッダー(DefaultUIのHeader、プレゼントとお知らせのパネルが使う)
+    //----------------------------------------------------------------------------
+    public static Header Header
+    {
+        get
+        {
+            var defaultUI = GameObject.Find("DefaultUI");
+            return defaultUI != null ? defaultUI.GetComponentInChildren<Header>(true) : null;
+        }
+    }
 }
