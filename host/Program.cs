@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -82,17 +83,34 @@ namespace Jallerio.Host
 				case "dump":
 					Dump(output, words.Length > 1 ? words[1] : null);
 					return true;
+				case "key":
+					if (words.Length < 2 || !Enum.TryParse(words[1], true, out KeyCode key)) { output.WriteLine("usage: key <KeyCode name> [down|up]"); return true; }
+					if (words.Length < 3) { Input.Press(key); return Command("frames 1", output); }
+					if (words[2] == "down") Input.Hold(key);
+					else Input.Release(key);
+					return true;
+				case "contact":
+					var a = words.Length > 2 ? Commands.Find(words[1]) : null;
+					var b = words.Length > 2 ? Commands.Find(words[2]) : null;
+					if (a == null || b == null || a.GetComponent<Collider2D>() == null || b.GetComponent<Collider2D>() == null)
+						output.WriteLine("usage: contact <object path> <object path> [exit] (two active objects with 2D colliders)");
+					else Physics2D.Contact(a.GetComponent<Collider2D>(), b.GetComponent<Collider2D>(), line.TrimEnd().EndsWith(" exit"));
+					return !Engine.QuitRequested;
+				case "play":
+					if (words.Length < 2 || !File.Exists(words[1])) { output.WriteLine("usage: play <world json file> [GameMode]"); return true; }
+					Play(File.ReadAllText(words[1]), words.Length > 2 ? (GameMode)Enum.Parse(typeof(GameMode), words[2]) : GameMode.PlayUser);
+					return !Engine.QuitRequested;
+				case "inspect":
+					if (words.Length < 2) { output.WriteLine("usage: inspect <object path>"); return true; }
+					Inspect(output, words[1]);
+					return true;
 				case "quit":
 					return false;
-				case "key":
-					if (words.Length < 2 || !Enum.TryParse(words[1], out KeyCode key)) { output.WriteLine("usage: key Escape"); return true; }
-					Input.Press(key);
-					return Command("frames 1", output);
 				case "call":
 					Commands.Call(line, output);
 					return !Engine.QuitRequested;
 				default:
-					output.WriteLine("commands: frames N | send <object path> <method> [arg] | dump [path] | quit");
+					output.WriteLine("commands: frames N | send <object path> <method> [arg] | key <KeyCode> [down|up] | contact <path> <path> [exit] | play <world json> [GameMode] | dump [path] | inspect <path> | call <Type>.<Method> [args] | quit");
 					return true;
 			}
 		}
@@ -108,6 +126,38 @@ namespace Jallerio.Host
 			}
 			output.WriteLine("scene " + Application.loadedLevelName);
 			foreach (var root in Engine.Roots()) Dump(output, root.transform, 0);
+		}
+
+		/// <summary>
+		/// What the Select scene does when a world's play button is pressed (until that scene is in the build): the
+		/// world (WorldData as JSON, as /games/detail sends it) is selected, the game mode set, the world started and
+		/// the Level scene loaded.
+		/// </summary>
+		public static void Play(string worldJson, GameMode mode)
+		{
+			WorldManager.SetWorldData(LitJson.JsonMapper.ToObject<WorldData>(worldJson));
+			GameMaster.SetGameMode(mode);
+			GameManager.WorldStart();
+			GameManager.InstanceReference.Retry = false;
+			SceneHelper.LoadScene("Level");
+		}
+
+		/// <summary>An object's position and the plain public fields and properties of each of its components.</summary>
+		static void Inspect(TextWriter output, string path)
+		{
+			var go = Commands.Find(path);
+			if (go == null) { output.WriteLine("no active object " + path); return; }
+			output.WriteLine(go.name + " position " + go.transform.position + " tag " + go.tag);
+			foreach (var c in go.GetComponents<Component>().Where(c => !(c is Transform)))
+			{
+				var type = c.GetType();
+				var values = type.GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => new { f.Name, Type = f.FieldType, Get = (Func<object>)(() => f.GetValue(c)) })
+					.Concat(type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanRead && p.GetIndexParameters().Length == 0 && p.DeclaringType.Assembly == type.Assembly)
+						.Select(p => new { p.Name, Type = p.PropertyType, Get = (Func<object>)(() => p.GetValue(c, null)) }))
+					.Where(v => v.Type.IsPrimitive || v.Type.IsEnum || v.Type == typeof(string) || v.Type == typeof(Vector2) || v.Type == typeof(Vector3))
+					.Select(v => { try { return v.Name + "=" + v.Get(); } catch (Exception e) { return v.Name + "=" + e.GetBaseException().GetType().Name; } });
+				output.WriteLine("  " + type.Name + ": " + string.Join(", ", values));
+			}
 		}
 
 		static void Dump(TextWriter output, Transform t, int depth)

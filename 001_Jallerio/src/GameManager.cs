@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -796,5 +795,10 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 			return true;
 
 		return false;
+	}
+
+	public static GameManager InstanceReference
+	{
+		get { return Instance; }
 	}
 }

@@ -292,4 +292,83 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             return defaultUI != null ? defaultUI.GetComponentInChildren<Header>(true) : null;
         }
     }
+
+    //----------------------------------------------------------------------------
+    //	ステージのプレイ
+    //----------------------------------------------------------------------------
+    public static GameMaster InstanceReference
+    {
+        get { return Instance; }
+    }
+
+    public static void SetGameMode(GameMode mode)
+    {
+        gameMode = mode;
+    }
+
+    /// <summary>
+    /// エディットからのテストプレイ中か
+    /// </summary>
+    public static bool IsTestMode()
+    {
+        return gameMode == GameMode.PlayTest || gameMode == GameMode.WorldTestPlay;
+    }
+
+    public static bool isMobile()
+    {
+        return Application.isMobilePlatform;
+    }
+
+    /// <summary>
+    /// デバッグ用：プレイヤーが無敵のまま
+    /// </summary>
+    public static bool IsDebugInvincibleMode;
+
+    /// <summary>
+    /// 失敗したワールドを選択画面で出しなおす
+    /// </summary>
+    public static bool IsShowAtFailedWorld;
+
+    /// <summary>
+    /// お気に入りキャラ(使用キャラ)
+    /// </summary>
+    public static int FavoriteCharactedId
+    {
+        get { return CharacterId; }
+    }
+
+    /// <summary>
+    /// あそんだかいすう
+    /// </summary>
+    public static int PlayCount
+    {
+        get { return saveData.playCount; }
+        set { saveData.playCount = value; }
+    }
+
+    /// <summary>
+    /// プレイ中の時間の速さ(停止中以外のTime.timeScale)
+    /// </summary>
+    public float GameTimeScale = 1f;
+
+    /// <summary>
+    /// ステージデータがない時のエリア
+    /// </summary>
+    public int SelectAreaNo = 1;
+
+    /// <summary>
+    /// テストプレイ中のステージ
+    /// </summary>
+    public int SelectStageNo;
+
+    /// <summary>
+    /// ワールドの最初のステージで/games/playが返したプレイログ
+    /// </summary>
+    public string PlayLogId = string.Empty;
+
+    /// <summary>
+    /// スタミナが最後に回復した時刻と、次の回復までの秒数
+    /// </summary>
+    public System.DateTime StaminaLastRecover = System.DateTime.Now;
+    public float RecoverTime;
 }
