@@ -173,12 +173,27 @@ namespace Jallerio.Host
 			return Engine.Activate(Engine.NewSceneObject(typeof(T).Name, typeof(T))).GetComponent<T>();
 		}
 
-		/// <summary>DefaultUI's header, as much of it as is in the build (the present box and the notice badge).</summary>
+		/// <summary>
+		/// DefaultUI's header: coins, the stamina icons (a lit and an unlit one per point), the refill countdown, the
+		/// present badge holding its count, the notice badge and the panels it opens.
+		/// </summary>
 		static void DefaultUIHeader()
 		{
-			var header = Engine.NewSceneObject("Header", typeof(Header));
-			header.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
-			Engine.Activate(header);
+			var go = Engine.NewSceneObject("Header", typeof(Header));
+			go.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
+			var header = go.GetComponent<Header>();
+			header.lblPresentCount = Child(Child(go, "PresentBadge", typeof(UISprite)), "lblPresentCount", typeof(UILabel)).GetComponent<UILabel>();
+			header.staminaUI = Child(go, "Stamina", typeof(HeaderStaminaUI)).GetComponent<HeaderStaminaUI>();
+			header.staminaUI.activeIconGrid = Icons(header.staminaUI.gameObject, "Active");
+			header.staminaUI.inactiveIconGrid = Icons(header.staminaUI.gameObject, "Inactive");
+			Engine.Activate(go);
+		}
+
+		static Transform Icons(GameObject parent, string name)
+		{
+			var grid = Child(parent, name, typeof(UIGrid));
+			for (int i = 0; i < Utilities.Jallerio.Config.MaxStamina; i++) Child(grid, "Icon", typeof(UISprite));
+			return grid.transform;
 		}
 
 		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>

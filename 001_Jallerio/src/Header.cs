@@ -5,6 +5,7 @@ using Utilities.Jallerio;
 using UnityEngine;
 using System.Collections.Generic;
 using UniRx;
+using System;
 
 /// <summary>
 /// Menu header: coins, stamina icons and refill countdown, gift badge, and the links to the menu,

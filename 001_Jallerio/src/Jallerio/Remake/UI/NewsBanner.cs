@@ -56,8 +56,8 @@ namespace Jallerio.Remake.UI
             {
                 int coins = RemoteConfig.VideoBannerCoins();
                 var videoRewardDialog = VideoRewardDialog.Create(GameMaster.FavoriteCharactedId, Localization.Format("ad_001_" + Utilities.Jallerio.Config.GetFavoriteCharaName(), coins),
-                    confirmationButtonResourceKey: "video_kanban_ok",
-                    cancellationButtonResourceKey: "video_kanban_cancel");
+                    okEventName: "video_kanban_ok",
+                    cancelEventName: "video_kanban_cancel");
 
                 // SingleOrDefault yields null when the video is cancelled or fails, which the next
                 // step treats as no reward.
