@@ -214,6 +214,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 		WINDUM_S = 15,
 		ZETTON_S = 16,
 		ZANDORIUS_S = 17,
+
+		主人公 = AGIRA,
+		ジューゴ = -1,	// 今のキャラにはいない
 	};
 	public string[] characterID = new string[]
 	{

@@ -229,13 +229,15 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     }
 
     /// <summary>
-    /// ヘッダー(DefaultUIの子)の表示切り替え
+    /// ヘッダー(DefaultUIの子)の表示切り替え(出すときはコインとスタミナを今の値に)
     /// </summary>
     public static void SetHeader(bool isShow)
     {
         var defaultUI = GameObject.Find("DefaultUI");
         var header = defaultUI != null ? defaultUI.transform.Find("Header") : null;
-        if (header != null) header.gameObject.SetActive(isShow);
+        if (header == null) return;
+        header.gameObject.SetActive(isShow);
+        if (isShow) header.GetComponent<Header>().ResetStatus();
     }
 
     //----------------------------------------------------------------------------
@@ -371,4 +373,40 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// </summary>
     public System.DateTime StaminaLastRecover = System.DateTime.Now;
     public float RecoverTime;
+
+    //----------------------------------------------------------------------------
+    //	タイトルとホーム
+    //----------------------------------------------------------------------------
+    public Header header
+    {
+        get { return Header; }
+    }
+
+    /// <summary>
+    /// ホームのスライドバナー
+    /// </summary>
+    public Jallerio.Remake.UI.NewsBanner slideBanner;
+
+    /// <summary>
+    /// /achievements/get で受け取ったミッション一覧
+    /// </summary>
+    public static List<Dictionary<string, object>> achievementData = new List<Dictionary<string, object>>();
+
+    /// <summary>
+    /// オフラインで遊べる公式ワールド
+    /// </summary>
+    public Dictionary<string, object> OfficialStageData = new Dictionary<string, object>();
+
+    /// <summary>
+    /// ステージ作成中か
+    /// </summary>
+    public bool StageCreateMode;
+
+    /// <summary>
+    /// 表示用のバージョン
+    /// </summary>
+    public string ShowBundleVersion
+    {
+        get { return Application.version; }
+    }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Camera: a component that keeps what the code sets; nothing is rendered. It maps
-// world points to the screen as an orthographic camera looking along z does.
+// world points to the screen (and screen points to rays) as an orthographic camera looking along z does.
 namespace UnityEngine
 {
 	public class Camera : Behaviour
@@ -25,6 +25,26 @@ namespace UnityEngine
 			var p = position - transform.position;
 			return new Vector3(Screen.width / 2f + p.x * pixels, Screen.height / 2f + p.y * pixels, p.z);
 		}
+
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			float pixels = Screen.height / 2f / orthographicSize;
+			var p = new Vector3((position.x - Screen.width / 2f) / pixels, (position.y - Screen.height / 2f) / pixels, 0f);
+			return new Ray(transform.position + p, Vector3.forward);
+		}
+	}
+
+	public struct Ray
+	{
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
+		public Vector3 origin { get; set; }
+		public Vector3 direction { get; set; }
+	}
+
+	/// <summary>3D physics: there is nothing to hit.</summary>
+	public static class Physics
+	{
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => false;
 	}
 
 	public struct RaycastHit

@@ -16,5 +16,12 @@ namespace UnityEngine
 			names.Add(layerName);
 			return names.Count - 1;
 		}
+
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (var name in layerNames) if (NameToLayer(name) >= 0) mask |= 1 << NameToLayer(name);
+			return mask;
+		}
 	}
 }

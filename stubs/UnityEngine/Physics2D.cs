@@ -31,6 +31,15 @@ namespace UnityEngine
 			var body = self.attachedRigidbody;
 			if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
+
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => new RaycastHit2D();
+	}
+
+	/// <summary>A ray's hit: there are none, so the collider is null.</summary>
+	public struct RaycastHit2D
+	{
+		public Collider2D collider { get; set; }
+		public Transform transform => collider != null ? collider.transform : null;
 	}
 
 	public class Rigidbody2D : Component

@@ -74,3 +74,16 @@ namespace UnityEngine
 	{
 	}
 }
+
+namespace UnityEngine.Rendering
+{
+	public enum GraphicsTier { Tier1, Tier2, Tier3 }
+}
+
+namespace UnityEngine
+{
+	public static class Graphics
+	{
+		public static Rendering.GraphicsTier activeTier { get; set; } = Rendering.GraphicsTier.Tier3;
+	}
+}
