@@ -23,5 +23,10 @@ namespace UnityEngine
 			foreach (var name in layerNames) if (NameToLayer(name) >= 0) mask |= 1 << NameToLayer(name);
 			return mask;
 		}
+
+		int mask;
+		public int value => mask;
+		public static implicit operator int(LayerMask mask) => mask.mask;
+		public static implicit operator LayerMask(int intVal) => new LayerMask { mask = intVal };
 	}
 }

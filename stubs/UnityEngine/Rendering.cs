@@ -56,6 +56,7 @@ namespace UnityEngine
 	public class SpriteRenderer : Renderer
 	{
 		public Color color { get; set; } = Color.white;
+		public Sprite sprite { get; set; }
 	}
 
 	public class Skybox : Behaviour
@@ -72,6 +73,33 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
+	}
+
+	public class LineRenderer : Renderer
+	{
+	}
+
+	public class Mesh : Object
+	{
+	}
+
+	public struct CombineInstance
+	{
+		public Mesh mesh;
+	}
+
+	public static class GUILayout
+	{
+		public static void Label(string text) { }
+	}
+
+	/// <summary>An animator keeps the parameters the code sets; no clip plays.</summary>
+	public class Animator : Behaviour
+	{
+		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+
+		public void SetBool(string name, bool value) => bools[name] = value;
+		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 	}
 }
 
