@@ -2,6 +2,7 @@
 // fields; what a prefab carries beyond them (components the code finds by GetComponent, the inspector's event
 // wiring) is set here, per component type, as the prefab would carry it.
 using System.Linq;
+using System.Reflection;
 using SimpleLocalize;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -98,7 +99,39 @@ namespace Jallerio.Host
 			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
 
 			Engine.RegisterPrefab<ClickParts>(PaletteButton);
-			Engine.RegisterResource("Sellaza/Tutorial/Tutorial_Home", TutorialHome);
+
+			// enemies (stage parts named after their class, e.g. Parts/WallkingSmallEnemy) and their attacks
+			foreach (var type in typeof(EnemyBase).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(Component).IsAssignableFrom(t)))
+			{
+				if (typeof(EnemyBase).IsAssignableFrom(type)) Engine.RegisterPrefab(type, c => Enemy((EnemyBase)c));
+				else if (typeof(EnemyAttackBase).IsAssignableFrom(type) || typeof(NoDamageAttack).IsAssignableFrom(type) || type == typeof(Arrow))
+					Engine.RegisterPrefab(type, Attack);
+				Engine.RegisterResource("Sellaza/Tutorial/Tutorial_Home", TutorialHome);
+		}
+
+			// the world rows of the lists (play button, drag scrolling) and the world detail panel with its two video buttons
+			Engine.RegisterPrefab<WorldSelectItem>(i =>
+			{
+				i.gameObject.AddComponent<UIDragScrollView>();
+				PlayButton(i);
+			});
+			Engine.RegisterPrefab<Jallerio.Remake.StageSelect.Official.OfficialSelectItem>(PlayButton);
+			Engine.RegisterPrefab<WorldDetailPanel>(p =>
+			{
+				p.gameObject.AddComponent<UIPanel>();
+				p.gameObject.AddComponent<Jallerio.Remake.UI.UiChanger>();
+				foreach (var type in new[] { VideoRewardType.Zanki, VideoRewardType.Favarite })
+				{
+					var video = Child(p.gameObject, type + "VideoButton", typeof(BoxCollider), typeof(WorldDetailPanelVideoButton), typeof(UIEventTrigger));
+					video.GetComponent<WorldDetailPanelVideoButton>().type = type;
+					video.GetComponent<WorldDetailPanelVideoButton>().button = video.GetComponent<UIEventTrigger>();
+				}
+			});
+		}
+
+		static void PlayButton(MonoBehaviour item)
+		{
+			Child(item.gameObject, "PlayButton", typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(item, "OnClickPlayButton"));
 		}
 
 		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
@@ -141,36 +174,87 @@ namespace Jallerio.Host
 		static void TutorialHome(GameObject root)
 		{
 			var tutorial = root.AddComponent<TutorialPrefab>();
-			var carousel = Part<TutorialCarousel>(root, "Carousel", true);
+			var carousel = Child(root, "Carousel", typeof(TutorialCarousel)).GetComponent<TutorialCarousel>();
 			carousel.bodyKeys = new[] { "tutorial_home_1", "tutorial_home_2", "tutorial_home_3" };
 			carousel.pigmonFaces = new[] { 'a', 'b', 'c' };
-			carousel.dots = carousel.bodyKeys.Select(_ => Part<Image>(carousel.gameObject, "Dot", true)).ToArray();
-			var name = Part<NameInput>(root, "Name", false);
+			carousel.dots = carousel.bodyKeys.Select(_ => Child(carousel.gameObject, "Dot", typeof(Image)).GetComponent<Image>()).ToArray();
+			var name = Child(root, "Name", typeof(NameInput)).GetComponent<NameInput>();
 			name.prefab = tutorial;
-			Part<Button>(name.gameObject, "OK", true).onClick.AddPersistentListener(name, "NameSet", false);
-			var message = Part<TutorialMessage>(root, "Message", false);
+			Child(name.gameObject, "OK", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(name, "NameSet", false);
+			var message = Child(root, "Message", typeof(TutorialMessage)).GetComponent<TutorialMessage>();
 			message.parent = tutorial;
-			message.prefab = new[] { Line(message, "Hello_a", "tutorial_home_hello_{name}", true), Line(message, "Start_b", "tutorial_home_start", false) };
+			message.prefab = new[] { Line(message, "Hello_a", "tutorial_home_hello_{name}"), Line(message, "Start_b", "tutorial_home_start") };
 			message.prefab[0].AddComponent<NameView>();
-			Part<Button>(message.gameObject, "Next", true).onClick.AddPersistentListener(message, "Next");
+			Child(message.gameObject, "Next", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(message, "Next");
 			tutorial.prefab = new[] { carousel.gameObject, name.gameObject, message.gameObject };
+			foreach (var later in new[] { name.gameObject, message.gameObject, message.prefab[1] }) later.SetActive(false);
 			Engine.Activate(root);
 		}
 
-		static GameObject Line(Component page, string name, string key, bool active)
+		static GameObject Line(Component page, string name, string key)
 		{
-			var line = Part<LocalizedText>(page.gameObject, name, active);
-			line.key = key;
-			return line.gameObject;
+			var line = Child(page.gameObject, name, typeof(LocalizedText));
+			line.GetComponent<LocalizedText>().key = key;
+			return line;
 		}
 
-		/// <summary>A part of a prefab, carrying a T.</summary>
-		static T Part<T>(GameObject parent, string name, bool active) where T : Component
+		/// <summary>What each enemy fires: its prefab field and the attack that prefab carries.</summary>
+		static readonly (string type, string field, string attack)[] Weapons =
 		{
-			var go = Engine.NewSceneObject(name, typeof(T));
+			("Tobiyumibushi", "weaponObject", "Arrow"), ("Yuminabe", "weaponObject", "Arrow"), ("Teponabe", "weaponObject", "NabeWater"),
+			("Mizugame", "weaponObject", "MizugameWater"), ("Habatakidori", "weaponObject", "NoDamageAttack"), ("Kaenneko", "weaponPref", "Flame"),
+			("Zandorias", "weaponPref", "Flame"), ("ThrowingAttackEnemy", "weaponPref", "FireBall"), ("Hanabineko", "weaponPref", "Fireworks"),
+			("BossJumping", "attackObject", "PowerWave"), ("BossWarp", "attackObject", "Laser"), ("ExplosionEnemy", "bombEffectPref", "EnemyExplosion"),
+			("Awagani", "bubbleObject", "Bubble"),
+		};
+
+		/// <summary>
+		/// An enemy: a solid body tagged Enemy (EnemyBoss for the bosses) with its rigidbody, the trigger body (EnemyBody,
+		/// which walls turn) and the head a stomp lands on (FootCollision) under it, the SpriteStudio root under a holder
+		/// of its own (hidden with the holder off screen), a ghost's sprite, the colliders a diving boss turns off, and the
+		/// prefab of what it fires.
+		/// </summary>
+		static void Enemy(EnemyBase enemy)
+		{
+			var go = enemy.gameObject;
+			go.tag = enemy.GetType().Name.StartsWith("Boss") ? "EnemyBoss" : "Enemy";
+			if (go.GetComponent<Rigidbody2D>() == null) go.AddComponent<Rigidbody2D>().fixedAngle = true;
+			Collider(go, false);
+			var body = enemy.GetComponentInChildren<EnemyBody>(true)?.gameObject ?? Child(go, "Body", typeof(EnemyBody));
+			body.tag = "EnemyBody";
+			Collider(body, true);
+			Collider(Child(go, "Head", typeof(FootCollision)), true);
+			if (enemy.ssPartsRoot.transform.parent == go.transform) Held(enemy.ssPartsRoot);
+			if (enemy is TrackingEnemy) Child(go, "Ghost", typeof(SpriteRenderer));
+			if (enemy is BossDive dive) dive.collider = go.GetComponentsInChildren<BoxCollider2D>(true);
+			foreach (var (type, field, attack) in Weapons.Where(w => w.type == enemy.GetType().Name))
+			{
+				var info = enemy.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				Object.Destroy((Object)info.GetValue(enemy));
+				info.SetValue(enemy, Resources.Load<GameObject>("Enemies/" + attack));
+			}
+		}
+
+		/// <summary>An attack: a trigger that moves by its rigidbody (only an arrow falls), tagged as the player's body takes it, breaking where its own body meets a wall or the player.</summary>
+		static void Attack(Component attack)
+		{
+			var body = attack.gameObject.AddComponent<Rigidbody2D>();
+			body.gravityScale = attack is Arrow ? 1f : 0f;
+			Collider(attack.gameObject, true);
+			attack.gameObject.tag = attack is NoDamageAttack ? "NoDamageAttack" : "EnemyAttack";
+			if (attack is EnemyAttackBase a)
+			{
+				Object.Destroy(a.attackBody.gameObject);
+				a.attackBody = attack.gameObject.AddComponent<EnemyAttackBody>();
+			}
+		}
+
+		static GameObject Child(GameObject parent, string name, params System.Type[] components)
+		{
+			var go = new GameObject(name);
 			go.transform.SetParent(parent.transform, false);
-			go.SetActive(active);
-			return go.GetComponent<T>();
+			foreach (var type in components) go.AddComponent(type);
+			return go;
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

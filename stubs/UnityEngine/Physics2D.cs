@@ -59,6 +59,7 @@ namespace UnityEngine
 		}
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default(RaycastHit2D);
+		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) => default(RaycastHit2D);
 	}
 
 	public class Rigidbody2D : Component
