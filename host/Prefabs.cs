@@ -74,6 +74,27 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenScale>().enabled = false;
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
+
+			// the book's panels: their parts under the root they show and hide (hidden at first); the girl's voice
+			// buttons are named by their number and call OnClickVoice with themselves
+			Engine.RegisterPrefab<BookCommonItemPanel>(p => UnderRoot(p, p.root));
+			Engine.RegisterPrefab<BookGirlItemDetailPanel>(p => UnderRoot(p, p.root));
+			Engine.RegisterPrefab<BookGirlItemPanel>(p =>
+			{
+				var voices = new[] { p.voiceButton1, p.voiceButton2, p.voiceButton3, p.voiceButton4, p.voiceButton5 };
+				for (int i = 0; i < voices.Length; i++)
+				{
+					voices[i].name = (i + 1).ToString();
+					voices[i].onClick.Add(Call(p, "OnClickVoice", voices[i].gameObject));
+				}
+				UnderRoot(p, p.root);
+			});
+		}
+
+		static void UnderRoot(Component panel, GameObject root)
+		{
+			foreach (var child in panel.transform.Cast<Transform>().Where(t => t != root.transform).ToList()) child.SetParent(root.transform, false);
+			root.SetActive(false);
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

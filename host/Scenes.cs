@@ -18,6 +18,7 @@ namespace Jallerio.Host
 			// home opens
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
+			Engine.RegisterScene("Book", Book);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -186,6 +187,36 @@ namespace Jallerio.Host
 		{
 			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
+		}
+
+		/// <summary>
+		/// The book: BookUI (started before its presenter) with the four tabs' pages, each a scroll view holding the
+		/// grid of BookItemUI cells, and the item panels; the unit test presenter is there but off.
+		/// </summary>
+		static void Book()
+		{
+			var ui = Engine.NewSceneObject("BookUI", typeof(BookUI)).GetComponent<BookUI>();
+			ui.itemPrefab = Resources.Load<BookItemUI>("Prefabs/BookItemUI");
+			ui.girlPage = Page(ui, "girlPage");
+			ui.enemyPage = Page(ui, "enemyPage");
+			ui.gimmickPage = Page(ui, "gimmickPage");
+			ui.decorationPage = Page(ui, "decorationPage");
+			var logic = Engine.NewSceneObject("BookUIPresenter", typeof(BookUIPresenter), typeof(BookUIUnitTestPresenter));
+			ui.transform.SetParent(logic.transform, false);
+			ui.gameObject.SetActive(true);
+			var presenter = logic.GetComponent<BookUIPresenter>();
+			presenter.ui = logic.GetComponent<BookUIUnitTestPresenter>().ui = ui;
+			presenter.unitTestPresenter = logic.GetComponent<BookUIUnitTestPresenter>();
+			presenter.unitTestPresenter.enabled = false;
+			Engine.Activate(logic);
+		}
+
+		/// <summary>A page of rows: a scroll view holding the grid.</summary>
+		static GameObject Page(Component ui, string name)
+		{
+			var page = Child(ui.gameObject, name);
+			Child(Child(page, "ScrollView", typeof(UIScrollView)), "Grid", typeof(UIGrid));
+			return page;
 		}
 	}
 }

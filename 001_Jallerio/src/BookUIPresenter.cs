@@ -326,12 +326,12 @@ public sealed class BookUIPresenter : MonoBehaviour
     /// </summary>
     private void OnTabClick(BookUI ui, BookUI.PageItemContainer container, List<Item> itemList, BookUI.Tab tab, BookUI.Page page)
     {
+        ui.SelectTab(tab);
+        ui.SelectPage(page);
         if (!readyContainers.Contains(container))
         {
             SetItems(container, itemList.ConvertAll(x => x.ToUIItem()));
             readyContainers.Add(container);
         }
-        ui.SelectTab(tab);
-        ui.SelectPage(page);
     }
 }

@@ -18,7 +18,7 @@ namespace Jallerio.Server
 	public sealed class GameServer : IDisposable
 	{
 		const int MaxStamina = 6;
-		const string CoinItem = "1";
+		const string CoinItem = "1", RewardCoinItem = "42";
 
 		// /services/check の答え(status 100:稼働 101:メンテナンス 102:終了、update 1:最新 2:任意 3:強制)
 		public int Status = 100, Update = 1;
@@ -27,10 +27,12 @@ namespace Jallerio.Server
 
 		static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
 		static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
-		// アイテムマスタ(/files/product.json): コインと7日分のログインボーナス
-		static readonly object[][] Items = new[] { CoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString())).Select(id => new object[] {
-			"id", id, "item_id", id, "category_id", "9", "parts_key", "", "cost_coin", "0", "buy_coin", id == CoinItem ? "1" : "100", "buy_dia", "0",
-			"sort", id, "max_size", "0", "is_show", "0" }).ToArray();
+		// アイテムマスタ(/files/product.json): コインと7日分のログインボーナス、ミッション報酬のコイン(ゲームの 42、カテゴリ 8)、
+		// 図鑑に出るパーツ(女の子 1001-1009 はゲームのパーツKEY、敵 2001-2002・ギミック 3001-3002・装飾 4001-4002 は仮のKEY)
+		static readonly object[][] Items = new[] { CoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString()))
+			.Select(id => Item(id, "9", "", id == CoinItem ? "1" : "100", "0")).Concat(new[] { Item(RewardCoinItem, "8", "", "1", "0") })
+			.Concat(Enumerable.Range(1001, 9).Concat(new[] { 2001, 2002, 3001, 3002, 4001, 4002 })
+				.Select(key => Item(key.ToString(), key < 2000 ? "10" : (key / 1000).ToString(), key.ToString(), "0", "1"))).ToArray();
 		static readonly object[][] Banners = { new object[] { "event_id", "1", "type", "1" }, new object[] { "event_id", "2", "type", "4" } };
 		static readonly object[][] News =
 		{
@@ -46,6 +48,10 @@ namespace Jallerio.Server
 			new object[] { 5, 1, "achievement_play", 10, 500, 101 }, new object[] { 6, 3, "achievement_publish", 1, 300, 102 },
 			new object[] { 7, 5, "achievement_coin", 1, 100, 103 },
 		};
+
+		static object[] Item(string id, string category, string partsKey, string buyCoin, string isShow) => new object[] {
+			"id", id, "item_id", id, "category_id", category, "parts_key", partsKey, "cost_coin", "0", "buy_coin", buyCoin, "buy_dia", "0",
+			"sort", id, "max_size", "0", "is_show", isShow };
 
 		sealed class Refusal : Exception
 		{
@@ -513,7 +519,7 @@ namespace Jallerio.Server
 			{
 				var p = presents.FirstOrDefault(x => x.Id == id.Trim() && x.UserId == u.Id && !x.Received) ?? throw new Refusal(404, "no present " + id);
 				p.Received = true;
-				if (p.ItemId == CoinItem) u.Free += p.Num;
+				if (p.ItemId == CoinItem || p.ItemId == RewardCoinItem) u.Free += p.Num;
 				else u.Items[p.ItemId] = (u.Items.TryGetValue(p.ItemId, out int n) ? n : 0) + p.Num;
 			}
 			return Answer(u, Coins(u));
@@ -536,7 +542,7 @@ namespace Jallerio.Server
 		{
 			int id = (int)a[0], progress = Math.Min(Progress(u, (int)a[1]), (int)a[3]);
 			string status = u.Claimed.Contains(id) ? "2" : progress >= (int)a[3] ? "1" : "0";
-			return Obj("id", id, "type", (int)a[5] < 100 ? 2 : 1, "name", a[2], "progress", progress, "num", a[3], "status", status, "reward", CoinItem, "reward_num", a[4], "order", a[5]);
+			return Obj("id", id, "type", (int)a[5] < 100 ? 2 : 1, "name", a[2], "progress", progress, "num", a[3], "status", status, "reward", RewardCoinItem, "reward_num", a[4], "order", a[5]);
 		}
 
 		object CompleteAchievement(User u, Dictionary<string, string> f)
@@ -544,7 +550,7 @@ namespace Jallerio.Server
 			var a = Achievements.FirstOrDefault(x => x[0].ToString() == Field(f, "achievement_id")) ?? throw new Refusal(404, "no achievement");
 			if ((string)AchievementRow(u, a)["status"] != "1") throw new Refusal(400, "achievement not completed or already received");
 			u.Claimed.Add((int)a[0]);
-			Give(u, CoinItem, (int)a[4], "Mission", (string)a[2]);
+			Give(u, RewardCoinItem, (int)a[4], "Mission", (string)a[2]);
 			return Answer(u, Obj());
 		}
 

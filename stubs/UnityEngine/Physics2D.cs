@@ -55,6 +55,9 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 f) => force += f;
 		public void AddTorque(float torque) => torqueSum += torque;
+		[SerializeField] bool m_Simulated = true;
+		/// <summary>A body not simulated is left where it is by the fixed step.</summary>
+		public bool simulated { get => m_Simulated; set => m_Simulated = value; }
 
 		static void Step()
 		{
@@ -62,7 +65,7 @@ namespace UnityEngine
 			bodies.RemoveAll(b => b.destroyed);
 			foreach (var b in bodies.ToArray())
 			{
-				if (b.isKinematic || b.gameObject.isAsset || !b.gameObject.activeInHierarchy) { b.force = Vector2.zero; b.torqueSum = 0f; continue; }
+				if (!b.simulated || b.isKinematic || b.gameObject.isAsset || !b.gameObject.activeInHierarchy) { b.force = Vector2.zero; b.torqueSum = 0f; continue; }
 				b.velocity += (Physics2D.gravity * b.gravityScale + b.force / b.mass) * dt;
 				b.angularVelocity += b.torqueSum / b.mass * dt * Mathf.Rad2Deg;
 				b.force = Vector2.zero;
