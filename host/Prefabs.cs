@@ -95,6 +95,8 @@ namespace Jallerio.Host
 			Engine.RegisterPrefab<SearchLight>(l => l.appearCollider = Collider(l.gameObject, true));
 			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
 
+			Engine.RegisterPrefab<ClickParts>(PaletteButton);
+
 			// the book's panels: their parts under the root they show and hide (hidden at first); the girl's voice
 			// buttons are named by their number and call OnClickVoice with themselves
 			Engine.RegisterPrefab<BookCommonItemPanel>(p => UnderRoot(p, p.root));
@@ -134,6 +136,14 @@ namespace Jallerio.Host
 			top.transform.SetParent(block.transform, false);
 			top.AddComponent<T>();
 			Collider(top, true);
+		}
+
+		/// <summary>The stage editor's palette button: a button whose click picks the part (or turns the eraser on and off).</summary>
+		public static void PaletteButton(ClickParts parts)
+		{
+			if (parts.GetComponent<UIButton>() != null) return;
+			parts.gameObject.AddComponent<BoxCollider>();
+			parts.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(parts, "OnClickParts"));
 		}
 
 		static void UnderRoot(Component panel, GameObject root)

@@ -27,12 +27,18 @@ namespace Jallerio.Server
 
 		static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
 		static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
-		// アイテムマスタ(/files/product.json): コインと7日分のログインボーナス、ミッション報酬のコイン(ゲームの 42、カテゴリ 8)、
-		// 図鑑に出るパーツ(女の子 1001-1009 はゲームのパーツKEY、敵 2001-2002・ギミック 3001-3002・装飾 4001-4002 は仮のKEY)
-		static readonly object[][] Items = new[] { CoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString()))
-			.Select(id => Item(id, "9", "", id == CoinItem ? "1" : "100", "0")).Concat(new[] { Item(RewardCoinItem, "8", "", "1", "0") })
-			.Concat(Enumerable.Range(1001, 9).Concat(new[] { 2001, 2002, 3001, 3002, 4001, 4002 })
-				.Select(key => Item(key.ToString(), key < 2000 ? "10" : (key / 1000).ToString(), key.ToString(), "0", "1"))).ToArray();
+		// アイテムマスタ(/files/product.json): コインと7日分のログインボーナス、ミッション報酬のコイン(ゲームの 42、カテゴリ 8)
+		static readonly object[][] Items = new[] { CoinItem, RewardCoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString())).Select(id => new object[] {
+			"id", id, "item_id", id, "category_id", id == RewardCoinItem ? "8" : "9", "parts_key", "", "cost_coin", "0", "buy_coin", id == CoinItem || id == RewardCoinItem ? "1" : "100", "buy_dia", "0",
+			"sort", id, "max_size", "0", "is_show", "0" }).ToArray();
+		// パーツ(item_id, parts_key, category_id 1:ブロック 2:敵 3:ギミック 4:装飾 5:その他 7:キャラクター 10:女の子): ステージのパーツは
+		// エディットのパレットに、9人のキャラクター(パーツKEY 649-657)はステージの着せ替えに、女の子(パーツKEY 1001-1009)と敵・ギミック・装飾は
+		// 図鑑に並ぶ(装飾 4001 は仮のKEY)
+		static readonly object[][] Parts = new[] { new[] { "201", "1", "1" }, new[] { "202", "2", "3" }, new[] { "203", "8", "5" }, new[] { "204", "9", "5" }, new[] { "205", "13", "2" }, new[] { "206", "4001", "4" } }
+			.Concat(Enumerable.Range(1001, 9).Select(n => new[] { n.ToString(), (n - 352).ToString(), "7" }))
+			.Concat(Enumerable.Range(1001, 9).Select(n => new[] { (n + 100).ToString(), n.ToString(), "10" }))
+			.Select(p => new object[] { "id", p[0], "item_id", p[0], "category_id", p[2], "parts_key", p[1], "cost_coin", "0", "buy_coin", "0", "buy_dia", "0",
+				"sort", p[0], "max_size", "0", "is_show", "1" }).ToArray();
 		static readonly object[][] Banners = { new object[] { "event_id", "1", "type", "1" }, new object[] { "event_id", "2", "type", "4" } };
 		static readonly object[][] News =
 		{
@@ -48,10 +54,6 @@ namespace Jallerio.Server
 			new object[] { 5, 1, "achievement_play", 10, 500, 101 }, new object[] { 6, 3, "achievement_publish", 1, 300, 102 },
 			new object[] { 7, 5, "achievement_coin", 1, 100, 103 },
 		};
-
-		static object[] Item(string id, string category, string partsKey, string buyCoin, string isShow) => new object[] {
-			"id", id, "item_id", id, "category_id", category, "parts_key", partsKey, "cost_coin", "0", "buy_coin", buyCoin, "buy_dia", "0",
-			"sort", id, "max_size", "0", "is_show", isShow };
 
 		sealed class Refusal : Exception
 		{
@@ -237,7 +239,7 @@ namespace Jallerio.Server
 			{
 				case "/services/check": return Obj("status", Status, "update", Update, "version", Version, "message", Message);
 				case "/asset_bundles/check": return Obj();
-				case "/files/product.json": return Obj("products", Items.ToDictionary(i => (string)i[1], Obj));
+				case "/files/product.json": return Obj("products", Items.Concat(Parts).ToDictionary(i => (string)i[1], Obj));
 				case "/banners/all": return Obj("banners", Banners.Select(Obj).ToList());
 				case "/users/register": return Answer(NewUser());
 				case "/users/login": return Login(f);

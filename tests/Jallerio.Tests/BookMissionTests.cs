@@ -61,12 +61,12 @@ namespace Jallerio.Tests
 		[Fact]
 		public void TheBookListsOnlyTheOwnedItemsOfEachTab()
 		{
-			Own("1003", "4002", "1001", "2001", "14");
+			Own("1003", "4001", "1001", "13", "1", "14");
 			Load("Book", () => Book != null && Rows<BookItemUI>(Book.girlPage).Length > 0);
 
 			Assert.Equal(new[] { "1001", "1003" }, Rows<BookItemUI>(Book.girlPage).Select(c => c.thumbnail.sprite2D.name));
-			foreach (var (tab, page, keys) in new[] { (Book.enemyButton, Book.enemyPage, new[] { "2001" }), (Book.gimmickButton, Book.gimmickPage, new string[0]),
-				(Book.decorationButton, Book.decorationPage, new[] { "4002" }) })
+			foreach (var (tab, page, keys) in new[] { (Book.enemyButton, Book.enemyPage, new[] { "13" }), (Book.gimmickButton, Book.gimmickPage, new string[0]),
+				(Book.decorationButton, Book.decorationPage, new[] { "4001" }) })
 			{
 				Click(tab);
 				Assert.True(page.activeSelf && !Book.girlPage.activeSelf);
@@ -77,7 +77,7 @@ namespace Jallerio.Tests
 		[Fact]
 		public void OpeningANewItemClearsItsMarkAndSavesIt()
 		{
-			Own("2001");
+			Own("13");
 			Load("Book", () => Book != null && !Book.girlButton.isEnabled);
 			Click(Book.enemyButton);
 			var cell = Rows<BookItemUI>(Book.enemyPage).Single();
@@ -86,10 +86,10 @@ namespace Jallerio.Tests
 			Click(cell.button);
 			var panel = Book.commonItemPanel;
 			Assert.True(panel.root.activeSelf && panel.newSprite.activeSelf);
-			Assert.Equal(new[] { "-book_category_enemy-", "Item_Name_2001", "Item_Desc_2001" }, new[] { panel.categoryLabel.text, panel.nameLabel.text, panel.descriptionLabel.text });
+			Assert.Equal(new[] { "-book_category_enemy-", "Item_Name_13", "Item_Desc_13" }, new[] { panel.categoryLabel.text, panel.nameLabel.text, panel.descriptionLabel.text });
 			Assert.False(cell.newObj.activeSelf);
 			GameMaster.LoadingSaveData();
-			Assert.False(PartsManager.GetMyParts("2001").isNew);
+			Assert.False(PartsManager.GetMyParts("13").isNew);
 
 			Click(panel.closeButton);
 			Assert.False(panel.root.activeSelf);
