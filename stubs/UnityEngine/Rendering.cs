@@ -51,6 +51,8 @@ namespace UnityEngine
 			get => own ?? (own = new Material(sharedMaterial));
 			set => own = shared = value;
 		}
+		public string sortingLayerName { get; set; } = "Default";
+		public int sortingOrder { get; set; }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -77,6 +79,8 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
+		readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
+		public void SetPosition(int index, Vector3 position) => positions[index] = position;
 	}
 
 	public class Mesh : Object

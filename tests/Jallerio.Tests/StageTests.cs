@@ -41,7 +41,7 @@ namespace Jallerio.Tests
 		}
 
 		/// <summary>Jump on the loading panel (online) starts the stage, as a pad's jump does.</summary>
-		static bool Started()
+		internal static bool Started()
 		{
 			Input.Press(KeyCode.Space);
 			return GameManager.IsPlaying();
@@ -55,7 +55,7 @@ namespace Jallerio.Tests
 
 		static StageLogic Stage => Object.FindObjectOfType<StageLogic>();
 		internal static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
-		static Collider2D Body => Player.playerBody.bodyCollider;
+		internal static Collider2D Body => Player.playerBody.bodyCollider;
 		static StageFailurePanel Failure => Stage.resultPanel.failurePanel;
 		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
 
