@@ -106,6 +106,25 @@ namespace Jallerio.Host
 					Engine.RegisterPrefab(type, Attack);
 			}
 
+			// the world rows of the lists (play button, drag scrolling) and the world detail panel with its two video buttons
+			Engine.RegisterPrefab<WorldSelectItem>(i =>
+			{
+				i.gameObject.AddComponent<UIDragScrollView>();
+				PlayButton(i);
+			});
+			Engine.RegisterPrefab<Jallerio.Remake.StageSelect.Official.OfficialSelectItem>(PlayButton);
+			Engine.RegisterPrefab<WorldDetailPanel>(p =>
+			{
+				p.gameObject.AddComponent<UIPanel>();
+				p.gameObject.AddComponent<Jallerio.Remake.UI.UiChanger>();
+				foreach (var type in new[] { VideoRewardType.Zanki, VideoRewardType.Favarite })
+				{
+					var video = Child(p.gameObject, type + "VideoButton", typeof(BoxCollider), typeof(WorldDetailPanelVideoButton), typeof(UIEventTrigger));
+					video.GetComponent<WorldDetailPanelVideoButton>().type = type;
+					video.GetComponent<WorldDetailPanelVideoButton>().button = video.GetComponent<UIEventTrigger>();
+				}
+			});
+
 			// the book's panels: their parts under the root they show and hide (hidden at first); the girl's voice
 			// buttons are named by their number and call OnClickVoice with themselves
 			Engine.RegisterPrefab<BookCommonItemPanel>(p => UnderRoot(p, p.root));
@@ -120,6 +139,11 @@ namespace Jallerio.Host
 				}
 				UnderRoot(p, p.root);
 			});
+		}
+
+		static void PlayButton(MonoBehaviour item)
+		{
+			Child(item.gameObject, "PlayButton", typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(item, "OnClickPlayButton"));
 		}
 
 		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
