@@ -25,6 +25,7 @@ namespace Jallerio.Host
 			Engine.RegisterScene("Main", MainScene);
 			Engine.RegisterScene("StageEdit", StageEdit);
 			Engine.RegisterScene("Book", Book);
+			Engine.RegisterScene("Mission", Mission);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -333,8 +334,8 @@ namespace Jallerio.Host
 		}
 
 		/// <summary>
-		/// The book: BookUI (started before its presenter) with the four tabs' pages, each a scroll view holding the
-		/// grid of BookItemUI cells, and the item panels; the unit test presenter is there but off.
+		/// The book: BookUI with the four tabs' pages, each a scroll view holding the grid of BookItemUI cells, and the
+		/// item panels.
 		/// </summary>
 		static void Book()
 		{
@@ -344,13 +345,30 @@ namespace Jallerio.Host
 			ui.enemyPage = Page(ui, "enemyPage");
 			ui.gimmickPage = Page(ui, "gimmickPage");
 			ui.decorationPage = Page(ui, "decorationPage");
-			var logic = Engine.NewSceneObject("BookUIPresenter", typeof(BookUIPresenter), typeof(BookUIUnitTestPresenter));
+			Presenter(ui, typeof(BookUIPresenter), typeof(BookUIUnitTestPresenter));
+		}
+
+		/// <summary>The missions: MissionUI with the daily and permanent pages of MissionItemUI rows.</summary>
+		static void Mission()
+		{
+			var ui = Engine.NewSceneObject("MissionUI", typeof(MissionUI)).GetComponent<MissionUI>();
+			ui.itemPrefab = Resources.Load<MissionItemUI>("Prefabs/MissionItemUI");
+			ui.dailyMissionPage = Page(ui, "dailyMissionPage");
+			ui.permanentMissionPage = Page(ui, "permanentMissionPage");
+			Presenter(ui, typeof(MissionUIPresenter), typeof(MissionUIUnitTestPresenter));
+		}
+
+		/// <summary>The scene's root: the presenter, holding the view (made first, so it starts first), and the unit test presenter, off.</summary>
+		static void Presenter(Component ui, System.Type presenter, System.Type unitTest)
+		{
+			var logic = Engine.NewSceneObject(presenter.Name, presenter, unitTest);
 			ui.transform.SetParent(logic.transform, false);
 			ui.gameObject.SetActive(true);
-			var presenter = logic.GetComponent<BookUIPresenter>();
-			presenter.ui = logic.GetComponent<BookUIUnitTestPresenter>().ui = ui;
-			presenter.unitTestPresenter = logic.GetComponent<BookUIUnitTestPresenter>();
-			presenter.unitTestPresenter.enabled = false;
+			var test = (MonoBehaviour)logic.GetComponent(unitTest);
+			test.enabled = false;
+			unitTest.GetField("ui").SetValue(test, ui);
+			presenter.GetField("ui").SetValue(logic.GetComponent(presenter), ui);
+			presenter.GetField("unitTestPresenter").SetValue(logic.GetComponent(presenter), test);
 			Engine.Activate(logic);
 		}
 

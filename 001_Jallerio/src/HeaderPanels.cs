@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UniRx;
 
 /// <summary>
-/// Header's part that the panels use: the present box and its gifts, and the notice badge.
+/// Header's part that the panels use: the present box and its gifts, the notice badge, and the gift count the missions add to.
 /// </summary>
 public class Header : BaseLogic
 {
@@ -25,5 +25,25 @@ public class Header : BaseLogic
     {
         return ObservableApis.FetchAllGifts(SingletonMonoBehaviour<GameMaster>.Instance)
             .CatchIgnore((ApiErrorException e) => { });
+    }
+
+    public UILabel lblPresentCount;
+    public int currentPresentCount = 0;
+
+    public void AddPresentCount(int count)
+    {
+        // This adds to the stored count, and a negative value can decrement it; the badge hides
+        // once the total reaches 0 or less.
+        currentPresentCount += count;
+
+        if (currentPresentCount > 0)
+        {
+            lblPresentCount.text = currentPresentCount.ToString("D");
+            lblPresentCount.transform.parent.gameObject.SetActive(true);
+        }
+        else
+        {
+            lblPresentCount.transform.parent.gameObject.SetActive(false);
+        }
     }
 }

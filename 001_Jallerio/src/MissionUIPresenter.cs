@@ -225,7 +225,7 @@ public sealed class MissionUIPresenter : MonoBehaviour
 			now.Year,
 			now.Month,
 			now.Day,
-			0, 0, 0, 0) + TimeSpan.FromHours(24d + 5d);
+			0, 0, 0, 0) + TimeSpan.FromHours(now.Hour < 5 ? 5d : 24d + 5d);
 		TimeSpan timeSpan = limit - now;
 		new CountDownTimerObservable(timeSpan, () => DateTimeOffset.Now)
 			.TakeUntilDestroy(gameObject)

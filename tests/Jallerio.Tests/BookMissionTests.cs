@@ -52,6 +52,7 @@ namespace Jallerio.Tests
 		static T[] Rows<T>(GameObject page) => page.GetComponentInChildren<UIGrid>(true).GetChildList().Select(t => t.GetComponent<T>()).ToArray();
 
 		static BookUI Book => Object.FindObjectOfType<BookUI>();
+		static MissionUI Missions => Object.FindObjectOfType<MissionUI>();
 
 		static void Own(params string[] keys)
 		{
@@ -100,7 +101,6 @@ namespace Jallerio.Tests
 		{
 			Own("1003");
 			Load("Book", () => Book != null && Rows<BookItemUI>(Book.girlPage).Length == 1);
-			Engine.Frame();
 			Click(Rows<BookItemUI>(Book.girlPage)[0].button);
 			var panel = Book.girlItemPanel;
 			Assert.False(panel.favoriteSprite.activeSelf);
@@ -115,6 +115,71 @@ namespace Jallerio.Tests
 			Program.Start();
 			Engine.Frames(70);
 			Assert.Equal(2, GameMaster.CharacterId);
+		}
+
+		[Fact]
+		public void TheMissionsListTheServersAchievementsInTheDailyAndPermanentTabs()
+		{
+			Load("Mission", () => Missions != null && Rows<MissionItemUI>(Missions.dailyMissionPage).Length > 0);
+
+			Assert.Equal(new[] { "achievement_play 1", "achievement_like 1", "achievement_movie 1" }, Rows<MissionItemUI>(Missions.dailyMissionPage).Select(r => r.bodyLabel.text));
+			Click(Missions.permanentMissionsTab);
+			Engine.Frame();
+			var rows = Rows<MissionItemUI>(Missions.permanentMissionPage);
+			// 受け取れるものが先
+			Assert.Equal(new[] { "achievement_tutorial 1", "achievement_play 10", "achievement_publish 1", "achievement_coin 1" }, rows.Select(r => r.bodyLabel.text));
+			Assert.Equal(new[] { "1/1", "0/10" }, rows.Take(2).Select(r => r.progressLabel.text));
+			Assert.True(rows[0].receiveButton.gameObject.activeSelf && rows[1].tryButton.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AClaimableMissionIsClaimedAndShowsAsClaimed()
+		{
+			Load("Mission", () => Missions != null && Rows<MissionItemUI>(Missions.dailyMissionPage).Length > 0);
+			Click(Missions.permanentMissionsTab);
+			Engine.Frame();
+			var row = Rows<MissionItemUI>(Missions.permanentMissionPage)[0];
+			int gifts = GameMaster.Header.currentPresentCount;
+
+			Click(row.receiveButton);
+			Run(() => row.receivedButton.activeSelf);
+			Assert.False(row.receiveButton.gameObject.activeSelf);
+			Assert.Equal(gifts + 1, GameMaster.Header.currentPresentCount);
+			Assert.Contains(server.Requests, r => r.StartsWith("POST /achievements/get_item"));
+			Run(() => DialogManager.Instance.dialogContainer.Any(d => d.GetComponent<DefaultDialog>()?.body1.text == "achievement_get Item_Name_8 300"));
+
+			Load("Mission", () => Missions != null && Rows<MissionItemUI>(Missions.dailyMissionPage).Length > 0);
+			Click(Missions.permanentMissionsTab);
+			Engine.Frame();
+			row = Rows<MissionItemUI>(Missions.permanentMissionPage)[0];
+			Assert.Equal("achievement_tutorial 1", row.bodyLabel.text);
+			Assert.True(row.receivedButton.activeSelf);
+		}
+
+		[Fact]
+		public void TryGoesToTheSceneTheMissionNames()
+		{
+			foreach (var (permanent, index, scene) in new[] { (false, 0, "Select"), (false, 2, "MyPage"), (true, 2, "Main"), (true, 3, "Shop") })
+			{
+				Load("Mission", () => Missions != null && Rows<MissionItemUI>(Missions.dailyMissionPage).Length > 0);
+				if (permanent) Click(Missions.permanentMissionsTab);
+				Engine.Frame();
+				Click(Rows<MissionItemUI>(permanent ? Missions.permanentMissionPage : Missions.dailyMissionPage)[index].tryButton);
+				for (int i = 0; i < 60 && Application.loadedLevelName != scene; i++) Engine.Frame();
+				Assert.Equal(scene, Application.loadedLevelName);
+			}
+			Assert.Equal(ShopLogic.ShopLineupEnum.GameCurrency, ShopLogic.DefaultShopLineupEnum);
+		}
+
+		[Fact]
+		public void TheCountdownTargetsTheNextFiveOClockInJapan()
+		{
+			Load("Mission", () => Missions != null && Missions.timeLabel.text != "");
+
+			var shown = Missions.timeLabel.text.Split(' ').Skip(1).Select(int.Parse).ToArray();
+			var japan = DateTime.UtcNow.AddHours(9);
+			var next = japan.Date.AddHours(japan.Hour < 5 ? 5 : 29);
+			Assert.InRange(new TimeSpan(shown[0], shown[1], shown[2]).TotalSeconds, (next - japan).TotalSeconds - 10, (next - japan).TotalSeconds + 1);
 		}
 	}
 }
