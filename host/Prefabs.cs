@@ -127,6 +127,21 @@ namespace Jallerio.Host
 					video.GetComponent<WorldDetailPanelVideoButton>().button = video.GetComponent<UIEventTrigger>();
 				}
 			});
+
+			// the book's panels: their parts under the root they show and hide (hidden at first); the girl's voice
+			// buttons are named by their number and call OnClickVoice with themselves
+			Engine.RegisterPrefab<BookCommonItemPanel>(p => UnderRoot(p, p.root));
+			Engine.RegisterPrefab<BookGirlItemDetailPanel>(p => UnderRoot(p, p.root));
+			Engine.RegisterPrefab<BookGirlItemPanel>(p =>
+			{
+				var voices = new[] { p.voiceButton1, p.voiceButton2, p.voiceButton3, p.voiceButton4, p.voiceButton5 };
+				for (int i = 0; i < voices.Length; i++)
+				{
+					voices[i].name = (i + 1).ToString();
+					voices[i].onClick.Add(Call(p, "OnClickVoice", voices[i].gameObject));
+				}
+				UnderRoot(p, p.root);
+			});
 		}
 
 		static void PlayButton(MonoBehaviour item)
@@ -255,6 +270,12 @@ namespace Jallerio.Host
 			go.transform.SetParent(parent.transform, false);
 			foreach (var type in components) go.AddComponent(type);
 			return go;
+		}
+
+		static void UnderRoot(Component panel, GameObject root)
+		{
+			foreach (var child in panel.transform.Cast<Transform>().Where(t => t != root.transform).ToList()) child.SetParent(root.transform, false);
+			root.SetActive(false);
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

@@ -24,6 +24,8 @@ namespace Jallerio.Host
 			Engine.RegisterScene("Select", Select);
 			Engine.RegisterScene("Main", MainScene);
 			Engine.RegisterScene("StageEdit", StageEdit);
+			Engine.RegisterScene("Book", Book);
+			Engine.RegisterScene("Mission", Mission);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -344,6 +346,53 @@ namespace Jallerio.Host
 			editItem.trash = Child(go, "Trash", typeof(Trash), typeof(BoxCollider)).GetComponent<Trash>();
 			Engine.Activate(go);
 			Engine.Activate(touch);
+		}
+
+		/// <summary>
+		/// The book: BookUI with the four tabs' pages, each a scroll view holding the grid of BookItemUI cells, and the
+		/// item panels.
+		/// </summary>
+		static void Book()
+		{
+			var ui = Engine.NewSceneObject("BookUI", typeof(BookUI)).GetComponent<BookUI>();
+			ui.itemPrefab = Resources.Load<BookItemUI>("Prefabs/BookItemUI");
+			ui.girlPage = Page(ui, "girlPage");
+			ui.enemyPage = Page(ui, "enemyPage");
+			ui.gimmickPage = Page(ui, "gimmickPage");
+			ui.decorationPage = Page(ui, "decorationPage");
+			Presenter(ui, typeof(BookUIPresenter), typeof(BookUIUnitTestPresenter));
+		}
+
+		/// <summary>The missions: MissionUI with the daily and permanent pages of MissionItemUI rows.</summary>
+		static void Mission()
+		{
+			var ui = Engine.NewSceneObject("MissionUI", typeof(MissionUI)).GetComponent<MissionUI>();
+			ui.itemPrefab = Resources.Load<MissionItemUI>("Prefabs/MissionItemUI");
+			ui.dailyMissionPage = Page(ui, "dailyMissionPage");
+			ui.permanentMissionPage = Page(ui, "permanentMissionPage");
+			Presenter(ui, typeof(MissionUIPresenter), typeof(MissionUIUnitTestPresenter));
+		}
+
+		/// <summary>The scene's root: the presenter, holding the view (made first, so it starts first), and the unit test presenter, off.</summary>
+		static void Presenter(Component ui, System.Type presenter, System.Type unitTest)
+		{
+			var logic = Engine.NewSceneObject(presenter.Name, presenter, unitTest);
+			ui.transform.SetParent(logic.transform, false);
+			ui.gameObject.SetActive(true);
+			var test = (MonoBehaviour)logic.GetComponent(unitTest);
+			test.enabled = false;
+			unitTest.GetField("ui").SetValue(test, ui);
+			presenter.GetField("ui").SetValue(logic.GetComponent(presenter), ui);
+			presenter.GetField("unitTestPresenter").SetValue(logic.GetComponent(presenter), test);
+			Engine.Activate(logic);
+		}
+
+		/// <summary>A page of rows: a scroll view holding the grid.</summary>
+		static GameObject Page(Component ui, string name)
+		{
+			var page = Child(ui.gameObject, name);
+			Child(Child(page, "ScrollView", typeof(UIScrollView)), "Grid", typeof(UIGrid));
+			return page;
 		}
 	}
 }
