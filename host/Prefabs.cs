@@ -106,8 +106,7 @@ namespace Jallerio.Host
 				if (typeof(EnemyBase).IsAssignableFrom(type)) Engine.RegisterPrefab(type, c => Enemy((EnemyBase)c));
 				else if (typeof(EnemyAttackBase).IsAssignableFrom(type) || typeof(NoDamageAttack).IsAssignableFrom(type) || type == typeof(Arrow))
 					Engine.RegisterPrefab(type, Attack);
-				Engine.RegisterResource("Sellaza/Tutorial/Tutorial_Home", TutorialHome);
-		}
+			}
 
 			// the world rows of the lists (play button, drag scrolling) and the world detail panel with its two video buttons
 			Engine.RegisterPrefab<WorldSelectItem>(i =>
@@ -142,6 +141,48 @@ namespace Jallerio.Host
 				}
 				UnderRoot(p, p.root);
 			});
+
+			// the banner is a button; the dots are copies of their own prefab
+			Engine.RegisterPrefab<Jallerio.Remake.UI.NewsBanner>(b =>
+			{
+				b.bannerTexture.gameObject.AddComponent<BoxCollider>();
+				b.bannerTexture.gameObject.AddComponent<UIButton>();
+				Object.Destroy(b.dotPrefab.gameObject);
+				b.dotPrefab = Resources.Load<Jallerio.Remake.UI.NewsBannerDot>("Prefabs/NewsBannerDot");
+			});
+			Engine.RegisterResource("Sellaza/Tutorial/Tutorial_Home", TutorialHome);
+		}
+
+		/// <summary>
+		/// The home tutorial: the how-to carousel, the name input (its OK button sets the name, or shows the NG notice),
+		/// then the greeting lines that say the name; its close registers the player (HomeTutorialEnd).
+		/// </summary>
+		static void TutorialHome(GameObject root)
+		{
+			var tutorial = root.AddComponent<TutorialPrefab>();
+			var carousel = Child(root, "Carousel", typeof(TutorialCarousel)).GetComponent<TutorialCarousel>();
+			carousel.bodyKeys = new[] { "tutorial_home_1", "tutorial_home_2", "tutorial_home_3" };
+			carousel.pigmonFaces = new[] { 'a', 'b', 'c' };
+			carousel.dots = carousel.bodyKeys.Select(_ => Child(carousel.gameObject, "Dot", typeof(Image)).GetComponent<Image>()).ToArray();
+			var name = Child(root, "Name", typeof(NameInput)).GetComponent<NameInput>();
+			name.prefab = tutorial;
+			Child(name.gameObject, "OK", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(name, "NameSet", false);
+			var message = Child(root, "Message", typeof(TutorialMessage)).GetComponent<TutorialMessage>();
+			message.parent = tutorial;
+			message.prefab = new[] { Line(message, "Hello_a", "tutorial_home_hello_{name}"), Line(message, "Start_b", "tutorial_home_start") };
+			message.prefab[0].AddComponent<NameView>();
+			Child(message.gameObject, "Next", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(message, "Next");
+			tutorial.prefab = new[] { carousel.gameObject, name.gameObject, message.gameObject };
+			foreach (var later in new[] { name.gameObject, message.gameObject, message.prefab[1] }) later.SetActive(false);
+			root.AddComponent<HomeTutorialEnd>().prefab = tutorial;
+			Engine.Activate(root);
+		}
+
+		static GameObject Line(Component page, string name, string key)
+		{
+			var line = Child(page.gameObject, name, typeof(LocalizedText));
+			line.GetComponent<LocalizedText>().key = key;
+			return line;
 		}
 
 		static void PlayButton(MonoBehaviour item)
@@ -180,37 +221,6 @@ namespace Jallerio.Host
 			if (parts.GetComponent<UIButton>() != null) return;
 			parts.gameObject.AddComponent<BoxCollider>();
 			parts.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(parts, "OnClickParts"));
-		}
-
-		/// <summary>
-		/// The home tutorial: the how-to carousel, the name input (its OK button sets the name, or shows the NG notice),
-		/// then the greeting lines that say the name; its close registers the player (HomeTutorialEnd).
-		/// </summary>
-		static void TutorialHome(GameObject root)
-		{
-			var tutorial = root.AddComponent<TutorialPrefab>();
-			var carousel = Child(root, "Carousel", typeof(TutorialCarousel)).GetComponent<TutorialCarousel>();
-			carousel.bodyKeys = new[] { "tutorial_home_1", "tutorial_home_2", "tutorial_home_3" };
-			carousel.pigmonFaces = new[] { 'a', 'b', 'c' };
-			carousel.dots = carousel.bodyKeys.Select(_ => Child(carousel.gameObject, "Dot", typeof(Image)).GetComponent<Image>()).ToArray();
-			var name = Child(root, "Name", typeof(NameInput)).GetComponent<NameInput>();
-			name.prefab = tutorial;
-			Child(name.gameObject, "OK", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(name, "NameSet", false);
-			var message = Child(root, "Message", typeof(TutorialMessage)).GetComponent<TutorialMessage>();
-			message.parent = tutorial;
-			message.prefab = new[] { Line(message, "Hello_a", "tutorial_home_hello_{name}"), Line(message, "Start_b", "tutorial_home_start") };
-			message.prefab[0].AddComponent<NameView>();
-			Child(message.gameObject, "Next", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(message, "Next");
-			tutorial.prefab = new[] { carousel.gameObject, name.gameObject, message.gameObject };
-			foreach (var later in new[] { name.gameObject, message.gameObject, message.prefab[1] }) later.SetActive(false);
-			Engine.Activate(root);
-		}
-
-		static GameObject Line(Component page, string name, string key)
-		{
-			var line = Child(page.gameObject, name, typeof(LocalizedText));
-			line.GetComponent<LocalizedText>().key = key;
-			return line;
 		}
 
 		/// <summary>What each enemy fires: its prefab field and the attack that prefab carries.</summary>

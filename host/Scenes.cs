@@ -17,9 +17,7 @@ namespace Jallerio.Host
 			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
-			// MyPage: so far its takeover panel (the title's takeover button shows it), the options panel and the panels
-			// home opens
-			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
+			Engine.RegisterScene("MyPage", () => { MyPage(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
 			Engine.RegisterScene("Select", Select);
 			Engine.RegisterScene("Main", MainScene);
@@ -212,6 +210,48 @@ namespace Jallerio.Host
 		static T Logic<T>() where T : MonoBehaviour
 		{
 			return Engine.Activate(Engine.NewSceneObject(typeof(T).Name, typeof(T))).GetComponent<T>();
+		}
+
+		/// <summary>
+		/// Title and home: the characters (HomeKaburinManager, whose video-ad part starts first) on their walking
+		/// spots; MyPageLogic with the start panel (a tap on it starts; takeover, offline and help buttons; the hidden
+		/// takeover panel), the menu buttons, the news banner and the scene's UI root (layer 5).
+		/// </summary>
+		static void MyPage()
+		{
+			var ads = Engine.NewSceneObject("HomeVideoAdManager", typeof(HomeVideoAdManager));
+			var home = Engine.NewSceneObject("HomeKaburinManager", typeof(HomeKaburinManager));
+			var kaburin = home.GetComponent<HomeKaburinManager>();
+			kaburin.homeVideoAdManager = ads.GetComponent<HomeVideoAdManager>();
+			var spots = Child(home, "CharacterPositions");
+			kaburin.characterPositions = Enumerable.Range(0, 15).Select(i => Child(spots, "Position" + i).transform).ToArray();
+			for (int i = 0; i < 15; i++) kaburin.characterPositions[i].localPosition = new Vector3(-560 + 80 * i, -300 + 10 * (i % 5), 0);
+			kaburin.characterPrefabs = Utilities.Jallerio.Config.CharaName.Select(name => Resources.Load<Script_SpriteStudio_Root>("Home/" + name).gameObject).ToArray();
+
+			var go = Engine.NewSceneObject("MyPageLogic", typeof(MyPageLogic));
+			var logic = go.GetComponent<MyPageLogic>();
+			logic.startPanel = Child(go, "startPanel", typeof(BoxCollider), typeof(UIButton));
+			Click(logic.startPanel, logic, "OnClickStart");
+			logic.btnTakeover = Click(Child(logic.startPanel, "btnTakeover", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickTakeover");
+			Click(Child(logic.startPanel, "btnOffline", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickOfflineMode");
+			Click(Child(logic.startPanel, "btnHelp", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickHelpButton");
+			logic.panelTakeover = Child(logic.startPanel, "TakeoverPanel", typeof(TakeoverPanel)).GetComponent<TakeoverPanel>();
+			logic.panelTakeover.gameObject.SetActive(false);
+			var menu = Child(go, "Menu");
+			foreach (var method in new[] { "OnClickPlayTitle", "OnClickEditTitle", "OnClickShop", "OnClickDictionary", "OnClickMissions", "OnClickMyPage", "OnClickGatya", "OnClickReview" })
+				Click(Child(menu, method.Substring(7), typeof(BoxCollider), typeof(UIButton)), logic, method);
+			logic.UIRoot = Child(go, "UIRoot", typeof(UIRoot));
+			logic.UIRoot.layer = 5;
+			Engine.Activate(ads);
+			Engine.Activate(home);
+			Engine.Activate(go);
+		}
+
+		static UIButton Click(GameObject button, MonoBehaviour target, string method)
+		{
+			var b = button.GetComponent<UIButton>();
+			b.onClick.Add(new EventDelegate(target, method));
+			return b;
 		}
 
 		/// <summary>

@@ -20,11 +20,12 @@ namespace Jallerio.Tests
 
 		public ApiTests()
 		{
-			Program.PointAt("127.0.0.1:" + server.Port);
 			GameMaster.IsLogin = false; // as at a fresh start of the app
 			Program.Start();
 			Engine.Frames(70);
-			panel = UnityEngine.Object.FindObjectOfType<TakeoverPanel>();
+			Program.PointAt("127.0.0.1:" + server.Port);
+			panel = UnityEngine.Object.FindObjectOfType<MyPageLogic>().panelTakeover;
+			panel.ShowPanel();
 		}
 
 		public override void Dispose()

@@ -1,8 +1,10 @@
-// What every test starts from: an empty engine with its own data folder, as a fresh install.
+// What every test starts from: an empty engine with its own data folder, as a fresh install, and the game's hosts
+// pointed at a stand-in server of its own (home fetches the item master as it opens).
 using System;
 using System.Collections;
 using System.IO;
 using System.Net;
+using Jallerio.Host;
 using GameServer = Jallerio.Server.GameServer;
 using UnityEngine.StandIn;
 using Xunit;
@@ -13,10 +15,13 @@ namespace Jallerio.Tests
 {
 	public abstract class Game : IDisposable
 	{
+		protected readonly GameServer Server = GameServer.Start(0, TextWriter.Null);
+
 		protected Game()
 		{
 			Engine.Reset();
 			Engine.DataFolder = Path.Combine(Path.GetTempPath(), "jallerio-tests", Guid.NewGuid().ToString("N"));
+			Program.PointAt("127.0.0.1:" + Server.Port);
 		}
 
 		/// <summary>A form POST to the stand-in server, as another device sends it; the answer's JSON.</summary>
@@ -34,6 +39,7 @@ namespace Jallerio.Tests
 		public virtual void Dispose()
 		{
 			Engine.Reset();
+			Server.Dispose();
 			try { Directory.Delete(Engine.DataFolder, true); } catch (IOException) { }
 		}
 	}

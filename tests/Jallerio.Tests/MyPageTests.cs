@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Jallerio.Host;
+using Jallerio.Remake.StageSelect;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Jallerio.Tests
 {
@@ -11,8 +15,146 @@ namespace Jallerio.Tests
 	{
 		public MyPageTests()
 		{
+			GameMaster.IsLogin = false; // as at a fresh start of the app
 			Program.Start();
 			Engine.Frames(70);
+		}
+
+		/// <summary>What the title sets for the scenes after it (a fresh start of the app sets it again).</summary>
+		public override void Dispose()
+		{
+			GameMaster.IsLogin = SearchManagement.fromTitle = false;
+			base.Dispose();
+		}
+
+		static MyPageLogic Logic => Object.FindObjectOfType<MyPageLogic>();
+
+		static void Run(Func<bool> until)
+		{
+			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
+			Assert.True(until());
+		}
+
+		static void Send(string path, string message) => Commands.Find(path).SendMessage(message);
+
+		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
+
+		List<string> Paths => Server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").ToList();
+
+		/// <summary>A player registered on an earlier run starts the app again and taps the title.</summary>
+		void LogInFromTheTitle()
+		{
+			GameMaster.RegistedUserData(0L, "Alice", "", "device-1");
+			Program.Stop();
+			Engine.Reset();
+			Program.Start();
+			Engine.Frames(70);
+			Assert.False(GameMaster.Header.gameObject.activeSelf);
+			Send("MyPageLogic/startPanel", "OnClick");
+			Run(() => GameMaster.IsLogin && Logic.startPanel == null && Logic.achieveCount.text.Length > 0);
+		}
+
+		[Fact]
+		public void ANewPlayerGetsTheTutorialNamesThemselvesRegistersAndReachesHomeWithTheGrantedCoins()
+		{
+			Assert.True(GameMaster.IsProvisional);
+			Send("MyPageLogic/startPanel", "OnClick");
+			Engine.Frames(5);
+			for (int i = 0; i < 3; i++) Send("Tutorial_Home(Clone)/Carousel/nextButton", "OnPointerClick");
+			var name = Object.FindObjectOfType<NameInput>();
+			name.input.text = "shitbird";
+			Send("Tutorial_Home(Clone)/Name/OK", "OnPointerClick");
+			Assert.True(name.ngContains.activeSelf && !name.normal.activeSelf);
+			Engine.Frames(61);
+			Assert.True(name.normal.activeSelf && !name.ngContains.activeSelf);
+
+			name.input.text = "Alice";
+			Send("Tutorial_Home(Clone)/Name/OK", "OnPointerClick");
+			Assert.Equal("tutorial_home_hello_Alice", GameObject.Find("Tutorial_Home(Clone)/Message/Hello_a").GetComponent<Text>().text);
+			Send("Tutorial_Home(Clone)/Message/Next", "OnPointerClick");
+			Send("Tutorial_Home(Clone)/Message/Next", "OnPointerClick");
+			Run(() => GameMaster.Header.gameObject.activeSelf);
+			Engine.Frames(30);
+
+			Assert.Null(GameObject.Find("Tutorial_Home(Clone)"));
+			Assert.True(GameMaster.IsRegistedUser() && GameMaster.IsLogin);
+			Assert.Equal("Alice", GameMaster.Instance.CreatorName);
+			Assert.Equal(10000, GameMaster.Coin);
+			Assert.Equal("10,000", GameMaster.Header.lblCoin.text);
+			Assert.Equal(new[] { "/files/product.json", "/users/register", "/users/login", "/items/dia", "/achievements/progress" }, Paths);
+		}
+
+		[Fact]
+		public void AnExistingPlayerTapsStartLogsInAndReachesHomeWithTheHeaderShowingCoinsStaminaAndBadges()
+		{
+			LogInFromTheTitle();
+			var header = GameMaster.Header;
+			Assert.True(header.gameObject.activeSelf);
+			Assert.Equal(GameMaster.Coin.ToString("#,0"), header.lblCoin.text);
+			Assert.Equal(Utilities.Jallerio.Config.MaxStamina, header.staminaUI.activeIconGrid.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+			Assert.Equal("2", header.lblPresentCount.text); // the register and login bonuses
+			Assert.Equal("1", Logic.achieveCount.text);
+			Assert.Contains("/users/login", Paths);
+			Assert.Contains("/achievements/get", Paths);
+		}
+
+		[Fact]
+		public void TheBannerCarouselShowsTheServersBannersAndPagesOnTheArrowsAroundTheEnds()
+		{
+			LogInFromTheTitle();
+			var dots = Logic.banner.dotGrid.GetComponentsInChildren<Jallerio.Remake.UI.NewsBannerDot>();
+			Assert.Equal(2, dots.Length);
+			Func<bool[]> lit = () => dots.Select(d => d._enableGameObject.activeSelf).ToArray();
+			Assert.Equal(new[] { true, false }, lit());
+			Send("MyPageLogic/banner/rightArrow", "OnClick");
+			Assert.Equal(new[] { false, true }, lit());
+			Send("MyPageLogic/banner/rightArrow", "OnClick");
+			Assert.Equal(new[] { true, false }, lit());
+			Send("MyPageLogic/banner/leftArrow", "OnClick");
+			Assert.Equal(new[] { false, true }, lit());
+			Run(() => Server.Requests.Contains("GET /Banner/2.png"));
+		}
+
+		[Fact]
+		public void EachMenuHandlerLoadsItsSceneOnlyOnceTheTitleIsGone()
+		{
+			Send("MyPageLogic/Menu/Shop", "OnClick");
+			Engine.Frames(30);
+			Assert.Equal("MyPage", Application.loadedLevelName);
+
+			LogInFromTheTitle();
+			foreach (var pair in new[] { "PlayTitle Select", "EditTitle Main", "Shop Shop", "Dictionary Book", "Missions Mission" }.Select(p => p.Split(' ')))
+			{
+				Send("MyPageLogic/Menu/" + pair[0], "OnClick");
+				Run(() => Application.loadedLevelName == pair[1] && !FadeManager.IsFading);
+				Engine.LoadScene("MyPage");
+				Engine.Frames(5);
+				Assert.True(Logic.startPanel == null); // logged in: home straight away
+			}
+		}
+
+		[Fact]
+		public void OfflineModeGoesToSelectWithOfficialWorldsOnlyAndSendsNothing()
+		{
+			int sent = Server.Requests.Count;
+			Send("MyPageLogic/startPanel/btnOffline", "OnClick");
+			SearchManagement select = null;
+			Run(() => (select = Object.FindObjectOfType<SearchManagement>()) != null && select.scrollView.grid.transform.childCount == 3);
+			Assert.True(GameMaster.Instance.isOfflineMode && select.offlineLogo.activeSelf);
+			Assert.False(select.newButton.gameObject.activeSelf);
+			Assert.Equal(sent, Server.Requests.Count);
+		}
+
+		[Fact]
+		public void TheBackKeyAsksToQuitAndItsOkQuits()
+		{
+			Input.Press(KeyCode.Escape);
+			Engine.Frames(10);
+			var dialog = Dialogs.Single();
+			Assert.Equal("dialog_end_1", dialog.subject.text);
+			dialog.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().Last().SendMessage("OnClick");
+			Engine.Frames(10);
+			Assert.True(Engine.QuitRequested);
 		}
 
 		[Fact]

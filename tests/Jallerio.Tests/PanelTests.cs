@@ -34,12 +34,14 @@ namespace Jallerio.Tests
 			Follow(tokens[2], 2);
 			Follow(tokens[2], 1);
 
-			var takeover = Object.FindObjectOfType<TakeoverPanel>();
+			var takeover = Object.FindObjectOfType<MyPageLogic>().panelTakeover;
+			takeover.ShowPanel();
 			var code = server.TakeoverCode(1);
 			takeover.inputCode.value = code[0];
 			takeover.inputPassword.value = code[1];
 			takeover.OnClickDone();
 			Run(() => !takeover.gameObject.activeSelf);
+			GameMaster.SetHeader(true); // as home shows it
 			bool items = false;
 			GameMaster.Header.GetItemMaster(() => items = true);
 			Run(() => items);

@@ -61,22 +61,20 @@ namespace Jallerio.Tests
 			StartGame();
 			SoundManager.Loading(true);
 			var bgm = GameObject.Find("GameMaster").GetComponents<AudioSource>()[0];
-
-			SoundManager.PlayBGM("Home");
-			Assert.True(bgm.isPlaying);
-			Assert.Equal("bgm_out_002", bgm.clip.name);
+			Assert.True(bgm.isPlaying); // the title's
+			Assert.Equal("bgm_out_001", bgm.clip.name);
 
 			SoundManager.PlayBGM("Menu");
 			SoundManager.PlayBGM("boss");
 			Engine.Frames(5);
-			Assert.Equal("bgm_out_002", bgm.clip.name);
+			Assert.Equal("bgm_out_001", bgm.clip.name);
 
-			SoundManager.PlayBGM("Title");
+			SoundManager.PlayBGM("Home");
 			Engine.Frames(5);
-			Assert.Equal("bgm_out_002", bgm.clip.name);
+			Assert.Equal("bgm_out_001", bgm.clip.name);
 			Engine.Frames(30);
 			Assert.True(bgm.isPlaying);
-			Assert.Equal("bgm_out_001", bgm.clip.name);
+			Assert.Equal("bgm_out_002", bgm.clip.name);
 		}
 
 		[Fact]
