@@ -3,8 +3,10 @@
 // wiring) is set here, per component type, as the prefab would carry it.
 using System.Linq;
 using System.Reflection;
+using SimpleLocalize;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 
 namespace Jallerio.Host
 {
@@ -124,11 +126,73 @@ namespace Jallerio.Host
 					video.GetComponent<WorldDetailPanelVideoButton>().button = video.GetComponent<UIEventTrigger>();
 				}
 			});
-			// the shop's stamina panel: its buttons' captions
+
+			// the book's panels: their parts under the root they show and hide (hidden at first); the girl's voice
+			// buttons are named by their number and call OnClickVoice with themselves
+			Engine.RegisterPrefab<BookCommonItemPanel>(p => UnderRoot(p, p.root));
+			Engine.RegisterPrefab<BookGirlItemDetailPanel>(p => UnderRoot(p, p.root));
+			Engine.RegisterPrefab<BookGirlItemPanel>(p =>
+			{
+				var voices = new[] { p.voiceButton1, p.voiceButton2, p.voiceButton3, p.voiceButton4, p.voiceButton5 };
+				for (int i = 0; i < voices.Length; i++)
+				{
+					voices[i].name = (i + 1).ToString();
+					voices[i].onClick.Add(Call(p, "OnClickVoice", voices[i].gameObject));
+				}
+				UnderRoot(p, p.root);
+			});
+
+			// the banner is a button; the dots are copies of their own prefab
+			Engine.RegisterPrefab<Jallerio.Remake.UI.NewsBanner>(b =>
+			{
+				b.bannerTexture.gameObject.AddComponent<BoxCollider>();
+				b.bannerTexture.gameObject.AddComponent<UIButton>();
+				Object.Destroy(b.dotPrefab.gameObject);
+				b.dotPrefab = Resources.Load<Jallerio.Remake.UI.NewsBannerDot>("Prefabs/NewsBannerDot");
+			});
+			Engine.RegisterResource("Sellaza/Tutorial/Tutorial_Home", TutorialHome);
+			// the shop's stamina panel: its buttons' captions; a gem pack row is a button that buys it
 			Engine.RegisterPrefab<Jallerio.Remake.UI.StaminaPanel>(p =>
 			{
 				foreach (var button in new[] { p.videoButton, p.coinButton }) new GameObject("Label", typeof(UILabel)).transform.SetParent(button.transform, false);
 			});
+			Engine.RegisterPrefab<PaymentItem>(i =>
+			{
+				i.gameObject.AddComponent<BoxCollider>();
+				i.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(i, "PaymentGem"));
+			});
+		}
+
+		/// <summary>
+		/// The home tutorial: the how-to carousel, the name input (its OK button sets the name, or shows the NG notice),
+		/// then the greeting lines that say the name; its close registers the player (HomeTutorialEnd).
+		/// </summary>
+		static void TutorialHome(GameObject root)
+		{
+			var tutorial = root.AddComponent<TutorialPrefab>();
+			var carousel = Child(root, "Carousel", typeof(TutorialCarousel)).GetComponent<TutorialCarousel>();
+			carousel.bodyKeys = new[] { "tutorial_home_1", "tutorial_home_2", "tutorial_home_3" };
+			carousel.pigmonFaces = new[] { 'a', 'b', 'c' };
+			carousel.dots = carousel.bodyKeys.Select(_ => Child(carousel.gameObject, "Dot", typeof(Image)).GetComponent<Image>()).ToArray();
+			var name = Child(root, "Name", typeof(NameInput)).GetComponent<NameInput>();
+			name.prefab = tutorial;
+			Child(name.gameObject, "OK", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(name, "NameSet", false);
+			var message = Child(root, "Message", typeof(TutorialMessage)).GetComponent<TutorialMessage>();
+			message.parent = tutorial;
+			message.prefab = new[] { Line(message, "Hello_a", "tutorial_home_hello_{name}"), Line(message, "Start_b", "tutorial_home_start") };
+			message.prefab[0].AddComponent<NameView>();
+			Child(message.gameObject, "Next", typeof(Button)).GetComponent<Button>().onClick.AddPersistentListener(message, "Next");
+			tutorial.prefab = new[] { carousel.gameObject, name.gameObject, message.gameObject };
+			foreach (var later in new[] { name.gameObject, message.gameObject, message.prefab[1] }) later.SetActive(false);
+			root.AddComponent<HomeTutorialEnd>().prefab = tutorial;
+			Engine.Activate(root);
+		}
+
+		static GameObject Line(Component page, string name, string key)
+		{
+			var line = Child(page.gameObject, name, typeof(LocalizedText));
+			line.GetComponent<LocalizedText>().key = key;
+			return line;
 		}
 
 		static void PlayButton(MonoBehaviour item)
@@ -226,6 +290,12 @@ namespace Jallerio.Host
 			go.transform.SetParent(parent.transform, false);
 			foreach (var type in components) go.AddComponent(type);
 			return go;
+		}
+
+		static void UnderRoot(Component panel, GameObject root)
+		{
+			foreach (var child in panel.transform.Cast<Transform>().Where(t => t != root.transform).ToList()) child.SetParent(root.transform, false);
+			root.SetActive(false);
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

@@ -36,10 +36,23 @@ public class ShopLogic : BaseLogic
 	[SerializeField] UiChanger topPanel;
 	[SerializeField] UiChanger staminaPanel;
 	[SerializeField] UiChanger stagePanel;
+	[SerializeField] UIGrid paymentGrid;               // 宝玉の項目を並べるグリッド
+	[SerializeField] PaymentItem paymentItemPrefab;
+
+	// ヘッダーに出したコインとスタミナ
+	int shownCoin, shownStamina;
 
 	protected override void Start()
 	{
 		GameMaster.SetHeader(true);
+		foreach (var gems in (Config.IsLocalJapane ? Config.ProductKeyListJA : Config.ProductKeyListEN).Keys)
+		{
+			var item = NGUITools.AddChild(paymentGrid.gameObject, paymentItemPrefab.gameObject).GetComponent<PaymentItem>();
+			item.lblGemValue.text = gems.ToString("#,0");
+			item.BuyGem = gems;
+			item.SelectedDelegate = Purchase;
+		}
+		paymentGrid.Reposition();
 		switch (DefaultShopLineupEnum)
 		{
 			case ShopLineupEnum.Money:
@@ -52,6 +65,16 @@ public class ShopLogic : BaseLogic
 				ShowMainPanel(staminaPanel);
 				break;
 		}
+	}
+
+	// 買ったコインとスタミナをヘッダーに出す
+	protected override void Update()
+	{
+		var gameMaster = SingletonMonoBehaviour<GameMaster>.Instance;
+		if (GameMaster.Coin == shownCoin && gameMaster.Stamina == shownStamina) return;
+		shownCoin = GameMaster.Coin;
+		shownStamina = gameMaster.Stamina;
+		if (GameMaster.Header != null) GameMaster.Header.ResetStatus();
 	}
 
 	void ShowMainPanel(UiChanger panel)

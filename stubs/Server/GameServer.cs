@@ -18,7 +18,7 @@ namespace Jallerio.Server
 	public sealed class GameServer : IDisposable
 	{
 		const int MaxStamina = 6;
-		const string CoinItem = "1";
+		const string CoinItem = "1", RewardCoinItem = "42";
 
 		// /services/check の答え(status 100:稼働 101:メンテナンス 102:終了、update 1:最新 2:任意 3:強制)
 		public int Status = 100, Update = 1;
@@ -27,14 +27,16 @@ namespace Jallerio.Server
 
 		static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
 		static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
-		// アイテムマスタ(/files/product.json): コインと7日分のログインボーナス
-		static readonly object[][] Items = new[] { CoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString())).Select(id => new object[] {
-			"id", id, "item_id", id, "category_id", "9", "parts_key", "", "cost_coin", "0", "buy_coin", id == CoinItem ? "1" : "100", "buy_dia", "0",
+		// アイテムマスタ(/files/product.json): コインと7日分のログインボーナス、ミッション報酬のコイン(ゲームの 42、カテゴリ 8)
+		static readonly object[][] Items = new[] { CoinItem, RewardCoinItem }.Concat(Enumerable.Range(147, 7).Select(n => n.ToString())).Select(id => new object[] {
+			"id", id, "item_id", id, "category_id", id == RewardCoinItem ? "8" : "9", "parts_key", "", "cost_coin", "0", "buy_coin", id == CoinItem || id == RewardCoinItem ? "1" : "100", "buy_dia", "0",
 			"sort", id, "max_size", "0", "is_show", "0" }).ToArray();
-		// パーツ(item_id, parts_key, category_id 1:ブロック 2:敵 3:ギミック 5:その他 7:キャラクター): ステージのパーツはエディットのパレットに、
-		// 9人のキャラクターはステージの着せ替えに並ぶ
-		static readonly object[][] Parts = new[] { new[] { "201", "1", "1" }, new[] { "202", "2", "3" }, new[] { "203", "8", "5" }, new[] { "204", "9", "5" }, new[] { "205", "13", "2" } }
-			.Concat(Enumerable.Range(1001, 9).Select(n => new[] { n.ToString(), n.ToString(), "7" }))
+		// パーツ(item_id, parts_key, category_id 1:ブロック 2:敵 3:ギミック 4:装飾 5:その他 7:キャラクター 10:女の子): ステージのパーツは
+		// エディットのパレットに、9人のキャラクター(パーツKEY 649-657)はステージの着せ替えに、女の子(パーツKEY 1001-1009)と敵・ギミック・装飾は
+		// 図鑑に並ぶ(装飾 4001 は仮のKEY)
+		static readonly object[][] Parts = new[] { new[] { "201", "1", "1" }, new[] { "202", "2", "3" }, new[] { "203", "8", "5" }, new[] { "204", "9", "5" }, new[] { "205", "13", "2" }, new[] { "206", "4001", "4" } }
+			.Concat(Enumerable.Range(1001, 9).Select(n => new[] { n.ToString(), (n - 352).ToString(), "7" }))
+			.Concat(Enumerable.Range(1001, 9).Select(n => new[] { (n + 100).ToString(), n.ToString(), "10" }))
 			.Select(p => new object[] { "id", p[0], "item_id", p[0], "category_id", p[2], "parts_key", p[1], "cost_coin", "0", "buy_coin", "0", "buy_dia", "0",
 				"sort", p[0], "max_size", "0", "is_show", "1" }).ToArray();
 		static readonly object[][] Banners = { new object[] { "event_id", "1", "type", "1" }, new object[] { "event_id", "2", "type", "4" } };
@@ -552,7 +554,7 @@ namespace Jallerio.Server
 			{
 				var p = presents.FirstOrDefault(x => x.Id == id.Trim() && x.UserId == u.Id && !x.Received) ?? throw new Refusal(404, "no present " + id);
 				p.Received = true;
-				if (p.ItemId == CoinItem) u.Free += p.Num;
+				if (p.ItemId == CoinItem || p.ItemId == RewardCoinItem) u.Free += p.Num;
 				else u.Items[p.ItemId] = (u.Items.TryGetValue(p.ItemId, out int n) ? n : 0) + p.Num;
 			}
 			return Answer(u, Coins(u));
@@ -575,7 +577,7 @@ namespace Jallerio.Server
 		{
 			int id = (int)a[0], progress = Math.Min(Progress(u, (int)a[1]), (int)a[3]);
 			string status = u.Claimed.Contains(id) ? "2" : progress >= (int)a[3] ? "1" : "0";
-			return Obj("id", id, "type", (int)a[5] < 100 ? 2 : 1, "name", a[2], "progress", progress, "num", a[3], "status", status, "reward", CoinItem, "reward_num", a[4], "order", a[5]);
+			return Obj("id", id, "type", (int)a[5] < 100 ? 2 : 1, "name", a[2], "progress", progress, "num", a[3], "status", status, "reward", RewardCoinItem, "reward_num", a[4], "order", a[5]);
 		}
 
 		object CompleteAchievement(User u, Dictionary<string, string> f)
@@ -583,7 +585,7 @@ namespace Jallerio.Server
 			var a = Achievements.FirstOrDefault(x => x[0].ToString() == Field(f, "achievement_id")) ?? throw new Refusal(404, "no achievement");
 			if ((string)AchievementRow(u, a)["status"] != "1") throw new Refusal(400, "achievement not completed or already received");
 			u.Claimed.Add((int)a[0]);
-			Give(u, CoinItem, (int)a[4], "Mission", (string)a[2]);
+			Give(u, RewardCoinItem, (int)a[4], "Mission", (string)a[2]);
 			return Answer(u, Obj());
 		}
 

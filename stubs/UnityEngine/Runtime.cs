@@ -43,7 +43,12 @@ namespace UnityEngine
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 		// the files shipped with the app (none here): beside the program
 		public static string streamingAssetsPath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
+		// the device's language: this machine's
+		public static SystemLanguage systemLanguage => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "ja" ? SystemLanguage.Japanese
+			: CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "en" ? SystemLanguage.English : SystemLanguage.Unknown;
 	}
+
+	public enum SystemLanguage { English, Japanese, Unknown }
 
 	public static class Screen
 	{

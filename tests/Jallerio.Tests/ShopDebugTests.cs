@@ -54,7 +54,7 @@ namespace Jallerio.Tests
 		}
 
 		/// <summary>The paths sent after the registration.</summary>
-		IEnumerable<string> Paths => server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").Skip(1);
+		IEnumerable<string> Paths => server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").SkipWhile(p => p != "/users/register").Skip(1);
 
 		[Fact]
 		public void StaminaRefillForCoinsFillsStaminaAndTakesTheCoins()
