@@ -117,5 +117,92 @@ namespace Jallerio.Tests
 			Assert.Null(GameObject.Find("ShopLogic/GameCurrencyPanel"));
 			Assert.Empty(Paths);
 		}
+
+		static AgeConfirmDialog Age => UnityEngine.Object.FindObjectOfType<AgeConfirmDialog>();
+
+		/// <summary>The shop's gem pack row of that many gems, clicked.</summary>
+		static void Buy(int gems)
+			=> UnityEngine.Object.FindObjectsOfType<PaymentItem>().Single(i => i.BuyGem == gems).SendMessage("OnClick");
+
+		[Fact]
+		public void ACoinPackIsNotPaidAndChangesNothingUnlessTheStorePays()
+		{
+			GameMaster.Coin = 100;
+			Shop<ShopLogic>(ShopLogic.ShopLineupEnum.Money);
+			Assert.Equal(7, UnityEngine.Object.FindObjectsOfType<PaymentItem>().Length);
+			Buy(6);
+			Click(Age.over20Button);
+			Assert.Equal("Shop_GemBuyDialogTitle", Dialogs.Single().body1.text);
+			Click("generic_button_1");
+			Run(() => Dialogs.Any(d => d.body1.text == "Payment_Failed"));
+			Engine.Frames(5);
+			Assert.Equal(100, GameMaster.Coin);
+			Assert.Empty(Paths);
+			Click("generic_button_1");
+			Engine.Frames(10);
+
+			Billing.PayNext();
+			Buy(6);
+			Click(Age.over20Button);
+			Click("generic_button_1");
+			Run(() => GameMaster.Coin == 106);
+			Assert.Equal(new[] { "/items/dia" }, Paths);
+			Assert.Equal("106", GameMaster.Header.lblCoin.text);
+		}
+
+		[Fact]
+		public void TheAgeBandAskedBeforeAPaymentSetsItsMonthlyLimit()
+		{
+			Shop<ShopLogic>(ShopLogic.ShopLineupEnum.Money);
+			// under 16: up to 5,000 yen a month, so the 9,800 yen pack is refused before the store is asked
+			Buy(180);
+			Click(Age.under16Button);
+			Assert.Equal("Payment_LimitOver", Dialogs.Single().body1.text);
+			Click("generic_button_1");
+			Engine.Frames(10);
+			// under 20: up to 10,000 yen, so it may be bought
+			Buy(180);
+			Click(Age.under20Button);
+			Assert.Equal("Shop_GemBuyDialogTitle", Dialogs.Single().body1.text);
+			Click("generic_button_2");
+			Engine.Frames(10);
+			// closing the question buys nothing
+			Buy(180);
+			Click(Age.closeButton);
+			Engine.Frames(10);
+			Assert.Null(Age);
+			Assert.Empty(Dialogs);
+		}
+
+		[Fact]
+		public void TheDebugPanelsCoinsGoThroughItemsDiaAndShowInTheHeader()
+		{
+			GameMaster.Coin = 100;
+			SROptions.Current.Gem = 500;
+			Run(() => GameMaster.Coin == 600);
+			Assert.Equal(new[] { "POST /items/dia [datas]" }, server.Requests.Where(r => r.Contains("/items/dia")));
+			Assert.Equal("600", GameMaster.Header.lblCoin.text);
+			GameMaster.LoadingSaveData();
+			Assert.Equal(600, GameMaster.Coin);
+		}
+
+		[Fact]
+		public void TheDebugPanelsDeleteSaveEmptiesTheSaveAndReloadsTheFirstScene()
+		{
+			GameMaster.Coin = 100;
+			GameMaster.SetSaveData();
+			SROptions.Current.DeleteSavedata();
+			Click("いいえ");
+			Engine.Frames(10);
+			Assert.Equal(100, GameMaster.Coin);
+
+			SROptions.Current.DeleteSavedata();
+			Click("はい");
+			Engine.Frame();
+			Assert.Equal("initGame", Application.loadedLevelName);
+			Assert.Equal(0, GameMaster.Coin);
+			Assert.Equal("", PlayerPrefs.GetString("SaveData", ""));
+			Run(() => Application.loadedLevelName == "MyPage");
+		}
 	}
 }
