@@ -371,4 +371,9 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// </summary>
     public System.DateTime StaminaLastRecover = System.DateTime.Now;
     public float RecoverTime;
+
+    /// <summary>
+    /// 選んだワールドの/games/detailの答え(1件のリスト)
+    /// </summary>
+    public System.Collections.IList GameDetail;
 }

@@ -14,6 +14,14 @@ public class Header : BaseLogic
 
     public Notice Notice;
 
+    public UILabel lblCoin;
+
+    public void ResetStatus()
+    {
+        // メニュー用にコインを再表示させる
+        this.lblCoin.text = GameMaster.Coin.ToString("#,0");
+    }
+
     public void OnClickPresent()
     {
         SoundManager.PlaySE("ButtonPositive", 1f);
