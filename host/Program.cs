@@ -130,12 +130,13 @@ namespace Jallerio.Host
 
 		/// <summary>
 		/// What the Select scene does when a world's play button is pressed (until that scene is in the build): the
-		/// world (WorldData as JSON, as /games/detail sends it) is selected, the game mode set, the world started and
-		/// the Level scene loaded.
+		/// world (WorldData as JSON, as /games/detail sends it) is selected and kept as the world's detail, the game
+		/// mode set, the world started and the Level scene loaded.
 		/// </summary>
 		public static void Play(string worldJson, GameMode mode)
 		{
 			WorldManager.SetWorldData(LitJson.JsonMapper.ToObject<WorldData>(worldJson));
+			GameMaster.Instance.GameDetail = (System.Collections.IList)Json.Deserialize("[" + worldJson + "]");
 			GameMaster.SetGameMode(mode);
 			GameManager.WorldStart();
 			GameManager.InstanceReference.Retry = false;

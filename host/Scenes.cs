@@ -18,6 +18,7 @@ namespace Jallerio.Host
 			// home opens
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
+			Engine.RegisterScene("WorldClear", WorldClear);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -186,6 +187,87 @@ namespace Jallerio.Host
 		{
 			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
+		}
+
+		/// <summary>
+		/// The world's result: the result UI (world name, the "stage clear" message, the clear panel with the
+		/// times and the first play, best time and first clear badges, the coin count, the portrait and the
+		/// kanban's video button, the like bubble, the footer with return, and the creator's like, report, follow,
+		/// share and movie buttons), hidden until the logic shows it; and the offline panel.
+		/// </summary>
+		static void WorldClear()
+		{
+			var go = Engine.NewSceneObject("WorldClearLogic", typeof(WorldClearLogic));
+			var logic = go.GetComponent<WorldClearLogic>();
+			var ui = logic.UIParent = Child(go, "UIParent");
+			logic.lblWorldName = Child(ui, "WorldName", typeof(UILabel)).GetComponent<UILabel>();
+			logic.stageClearMsg = Hidden(ui, "StageClearMsg", typeof(UISprite)).GetComponent<UISprite>();
+			var panel = Hidden(ui, "ClearPanel", typeof(UISprite));
+			logic.clearPanel = panel.GetComponent<UISprite>();
+			logic.StageLabel = Child(panel, "StageName", typeof(UILabel)).GetComponent<UILabel>();
+			logic.lblClearTime = Child(panel, "ClearTime", typeof(UILabel)).GetComponent<UILabel>();
+			logic.lblBestTime = Child(panel, "BestTime", typeof(UILabel)).GetComponent<UILabel>();
+			logic.firstPlay = Badge(panel, "FirstPlay", out logic.globalFirstPlayLabel);
+			logic.bestTime = Badge(panel, "NewRecord", out logic.bestTimeLabel);
+			logic.firstClear = Badge(panel, "FirstClear", out logic.localFirstPlayLabel);
+			var reward = logic.clearRewardPanel = Hidden(ui, "ClearRewardPanel");
+			var count = Child(reward, "CoinCount", typeof(UILabel), typeof(NumberLabelTweener)).GetComponent<NumberLabelTweener>();
+			count.label = count.GetComponent<UILabel>();
+			logic.lblCoinCount = count;
+			logic.gridDropItems = Child(reward, "DropItems", typeof(UIGrid)).GetComponent<UIGrid>();
+			logic.btnClearOpen = Button(reward, "ClearOpen", logic, "OnClickOpening").gameObject;
+			logic.character = Hidden(ui, "Character", typeof(UI2DSprite)).GetComponent<UI2DSprite>();
+			logic.charaSprites = Utilities.Jallerio.Config.CharaName.Select(name => new Sprite { name = name }).ToArray();
+			var kanban = Hidden(ui, "Kanban", typeof(UISprite), typeof(WorldClearKanbanKaburin)).GetComponent<WorldClearKanbanKaburin>();
+			kanban.button = Child(kanban.gameObject, "VideoButton", typeof(UISprite), typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>();
+			kanban.text = Child(kanban.gameObject, "Text", typeof(UILabel)).GetComponent<UILabel>();
+			logic.kanbanKaburin = kanban;
+			logic.likeGlobe = Hidden(ui, "LikeGlobe", typeof(UISprite));
+			var footer = logic.footer = Hidden(ui, "Footer", typeof(UISprite));
+			logic.btnReturn = Button(footer, "Return", logic, "OnClickReturn", true);
+			logic.btnReturn.GetComponent<Collider>().enabled = false;
+			var follow = logic.userFollowFrame = Hidden(ui, "UserFollow");
+			logic.lblCreaterName = Child(follow, "CreatorName", typeof(UILabel)).GetComponent<UILabel>();
+			logic.imgIcon = Child(follow, "Icon", typeof(UISprite)).GetComponent<UISprite>();
+			logic.texIcon = Child(follow, "IconTexture", typeof(UITexture)).GetComponent<UITexture>();
+			logic.btnLike = Button(follow, "Like", logic, "OnClickLike");
+			Child(logic.btnLike.gameObject, "Label", typeof(UILabel));
+			logic.lblFollow = Child(follow, "LikeCount", typeof(UILabel)).GetComponent<UILabel>();
+			logic.btnBad = Button(follow, "Bad", logic, "OnClickBad");
+			logic.btnFollow = Button(follow, "Follow", logic, "OnClickFollow", true);
+			logic.btnShare = Button(follow, "Share", logic, "OnClickShare");
+			logic.btnMovie = Button(follow, "Movie", logic, "OnClickMovie");
+			logic.Offline = Hidden(go, "Offline");
+			logic.lblTitle = Child(Hidden(logic.Offline, "Title"), "Label", typeof(UILabel)).GetComponent<UILabel>();
+			logic.lblOfflineTitle = Child(Hidden(logic.Offline, "OfflineTitle"), "Label", typeof(UILabel)).GetComponent<UILabel>();
+			ui.SetActive(false);
+			Engine.Activate(go);
+		}
+
+		static GameObject Hidden(GameObject parent, string name, params System.Type[] components)
+		{
+			var go = Child(parent, name, components);
+			go.SetActive(false);
+			return go;
+		}
+
+		/// <summary>A result badge, hidden until shown: its flash and its coins.</summary>
+		static GameObject Badge(GameObject parent, string name, out UILabel coins)
+		{
+			var badge = Hidden(parent, name);
+			Child(badge, "Flash", typeof(UISprite));
+			coins = Child(badge, "Coins", typeof(UILabel)).GetComponent<UILabel>();
+			return badge;
+		}
+
+		/// <summary>A button whose click calls the logic's method (with the button where the method takes it).</summary>
+		static UIButton Button(GameObject parent, string name, MonoBehaviour target, string method, bool withButton = false)
+		{
+			var button = Child(parent, name, typeof(UISprite), typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>();
+			var call = new EventDelegate(target, method);
+			if (withButton) call.parameters[0].obj = button;
+			button.onClick.Add(call);
+			return button;
 		}
 	}
 }

@@ -376,4 +376,20 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// 選んだワールドの/games/detailの答え(1件のリスト)
     /// </summary>
     public System.Collections.IList GameDetail;
+
+    //----------------------------------------------------------------------------
+    //	ワールドクリア
+    //----------------------------------------------------------------------------
+    /// <summary>
+    /// 挑戦中のイベント
+    /// </summary>
+    public static Dictionary<string, string> SelectedEventData;
+
+    /// <summary>
+    /// ワールドをクリアした(失敗したワールドを選択画面で出しなおさない)
+    /// </summary>
+    public static void GameClear()
+    {
+        IsShowAtFailedWorld = false;
+    }
 }

@@ -110,7 +110,18 @@ public static class WorldManager
         ApiManager.Request(parent, "/users/follow", param, (WWW response) => {
             IDictionary json = (IDictionary)Json.Deserialize(response.text);
             SingletonMonoBehaviour<GameMaster>.Instance.access_token = (string)json["access_token"];
+            if (button != null) SetFollowButtonWhite(follow, button);
             if (success != null) success();
         }, error);
+    }
+
+    /// <summary>
+    /// フォロー済ならフォローボタンを白色に(未フォローは灰色)
+    /// </summary>
+    public static void SetFollowButtonWhite(bool white, UIButton button)
+    {
+        var color = white ? Color.white : Color.grey;
+        button.defaultColor = color;
+        button.GetComponent<UISprite>().color = color;
     }
 }

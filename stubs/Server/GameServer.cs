@@ -476,6 +476,9 @@ namespace Jallerio.Server
 			var w = FindWorld(f);
 			bool first = w.Clears.Count == 0;
 			w.Clears.Add(new Clear { UserId = u.Id, Time = Field(f, "cleartime") });
+			string killed;
+			output.WriteLine("user " + u.Id + " cleared game " + w.Id + " at stage " + Field(f, "stage_no") + " in " + Field(f, "cleartime")
+				+ ", enemies killed: " + (f.TryGetValue("killer_enemy", out killed) ? killed : "none"));
 			var answer = Obj();
 			if (first) answer["first_clear_coin"] = (Math.Max(1, w.Plays) * 100).ToString();
 			return Answer(u, answer);

@@ -41,8 +41,12 @@ public class Script_SpriteStudio_ManagerDraw : MonoBehaviour
 	public Camera CameraTarget;
 }
 
-public class Script_SpriteStudio_ControlPrefab : MonoBehaviour
+// the prefab control is in the tool namespace that its user imports
+namespace SpriteStudioAnimTool
 {
+	public class Script_SpriteStudio_ControlPrefab : MonoBehaviour
+	{
+	}
 }
 
 public class Script_SpriteStudio_Root : Library_SpriteStudio.Script.Root

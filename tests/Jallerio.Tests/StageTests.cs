@@ -17,8 +17,8 @@ namespace Jallerio.Tests
 			+ "{\"name\":\"1\",\"time\":300,\"start_x\":2,\"start_y\":3,\"data\":\"0,8,8,0,9\\n1,1,1,1,1\"},"
 			+ "{\"name\":\"2\",\"time\":90,\"start_x\":2,\"start_y\":3,\"data\":\"0,8,0,9\\n1,1,1,1\"}]}";
 
-		/// <summary>The start up to MyPage, the item list as the server gives it (the nine characters), then a world played as the Select scene starts it.</summary>
-		static void Play(GameMode mode, bool offline = true)
+		/// <summary>The start up to MyPage, the item list as the server gives it (the nine characters), then a world played as the Select scene starts it (online: after the login and what `online` does).</summary>
+		internal static void Play(GameMode mode, bool offline = true, string world = World, System.Action online = null)
 		{
 			Program.Start();
 			Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
@@ -34,20 +34,21 @@ namespace Jallerio.Tests
 				bool loggedIn = false;
 				GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
 				Run(() => loggedIn);
+				online?.Invoke();
 			}
-			Program.Play(World, mode);
+			Program.Play(world, mode);
 			Run(() => Stage != null);
 			Engine.Frame();
 		}
 
 		/// <summary>Jump on the loading panel (online) starts the stage, as a pad's jump does.</summary>
-		static bool Started()
+		internal static bool Started()
 		{
 			Input.Press(KeyCode.Space);
 			return GameManager.IsPlaying();
 		}
 
-		static void Run(System.Func<bool> until, int frames = 600)
+		internal static void Run(System.Func<bool> until, int frames = 600)
 		{
 			for (int i = 0; i < frames && !until(); i++) Engine.Frame();
 			Assert.True(until());
@@ -55,7 +56,7 @@ namespace Jallerio.Tests
 
 		static StageLogic Stage => Object.FindObjectOfType<StageLogic>();
 		static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
-		static Collider2D Body => Player.playerBody.bodyCollider;
+		internal static Collider2D Body => Player.playerBody.bodyCollider;
 		static StageFailurePanel Failure => Stage.resultPanel.failurePanel;
 		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
 
