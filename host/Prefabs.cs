@@ -74,6 +74,61 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenScale>().enabled = false;
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
+
+			// stage gimmicks: the colliders the engine reports contacts on (triggers where the part is passed
+			// through), and on the blocks that are ridden, the trigger their riders' feet touch
+			Engine.RegisterPrefab<JumpBlock>(j => { Collider(j.gameObject, true); Held(j.ssPartsRoot); });
+			Engine.RegisterPrefab<JellyBlock>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<JumpBlockX>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<LaunchBlock>(l => { Held(l.ssPartsRoot); l.launchPref.AddComponent<Rigidbody2D>(); });
+			Engine.RegisterPrefab<OldLaunchBlock>(l => l.launchPref.AddComponent<Rigidbody2D>());
+			Engine.RegisterPrefab<OneSideBlock>(o => Held(o.ssPartsRoot));
+			Engine.RegisterPrefab<MoveBlock>(m => Ridden<MoveBlockChild>(m));
+			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
+			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
+			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
+			Engine.RegisterPrefab<ProperaTub>(p => p.gameObject.AddComponent<Rigidbody2D>());
+			// scene effects and decorations wake on a touch of their own trigger
+			Engine.RegisterPrefab<Disco>(d => d.collider = Collider(d.gameObject, true));
+			Engine.RegisterPrefab<Earthquake>(e => e.collider = Collider(e.gameObject, true));
+			Engine.RegisterPrefab<DrunkCamera>(d => Collider(d.gameObject, true));
+			Engine.RegisterPrefab<SearchLight>(l => l.appearCollider = Collider(l.gameObject, true));
+			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
+
+			Engine.RegisterPrefab<ClickParts>(PaletteButton);
+		}
+
+		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
+		static void Held(Component root)
+		{
+			var holder = new GameObject("Holder");
+			holder.transform.SetParent(root.transform.parent, false);
+			root.transform.SetParent(holder.transform, false);
+		}
+
+		static BoxCollider2D Collider(GameObject go, bool trigger)
+		{
+			var collider = go.AddComponent<BoxCollider2D>();
+			collider.isTrigger = trigger;
+			return collider;
+		}
+
+		/// <summary>A solid block with a child trigger T on its top.</summary>
+		static void Ridden<T>(Component block) where T : SpecialBlockTriger
+		{
+			Collider(block.gameObject, false);
+			var top = new GameObject("Top");
+			top.transform.SetParent(block.transform, false);
+			top.AddComponent<T>();
+			Collider(top, true);
+		}
+
+		/// <summary>The stage editor's palette button: a button whose click picks the part (or turns the eraser on and off).</summary>
+		public static void PaletteButton(ClickParts parts)
+		{
+			if (parts.GetComponent<UIButton>() != null) return;
+			parts.gameObject.AddComponent<BoxCollider>();
+			parts.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(parts, "OnClickParts"));
 		}
 
 		/// <summary>The dialog's body scales in and out; the end of each play calls the dialog's ShowFinished.</summary>

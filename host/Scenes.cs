@@ -19,6 +19,8 @@ namespace Jallerio.Host
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
 			Engine.RegisterScene("WorldClear", WorldClear);
+			Engine.RegisterScene("Main", MainScene);
+			Engine.RegisterScene("StageEdit", StageEdit);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -55,6 +57,7 @@ namespace Jallerio.Host
 		{
 			Part<Coin>(DefaultPartsKey.Coin);
 			Part<Goal>(DefaultPartsKey.Goal);
+			OneSidePart("OneSide");
 
 			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(TrackingCamera));
 			camera.tag = "MainCamera";
@@ -74,10 +77,11 @@ namespace Jallerio.Host
 			}
 			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
 			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
-			Engine.Activate(map);
 			var controls = Controls();
 			Engine.Activate(Player(controls.GetComponent<InputController>()));
 			Engine.Activate(controls);
+			// the parts find the player as they wake, as in a loaded scene
+			Engine.Activate(map);
 
 			var logic = Engine.NewSceneObject("StageLogic", typeof(StageLogic));
 			var stage = logic.GetComponent<StageLogic>();
@@ -121,7 +125,10 @@ namespace Jallerio.Host
 			body.GetComponent<CapsuleCollider2D>().isTrigger = true;
 			control.playerBody = body.GetComponent<PlayerBody>();
 			control.playerBody.bodyCollider = body.GetComponent<CapsuleCollider2D>();
-			control.playerBody.footCollider = Child(body, "Foot", typeof(CircleCollider2D)).GetComponent<CircleCollider2D>();
+			control.playerFoot = Child(body, "Foot", typeof(CircleCollider2D));
+			control.playerFoot.tag = "PlayerFoot";
+			control.playerBody.footCollider = control.playerFoot.GetComponent<CircleCollider2D>();
+			control.playerBody.footCollider.isTrigger = true;
 			control.playerAttack = Child(player, "Attack", typeof(PlayerAttack)).GetComponent<PlayerAttack>();
 			control.playerAttack.weapons = new[] { "Zetton", "Zangeki", "Shuriken" }.Select(Weapon).ToList();
 			control.playerGround = Child(player, "Ground", typeof(CircleCollider2D), typeof(PlayerGround)).GetComponent<PlayerGround>();
@@ -159,6 +166,16 @@ namespace Jallerio.Host
 			if (prefab.GetComponent<T>() != null) return;
 			prefab.AddComponent<T>();
 			prefab.AddComponent<BoxCollider2D>().isTrigger = true;
+		}
+
+		/// <summary>The one-sided block's part Parts/key: the block, a trigger, is a child at the part's origin (it moves its part when touched).</summary>
+		static void OneSidePart(string key)
+		{
+			var prefab = Resources.Load<GameObject>("Parts/" + key);
+			if (prefab.transform.childCount > 0) return;
+			var block = Resources.Load<OneSideBlock>("Parts/" + key + "/OneSideBlock");
+			block.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+			block.transform.SetParent(prefab.transform, false);
 		}
 
 		static GameObject Child(GameObject parent, string name, params System.Type[] components)
@@ -268,6 +285,65 @@ namespace Jallerio.Host
 			if (withButton) call.parameters[0].obj = button;
 			button.onClick.Add(call);
 			return button;
+		}
+
+		/// <summary>Main: the list of the player's worlds, a row per world and the add row, each from its prefab.</summary>
+		static void MainScene()
+		{
+			var go = Engine.NewSceneObject("MainLogic", typeof(MainLogic));
+			var logic = go.GetComponent<MainLogic>();
+			logic.grid = Child(go, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			logic.worldEditItemPrefab = Resources.Load<GameObject>("Prefabs/WorldEditItem");
+			logic.worldEditAddItemPrefab = Resources.Load<GameObject>("Prefabs/WorldEditAddItem");
+			Engine.Activate(go);
+		}
+
+		/// <summary>
+		/// StageEdit: the stage layer (built by MapGenerator) and the frame layer, the camera with its limits (left and
+		/// bottom where MovingMap starts, right and top from the map), the touch plane (EditItem), and "Logic" with the
+		/// palette (a frame that guards touches, the eraser first), the selected part, the trash, the start marker, the
+		/// time label and the time picker (kept off screen until shown).
+		/// </summary>
+		static void StageEdit()
+		{
+			var map = Engine.NewSceneObject("MapGenerator", typeof(MapGenerator));
+			map.GetComponent<MapGenerator>().stageContainer = Engine.Activate(Engine.NewSceneObject("StageContainer"));
+			Engine.Activate(map);
+			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(StageEditCamera));
+			camera.tag = "MainCamera";
+			var editCamera = camera.GetComponent<StageEditCamera>();
+			editCamera.mapGenerator = map.GetComponent<MapGenerator>();
+			editCamera.Left = Engine.Activate(Engine.NewSceneObject("Left")).transform;
+			editCamera.Left.position = new Vector3(10.7f, 0f, 0f);
+			editCamera.Bottom = Engine.Activate(Engine.NewSceneObject("Bottom")).transform;
+			editCamera.Bottom.position = new Vector3(0f, 3.95f, 0f);
+			editCamera.Right = Engine.Activate(Engine.NewSceneObject("Right")).transform;
+			editCamera.Top = Engine.Activate(Engine.NewSceneObject("Top")).transform;
+			Engine.Activate(camera);
+
+			var go = Engine.NewSceneObject("Logic", typeof(StageEditLogic));
+			var logic = go.GetComponent<StageEditLogic>();
+			logic.mapGenerator = map.GetComponent<MapGenerator>();
+			logic.frameContainer = Engine.Activate(Engine.NewSceneObject("FrameContainer"));
+			logic.editCamera = editCamera;
+			var palette = Child(go, "Palette", typeof(UIParts), typeof(BoxCollider));
+			logic.eraserParts = Child(palette, "Eraser", typeof(ClickParts)).GetComponent<ClickParts>();
+			logic.eraserParts.partsKey = DefaultPartsKey.Eraser;
+			Prefabs.PaletteButton(logic.eraserParts);
+			logic.deleteButton = logic.eraserParts.GetComponent<UIButton>();
+			logic.partsGrid = Child(palette, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			logic.partsPrefab = Resources.Load<GameObject>("Prefabs/ClickParts");
+			var time = Child(go, "TimePanel", typeof(TimePanel)).GetComponent<TimePanel>();
+			time.logic = logic;
+			time.transform.position = new Vector3(0f, 10000f, 0f);
+			logic.timePanel = time;
+			var touch = Engine.NewSceneObject("EditItem", typeof(BoxCollider), typeof(EditItem));
+			var editItem = touch.GetComponent<EditItem>();
+			editItem.logic = logic;
+			editItem.editCamera = editCamera;
+			editItem.trash = Child(go, "Trash", typeof(Trash), typeof(BoxCollider)).GetComponent<Trash>();
+			Engine.Activate(go);
+			Engine.Activate(touch);
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace Jallerio.Tests
 		}
 
 		static StageLogic Stage => Object.FindObjectOfType<StageLogic>();
-		static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
+		internal static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
 		internal static Collider2D Body => Player.playerBody.bodyCollider;
 		static StageFailurePanel Failure => Stage.resultPanel.failurePanel;
 		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
