@@ -1,7 +1,10 @@
 // Unity's part of the start: the scenes are not written, so each scene is built here as the engine would
 // load it, one root object named after the scene's logic class, carrying it.
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts.Common;
+using Jallerio.Remake.StageSelect;
+using Jallerio.Remake.UI;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -19,6 +22,7 @@ namespace Jallerio.Host
 			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
 			Engine.RegisterScene("WorldClear", WorldClear);
+			Engine.RegisterScene("Select", Select);
 			Engine.RegisterScene("Main", MainScene);
 			Engine.RegisterScene("StageEdit", StageEdit);
 		}
@@ -57,6 +61,7 @@ namespace Jallerio.Host
 		{
 			Part<Coin>(DefaultPartsKey.Coin);
 			Part<Goal>(DefaultPartsKey.Goal);
+			EnemyStage();
 			OneSidePart("OneSide");
 
 			var camera = Engine.NewSceneObject("Main Camera", typeof(Camera), typeof(TrackingCamera));
@@ -87,6 +92,7 @@ namespace Jallerio.Host
 			var stage = logic.GetComponent<StageLogic>();
 			var loading = Child(logic, "LoadingPanel", typeof(StageLoading));
 			stage.loadingPanel = loading.GetComponent<StageLoading>();
+			stage.loadingPanel.worldDetailPanel = Child(loading, "WorldDetailPanel", typeof(WorldDetailPanel));
 			var skins = new[] { "Skin1", "Skin2", "Skin3" }.Select(name => Child(loading, name, typeof(UIEventTrigger), typeof(BoxCollider), typeof(UISprite))).ToArray();
 			foreach (var skin in skins) Child(skin, "Price", typeof(UILabel));
 			stage.attackButton = skins[0].GetComponent<UIEventTrigger>();
@@ -111,6 +117,21 @@ namespace Jallerio.Host
 			Engine.Activate(logic);
 		}
 
+		/// <summary>
+		/// What enemies meet in the stage: the plain block part as a solid wall on the Ground layer (walkers turn at
+		/// walls, shots break on them), and the views that bubbles, tears and the sea snake's attack are drawn in.
+		/// </summary>
+		static void EnemyStage()
+		{
+			Engine.Activate(Engine.NewSceneObject("LevelView"));
+			Engine.Activate(Engine.NewSceneObject("BGView", typeof(Script_SpriteStudio_ManagerDraw)));
+			var block = Resources.Load<GameObject>("Parts/" + DefaultPartsKey.Block);
+			if (block.GetComponent<Collider2D>() != null) return;
+			block.AddComponent<BoxCollider2D>();
+			block.tag = "Wall";
+			block.layer = LayerMask.NameToLayer("Ground");
+		}
+
 		/// <summary>The player: body (with its foot), attack with its three weapons, ground and front sensors, and the nine characters, each under its own holder.</summary>
 		static GameObject Player(InputController controls)
 		{
@@ -122,7 +143,6 @@ namespace Jallerio.Host
 			control.inputController = controls;
 			var body = Child(player, "Body", typeof(CapsuleCollider2D), typeof(PlayerBody));
 			body.tag = "PlayerBody";
-			body.GetComponent<CapsuleCollider2D>().isTrigger = true;
 			control.playerBody = body.GetComponent<PlayerBody>();
 			control.playerBody.bodyCollider = body.GetComponent<CapsuleCollider2D>();
 			control.playerFoot = Child(body, "Foot", typeof(CircleCollider2D));
@@ -147,6 +167,8 @@ namespace Jallerio.Host
 		{
 			var weapon = Resources.Load<GameObject>("PlayItem/" + name);
 			if (weapon.GetComponent<Rigidbody2D>() == null) weapon.AddComponent<Rigidbody2D>().gravityScale = 0f;
+			if (weapon.GetComponent<Collider2D>() == null) weapon.AddComponent<BoxCollider2D>().isTrigger = true;
+			weapon.tag = "PlayerAttack";
 			return weapon;
 		}
 
@@ -248,7 +270,6 @@ namespace Jallerio.Host
 			logic.imgIcon = Child(follow, "Icon", typeof(UISprite)).GetComponent<UISprite>();
 			logic.texIcon = Child(follow, "IconTexture", typeof(UITexture)).GetComponent<UITexture>();
 			logic.btnLike = Button(follow, "Like", logic, "OnClickLike");
-			Child(logic.btnLike.gameObject, "Label", typeof(UILabel));
 			logic.lblFollow = Child(follow, "LikeCount", typeof(UILabel)).GetComponent<UILabel>();
 			logic.btnBad = Button(follow, "Bad", logic, "OnClickBad");
 			logic.btnFollow = Button(follow, "Follow", logic, "OnClickFollow", true);
@@ -277,14 +298,59 @@ namespace Jallerio.Host
 			return badge;
 		}
 
-		/// <summary>A button whose click calls the logic's method (with the button where the method takes it).</summary>
+		/// <summary>A labelled button whose click calls the logic's method (with the button where the method takes it).</summary>
 		static UIButton Button(GameObject parent, string name, MonoBehaviour target, string method, bool withButton = false)
 		{
-			var button = Child(parent, name, typeof(UISprite), typeof(BoxCollider), typeof(UIButton)).GetComponent<UIButton>();
+			var button = Button(parent, name);
 			var call = new EventDelegate(target, method);
 			if (withButton) call.parameters[0].obj = button;
 			button.onClick.Add(call);
 			return button;
+		}
+
+		/// <summary>
+		/// The stage select: the official and user tabs, the sort and search buttons, the ID search input, the result
+		/// list (rows as prefabs, 30 a page as the scroll bar reaches the end) and the search dialog, hidden until the
+		/// search button shows it.
+		/// </summary>
+		static void Select()
+		{
+			var go = Engine.NewSceneObject("SearchManagement", typeof(SearchManagement));
+			var select = go.GetComponent<SearchManagement>();
+			foreach (var name in new[] { "userTab", "officialTab", "searchButton", "newButton", "likeButton", "recommendedButton", "idSearchButton", "backButton" })
+				typeof(SearchManagement).GetField(name).SetValue(select, Button(go, name));
+			var input = Child(go, "IdSearchInput", typeof(UILabel), typeof(UIInput));
+			select.idsearchLabel = input.GetComponent<UILabel>();
+			input.GetComponent<UIInput>().label = select.idsearchLabel;
+			select.offlineLogo = Child(go, "OfflineLogo");
+			select.offlineLogo.SetActive(false);
+
+			var list = Child(go, "ScrollView", typeof(UIScrollView), typeof(SearchScrollView), typeof(DataScroller));
+			select.scrollView = list.GetComponent<SearchScrollView>();
+			select.scrollView.scrollView = list.GetComponent<UIScrollView>();
+			select.scrollView.dataScroller = list.GetComponent<DataScroller>();
+			select.scrollView.grid = Child(list, "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			select.scrollView.scrollBar = Child(go, "ScrollBar", typeof(UIScrollBar)).GetComponent<UIScrollBar>();
+			select.scrollView.scrollBar.onChange.Add(new EventDelegate(list.GetComponent<DataScroller>(), "OnChangeScrollEvent"));
+			select.scrollView.officialItemPrefab = Resources.Load<GameObject>("Prefabs/OfficialSelectItem");
+			select.scrollView.userItemPrefab = Resources.Load<GameObject>("Prefabs/WorldSelectItem");
+
+			var dialog = Child(go, "SearchDialog", typeof(UiChanger), typeof(SearchDialog));
+			typeof(UiChanger).GetField("_defaultHide", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dialog.GetComponent<UiChanger>(), true);
+			select.searchDialog = dialog.GetComponent<SearchDialog>();
+			select.searchDialog.uiChanger = dialog.GetComponent<UiChanger>();
+			foreach (var name in new[] { "newButton", "likeButton", "recommendedButton", "randomButton", "creatorButton", "favoriteButton", "historyButton", "followButton", "followerButton" })
+				typeof(SearchDialog).GetField(name).SetValue(select.searchDialog, Button(dialog, name));
+			select.searchButton.onClick.Add(new EventDelegate(select.searchDialog.uiChanger, "Show"));
+			Engine.Activate(go);
+		}
+
+		/// <summary>A button (sprite, collider) with its label, which shows its name.</summary>
+		static UIButton Button(GameObject parent, string name)
+		{
+			var button = Child(parent, name, typeof(UIButton), typeof(BoxCollider), typeof(UISprite));
+			Child(button, "Label", typeof(UILabel)).GetComponent<UILabel>().text = name;
+			return button.GetComponent<UIButton>();
 		}
 
 		/// <summary>Main: the list of the player's worlds, a row per world and the add row, each from its prefab.</summary>

@@ -377,6 +377,14 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// </summary>
     public System.Collections.IList GameDetail;
 
+    /// <summary>
+    /// GameDetailのワールド情報(最後の1件)
+    /// </summary>
+    public System.Collections.IDictionary GameDetailData
+    {
+        get { return GameDetail == null || GameDetail.Count == 0 ? null : (System.Collections.IDictionary)GameDetail[GameDetail.Count - 1]; }
+    }
+
     //----------------------------------------------------------------------------
     //	ワールドクリア
     //----------------------------------------------------------------------------

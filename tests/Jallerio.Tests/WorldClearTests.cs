@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -53,10 +52,9 @@ namespace Jallerio.Tests
 		/// <summary>The world's detail from the server, as Select fetches it before a play.</summary>
 		static void Detail()
 		{
-			GameMaster.Instance.GameDetail = null;
-			ApiManager.Request(GameMaster.Instance, "/games/detail", new Dictionary<string, string> { { "access_token", GameMaster.Instance.access_token }, { "game_id", "1" } },
-				www => GameMaster.Instance.GameDetail = (IList)Json.Deserialize("[" + www.text + "]"));
-			Run(() => GameMaster.Instance.GameDetail != null);
+			bool fetched = false;
+			WorldDetailPanel.FetchGameDetailList("1", _ => fetched = true);
+			Run(() => fetched);
 		}
 
 		/// <summary>Plays the world as PlayUser (the first time from the start of the program), waits, reaches the goal, and waits for the result to settle.</summary>
