@@ -17,14 +17,14 @@ namespace Jallerio.Host
 			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
-			// MyPage: so far its takeover panel (the title's takeover button shows it), the options panel and the panels
-			// home opens
-			Engine.RegisterScene("MyPage", () => { Logic<TakeoverPanel>(); Logic<OptionsSettingPanel>(); HomePanels(); });
+			Engine.RegisterScene("MyPage", () => { MyPage(); Logic<OptionsSettingPanel>(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
 			Engine.RegisterScene("WorldClear", WorldClear);
 			Engine.RegisterScene("Select", Select);
 			Engine.RegisterScene("Main", MainScene);
 			Engine.RegisterScene("StageEdit", StageEdit);
+			Engine.RegisterScene("Book", Book);
+			Engine.RegisterScene("Mission", Mission);
 		}
 
 		/// <summary>The first scene: GameMaster (with GameManager, which keeps the run's lives, coins and times across stages) and DefaultUI (kept by initLogic), and the object carrying initLogic with its camera.</summary>
@@ -213,12 +213,69 @@ namespace Jallerio.Host
 			return Engine.Activate(Engine.NewSceneObject(typeof(T).Name, typeof(T))).GetComponent<T>();
 		}
 
-		/// <summary>DefaultUI's header, as much of it as is in the build (the present box and the notice badge).</summary>
+		/// <summary>
+		/// Title and home: the characters (HomeKaburinManager, whose video-ad part starts first) on their walking
+		/// spots; MyPageLogic with the start panel (a tap on it starts; takeover, offline and help buttons; the hidden
+		/// takeover panel), the menu buttons, the news banner and the scene's UI root (layer 5).
+		/// </summary>
+		static void MyPage()
+		{
+			var ads = Engine.NewSceneObject("HomeVideoAdManager", typeof(HomeVideoAdManager));
+			var home = Engine.NewSceneObject("HomeKaburinManager", typeof(HomeKaburinManager));
+			var kaburin = home.GetComponent<HomeKaburinManager>();
+			kaburin.homeVideoAdManager = ads.GetComponent<HomeVideoAdManager>();
+			var spots = Child(home, "CharacterPositions");
+			kaburin.characterPositions = Enumerable.Range(0, 15).Select(i => Child(spots, "Position" + i).transform).ToArray();
+			for (int i = 0; i < 15; i++) kaburin.characterPositions[i].localPosition = new Vector3(-560 + 80 * i, -300 + 10 * (i % 5), 0);
+			kaburin.characterPrefabs = Utilities.Jallerio.Config.CharaName.Select(name => Resources.Load<Script_SpriteStudio_Root>("Home/" + name).gameObject).ToArray();
+
+			var go = Engine.NewSceneObject("MyPageLogic", typeof(MyPageLogic));
+			var logic = go.GetComponent<MyPageLogic>();
+			logic.startPanel = Child(go, "startPanel", typeof(BoxCollider), typeof(UIButton));
+			Click(logic.startPanel, logic, "OnClickStart");
+			logic.btnTakeover = Click(Child(logic.startPanel, "btnTakeover", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickTakeover");
+			Click(Child(logic.startPanel, "btnOffline", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickOfflineMode");
+			Click(Child(logic.startPanel, "btnHelp", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickHelpButton");
+			logic.panelTakeover = Child(logic.startPanel, "TakeoverPanel", typeof(TakeoverPanel)).GetComponent<TakeoverPanel>();
+			logic.panelTakeover.gameObject.SetActive(false);
+			var menu = Child(go, "Menu");
+			foreach (var method in new[] { "OnClickPlayTitle", "OnClickEditTitle", "OnClickShop", "OnClickDictionary", "OnClickMissions", "OnClickMyPage", "OnClickGatya", "OnClickReview" })
+				Click(Child(menu, method.Substring(7), typeof(BoxCollider), typeof(UIButton)), logic, method);
+			logic.UIRoot = Child(go, "UIRoot", typeof(UIRoot));
+			logic.UIRoot.layer = 5;
+			Engine.Activate(ads);
+			Engine.Activate(home);
+			Engine.Activate(go);
+		}
+
+		static UIButton Click(GameObject button, MonoBehaviour target, string method)
+		{
+			var b = button.GetComponent<UIButton>();
+			b.onClick.Add(new EventDelegate(target, method));
+			return b;
+		}
+
+		/// <summary>
+		/// DefaultUI's header: coins, the stamina icons (a lit and an unlit one per point), the refill countdown, the
+		/// present badge holding its count, the notice badge and the panels it opens.
+		/// </summary>
 		static void DefaultUIHeader()
 		{
-			var header = Engine.NewSceneObject("Header", typeof(Header));
-			header.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
-			Engine.Activate(header);
+			var go = Engine.NewSceneObject("Header", typeof(Header));
+			go.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
+			var header = go.GetComponent<Header>();
+			header.lblPresentCount = Child(Child(go, "PresentBadge", typeof(UISprite)), "lblPresentCount", typeof(UILabel)).GetComponent<UILabel>();
+			header.staminaUI = Child(go, "Stamina", typeof(HeaderStaminaUI)).GetComponent<HeaderStaminaUI>();
+			header.staminaUI.activeIconGrid = Icons(header.staminaUI.gameObject, "Active");
+			header.staminaUI.inactiveIconGrid = Icons(header.staminaUI.gameObject, "Inactive");
+			Engine.Activate(go);
+		}
+
+		static Transform Icons(GameObject parent, string name)
+		{
+			var grid = Child(parent, name, typeof(UIGrid));
+			for (int i = 0; i < Utilities.Jallerio.Config.MaxStamina; i++) Child(grid, "Icon", typeof(UISprite));
+			return grid.transform;
 		}
 
 		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>
@@ -410,6 +467,53 @@ namespace Jallerio.Host
 			editItem.trash = Child(go, "Trash", typeof(Trash), typeof(BoxCollider)).GetComponent<Trash>();
 			Engine.Activate(go);
 			Engine.Activate(touch);
+		}
+
+		/// <summary>
+		/// The book: BookUI with the four tabs' pages, each a scroll view holding the grid of BookItemUI cells, and the
+		/// item panels.
+		/// </summary>
+		static void Book()
+		{
+			var ui = Engine.NewSceneObject("BookUI", typeof(BookUI)).GetComponent<BookUI>();
+			ui.itemPrefab = Resources.Load<BookItemUI>("Prefabs/BookItemUI");
+			ui.girlPage = Page(ui, "girlPage");
+			ui.enemyPage = Page(ui, "enemyPage");
+			ui.gimmickPage = Page(ui, "gimmickPage");
+			ui.decorationPage = Page(ui, "decorationPage");
+			Presenter(ui, typeof(BookUIPresenter), typeof(BookUIUnitTestPresenter));
+		}
+
+		/// <summary>The missions: MissionUI with the daily and permanent pages of MissionItemUI rows.</summary>
+		static void Mission()
+		{
+			var ui = Engine.NewSceneObject("MissionUI", typeof(MissionUI)).GetComponent<MissionUI>();
+			ui.itemPrefab = Resources.Load<MissionItemUI>("Prefabs/MissionItemUI");
+			ui.dailyMissionPage = Page(ui, "dailyMissionPage");
+			ui.permanentMissionPage = Page(ui, "permanentMissionPage");
+			Presenter(ui, typeof(MissionUIPresenter), typeof(MissionUIUnitTestPresenter));
+		}
+
+		/// <summary>The scene's root: the presenter, holding the view (made first, so it starts first), and the unit test presenter, off.</summary>
+		static void Presenter(Component ui, System.Type presenter, System.Type unitTest)
+		{
+			var logic = Engine.NewSceneObject(presenter.Name, presenter, unitTest);
+			ui.transform.SetParent(logic.transform, false);
+			ui.gameObject.SetActive(true);
+			var test = (MonoBehaviour)logic.GetComponent(unitTest);
+			test.enabled = false;
+			unitTest.GetField("ui").SetValue(test, ui);
+			presenter.GetField("ui").SetValue(logic.GetComponent(presenter), ui);
+			presenter.GetField("unitTestPresenter").SetValue(logic.GetComponent(presenter), test);
+			Engine.Activate(logic);
+		}
+
+		/// <summary>A page of rows: a scroll view holding the grid.</summary>
+		static GameObject Page(Component ui, string name)
+		{
+			var page = Child(ui.gameObject, name);
+			Child(Child(page, "ScrollView", typeof(UIScrollView)), "Grid", typeof(UIGrid));
+			return page;
 		}
 	}
 }

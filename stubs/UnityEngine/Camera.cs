@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Camera: a component that keeps what the code sets; nothing is rendered. It maps
-// world points to the screen as an orthographic camera looking along z does.
+// world points to the screen (and screen points to rays) as an orthographic camera looking along z does.
 namespace UnityEngine
 {
 	public class Camera : Behaviour
@@ -32,6 +32,12 @@ namespace UnityEngine
 			float pixels = Screen.height / 2f / orthographicSize;
 			return new Ray(transform.position + new Vector3((position.x - Screen.width / 2f) / pixels, (position.y - Screen.height / 2f) / pixels, 0f), Vector3.forward);
 		}
+	}
+
+	/// <summary>3D physics: there is nothing to hit.</summary>
+	public static class Physics
+	{
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => false;
 	}
 
 	public struct RaycastHit

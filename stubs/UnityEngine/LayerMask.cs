@@ -17,6 +17,13 @@ namespace UnityEngine
 			return names.Count - 1;
 		}
 
+		public static int GetMask(params string[] layerNames)
+		{
+			int mask = 0;
+			foreach (var name in layerNames) if (NameToLayer(name) >= 0) mask |= 1 << NameToLayer(name);
+			return mask;
+		}
+
 		int mask;
 		public int value => mask;
 		public static implicit operator int(LayerMask mask) => mask.mask;

@@ -84,6 +84,9 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 f) => force += f;
 		public void AddTorque(float torque) => torqueSum += torque;
+		[SerializeField] bool m_Simulated = true;
+		/// <summary>A body not simulated is left where it is by the fixed step.</summary>
+		public bool simulated { get => m_Simulated; set => m_Simulated = value; }
 
 		static void Step()
 		{
@@ -91,7 +94,7 @@ namespace UnityEngine
 			bodies.RemoveAll(b => b.destroyed);
 			foreach (var b in bodies.ToArray())
 			{
-				if (b.isKinematic || b.gameObject.isAsset || !b.gameObject.activeInHierarchy) { b.force = Vector2.zero; b.torqueSum = 0f; continue; }
+				if (!b.simulated || b.isKinematic || b.gameObject.isAsset || !b.gameObject.activeInHierarchy) { b.force = Vector2.zero; b.torqueSum = 0f; continue; }
 				b.velocity += (Physics2D.gravity * b.gravityScale + b.force / b.mass) * dt;
 				b.angularVelocity += b.torqueSum / b.mass * dt * Mathf.Rad2Deg;
 				b.force = Vector2.zero;
@@ -147,6 +150,7 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; }
+		public Transform transform => collider != null ? collider.transform : null;
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 }

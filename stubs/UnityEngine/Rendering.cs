@@ -106,3 +106,16 @@ namespace UnityEngine
 		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 	}
 }
+
+namespace UnityEngine.Rendering
+{
+	public enum GraphicsTier { Tier1, Tier2, Tier3 }
+}
+
+namespace UnityEngine
+{
+	public static class Graphics
+	{
+		public static Rendering.GraphicsTier activeTier { get; set; } = Rendering.GraphicsTier.Tier3;
+	}
+}
