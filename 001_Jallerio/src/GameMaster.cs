@@ -424,6 +424,22 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     }
 
     //----------------------------------------------------------------------------
+    //	ワールドクリア
+    //----------------------------------------------------------------------------
+    /// <summary>
+    /// 挑戦中のイベント
+    /// </summary>
+    public static Dictionary<string, string> SelectedEventData;
+
+    /// <summary>
+    /// ワールドをクリアした(失敗したワールドを選択画面で出しなおさない)
+    /// </summary>
+    public static void GameClear()
+    {
+        IsShowAtFailedWorld = false;
+    }
+
+    //----------------------------------------------------------------------------
     //	ショップ
     //----------------------------------------------------------------------------
     /// <summary>
