@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using UnityEngine.Events;
 using System.Collections.Generic;
 using Utilities.Jallerio;
 
