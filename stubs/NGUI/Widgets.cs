@@ -9,8 +9,6 @@ public abstract class UIRect : MonoBehaviour
 	[Serializable]
 	public class AnchorPoint
 	{
-		public Transform target;
-		public float relative;
 		public int absolute;
 	}
 

@@ -68,10 +68,8 @@ public class Script_SpriteStudio_Root : Library_SpriteStudio.Script.Root
 	bool playing, paused;
 
 	public bool StatusIsPlaying => playing;
-	public bool StatusIsPausing => paused;
 	/// <summary>The name of the animation playing (or last played).</summary>
 	public string NameAnimation => IndexAnimation >= 0 && IndexAnimation < DataAnimation.names.Count ? DataAnimation.names[IndexAnimation] : "";
-	public float Frame => frame;
 
 	public int IndexGetAnimation(string Name) => DataAnimation.IndexGetAnimation(Name);
 
@@ -93,12 +91,6 @@ public class Script_SpriteStudio_Root : Library_SpriteStudio.Script.Root
 	{
 		paused = FlagSwitch;
 		return playing;
-	}
-
-	public bool AnimationStop()
-	{
-		playing = false;
-		return true;
 	}
 
 	void Update()

@@ -29,7 +29,6 @@ public class SsSprite : MonoBehaviour
 		set => ChangeAnimation(value);
 	}
 
-	public bool IsPlaying() => playing;
 
 	public void ChangeAnimation(SsAnimation anm)
 	{

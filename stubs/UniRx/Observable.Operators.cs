@@ -30,7 +30,6 @@ namespace UniRx
 		public static IObservable<T> DoOnCompleted<T>(this IObservable<T> source, Action onCompleted) => Rx.Do(source, _ => { }, onCompleted);
 		public static IObservable<T> DoOnSubscribe<T>(this IObservable<T> source, Action onSubscribe) => Rx.Defer(() => { onSubscribe(); return source; });
 		public static IObservable<T> Finally<T>(this IObservable<T> source, Action finallyAction) => Rx.Finally(source, finallyAction);
-		public static IObservable<T> Retry<T>(this IObservable<T> source) => Rx.Retry(source);
 		public static IObservable<T> Catch<T, TException>(this IObservable<T> source, Func<TException, IObservable<T>> errorHandler) where TException : Exception
 			=> Rx.Catch(source, errorHandler);
 
@@ -49,7 +48,6 @@ namespace UniRx
 		/// <summary>When the source completes, subscribes to what its last value selects (nothing when it had none).</summary>
 		public static IObservable<TR> ContinueWith<T, TR>(this IObservable<T> source, Func<T, IObservable<TR>> selector)
 			=> Rx.SelectMany(Rx.TakeLast(source, 1), selector);
-		public static IObservable<TR> ContinueWith<T, TR>(this IObservable<T> source, IObservable<TR> other) => ContinueWith(source, _ => other);
 
 		/// <summary>Subscribes again after each completion, unless a round completed without a value.</summary>
 		public static IObservable<T> RepeatSafe<T>(this IObservable<T> source)
@@ -72,7 +70,6 @@ namespace UniRx
 		public static IObservable<Pair<T>> Pairwise<T>(this IObservable<T> source)
 			=> Rx.Select(Rx.Where(Rx.Buffer(source, 2, 1), b => b.Count == 2), b => new Pair<T>(b[0], b[1]));
 
-		public static IObservable<T[]> WhenAll<T>(params IObservable<T>[] sources) => sources.Length == 0 ? Return(new T[0]) : Rx.Select(Rx.TakeLast(Rx.CombineLatest(sources), 1), values => values.ToArray());
 		public static IObservable<Unit> WhenAll(params IObservable<Unit>[] sources)
 			=> Rx.Select(Rx.LastOrDefaultAsync(Rx.Merge(sources)), _ => Unit.Default);
 
@@ -92,7 +89,6 @@ namespace UniRx
 
 		/// <summary>Completes when the object is destroyed.</summary>
 		public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, GameObject target) => Rx.TakeUntil(source, Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(target));
-		public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component target) => TakeUntilDestroy(source, target == null ? null : target.gameObject);
 
 		public static ObservableYieldInstruction<T> ToYieldInstruction<T>(this IObservable<T> source) => new ObservableYieldInstruction<T>(source);
 

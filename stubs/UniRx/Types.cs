@@ -68,7 +68,6 @@ namespace UniRx
 		public T Result { get; private set; }
 		public Exception Error { get; private set; }
 		public bool HasError => Error != null;
-		public bool IsDone => done;
 
 		public object Current => null;
 		public bool MoveNext()

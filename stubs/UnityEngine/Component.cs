@@ -17,8 +17,6 @@ namespace UnityEngine
 		public bool CompareTag(string t) => _gameObject.CompareTag(t);
 
 		public T GetComponent<T>() => _gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-		public Component GetComponent(string type) => _gameObject.GetComponent(type);
 		public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
 		public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
@@ -30,7 +28,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) => _gameObject.SendMessage(methodName, value);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => _gameObject.SendMessage(methodName, value, options);
 		public void BroadcastMessage(string methodName) => _gameObject.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object parameter) => _gameObject.BroadcastMessage(methodName, parameter);
 	}
 
 	public class Behaviour : Component
@@ -54,9 +51,7 @@ namespace UnityEngine
 	{
 		internal bool awoken, started;
 
-		public bool useGUILayout { get; set; } = true;
 
-		public static void print(object message) => Debug.Log(message);
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
@@ -73,8 +68,5 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Invoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() => Engine.CancelInvoke(this, null);
-		public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-		public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 	}
 }

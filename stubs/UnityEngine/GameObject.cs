@@ -43,7 +43,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public bool activeSelf => selfActive;
 		public bool activeInHierarchy => selfActive && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-		public Scene scene => kept ? new Scene("DontDestroyOnLoad", -1) : SceneManager.GetActiveScene();
 		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
@@ -64,7 +63,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && c != null);
-		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type && c != null);
 		public T[] GetComponents<T>() => components.Where(c => c is T && c != null).Cast<T>().ToArray();
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -104,7 +102,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
 		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{
 			if (!activeInHierarchy) return;

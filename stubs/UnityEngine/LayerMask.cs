@@ -25,7 +25,6 @@ namespace UnityEngine
 		}
 
 		int mask;
-		public int value => mask;
 		public static implicit operator int(LayerMask mask) => mask.mask;
 		public static implicit operator LayerMask(int intVal) => new LayerMask { mask = intVal };
 	}

@@ -21,7 +21,6 @@ namespace UnityEngine
 			set { if (this is Component c && (object)c.gameObject != null) c.gameObject.name = value; else _name = value; }
 		}
 
-		public int GetInstanceID() => instanceId;
 
 		public static bool operator ==(Object a, Object b)
 		{
@@ -41,13 +40,9 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) => Engine.Keep(target);
 
-		public static Object Instantiate(Object original) => Engine.Clone(original, null, null, null, true);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, position, rotation, true);
-		public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, null, null, false);
 		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, null, null, true);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, position, rotation, true);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, null, null, false);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, null, null, worldPositionStays);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Clone(original, parent, position, rotation, true);
 
 		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();

@@ -80,7 +80,6 @@ namespace UnityEngine
 		public bool fixedAngle { get => m_FixedAngle; set => m_FixedAngle = value; }
 		/// <summary>Degrees per second about z; turns the body where its angle is not fixed.</summary>
 		public float angularVelocity { get; set; }
-		public Vector2 position => transform.position;
 
 		public void AddForce(Vector2 f) => force += f;
 		public void AddTorque(float torque) => torqueSum += torque;
@@ -116,8 +115,6 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		[SerializeField] Vector2 m_Size = Vector2.one;
-		public Vector2 size { get => m_Size; set => m_Size = value; }
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -128,8 +125,6 @@ namespace UnityEngine
 
 	public class CapsuleCollider2D : Collider2D
 	{
-		[SerializeField] Vector2 m_Size = Vector2.one;
-		public Vector2 size { get => m_Size; set => m_Size = value; }
 	}
 
 	public class PolygonCollider2D : Collider2D
@@ -142,8 +137,6 @@ namespace UnityEngine
 		public Collider2D collider;
 		public Collider2D otherCollider;
 		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Rigidbody2D rigidbody => collider.attachedRigidbody;
 	}
 
 	/// <summary>A ray's hit: none here (no collider), which reads as false.</summary>

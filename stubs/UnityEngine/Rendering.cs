@@ -30,9 +30,6 @@ namespace UnityEngine
 		public void SetColor(string name, Color value) => properties[name] = value;
 		public void SetFloat(string name, float value) => properties[name] = value;
 		public void SetTextureOffset(string name, Vector2 value) => properties[name + "_ST"] = value;
-		public Color GetColor(string name) => properties.TryGetValue(name, out var v) && v is Color c ? c : default(Color);
-		public float GetFloat(string name) => properties.TryGetValue(name, out var v) && v is float f ? f : 0f;
-		public Vector2 GetTextureOffset(string name) => properties.TryGetValue(name + "_ST", out var v) && v is Vector2 o ? o : Vector2.zero;
 	}
 
 	public class Renderer : Component
@@ -103,7 +100,6 @@ namespace UnityEngine
 		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
 		public void SetBool(string name, bool value) => bools[name] = value;
-		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
 	}
 }
 

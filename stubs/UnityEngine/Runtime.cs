@@ -31,7 +31,6 @@ namespace UnityEngine
 		public static string version => "1.0";
 		public static bool isPlaying => true;
 		public static bool isMobilePlatform => false;
-		public static string persistentDataPath => Engine.DataFolder;
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string loadedLevelName => SceneManager.GetActiveScene().name;
 		public static void LoadLevel(string name) => SceneManager.LoadScene(name);
@@ -84,11 +83,9 @@ namespace UnityEngine
 			Console.Out.Flush();
 		}
 		public static void Log(object message) => Write("", message);
-		public static void Log(object message, Object context) => Write("", message);
 		public static void LogWarning(object message) => Write("Warning: ", message);
 		public static void LogWarning(object message, Object context) => Write("Warning: ", message);
 		public static void LogError(object message) => Write("Error: ", message);
-		public static void LogError(object message, Object context) => Write("Error: ", message);
 		public static void LogException(Exception exception) => Write("Exception: ", exception);
 	}
 
@@ -161,13 +158,11 @@ namespace UnityEngine
 		public static void SetString(string key, string value) => Set(key, value);
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0f);
 		public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 }
 

@@ -635,9 +635,6 @@ namespace UnityEngine.StandIn
 			invocations.RemoveAll(i => i.cancelled);
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-			=> invocations.Any(i => ReferenceEquals(i.owner, owner) && !i.cancelled && i.method == method);
-
 		static void RunInvocations()
 		{
 			foreach (var i in invocations.ToArray())
