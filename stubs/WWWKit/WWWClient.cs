@@ -1,5 +1,5 @@
-// Stands in for WWWKit, a small wrapper over Unity's WWW: a form POST (GET when no field is added) on a
-// background thread, with its callbacks run on the engine's frame loop, as the wrapper's coroutine would.
+// Stands in for WWWKit, a small wrapper over Unity's WWW: a form POST (GET when no field is added) on its
+// own thread (which the process waits for on quit), with its callbacks run on the engine's frame loop, as the wrapper's coroutine would.
 // Callbacks of a client whose parent was destroyed do not run.
 using System;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ namespace WWWKit
 		public void Request()
 		{
 			Engine.BeginWork();
-			new Thread(Send) { IsBackground = true, Name = "WWWClient" }.Start();
+			new Thread(Send) { Name = "WWWClient" }.Start();
 		}
 
 		void Send()
