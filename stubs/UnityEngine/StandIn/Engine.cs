@@ -85,7 +85,7 @@ namespace UnityEngine.StandIn
 			Time.deltaTime = step * Time.timeScale;
 			Time.time += Time.deltaTime;
 
-			if (pending > 0 && posted.IsEmpty) arrived.WaitOne(TimeSpan.FromSeconds(step));
+			if (pending > 0 && posted.IsEmpty) arrived.WaitOne(TimeSpan.FromSeconds(10));
 			while (posted.TryDequeue(out var action)) Run(action);
 			CallStart();
 			fixedAccumulator += Time.deltaTime;
@@ -130,7 +130,7 @@ namespace UnityEngine.StandIn
 		static int pending;
 		static readonly AutoResetEvent arrived = new AutoResetEvent(false);
 
-		/// <summary>Work in flight on another thread (a web request): while there is some, a frame waits up to its own length of real time for a result.</summary>
+		/// <summary>Work in flight on another thread (a web request): while there is some, a frame waits for a result (up to ten seconds of real time), as if answers came within a frame.</summary>
 		public static void BeginWork() => Interlocked.Increment(ref pending);
 
 		/// <summary>Ends such work, posting its result to the frame loop.</summary>
