@@ -34,12 +34,6 @@ namespace Jallerio.Tests
 			base.Dispose();
 		}
 
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
-
 		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
 
 		static void Click(string title)

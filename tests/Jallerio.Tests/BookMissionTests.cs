@@ -12,12 +12,10 @@ namespace Jallerio.Tests
 {
 	public class BookMissionTests : Game
 	{
-		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
 
 		/// <summary>The start up to MyPage, a login and the item master.</summary>
 		public BookMissionTests()
 		{
-			Program.PointAt("127.0.0.1:" + server.Port);
 			GameMaster.IsLogin = false;
 			Program.Start();
 			Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
@@ -26,18 +24,6 @@ namespace Jallerio.Tests
 			Run(() => loggedIn);
 			GameMaster.Header.GetItemMaster(() => items = true);
 			Run(() => items);
-		}
-
-		public override void Dispose()
-		{
-			server.Dispose();
-			base.Dispose();
-		}
-
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
 		}
 
 		static void Load(string scene, Func<bool> until)
@@ -145,7 +131,7 @@ namespace Jallerio.Tests
 			Run(() => row.receivedButton.activeSelf);
 			Assert.False(row.receiveButton.gameObject.activeSelf);
 			Assert.Equal(gifts + 1, GameMaster.Header.currentPresentCount);
-			Assert.Contains(server.Requests, r => r.StartsWith("POST /achievements/get_item"));
+			Assert.Contains(Server.Requests, r => r.StartsWith("POST /achievements/get_item"));
 			Run(() => DialogManager.Instance.dialogContainer.Any(d => d.GetComponent<DefaultDialog>()?.body1.text == "achievement_get Item_Name_8 300"));
 
 			Load("Mission", () => Missions != null && Rows<MissionItemUI>(Missions.dailyMissionPage).Length > 0);

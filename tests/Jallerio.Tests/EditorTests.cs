@@ -14,35 +14,23 @@ namespace Jallerio.Tests
 {
 	public class EditorTests : Game
 	{
-		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
-
-		public EditorTests()
-		{
-			Program.PointAt("127.0.0.1:" + server.Port);
-		}
-
-		public override void Dispose()
-		{
-			server.Dispose();
-			base.Dispose();
-		}
 
 		/// <summary>The start up to MyPage, then Main (where MyPage's edit button leads) with the item master as the server gives it.</summary>
 		static void OpenMain()
 		{
 			Program.Start();
-			StageTests.Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
+			Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
 			SceneHelper.LoadScene(SceneName.Main, 0f);
 			Engine.Frame();
 			bool items = false;
 			Object.FindObjectOfType<MainLogic>().GetItemMaster(() => items = true);
-			StageTests.Run(() => items);
+			Run(() => items);
 		}
 
 		static void Click(string path, string method)
 		{
 			Commands.Find(path).SendMessage(method);
-			StageTests.Run(() => Application.loadedLevelName == (method == "OnClickAdd" || method == "OnClickEdit" ? "StageEdit" : "Main") && !FadeManager.IsFading);
+			Run(() => Application.loadedLevelName == (method == "OnClickAdd" || method == "OnClickEdit" ? "StageEdit" : "Main") && !FadeManager.IsFading);
 		}
 
 		static StageEditLogic Logic => Object.FindObjectOfType<StageEditLogic>();
@@ -68,17 +56,17 @@ namespace Jallerio.Tests
 			NewWorld();
 			Assert.Same(GameMaster.GetSaveData().WorldDatas.Single(), WorldManager.GetWorldData());
 			Logic.SelectStage(1);
-			StageTests.Run(() => Logic != null && !FadeManager.IsFading);
+			Run(() => Logic != null && !FadeManager.IsFading);
 			Assert.Equal(2, WorldManager.GetWorldData().StageDatas.Count);
 			Logic.OnClickBack();
-			StageTests.Run(() => Application.loadedLevelName == "Main" && !FadeManager.IsFading);
+			Run(() => Application.loadedLevelName == "Main" && !FadeManager.IsFading);
 			var row = Object.FindObjectOfType<WorldEditItem>();
 			Assert.Equal(new[] { "MainNewWorldName1", "2MainStageSuffix" }, new[] { row.lblTitle.text, row.lblStageCount.text });
 
 			// stage level 0 has two world slots: after the second world there is no add button, and edit opens a world's first stage
 			Click("MainLogic/Grid/WorldEditAddItem(Clone)", "OnClickAdd");
 			Logic.OnClickBack();
-			StageTests.Run(() => Application.loadedLevelName == "Main" && !FadeManager.IsFading);
+			Run(() => Application.loadedLevelName == "Main" && !FadeManager.IsFading);
 			Assert.Null(Object.FindObjectOfType<WorldEditAddItem>());
 			Click("MainLogic/Grid/WorldEditItem(Clone)[0]", "OnClickEdit");
 			Assert.Same(GameMaster.GetSaveData().WorldDatas[0], WorldManager.GetWorldData());
@@ -164,16 +152,16 @@ namespace Jallerio.Tests
 			Pick("8");
 			Tap(3, 3);
 			Logic.OnClickTestPlay();
-			StageTests.Run(() => Object.FindObjectOfType<StageLogic>() != null && !FadeManager.IsFading);
+			Run(() => Object.FindObjectOfType<StageLogic>() != null && !FadeManager.IsFading);
 			Engine.Frame();
 			Assert.Equal(new[] { "1@1,2", "8@3,3" }, Placed);
 			Assert.Equal(0, GameManager.InstanceReference.Lives);
 
 			GameObject.FindWithTag("Player").GetComponent<PlayerControl>().Death();
-			StageTests.Run(() => Dialogs.Any());
+			Run(() => Dialogs.Any());
 			Dialogs.Single().gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()
 				.First(b => b.lblButtonTitle.text == "edit_screen_test_play_stage_clear_3").SendMessage("OnClick");
-			StageTests.Run(() => Logic != null && !FadeManager.IsFading);
+			Run(() => Logic != null && !FadeManager.IsFading);
 			Engine.Frame();
 			Assert.Equal(new[] { "1@1,2", "8@3,3" }, Placed);
 		}
@@ -201,19 +189,19 @@ namespace Jallerio.Tests
 			NewWorld();
 			bool loggedIn = false;
 			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			StageTests.Run(() => loggedIn);
+			Run(() => loggedIn);
 			Pick("1");
 			Tap(1, 2);
 			Logic.OnClickUpload();
 			Engine.Frame();
 			GameObject.Find("UploadConfirmDialog(Clone)/okButton").SendMessage("OnClick");
-			StageTests.Run(() => Application.loadedLevelName == "Main" && !FadeManager.IsFading);
+			Run(() => Application.loadedLevelName == "Main" && !FadeManager.IsFading);
 			var world = GameMaster.GetSaveData().WorldDatas.Single();
 			Assert.Equal(new[] { "1", "1" }, new[] { world.id, GameMaster.GetSaveData().uploadCount.ToString() });
 
 			Dictionary<string, object> found = null;
 			ObservableApis.RequestWithAccessToken("/games/search", new Dictionary<string, string>(), GameMaster.Instance).Subscribe(root => found = root);
-			StageTests.Run(() => found != null);
+			Run(() => found != null);
 			var row = (Dictionary<string, object>)found.GetList("games")[0];
 			Assert.Equal(world.name, row["name"]);
 			Assert.Equal(world.StageDatas[0].data, JsonMapper.ToObject<WorldData>((string)row["games"]).StageDatas[0].data);

@@ -15,13 +15,20 @@ namespace Jallerio.Tests
 {
 	public abstract class Game : IDisposable
 	{
-		protected readonly GameServer Server = GameServer.Start(0, TextWriter.Null);
+		protected GameServer Server = GameServer.Start(0, TextWriter.Null);
 
 		protected Game()
 		{
 			Engine.Reset();
 			Engine.DataFolder = Path.Combine(Path.GetTempPath(), "jallerio-tests", Guid.NewGuid().ToString("N"));
 			Program.PointAt("127.0.0.1:" + Server.Port);
+		}
+
+		/// <summary>Runs frames until the condition holds (at most the given number), then asserts it.</summary>
+		protected static void Run(Func<bool> until, int frames = 600)
+		{
+			for (int i = 0; i < frames && !until(); i++) Engine.Frame();
+			Assert.True(until());
 		}
 
 		/// <summary>A form POST to the stand-in server, as another device sends it; the answer's JSON.</summary>

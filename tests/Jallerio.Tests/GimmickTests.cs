@@ -25,7 +25,7 @@ namespace Jallerio.Tests
 			var rigid = StageTests.Player.rigid;
 			Assert.True(rigid.velocity.y <= 0f);
 			StepOn("JumpBlock");
-			StageTests.Run(() => rigid.velocity.y > 5f, 60);
+			Run(() => rigid.velocity.y > 5f, 60);
 			Assert.Equal("Tach", Part("JumpBlock").GetComponent<JumpBlock>().ssPartsRoot.NameAnimation);
 		}
 
@@ -78,7 +78,7 @@ namespace Jallerio.Tests
 			Physics2D.Contact(Body, block);
 			Engine.Frame();
 			Assert.Equal("Close", block.GetComponent<OneSideBlock>().ssPartsRoot.NameAnimation);
-			StageTests.Run(() => part.position.y == 0f, 90);
+			Run(() => part.position.y == 0f, 90);
 
 			Physics2D.Contact(Body, block, true);
 			Physics2D.Contact(Body, block);

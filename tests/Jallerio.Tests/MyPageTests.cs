@@ -29,12 +29,6 @@ namespace Jallerio.Tests
 
 		static MyPageLogic Logic => Object.FindObjectOfType<MyPageLogic>();
 
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
-
 		static void Send(string path, string message) => Commands.Find(path).SendMessage(message);
 
 		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();

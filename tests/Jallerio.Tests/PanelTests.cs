@@ -16,7 +16,6 @@ namespace Jallerio.Tests
 {
 	public class PanelTests : Game
 	{
-		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
 		readonly string[] tokens;
 
 		/// <summary>
@@ -25,7 +24,6 @@ namespace Jallerio.Tests
 		/// </summary>
 		public PanelTests()
 		{
-			Program.PointAt("127.0.0.1:" + server.Port);
 			GameMaster.IsLogin = false;
 			Program.Start();
 			Engine.Frames(70);
@@ -36,7 +34,7 @@ namespace Jallerio.Tests
 
 			var takeover = Object.FindObjectOfType<MyPageLogic>().panelTakeover;
 			takeover.ShowPanel();
-			var code = server.TakeoverCode(1);
+			var code = Server.TakeoverCode(1);
 			takeover.inputCode.value = code[0];
 			takeover.inputPassword.value = code[1];
 			takeover.OnClickDone();
@@ -47,21 +45,9 @@ namespace Jallerio.Tests
 			Run(() => items);
 		}
 
-		public override void Dispose()
-		{
-			server.Dispose();
-			base.Dispose();
-		}
-
-		IDictionary Post(string path, params string[] fields) => Post(server, path, fields);
+		IDictionary Post(string path, params string[] fields) => Post(Server, path, fields);
 
 		void Follow(string token, int userId) => Post("/users/follow", "access_token", token, "user_id", userId.ToString(), "follow", "1");
-
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
 
 		static void ClickOk()
 		{
@@ -146,7 +132,7 @@ namespace Jallerio.Tests
 			Run(() => Rows<NoticeItem>(notices.gridContents).Length == 2);
 			Assert.Equal(new[] { "1", "0" }, Rows<NoticeItem>(notices.gridContents).Select(n => n.NoticeData["new"]));
 
-			server.Age(8);
+			Server.Age(8);
 			Follow(tokens[1], 1);
 			notices.ShowLog();
 			Run(() => Rows<LogItem>(notices.gridContents).Length > 0);
@@ -173,7 +159,7 @@ namespace Jallerio.Tests
 			ClickOk();
 			Run(() => GameMaster.Coin == 400 && Rows<PresentItem>(box.gridContents).Length == 0);
 			Assert.Equal(new[] { "/boxes/get [access_token, present_ids]", "/achievements/progress [datas]", "/boxes/get [access_token, present_ids]" },
-				server.Requests.Select(r => r.Substring(r.IndexOf(' ') + 1)).Where(r => r.StartsWith("/boxes/get") || r.StartsWith("/achievements")));
+				Server.Requests.Select(r => r.Substring(r.IndexOf(' ') + 1)).Where(r => r.StartsWith("/boxes/get") || r.StartsWith("/achievements")));
 		}
 
 		[Fact]
@@ -187,7 +173,7 @@ namespace Jallerio.Tests
 			Assert.True(card.imgStamps[0].imgStamp.GetComponent<TweenScale>().enabled);
 			Assert.False(DailyBonusPanel.ShowDay());
 
-			server.Age(1);
+			Server.Age(1);
 			bool loggedIn = false;
 			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
 			Run(() => loggedIn);

@@ -13,13 +13,11 @@ namespace Jallerio.Tests
 {
 	public class SelectTests : Game
 	{
-		readonly GameServer server = GameServer.Start(0, System.IO.TextWriter.Null);
 		readonly string other;
 
 		/// <summary>This device logs in (the server's first player), then a second player registers.</summary>
 		public SelectTests()
 		{
-			Program.PointAt("127.0.0.1:" + server.Port);
 			Program.Start();
 			Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
 			bool loggedIn = false;
@@ -28,23 +26,11 @@ namespace Jallerio.Tests
 			other = (string)Post("/users/register", "datas", "x")["access_token"];
 		}
 
-		public override void Dispose()
-		{
-			server.Dispose();
-			base.Dispose();
-		}
-
-		IDictionary Post(string path, params string[] fields) => Post(server, path, fields);
+		IDictionary Post(string path, params string[] fields) => Post(Server, path, fields);
 
 		/// <summary>A world of one stage uploaded by the player of the token; its game_id.</summary>
 		string Upload(string token, string name) => (string)Post("/games/upload", "access_token", token, "name", name,
 			"games", "{\"name\":\"" + name + "\",\"StageDatas\":[{\"name\":\"1\",\"time\":120,\"start_x\":1,\"start_y\":2,\"data\":\"0,8,0,9\\n1,1,1,1\"}]}")["game_id"];
-
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
 
 		static SearchManagement Select => Object.FindObjectOfType<SearchManagement>();
 		static Transform Grid => Select.scrollView.grid.transform;
@@ -79,7 +65,7 @@ namespace Jallerio.Tests
 			Assert.True(GameMaster.Instance.isOfflineMode);
 			Assert.Equal("Cave", WorldManager.GetWorldData().name);
 			Assert.Equal(StageSearchApi.SearchContentEnum.Official, SearchManagementPrefs.LastSearchContent);
-			Assert.DoesNotContain(server.Requests, r => r.Contains("/games/detail") || r.Contains("/games/play"));
+			Assert.DoesNotContain(Server.Requests, r => r.Contains("/games/detail") || r.Contains("/games/play"));
 		}
 
 		[Fact]
@@ -87,12 +73,12 @@ namespace Jallerio.Tests
 		{
 			Upload(GameMaster.Instance.access_token, "Mine");
 			Upload(other, "Hills");
-			server.SetWorldStatus(Upload(other, "Withdrawn"), "0");
-			server.SetWorldStatus(Upload(other, "Stopped"), "99");
+			Server.SetWorldStatus(Upload(other, "Withdrawn"), "0");
+			Server.SetWorldStatus(Upload(other, "Stopped"), "99");
 			Upload(other, "Bridge");
 			LoadSelect(2);
 			Assert.Equal(new[] { "Bridge", "Hills" }, Rows);
-			Assert.Contains(server.Requests, r => r.EndsWith("/games/search [search_type, access_token]"));
+			Assert.Contains(Server.Requests, r => r.EndsWith("/games/search [search_type, access_token]"));
 
 			Click(Select.searchButton);
 			Assert.True(Select.searchDialog.gameObject.activeSelf);

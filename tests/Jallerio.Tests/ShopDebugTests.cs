@@ -15,13 +15,11 @@ namespace Jallerio.Tests
 {
 	public class ShopDebugTests : Game
 	{
-		readonly GameServer server = GameServer.Start(0, TextWriter.Null);
 		readonly GameMaster gm;
 
 		/// <summary>A player registered from this device, at home.</summary>
 		public ShopDebugTests()
 		{
-			Program.PointAt("127.0.0.1:" + server.Port);
 			GameMaster.IsLogin = false;
 			Program.Start();
 			Engine.Frames(70);
@@ -31,13 +29,6 @@ namespace Jallerio.Tests
 			Run(() => !string.IsNullOrEmpty(gm.access_token));
 		}
 
-		public override void Dispose()
-		{
-			server.Dispose();
-			base.Dispose();
-		}
-
-		static void Run(Func<bool> until) => StageTests.Run(until, 300);
 
 		static IEnumerable<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null);
 
@@ -54,7 +45,7 @@ namespace Jallerio.Tests
 		}
 
 		/// <summary>The paths sent after the registration.</summary>
-		IEnumerable<string> Paths => server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").SkipWhile(p => p != "/users/register").Skip(1);
+		IEnumerable<string> Paths => Server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").SkipWhile(p => p != "/users/register").Skip(1);
 
 		[Fact]
 		public void StaminaRefillForCoinsFillsStaminaAndTakesTheCoins()
@@ -180,7 +171,7 @@ namespace Jallerio.Tests
 			GameMaster.Coin = 100;
 			SROptions.Current.Gem = 500;
 			Run(() => GameMaster.Coin == 600);
-			Assert.Equal(new[] { "POST /items/dia [datas]" }, server.Requests.Where(r => r.Contains("/items/dia")));
+			Assert.Equal(new[] { "POST /items/dia [datas]" }, Server.Requests.Where(r => r.Contains("/items/dia")));
 			Assert.Equal("600", GameMaster.Header.lblCoin.text);
 			GameMaster.LoadingSaveData();
 			Assert.Equal(600, GameMaster.Coin);

@@ -39,12 +39,6 @@ namespace Jallerio.Tests
 			return server;
 		}
 
-		static void Run(Func<bool> until)
-		{
-			for (int i = 0; i < 300 && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
-
 		static string Output(Action run)
 		{
 			var console = Console.Out;

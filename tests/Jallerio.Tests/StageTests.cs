@@ -48,12 +48,6 @@ namespace Jallerio.Tests
 			return GameManager.IsPlaying();
 		}
 
-		internal static void Run(System.Func<bool> until, int frames = 600)
-		{
-			for (int i = 0; i < frames && !until(); i++) Engine.Frame();
-			Assert.True(until());
-		}
-
 		static StageLogic Stage => Object.FindObjectOfType<StageLogic>();
 		internal static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
 		internal static Collider2D Body => Player.playerBody.bodyCollider;
