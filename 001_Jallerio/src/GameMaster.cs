@@ -11,6 +11,9 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
 {
     // セーブデータを保存するPlayerPrefsのキー
     private const string SaveDataKey = "SaveData";
+    // スタミナ(SaveDataにはないので別のキーに保存する)
+    private const string StaminaKey = "Stamina";
+    private const string StaminaLastRecoverKey = "StaminaLastRecover";
 
     private static SaveData saveData = NewSaveData();
 
@@ -39,11 +42,21 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     {
         string json = PlayerPrefs.GetString(SaveDataKey, string.Empty);
         saveData = string.IsNullOrEmpty(json) ? NewSaveData() : JsonMapper.ToObject<SaveData>(json);
+        if (instance != null)
+        {
+            instance.Stamina = PlayerPrefs.GetInt(StaminaKey, Config.MaxStamina);
+            instance.StaminaLastRecover = PlayerPrefsEx.GetNullableDateTime(StaminaLastRecoverKey) ?? System.DateTime.Now;
+        }
     }
 
     public static void SetSaveData()
     {
         PlayerPrefs.SetString(SaveDataKey, JsonMapper.ToJson(saveData));
+        if (instance != null)
+        {
+            PlayerPrefs.SetInt(StaminaKey, instance.Stamina);
+            PlayerPrefsEx.SetNullableDateTime(StaminaLastRecoverKey, instance.StaminaLastRecover);
+        }
         PlayerPrefs.Save();
     }
 
@@ -69,6 +82,8 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     public static void DeleteSaveData()
     {
         PlayerPrefs.DeleteKey(SaveDataKey);
+        PlayerPrefs.DeleteKey(StaminaKey);
+        PlayerPrefs.DeleteKey(StaminaLastRecoverKey);
         saveData = NewSaveData();
     }
 

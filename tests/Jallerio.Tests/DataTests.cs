@@ -26,6 +26,7 @@ namespace Jallerio.Tests
 			PartsManager.AddMyParts("14", 3);
 			PartsManager.AddMyParts("14", 2);
 			GameMaster.Instance.CreatorName = "たろう";
+			GameMaster.Instance.Stamina = 4;
 			GameMaster.SetSaveData();
 			Program.Stop();
 			GameMaster.Coin = 0;
@@ -37,6 +38,7 @@ namespace Jallerio.Tests
 			Assert.Equal(5, PartsManager.GetMyParts("14").count);
 			Assert.True(PartsManager.GetMyParts("14").isNew);
 			Assert.Equal("たろう", GameMaster.Instance.CreatorName);
+			Assert.Equal(4, GameMaster.Instance.Stamina);
 
 			GameMaster.DeleteSaveData();
 			Engine.Reset();
@@ -44,6 +46,7 @@ namespace Jallerio.Tests
 			Assert.Equal(0, GameMaster.Coin);
 			Assert.Null(PartsManager.GetMyParts("14"));
 			Assert.True(GameMaster.IsProvisional);
+			Assert.Equal(Utilities.Jallerio.Config.MaxStamina, GameMaster.Instance.Stamina);
 		}
 
 		[Fact]
