@@ -17,7 +17,7 @@ namespace Jallerio.Host
 			Prefabs.Register();
 			Engine.RegisterScene("initGame", InitGame);
 			Engine.RegisterScene("Splash", () => Logic<SplashLogic>());
-			Engine.RegisterScene("MyPage", () => { MyPage(); Logic<OptionsSettingPanel>(); HomePanels(); });
+			Engine.RegisterScene("MyPage", () => { MyPage(); Options(); HomePanels(); });
 			Engine.RegisterScene("Level", Level);
 			Engine.RegisterScene("WorldClear", WorldClear);
 			Engine.RegisterScene("Select", Select);
@@ -47,7 +47,7 @@ namespace Jallerio.Host
 			var ui = GameObject.Find("DefaultUI");
 			ui.layer = 18;
 			ui.AddComponent<UIRoot>();
-			var uiCamera = Engine.NewSceneObject("Camera", typeof(Camera), typeof(UICamera));
+			var uiCamera = Engine.NewSceneObject("DefaultUICamera", typeof(Camera), typeof(UICamera));
 			uiCamera.tag = "DefaultUICamera";
 			uiCamera.transform.SetParent(ui.transform, false);
 			Engine.Activate(uiCamera);
@@ -219,7 +219,7 @@ namespace Jallerio.Host
 		/// <summary>
 		/// Title and home: the characters (HomeKaburinManager, whose video-ad part starts first) on their walking
 		/// spots; MyPageLogic with the start panel (a tap on it starts; takeover, offline and help buttons; the hidden
-		/// takeover panel), the menu buttons, the news banner and the scene's UI root (layer 5).
+		/// takeover panel with its done and close buttons), the menu buttons, the news banner and the scene's UI root (layer 5) with its camera.
 		/// </summary>
 		static void MyPage()
 		{
@@ -240,12 +240,15 @@ namespace Jallerio.Host
 			Click(Child(logic.startPanel, "btnOffline", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickOfflineMode");
 			Click(Child(logic.startPanel, "btnHelp", typeof(BoxCollider), typeof(UIButton)), logic, "OnClickHelpButton");
 			logic.panelTakeover = Child(logic.startPanel, "TakeoverPanel", typeof(TakeoverPanel)).GetComponent<TakeoverPanel>();
+			logic.panelTakeover.btnDone = Click(Child(logic.panelTakeover.gameObject, "btnDone", typeof(BoxCollider), typeof(UIButton)), logic.panelTakeover, "OnClickDone");
+			Click(Child(logic.panelTakeover.gameObject, "btnClose", typeof(BoxCollider), typeof(UIButton)), logic.panelTakeover, "OnClickDismiss");
 			logic.panelTakeover.gameObject.SetActive(false);
 			var menu = Child(go, "Menu");
 			foreach (var method in new[] { "OnClickPlayTitle", "OnClickEditTitle", "OnClickShop", "OnClickDictionary", "OnClickMissions", "OnClickMyPage", "OnClickGatya", "OnClickReview" })
 				Click(Child(menu, method.Substring(7), typeof(BoxCollider), typeof(UIButton)), logic, method);
 			logic.UIRoot = Child(go, "UIRoot", typeof(UIRoot));
 			logic.UIRoot.layer = 5;
+			Child(logic.UIRoot, "MyPageUICamera", typeof(Camera), typeof(UICamera));
 			Engine.Activate(ads);
 			Engine.Activate(home);
 			Engine.Activate(go);
@@ -279,6 +282,23 @@ namespace Jallerio.Host
 			var grid = Child(parent, name, typeof(UIGrid));
 			for (int i = 0; i < Utilities.Jallerio.Config.MaxStamina; i++) Child(grid, "Icon", typeof(UISprite));
 			return grid.transform;
+		}
+
+		/// <summary>The options panel: the volume sliders, and a button per choice of the controller's range and size and of push notices (off, on), each telling the panel which it is.</summary>
+		static void Options()
+		{
+			var panel = Logic<OptionsSettingPanel>();
+			panel.sliderBGM.onChange.Add(new EventDelegate(panel, "OnValueChangeBGM"));
+			panel.sliderSE.onChange.Add(new EventDelegate(panel, "OnValueChangeSE"));
+			foreach (var (grid, names, method) in new[] { (panel.gridRange, System.Enum.GetNames(typeof(DataConst.KeyControllerRange)), "OnClickRange"),
+				(panel.gridSize, System.Enum.GetNames(typeof(DataConst.KeyControllerSize)), "OnClickSize"), (panel.gridPush, new[] { "Off", "On" }, "OnClickPush") })
+				foreach (var name in names)
+				{
+					var button = Button(grid.gameObject, name);
+					var call = new EventDelegate(panel, method);
+					call.parameters[0].obj = button.transform;
+					button.onClick.Add(call);
+				}
 		}
 
 		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>
@@ -522,7 +542,7 @@ namespace Jallerio.Host
 		/// <summary>
 		/// The shop: ShopLogic switches between its lineups, the gem packs (a grid it fills with PaymentItem rows) and
 		/// what coins buy (a top panel, the stamina and the stage slot panels, switched by their own manager); its
-		/// tabs, back button and the top panel's buttons call its handlers.
+		/// tabs, back button and the top panel's buttons call its handlers; the legal notice's button opens its page.
 		/// </summary>
 		static void Shop()
 		{
@@ -546,6 +566,8 @@ namespace Jallerio.Host
 				Set(stage, field, value);
 			foreach (var (parent, name) in new[] { (logic, "Money"), (logic, "GameCurrency"), (logic, "Back"), (top, "Stamina"), (top, "Stage") })
 				Child(parent, "btn" + name, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(shop, "OnClick" + name));
+			var tokusho = Child(logic, "TokushoButton", typeof(UIButton), typeof(BoxCollider), typeof(TokushoButton)).GetComponent<TokushoButton>();
+			tokusho.button = tokusho.GetComponent<UIButton>();
 			Engine.Activate(logic);
 		}
 

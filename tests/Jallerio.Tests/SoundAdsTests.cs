@@ -72,23 +72,33 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
-		public void OptionVolumesAreKeptAndReadBackAfterARestart()
+		public void OptionsAreKeptAndReadBackAfterARestart()
 		{
 			StartGame();
 			var panel = UnityEngine.Object.FindObjectOfType<OptionsSettingPanel>();
 			panel.sliderBGM.value = 0.2f;
-			panel.OnValueChangeBGM();
 			panel.sliderSE.value = 0.3f;
-			panel.OnValueChangeSE();
+			panel.gridRange.GetChild(1).SendMessage("OnClick");
+			panel.gridSize.GetChild(0).SendMessage("OnClick");
 			Program.Stop();
 
 			Engine.Reset();
 			StartGame();
 			panel = UnityEngine.Object.FindObjectOfType<OptionsSettingPanel>();
 			panel.Show();
+			Engine.Frame();
 			Assert.Equal(0.2f, panel.sliderBGM.value);
 			Assert.Equal(0.3f, panel.sliderSE.value);
 			Assert.Equal(0.2f, GameObject.Find("GameMaster").GetComponents<AudioSource>()[0].volume);
+			Assert.False(panel.gridSize.GetChild(0).GetComponent<UIButton>().isEnabled);
+
+			// a small pad with the large range: the right and attack buttons move apart, unscaled
+			Program.Play("{\"name\":\"W\",\"StageDatas\":[{\"time\":90,\"start_x\":1,\"start_y\":2,\"data\":\"0,9\\n1,1\"}]}", GameMode.PlayUser);
+			Run(() => UnityEngine.Object.FindObjectOfType<InputController>() != null);
+			Engine.Frame();
+			var pad = UnityEngine.Object.FindObjectOfType<InputController>();
+			Assert.Equal(20, pad.rightButton.GetComponent<UISprite>().leftAnchor.absolute);
+			Assert.Equal(Vector3.one, pad.rightButton.transform.localScale);
 		}
 
 		[Fact]
