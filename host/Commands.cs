@@ -65,10 +65,20 @@ namespace Jallerio.Host
 			return Delegate.CreateDelegate(type, print.Target, print.Method);
 		}
 
+		/// <summary>send's word as the type of the one parameter of the method it reaches on the object (as it is where that is a string).</summary>
+		public static object Word(GameObject target, string method, string word)
+		{
+			var type = target.GetComponents<MonoBehaviour>().SelectMany(c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == 1)?.GetParameters()[0].ParameterType;
+			return type == null || type == typeof(string) || type == typeof(object) ? word : Convert(word, type);
+		}
+
 		static object Convert(string word, Type type)
 		{
 			if (type.IsEnum) return Enum.Parse(type, word);
 			if (type == typeof(GameObject)) return Find(word);
+			if (typeof(Component).IsAssignableFrom(type)) return Find(word)?.GetComponent(type);
+			if (type == typeof(Vector2)) { var xy = word.Split(',').Select(w => (float)Convert(w, typeof(float))).ToArray(); return new Vector2(xy[0], xy[1]); }
 			// Type.Method: what a game type's static method without parameters returns, e.g. AdConfig+Interstitial.GameClear
 			var factory = !type.IsPrimitive && type != typeof(string) && word.LastIndexOf('.') > 0 ? typeof(DialogManager).Assembly.GetType(word.Substring(0, word.LastIndexOf('.')))?.GetMethod(word.Substring(word.LastIndexOf('.') + 1), Type.EmptyTypes) : null;
 			if (factory != null && factory.IsStatic && type.IsAssignableFrom(factory.ReturnType)) return factory.Invoke(null, null);

@@ -78,7 +78,7 @@ namespace Jallerio.Host
 					if (words.Length < 3) { output.WriteLine("usage: send <object path> <method> [arg]"); return true; }
 					var target = Commands.Find(words[1]);
 					if (target == null) output.WriteLine("no active object " + words[1]);
-					else target.SendMessage(words[2], words.Length > 3 ? words[3] : null, SendMessageOptions.RequireReceiver);
+					else target.SendMessage(words[2], words.Length > 3 ? Commands.Word(target, words[2], words[3]) : null, SendMessageOptions.RequireReceiver);
 					return !Engine.QuitRequested;
 				case "dump":
 					Dump(output, words.Length > 1 ? words[1] : null);
