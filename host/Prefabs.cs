@@ -91,6 +91,9 @@ namespace Jallerio.Host
 			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
 			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
 			Engine.RegisterPrefab<ProperaTub>(p => p.gameObject.AddComponent<Rigidbody2D>());
+			// the stick and the bar react to their moving child, whose trigger hands its contacts on to them
+			Engine.RegisterPrefab<ZzztStick>(z => ChildTrigger(z.rotateObject));
+			Engine.RegisterPrefab<ExtrudedBar>(b => ChildTrigger(b.moveObject));
 			// scene effects and decorations wake on a touch of their own trigger
 			Engine.RegisterPrefab<Disco>(d => d.collider = Collider(d.gameObject, true));
 			Engine.RegisterPrefab<Earthquake>(e => e.collider = Collider(e.gameObject, true));
@@ -213,6 +216,13 @@ namespace Jallerio.Host
 			var collider = go.AddComponent<BoxCollider2D>();
 			collider.isTrigger = trigger;
 			return collider;
+		}
+
+		/// <summary>A trigger on the part's child, whose contacts ChildColliderFire hands on to the part's Redirected~.</summary>
+		static void ChildTrigger(GameObject child)
+		{
+			child.AddComponent<ChildColliderFire>();
+			Collider(child, true);
 		}
 
 		/// <summary>A solid block with a child trigger T on its top.</summary>

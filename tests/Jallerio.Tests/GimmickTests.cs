@@ -8,9 +8,9 @@ namespace Jallerio.Tests
 	public class GimmickTests : Game
 	{
 		// One stage: a coin, then the gimmicks in a row above the ground (part keys naming their class; the
-		// one-sided block's part is OneSide), the goal at the end.
+		// one-sided block's part is OneSide), the goal, then an extruded bar.
 		const string World = "{\"id\":\"101\",\"name\":\"World\",\"StageDatas\":[{\"name\":\"1\",\"time\":300,\"start_x\":1,\"start_y\":2,\"data\":\""
-			+ "8,0,0,0,0,0,0,0,0\\n0,JumpBlock,MoveBlock,LittleFallBlock,OneSide,ChangeCoinGimmick,ChangeCoinBlock,ChangeCoinBlock,9\\n1,1,1,1,1,1,1,1,1\"}]}";
+			+ "8,0,0,0,0,0,0,0,0\\n0,JumpBlock,MoveBlock,LittleFallBlock,OneSide,ChangeCoinGimmick,ChangeCoinBlock,ChangeCoinBlock,9,ExtrudedBar\\n1,1,1,1,1,1,1,1,1\"}]}";
 
 		static GameObject Part(string path) => GameObject.Find("StageContainer/" + path);
 		static Collider2D Foot => StageTests.Player.playerBody.footCollider;
@@ -101,6 +101,16 @@ namespace Jallerio.Tests
 			Physics2D.Contact(Body, coins[0].GetComponent<Collider2D>());
 			Assert.Equal(1, GameManager.StageGetCoin());
 			Assert.Equal(new[] { 0 }, GameManager.InstanceReference.StageCoinList);
+		}
+
+		[Fact]
+		public void AnExtrudedBarSlidesAwayFromThePlayerPressingItsBar()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World);
+			var bar = Part("ExtrudedBar").GetComponent<ExtrudedBar>().moveObject.transform;
+			Physics2D.Contact(Body, bar.GetComponent<Collider2D>());
+			Engine.Frames(10);
+			Assert.True(bar.position.x > 9f);
 		}
 
 		[Fact]
