@@ -78,19 +78,29 @@ namespace Jallerio.Host
 				d.imgStamp.AddComponent<TweenAlpha>().enabled = false;
 			});
 
+			// stage parts (named after their class, e.g. Parts/GoalAnimation) and what sits under them (a boss's WarpChecker):
+			// the collider their code expects (Part), unless a registration below says more
+			foreach (var type in typeof(GimmickBase).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(MonoBehaviour).IsAssignableFrom(t)
+				&& (typeof(GimmickBase).IsAssignableFrom(t) || Handles(t, "OnTrigger") || Handles(t, "OnCollision"))))
+				Engine.RegisterPrefab(type, Part);
 			// stage gimmicks: the colliders the engine reports contacts on (triggers where the part is passed
 			// through), and on the blocks that are ridden, the trigger their riders' feet touch
 			Engine.RegisterPrefab<JumpBlock>(j => { Collider(j.gameObject, true); Held(j.ssPartsRoot); });
-			Engine.RegisterPrefab<JellyBlock>(j => Held(j.ssPartsRoot));
-			Engine.RegisterPrefab<JumpBlockX>(j => Held(j.ssPartsRoot));
+			Engine.RegisterPrefab<JellyBlock>(j => { Part(j); Held(j.ssPartsRoot); });
+			Engine.RegisterPrefab<JumpBlockX>(j => { Part(j); Held(j.ssPartsRoot); });
 			Engine.RegisterPrefab<LaunchBlock>(l => { Held(l.ssPartsRoot); l.launchPref.AddComponent<Rigidbody2D>(); });
-			Engine.RegisterPrefab<OldLaunchBlock>(l => l.launchPref.AddComponent<Rigidbody2D>());
+			Engine.RegisterPrefab<OldLaunchBlock>(l => { Part(l); l.launchPref.AddComponent<Rigidbody2D>(); });
 			Engine.RegisterPrefab<OneSideBlock>(o => Held(o.ssPartsRoot));
 			Engine.RegisterPrefab<MoveBlock>(m => Ridden<MoveBlockChild>(m));
 			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
 			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
 			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
-			Engine.RegisterPrefab<ProperaTub>(p => p.gameObject.AddComponent<Rigidbody2D>());
+			Engine.RegisterPrefab<ProperaTub>(p => { Part(p); p.gameObject.AddComponent<Rigidbody2D>(); });
+			Engine.RegisterPrefab<NigeNeko>(n => { Part(n); n.gameObject.AddComponent<Rigidbody2D>(); });
+			Engine.RegisterPrefab<KoumeiBlock>(k => k.collider = Collider(k.gameObject, false));
+			Engine.RegisterPrefab<BreakableBlock>(b => { Part(b); b.tag = "SpecialBlock"; });
+			Engine.RegisterPrefab<MoveDamageBlock>(m => Collider(m.collider, true));
+			Engine.RegisterPrefab<DictionarySwordBlockAnimator>(Part);
 			// the stick and the bar react to their moving child, whose trigger hands its contacts on to them
 			Engine.RegisterPrefab<ZzztStick>(z => ChildTrigger(z.rotateObject));
 			Engine.RegisterPrefab<ExtrudedBar>(b => ChildTrigger(b.moveObject));
@@ -98,7 +108,7 @@ namespace Jallerio.Host
 			Engine.RegisterPrefab<Disco>(d => d.collider = Collider(d.gameObject, true));
 			Engine.RegisterPrefab<Earthquake>(e => e.collider = Collider(e.gameObject, true));
 			Engine.RegisterPrefab<DrunkCamera>(d => Collider(d.gameObject, true));
-			Engine.RegisterPrefab<SearchLight>(l => l.appearCollider = Collider(l.gameObject, true));
+			Engine.RegisterPrefab<SearchLight>(l => { l.appearCollider = Collider(l.gameObject, true); Collider(l.gameObject, true); });
 			Engine.RegisterPrefab<Decorations.WakeUpAnimator>(w => { w.collider = Collider(w.gameObject, true); w.wakeUpAnimations.Add(0); });
 
 			Engine.RegisterPrefab<ClickParts>(PaletteButton);
@@ -218,6 +228,28 @@ namespace Jallerio.Host
 			return collider;
 		}
 
+		/// <summary>
+		/// A part's own collider where it has none: solid where its class handles OnCollision*2D or nothing (a block that
+		/// others meet), a trigger where it handles OnTrigger*2D, and an item's, tagged Item, that the player's body picks up.
+		/// </summary>
+		static void Part(Component part)
+		{
+			var go = part.gameObject;
+			if (go.GetComponent<Collider2D>() != null) return;
+			bool trigger = Handles(part.GetType(), "OnTrigger") || part is ItemBase;
+			if (!trigger || Handles(part.GetType(), "OnCollision")) Collider(go, false);
+			if (trigger) Collider(go, true);
+			if (part is ItemBase) go.tag = "Item";
+		}
+
+		/// <summary>Whether the class or a game class it derives from has a method for the message (e.g. OnTrigger: OnTriggerEnter2D, Stay or Exit).</summary>
+		static bool Handles(System.Type type, string message)
+		{
+			for (var t = type; t != typeof(MonoBehaviour); t = t.BaseType)
+				if (t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(m => m.Name.StartsWith(message) && m.Name.EndsWith("2D"))) return true;
+			return false;
+		}
+
 		/// <summary>A trigger on the part's child, whose contacts ChildColliderFire hands on to the part's Redirected~.</summary>
 		static void ChildTrigger(GameObject child)
 		{
@@ -267,7 +299,7 @@ namespace Jallerio.Host
 			Collider(go, false);
 			var body = enemy.GetComponentInChildren<EnemyBody>(true)?.gameObject ?? Child(go, "Body", typeof(EnemyBody));
 			body.tag = "EnemyBody";
-			Collider(body, true);
+			if (body.GetComponent<Collider2D>() == null) Collider(body, true);
 			Collider(Child(go, "Head", typeof(FootCollision)), true);
 			if (enemy.ssPartsRoot.transform.parent == go.transform) Held(enemy.ssPartsRoot);
 			if (enemy is TrackingEnemy) Child(go, "Ghost", typeof(SpriteRenderer));
