@@ -246,6 +246,7 @@ namespace Jallerio.Host
 				Click(Child(menu, method.Substring(7), typeof(BoxCollider), typeof(UIButton)), logic, method);
 			logic.UIRoot = Child(go, "UIRoot", typeof(UIRoot));
 			logic.UIRoot.layer = 5;
+			logic.DailyBonusPanelPref = Resources.Load<DailyBonusPanel>("Prefabs/DailyBonusPanel");
 			Engine.Activate(ads);
 			Engine.Activate(home);
 			Engine.Activate(go);
@@ -281,10 +282,10 @@ namespace Jallerio.Host
 			return grid.transform;
 		}
 
-		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>
+		/// <summary>The panels home opens: profile, notices and creator ranking.</summary>
 		static void HomePanels()
 		{
-			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
+			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
 		}
 

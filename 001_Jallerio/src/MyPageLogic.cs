@@ -304,6 +304,7 @@ public class MyPageLogic : BaseLogic
             {
                 // プレゼントのデータロード
                 GameMaster.Header.FetchAllGiftsAsync().TakeUntilDestroy(gameObject).Subscribe(_ => { GetAchievement(); });
+                ShowDailyBonusPanel();
 
                 #region 動画録画の許可フラグON
                 // Recording is flagged on only where Movie reports no support, as the code stands.
@@ -397,7 +398,7 @@ public class MyPageLogic : BaseLogic
         if (DailyBonusPanel.ShowDay())
         {
             var panel = Instantiate(DailyBonusPanelPref);
-            NGUITools.AddChild(UIRoot, panel.gameObject);
+            panel.gameObject.SetParent(UIRoot);
             panel.gameObject.ResetScale();
             panel.gameObject.ResetLocalPosition();
             panel.Show();

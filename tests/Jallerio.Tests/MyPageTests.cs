@@ -93,6 +93,22 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void HomeAfterALoginShowsTheDailyBonusCardOnceADay()
+		{
+			Func<DailyBonusPanel[]> cards = () => Logic.UIRoot.GetComponentsInChildren<DailyBonusPanel>();
+			LogInFromTheTitle();
+			Assert.Equal(new[] { true, false }, cards().Single().imgStamps.Take(2).Select(s => s.imgStamp.activeSelf));
+			Engine.LoadScene("MyPage");
+			Engine.Frames(5);
+			Assert.Empty(cards());
+
+			Server.Age(1);
+			GameMaster.IsLogin = false; // the app starts again the next day
+			LogInFromTheTitle();
+			Assert.Equal(new[] { true, true, false }, cards().Single().imgStamps.Take(3).Select(s => s.imgStamp.activeSelf));
+		}
+
+		[Fact]
 		public void TheBannerCarouselShowsTheServersBannersAndPagesOnTheArrowsAroundTheEnds()
 		{
 			LogInFromTheTitle();

@@ -165,7 +165,7 @@ namespace Jallerio.Tests
 		[Fact]
 		public void DailyBonusCardStampsTheLoginDayOncePerDay()
 		{
-			var card = Object.FindObjectOfType<DailyBonusPanel>();
+			var card = Object.Instantiate(Object.FindObjectOfType<MyPageLogic>().DailyBonusPanelPref);
 			Assert.True(DailyBonusPanel.ShowDay());
 			card.Show();
 			Engine.Frames(5);
