@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// ステージ編集のタッチ(ステージを覆うコライダーにアタッチ)
 /// タップしたマスに選んだパーツ(editPartsKey)を置く。消しゴム("0")なら消し、プレイヤー位置の編集中ならスタート位置にする
-/// 置いたパーツを長押し(CHARGETIME秒)すると持ち上がり、ゴミ箱の上で離すと消える。それ以外のドラッグはカメラを動かす
+/// 置いたパーツを長押し(CHARGETIME秒)すると持ち上がり、ゴミ箱の上で離すと消え、空いたマスの上で離すとそこへ動く。それ以外のドラッグはカメラを動かす
 /// </summary>
 public class EditItem : MonoBehaviour
 {
@@ -73,7 +73,7 @@ public class EditItem : MonoBehaviour
     }
 
     /// <summary>
-    /// 離す。持ち上げたパーツはゴミ箱の上なら消し、そうでなければ元のマスに戻す。動かさずに離せばタップ
+    /// 離す。持ち上げたパーツはゴミ箱の上なら消し、空いたマスの上ならそこへ動かし、そうでなければ元のマスに戻す。動かさずに離せばタップ
     /// </summary>
     public void Release()
     {
@@ -82,8 +82,10 @@ public class EditItem : MonoBehaviour
         if (holding != null)
         {
             holding.transform.localScale = Vector3.one;
+            var dropPosition = holding.transform.position;
             holding.transform.position = holdingFrom;
             if (trash.IsHover) logic.EraseParts(pressPosition);
+            else logic.MoveParts(pressPosition, dropPosition);
             trash.IsHover = false;
             holding = null;
         }

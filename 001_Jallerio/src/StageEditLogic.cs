@@ -180,6 +180,19 @@ public class StageEditLogic : BaseLogic
         SoundManager.PlaySE("DeleteItem");
     }
 
+    /// <summary>
+    /// パーツを空いたマスへ動かす(動かす先が格子の外か、パーツがあるなら動かさない)
+    /// </summary>
+    public void MoveParts(Vector3 from, Vector3 to)
+    {
+        int column, row, toColumn, toRow;
+        if (!Cell(from, out column, out row) || !Cell(to, out toColumn, out toRow) || grids[layer][toColumn, toRow] != null) return;
+        var part = grids[layer][toColumn, toRow] = grids[layer][column, row];
+        grids[layer][column, row] = null;
+        part.transform.localPosition = new Vector3(toColumn * MapGenerator.CellSize, toRow * MapGenerator.CellSize, 0f);
+        SoundManager.PlaySE("PlaceItem");
+    }
+
     public void SetStartPosition(Vector3 position)
     {
         int column, row;

@@ -107,6 +107,26 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AHeldPartDroppedOnAnEmptyCellMovesThereAndOnATakenOneGoesBack()
+		{
+			NewWorld();
+			Pick("1");
+			Tap(0, 2);
+			Tap(1, 2);
+			var edit = Object.FindObjectOfType<EditItem>();
+			foreach (var cells in new[] { 1, 3 })
+			{
+				edit.Press(0, 2);
+				Engine.Frames(20);
+				edit.SendMessage("OnDrag", new Vector2(cells / EditItem.SENSITIVE, 0));
+				edit.Release();
+			}
+			Assert.Equal(new[] { "1@1,2", "1@3,2" }, Placed);
+			Logic.OnClickSave();
+			Assert.StartsWith("0,1,0,1,0,", WorldManager.GetStageData().data.Split('\n')[11]);
+		}
+
+		[Fact]
 		public void EachStageTakesAtMost50Coins3CoinBoxesAnd100Enemies()
 		{
 			NewWorld();
