@@ -43,9 +43,15 @@ namespace Jallerio.Host
 				p.gameObject.AddComponent<UIScrollView>();
 				Object.Destroy(p.FollowSelectItemPrefab);
 				p.FollowSelectItemPrefab = Resources.Load<GameObject>("Prefabs/MyPageFollowingSelectItem");
+				p.gameObject.AddComponent<MyPageWorldListPanel>();
+				Object.Destroy(p.PublicStagePopUpPrefab.gameObject);
+				p.PublicStagePopUpPrefab = Resources.Load<PublicStagePopUp>("Prefabs/PublicStagePopUp");
 				p.FollowButton.onClick.Add(new EventDelegate(p, "SetFollow"));
 				p.FollowerButton.onClick.Add(new EventDelegate(p, "SetFollower"));
 			});
+			Engine.RegisterPrefab<MyPageFollowingSelectItem>(i => i.gameObject.AddComponent<BoxCollider>());
+			Engine.RegisterPrefab<PublicStagePopUp>(p => p.WorldDetailPanelPrefab = WorldList(p, p.WorldDetailPanelPrefab));
+			Engine.RegisterPrefab<BeginHistoryPopUp>(p => p.WorldDetailPanelPrefab = WorldList(p, p.WorldDetailPanelPrefab));
 			Engine.RegisterPrefab<CreatorRankingPanel>(p =>
 			{
 				foreach (var name in new[] { "btnFollower", "btnTotalPlay" })
@@ -290,6 +296,17 @@ namespace Jallerio.Host
 			go.transform.SetParent(parent.transform, false);
 			foreach (var type in components) go.AddComponent(type);
 			return go;
+		}
+
+		/// <summary>A user's world list: its panel, the rows (prefabs) in a scroll view, and the world detail panel's prefab in place of the blank.</summary>
+		static GameObject WorldList(Component popup, GameObject blank)
+		{
+			Object.Destroy(blank);
+			popup.gameObject.AddComponent<UIPanel>();
+			var list = popup.gameObject.AddComponent<MyPageWorldListPanel>();
+			list.gridContents = Child(Child(popup.gameObject, "ScrollView", typeof(UIScrollView)), "Grid", typeof(UIGrid)).GetComponent<UIGrid>();
+			list.worldSelectItemPref = Resources.Load<GameObject>("Prefabs/WorldSelectItem");
+			return Resources.Load<GameObject>("Prefabs/WorldDetailPanel");
 		}
 
 		static void UnderRoot(Component panel, GameObject root)

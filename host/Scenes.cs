@@ -282,10 +282,10 @@ namespace Jallerio.Host
 			return grid.transform;
 		}
 
-		/// <summary>The panels home opens: profile, notices and creator ranking.</summary>
+		/// <summary>The panels home opens: profile, notices, creator ranking and a user's play history.</summary>
 		static void HomePanels()
 		{
-			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel) })
+			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(BeginHistoryPopUp) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
 		}
 

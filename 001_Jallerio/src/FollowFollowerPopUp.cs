@@ -20,6 +20,7 @@ public class FollowFollowerPopUp : MonoBehaviour
     public GameObject FollowSelectItemPrefab;
     public GameObject FollowerSelectItemPrefab;
     public GameObject WorldDetailPanelPrefab;
+    public PublicStagePopUp PublicStagePopUpPrefab;
     public UIButton FollowButton;
     public UIButton FollowerButton;
     public UIButton closeButton;
@@ -176,9 +177,12 @@ public class FollowFollowerPopUp : MonoBehaviour
     }
     #endregion
 
-    private void ShowFollowerWorldList(string user_id)
+    public void ShowFollowerWorldList(string user_id)
     {
         SoundManager.PlaySE("ButtonPositive");
+        var popup = NGUITools.AddChild(parentPanel, PublicStagePopUpPrefab.gameObject).GetComponent<PublicStagePopUp>();
+        popup.SetParentPanel(parentPanel);
+        popup.SetPublicStageData(user_id);
         worldListPanel.DissmissNotSound();
     }
 

@@ -135,6 +135,8 @@ public class FollowerWorldListPanel : MonoBehaviour {
 
 		WorldDetailPanel.FetchGameDetailList(data.id, (IList list) => 
 		{
+			WorldDetailPanel.SetWorldInfomations((IDictionary)list[0]);
+			GameMaster.SetGameMode(GameMode.PlayUser);
 			// Starts the level only after the player confirms in the stage dialog.
 			WorldDetailPanel.ShowGotoStageDialog(() =>
 			{

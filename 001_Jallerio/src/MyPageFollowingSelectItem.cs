@@ -28,4 +28,9 @@ public class MyPageFollowingSelectItem : MonoBehaviour
 			lblFollowCount.text = followerData ["follow_count"];
 		}
 	}
+
+	void OnClick()
+	{
+		GetComponentInParent<FollowFollowerPopUp>().ShowFollowerWorldList(followerData ["user_id"]);
+	}
 }
