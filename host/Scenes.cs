@@ -249,6 +249,7 @@ namespace Jallerio.Host
 			logic.UIRoot = Child(go, "UIRoot", typeof(UIRoot));
 			logic.UIRoot.layer = 5;
 			Child(logic.UIRoot, "MyPageUICamera", typeof(Camera), typeof(UICamera));
+			logic.DailyBonusPanelPref = Resources.Load<DailyBonusPanel>("Prefabs/DailyBonusPanel");
 			Engine.Activate(ads);
 			Engine.Activate(home);
 			Engine.Activate(go);
@@ -301,10 +302,10 @@ namespace Jallerio.Host
 				}
 		}
 
-		/// <summary>The panels home opens: profile, notices, creator ranking and the daily bonus card.</summary>
+		/// <summary>The panels home opens: profile, notices, creator ranking and a user's play history.</summary>
 		static void HomePanels()
 		{
-			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(DailyBonusPanel) })
+			foreach (var type in new[] { typeof(Jallerio.Scripts.UI.Panel.NewMyPagePanel), typeof(NoticePanel), typeof(CreatorRankingPanel), typeof(BeginHistoryPopUp) })
 				Engine.Activate(Engine.NewSceneObject(type.Name, type));
 		}
 
