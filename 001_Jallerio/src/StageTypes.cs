@@ -60,8 +60,8 @@ public enum StageFailurePanelMode {
 public class PlayItem {
 	public enum State {
 		Nothing,
+		UnSet = Nothing,
 		Stay,
-		UnSet,
 		StageGet,
 	}
 }

@@ -117,6 +117,19 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void WithoutBoughtItemsAHitCostsHPAndTheNextStageGivesNoShuriken()
+		{
+			string world = World.Replace("\"101\"", "\"1\"");
+			Play(GameMode.PlayUser, false, world, () => Post(Server, "/games/upload", "access_token", GameMaster.Instance.access_token, "name", "World", "games", world));
+			Run(() => Started() && !Player.IsInvincible);
+			Player.TakeDamage();
+			Assert.Equal(1, Player.HP);
+			Physics2D.Contact(GameObject.Find("StageContainer/9").GetComponent<Collider2D>(), Body);
+			Run(() => Started() && Server.Requests.Count(r => r.StartsWith("POST /games/play")) == 2);
+			Assert.False(Object.FindObjectOfType<InputController>().attackButtonEnable);
+		}
+
+		[Fact]
 		public void TheLastLifeLostShowsTheFailurePanelAndGivingUpLeadsToSelect()
 		{
 			Play(GameMode.PlayUser);
