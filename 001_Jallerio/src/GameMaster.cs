@@ -29,10 +29,17 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
     /// </summary>
     public string fromSceneName = string.Empty;
 
-    // 未登録のプレイヤーは仮データから始める
+    // 未登録のプレイヤーは仮データから始める(初期パーツを持つ)
     private static SaveData NewSaveData()
     {
-        return new SaveData { isProvisional = true };
+        var data = new SaveData { isProvisional = true };
+        foreach (var initialParts in Config.InitialPartsList)
+        {
+            var myParts = MyParts.Instance(initialParts.Key);
+            myParts.count = initialParts.Value;
+            data.MyPartsDatas.Add(myParts);
+        }
+        return data;
     }
 
     //----------------------------------------------------------------------------

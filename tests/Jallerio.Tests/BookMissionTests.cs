@@ -62,6 +62,13 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void ANewPlayersBookListsTheStartingGirl()
+		{
+			Load("Book", () => Book != null && Rows<BookItemUI>(Book.girlPage).Length > 0);
+			Assert.Equal(new[] { "1001" }, Rows<BookItemUI>(Book.girlPage).Select(c => c.thumbnail.sprite2D.name));
+		}
+
+		[Fact]
 		public void OpeningANewItemClearsItsMarkAndSavesIt()
 		{
 			Own("13");
@@ -86,8 +93,8 @@ namespace Jallerio.Tests
 		public void ChoosingAFavouriteGirlSetsTheCharacterAndSurvivesARestart()
 		{
 			Own("1003");
-			Load("Book", () => Book != null && Rows<BookItemUI>(Book.girlPage).Length == 1);
-			Click(Rows<BookItemUI>(Book.girlPage)[0].button);
+			Load("Book", () => Book != null && Rows<BookItemUI>(Book.girlPage).Length == 2);
+			Click(Rows<BookItemUI>(Book.girlPage)[1].button);
 			var panel = Book.girlItemPanel;
 			Assert.False(panel.favoriteSprite.activeSelf);
 

@@ -35,7 +35,7 @@ namespace Jallerio.Tests
 			Engine.Reset();
 			StartHost();
 			Assert.Equal(500, GameMaster.Coin);
-			Assert.Equal(5, PartsManager.GetMyParts("14").count);
+			Assert.Equal(15, PartsManager.GetMyParts("14").count);
 			Assert.True(PartsManager.GetMyParts("14").isNew);
 			Assert.Equal("たろう", GameMaster.Instance.CreatorName);
 			Assert.Equal(4, GameMaster.Instance.Stamina);
@@ -44,7 +44,7 @@ namespace Jallerio.Tests
 			Engine.Reset();
 			StartHost();
 			Assert.Equal(0, GameMaster.Coin);
-			Assert.Null(PartsManager.GetMyParts("14"));
+			Assert.Equal(10, PartsManager.GetMyParts("14").count);
 			Assert.True(GameMaster.IsProvisional);
 			Assert.Equal(Utilities.Jallerio.Config.MaxStamina, GameMaster.Instance.Stamina);
 		}
