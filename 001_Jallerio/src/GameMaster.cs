@@ -221,6 +221,7 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             Instance.UserData = root.GetDictionary("user_data");
             Instance.id = long.Parse(Instance.UserData.GetString("user_id"));
             Coin = int.Parse(Instance.UserData.GetString("paid_coin")) + int.Parse(Instance.UserData.GetString("free_coin"));
+            if (Header != null) Header.ResetStatus();
             IsLogin = true;
             SetSaveData();
             if (completion != null) completion();
