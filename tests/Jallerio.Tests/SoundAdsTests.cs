@@ -15,7 +15,7 @@ namespace Jallerio.Tests
 {
 	public class SoundAdsTests : Game
 	{
-		/// <summary>The start up to MyPage, then frames until Remote Config has set its defaults (its SDK answers off the main thread).</summary>
+		/// <summary>The start up to MyPage, then frames until Remote Config has set its defaults (its SDK answers off the main thread) and the title call has ended.</summary>
 		static void StartGame()
 		{
 			Program.Start();
@@ -25,6 +25,7 @@ namespace Jallerio.Tests
 				Engine.Frame();
 				Thread.Sleep(5);
 			}
+			Run(() => !SoundManager.IsPlayingVoice());
 		}
 
 		/// <summary>The start against a stand-in server, logged in as a new user.</summary>
