@@ -92,7 +92,7 @@ namespace Jallerio.Host
 			// stage gimmicks: the colliders the engine reports contacts on (triggers where the part is passed
 			// through), and on the blocks that are ridden, the trigger their riders' feet touch
 			Engine.RegisterPrefab<JumpBlock>(j => { Collider(j.gameObject, true); Held(j.ssPartsRoot); });
-			Engine.RegisterPrefab<JellyBlock>(j => { Part(j); Held(j.ssPartsRoot); });
+			Engine.RegisterPrefab<JellyBlock>(j => { Part(j); Held(j.ssPartsRoot); j.canFootCollision = j.canHeadCollision = j.canBodyCollision = true; });
 			Engine.RegisterPrefab<JumpBlockX>(j => { Part(j); Held(j.ssPartsRoot); });
 			Engine.RegisterPrefab<LaunchBlock>(l => { Held(l.ssPartsRoot); l.launchPref.AddComponent<Rigidbody2D>(); });
 			Engine.RegisterPrefab<OldLaunchBlock>(l => { Part(l); l.launchPref.AddComponent<Rigidbody2D>(); });
@@ -101,11 +101,15 @@ namespace Jallerio.Host
 			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
 			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
 			Engine.RegisterPrefab<ChangeCoinBlock>(b => Collider(b.gameObject, false));
-			Engine.RegisterPrefab<ProperaTub>(p => { Part(p); p.gameObject.AddComponent<Rigidbody2D>(); });
+			Engine.RegisterPrefab<ProperaTub>(p => { Part(p); p.gameObject.AddComponent<Rigidbody2D>(); Collider(Child(p.gameObject, "checker", typeof(ProperaTubFire)), true); });
 			Engine.RegisterPrefab<NigeNeko>(n => { Part(n); n.gameObject.AddComponent<Rigidbody2D>(); });
 			Engine.RegisterPrefab<KoumeiBlock>(k => k.collider = Collider(k.gameObject, false));
 			Engine.RegisterPrefab<BreakableBlock>(b => { Part(b); b.tag = "SpecialBlock"; });
-			Engine.RegisterPrefab<MoveDamageBlock>(m => Collider(m.collider, true));
+			Engine.RegisterPrefab<MoveDamageBlock>(m => { Collider(m.collider, true); m.collider.tag = "Damage"; });
+			Engine.RegisterPrefab<AppearSword>(s => s.col.tag = "Damage");
+			// items: the kind the player's body acts on
+			Engine.RegisterPrefab<MigawariItem>(m => { Part(m); m.itemTag = ItemTag.Dummy; });
+			Engine.RegisterPrefab<ChangeItem>(c => { Part(c); c.itemTag = ItemTag.Change; });
 			Engine.RegisterPrefab<DictionarySwordBlockAnimator>(Part);
 			// the stick and the bar react to their moving child, whose trigger hands its contacts on to them
 			Engine.RegisterPrefab<ZzztStick>(z => ChildTrigger(z.rotateObject));

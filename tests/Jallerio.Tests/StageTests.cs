@@ -130,6 +130,24 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void ADecoyItemTakesTheNextHitAndAChangeItemSwapsToItsCharacter()
+		{
+			Play(GameMode.PlayUser, world: World.Replace("0,8,8,0,9", "0,MigawariItem,ChangeItem,0,9"));
+			Run(() => Started() && !Player.IsInvincible);
+			Physics2D.Contact(GameObject.Find("StageContainer/MigawariItem").GetComponent<Collider2D>(), Body);
+			Player.TakeDamage();
+			Assert.Equal(2, Player.HP);
+			Assert.NotNull(Object.FindObjectOfType<Dummy>());
+
+			var item = GameObject.Find("StageContainer/ChangeItem").GetComponent<ChangeItem>();
+			item.state = PlayerControl.PlayerState.PIGUMON;
+			Physics2D.Contact(item.GetComponent<Collider2D>(), Body);
+			Engine.Frame();
+			Assert.Null(GameObject.Find("StageContainer/ChangeItem"));
+			Assert.Equal((int)PlayerControl.PlayerState.PIGUMON, Player.currentCharacter);
+		}
+
+		[Fact]
 		public void TheLastLifeLostShowsTheFailurePanelAndGivingUpLeadsToSelect()
 		{
 			Play(GameMode.PlayUser);
