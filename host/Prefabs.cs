@@ -7,6 +7,7 @@ using SimpleLocalize;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using static Jallerio.Host.Scenes;
 
 namespace Jallerio.Host
 {
@@ -96,7 +97,7 @@ namespace Jallerio.Host
 			Engine.RegisterPrefab<JumpBlockX>(j => { Part(j); Held(j.ssPartsRoot); });
 			Engine.RegisterPrefab<LaunchBlock>(l => { Held(l.ssPartsRoot); l.launchPref.AddComponent<Rigidbody2D>(); });
 			Engine.RegisterPrefab<OldLaunchBlock>(l => { Part(l); l.launchPref.AddComponent<Rigidbody2D>(); });
-			Engine.RegisterPrefab<OneSideBlock>(o => Held(o.ssPartsRoot));
+			Engine.RegisterPrefab<OneSideBlock>(o => { Part(o); Held(o.ssPartsRoot); });
 			Engine.RegisterPrefab<MoveBlock>(m => Ridden<MoveBlockChild>(m));
 			Engine.RegisterPrefab<LittleFallBlock>(l => Ridden<LittleFallBlockChild>(l));
 			Engine.RegisterPrefab<ChangeCoinGimmick>(g => { g.collider = Collider(g.gameObject, true); Held(g.ssPartsRoot); });
@@ -177,7 +178,7 @@ namespace Jallerio.Host
 			// the shop's stamina panel: its buttons' captions; a gem pack row is a button that buys it
 			Engine.RegisterPrefab<Jallerio.Remake.UI.StaminaPanel>(p =>
 			{
-				foreach (var button in new[] { p.videoButton, p.coinButton }) new GameObject("Label", typeof(UILabel)).transform.SetParent(button.transform, false);
+				foreach (var button in new[] { p.videoButton, p.coinButton }) Child(button.gameObject, "Label", typeof(UILabel));
 			});
 			Engine.RegisterPrefab<PaymentItem>(i =>
 			{
@@ -226,9 +227,7 @@ namespace Jallerio.Host
 		/// <summary>A part's SpriteStudio root sits under a holder of its own, which the part hides while out of range.</summary>
 		static void Held(Component root)
 		{
-			var holder = new GameObject("Holder");
-			holder.transform.SetParent(root.transform.parent, false);
-			root.transform.SetParent(holder.transform, false);
+			root.transform.SetParent(Child(root.transform.parent.gameObject, "Holder").transform, false);
 		}
 
 		static BoxCollider2D Collider(GameObject go, bool trigger)
@@ -271,10 +270,7 @@ namespace Jallerio.Host
 		static void Ridden<T>(Component block) where T : SpecialBlockTriger
 		{
 			Collider(block.gameObject, false);
-			var top = new GameObject("Top");
-			top.transform.SetParent(block.transform, false);
-			top.AddComponent<T>();
-			Collider(top, true);
+			Collider(Child(block.gameObject, "Top", typeof(T)), true);
 		}
 
 		/// <summary>The stage editor's palette button: a button whose click picks the part (or turns the eraser on and off).</summary>
@@ -336,14 +332,6 @@ namespace Jallerio.Host
 			}
 		}
 
-		static GameObject Child(GameObject parent, string name, params System.Type[] components)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			foreach (var type in components) go.AddComponent(type);
-			return go;
-		}
-
 		/// <summary>A user's world list: its panel, the rows (prefabs) in a scroll view, and the world detail panel's prefab in place of the blank.</summary>
 		static GameObject WorldList(Component popup, GameObject blank)
 		{
@@ -388,7 +376,7 @@ namespace Jallerio.Host
 			button.onClick.Add(Call(target, method, button));
 		}
 
-		static EventDelegate Call(MonoBehaviour target, string method, Object argument)
+		internal static EventDelegate Call(MonoBehaviour target, string method, Object argument)
 		{
 			var call = new EventDelegate(target, method);
 			call.parameters[0].obj = argument;

@@ -199,11 +199,10 @@ namespace Jallerio.Host
 			var prefab = Resources.Load<GameObject>("Parts/" + key);
 			if (prefab.transform.childCount > 0) return;
 			var block = Resources.Load<OneSideBlock>("Parts/" + key + "/OneSideBlock");
-			block.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
 			block.transform.SetParent(prefab.transform, false);
 		}
 
-		static GameObject Child(GameObject parent, string name, params System.Type[] components)
+		internal static GameObject Child(GameObject parent, string name, params System.Type[] components)
 		{
 			var go = Engine.NewSceneObject(name, components);
 			go.transform.SetParent(parent.transform, false);
@@ -296,9 +295,7 @@ namespace Jallerio.Host
 				foreach (var name in names)
 				{
 					var button = Button(grid.gameObject, name);
-					var call = new EventDelegate(panel, method);
-					call.parameters[0].obj = button.transform;
-					button.onClick.Add(call);
+					button.onClick.Add(Prefabs.Call(panel, method, button.transform));
 				}
 		}
 
@@ -383,9 +380,7 @@ namespace Jallerio.Host
 		static UIButton Button(GameObject parent, string name, MonoBehaviour target, string method, bool withButton = false)
 		{
 			var button = Button(parent, name);
-			var call = new EventDelegate(target, method);
-			if (withButton) call.parameters[0].obj = button;
-			button.onClick.Add(call);
+			button.onClick.Add(withButton ? Prefabs.Call(target, method, button) : new EventDelegate(target, method));
 			return button;
 		}
 
@@ -399,7 +394,7 @@ namespace Jallerio.Host
 			var go = Engine.NewSceneObject("SearchManagement", typeof(SearchManagement));
 			var select = go.GetComponent<SearchManagement>();
 			foreach (var name in new[] { "userTab", "officialTab", "searchButton", "newButton", "likeButton", "recommendedButton", "idSearchButton", "backButton" })
-				typeof(SearchManagement).GetField(name).SetValue(select, Button(go, name));
+				Set(select, name, Button(go, name));
 			var input = Child(go, "IdSearchInput", typeof(UILabel), typeof(UIInput));
 			select.idsearchLabel = input.GetComponent<UILabel>();
 			input.GetComponent<UIInput>().label = select.idsearchLabel;
@@ -417,11 +412,11 @@ namespace Jallerio.Host
 			select.scrollView.userItemPrefab = Resources.Load<GameObject>("Prefabs/WorldSelectItem");
 
 			var dialog = Child(go, "SearchDialog", typeof(UiChanger), typeof(SearchDialog));
-			typeof(UiChanger).GetField("_defaultHide", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dialog.GetComponent<UiChanger>(), true);
+			Set(dialog.GetComponent<UiChanger>(), "_defaultHide", true);
 			select.searchDialog = dialog.GetComponent<SearchDialog>();
 			select.searchDialog.uiChanger = dialog.GetComponent<UiChanger>();
 			foreach (var name in new[] { "newButton", "likeButton", "recommendedButton", "randomButton", "creatorButton", "favoriteButton", "historyButton", "followButton", "followerButton" })
-				typeof(SearchDialog).GetField(name).SetValue(select.searchDialog, Button(dialog, name));
+				Set(select.searchDialog, name, Button(dialog, name));
 			select.searchButton.onClick.Add(new EventDelegate(select.searchDialog.uiChanger, "Show"));
 			Engine.Activate(go);
 		}
@@ -566,7 +561,7 @@ namespace Jallerio.Host
 			foreach (var (field, value) in new (string, Object)[] { ("_mainPanel", main), ("_topPanel", top.GetComponent<UiChanger>()), ("_changeManager", lineup), ("_moneyChanger", money.GetComponent<UiChanger>()) })
 				Set(stage, field, value);
 			foreach (var (parent, name) in new[] { (logic, "Money"), (logic, "GameCurrency"), (logic, "Back"), (top, "Stamina"), (top, "Stage") })
-				Child(parent, "btn" + name, typeof(UIButton), typeof(BoxCollider)).GetComponent<UIButton>().onClick.Add(new EventDelegate(shop, "OnClick" + name));
+				Click(Child(parent, "btn" + name, typeof(UIButton), typeof(BoxCollider)), shop, "OnClick" + name);
 			var tokusho = Child(logic, "TokushoButton", typeof(UIButton), typeof(BoxCollider), typeof(TokushoButton)).GetComponent<TokushoButton>();
 			tokusho.button = tokusho.GetComponent<UIButton>();
 			Engine.Activate(logic);
