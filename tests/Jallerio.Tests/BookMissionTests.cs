@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Jallerio.Host;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -12,7 +10,6 @@ namespace Jallerio.Tests
 {
 	public class BookMissionTests : Game
 	{
-
 		/// <summary>The start up to MyPage, a login and the item master.</summary>
 		public BookMissionTests()
 		{

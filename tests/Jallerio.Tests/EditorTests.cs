@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Jallerio.Host;
-using GameServer = Jallerio.Server.GameServer;
 using UniRx;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,7 +12,6 @@ namespace Jallerio.Tests
 {
 	public class EditorTests : Game
 	{
-
 		/// <summary>The start up to MyPage, then Main (where MyPage's edit button leads) with the item master as the server gives it.</summary>
 		static void OpenMain()
 		{

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
 using Jallerio.Host;
 using Jallerio.Scripts.UI.Panel;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;

@@ -1,9 +1,7 @@
-using System;
 using System.Collections;
 using System.Linq;
 using Jallerio.Host;
 using Jallerio.Remake.StageSelect;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;

@@ -1,11 +1,8 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Jallerio.Host;
 using Jallerio.Remake.UI;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UniRx;
 using UnityEngine.StandIn;
@@ -28,7 +25,6 @@ namespace Jallerio.Tests
 				gm.access_token = (string)((IDictionary)Json.Deserialize(www.text))["access_token"]);
 			Run(() => !string.IsNullOrEmpty(gm.access_token));
 		}
-
 
 		static IEnumerable<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null);
 
@@ -78,7 +74,6 @@ namespace Jallerio.Tests
 			GameMaster.Coin = 2500;
 			Shop<ShopLogic>(ShopLogic.ShopLineupEnum.GameCurrency);
 			Click(GameObject.Find("ShopLogic/GameCurrencyPanel/TopPanel/btnStage").GetComponent<UIButton>());
-			var panel = UnityEngine.Object.FindObjectOfType<StagePanel>();
 			Engine.Frame();
 			Click(GameObject.Find("ShopLogic/GameCurrencyPanel/StagePanel/_okButton").GetComponent<UIButton>());
 			Run(() => Dialogs.Any(d => d.body1.text == "add_stage_num"));
