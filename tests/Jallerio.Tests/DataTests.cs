@@ -46,7 +46,7 @@ namespace Jallerio.Tests
 			Assert.Equal(0, GameMaster.Coin);
 			Assert.Equal(10, PartsManager.GetMyParts("14").count);
 			Assert.True(GameMaster.IsProvisional);
-			Assert.Equal(Utilities.Jallerio.Config.MaxStamina, GameMaster.Instance.Stamina);
+			Assert.Equal(Config.MaxStamina, GameMaster.Instance.Stamina);
 		}
 
 		[Fact]

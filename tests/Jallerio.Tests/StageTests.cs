@@ -17,7 +17,7 @@ namespace Jallerio.Tests
 			+ "{\"name\":\"1\",\"time\":300,\"start_x\":2,\"start_y\":3,\"data\":\"0,8,8,0,9\\n1,1,1,1,1\"},"
 			+ "{\"name\":\"2\",\"time\":90,\"start_x\":2,\"start_y\":3,\"data\":\"0,8,0,9\\n1,1,1,1\"}]}";
 
-		/// <summary>The start up to MyPage, the item list as the server gives it (the nine characters), then a world played as the Select scene starts it (online: after the login and what `online` does).</summary>
+		/// <summary>The start up to MyPage, the item list as the server gives it (the nine characters), then a world played as the Select scene starts it (online: after the login and what online does).</summary>
 		internal static void Play(GameMode mode, bool offline = true, string world = World, System.Action online = null)
 		{
 			Program.Start();

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using GoogleMobileAds.Api;
+using Jallerio.Host;
 using Jallerio.Remake.StageSelect;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -24,7 +25,7 @@ namespace Jallerio.Tests
 		public WorldClearTests()
 		{
 			server = GameServer.Start(0, TextWriter.Synchronized(log));
-			Jallerio.Host.Program.PointAt("127.0.0.1:" + server.Port);
+			Program.PointAt("127.0.0.1:" + server.Port);
 		}
 
 		public override void Dispose()
@@ -61,7 +62,7 @@ namespace Jallerio.Tests
 		void Clear(bool first = true, int wait = 0, System.Action playing = null)
 		{
 			if (first) Play(GameMode.PlayUser, false, World, Upload);
-			else Jallerio.Host.Program.Play(World, GameMode.PlayUser);
+			else Program.Play(World, GameMode.PlayUser);
 			Detail();
 			Run(() => Object.FindObjectOfType<StageLogic>() != null && Started());
 			playing?.Invoke();
