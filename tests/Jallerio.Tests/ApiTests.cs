@@ -34,11 +34,6 @@ namespace Jallerio.Tests
 			base.Dispose();
 		}
 
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
-
-		static void Click(string title)
-			=> Dialogs.SelectMany(d => d.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()).First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
-
 		/// <summary>Another device's registration: the server's takeover code and password for it.</summary>
 		string[] RegisterElsewhere()
 		{

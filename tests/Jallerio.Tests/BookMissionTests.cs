@@ -16,9 +16,8 @@ namespace Jallerio.Tests
 			GameMaster.IsLogin = false;
 			Program.Start();
 			Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
-			bool loggedIn = false, items = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
+			bool items = false;
 			GameMaster.Header.GetItemMaster(() => items = true);
 			Run(() => items);
 		}
@@ -29,8 +28,6 @@ namespace Jallerio.Tests
 			Engine.Frame();
 			Run(() => Application.loadedLevelName == scene && !FadeManager.IsFading && until());
 		}
-
-		static void Click(Component button) => button.SendMessage("OnClick");
 
 		static T[] Rows<T>(GameObject page) => page.GetComponentInChildren<UIGrid>(true).GetChildList().Select(t => t.GetComponent<T>()).ToArray();
 

@@ -38,7 +38,6 @@ namespace Jallerio.Tests
 			Object.FindObjectOfType<EditItem>().Release();
 		}
 		static string[] Placed => GameObject.Find("StageContainer").transform.Cast<Transform>().Select(t => t.name + "@" + t.localPosition.x + "," + t.localPosition.y).OrderBy(p => p, StringComparer.Ordinal).ToArray();
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
 
 		/// <summary>Main's add button: a new world of one stage, which the editor opens.</summary>
 		static void NewWorld()
@@ -204,9 +203,7 @@ namespace Jallerio.Tests
 		public void AnUploadedWorldComesFirstInTheServersWorldList()
 		{
 			NewWorld();
-			bool loggedIn = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
 			Pick("1");
 			Tap(1, 2);
 			Logic.OnClickUpload();

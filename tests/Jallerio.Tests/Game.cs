@@ -2,10 +2,13 @@
 // pointed at a stand-in server of its own (home fetches the item master as it opens).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using Jallerio.Host;
 using GameServer = Jallerio.Server.GameServer;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -42,6 +45,27 @@ namespace Jallerio.Tests
 				return (IDictionary)Json.Deserialize(System.Text.Encoding.UTF8.GetString(client.UploadValues("http://127.0.0.1:" + server.Port + path, form)));
 			}
 		}
+
+		/// <summary>A form POST to this test's server.</summary>
+		protected IDictionary Post(string path, params string[] fields) => Post(Server, path, fields);
+
+		/// <summary>This device's login, up to the server's answer.</summary>
+		protected static void LogIn()
+		{
+			bool loggedIn = false;
+			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
+			Run(() => loggedIn);
+		}
+
+		/// <summary>The default dialogs open now, oldest first.</summary>
+		protected static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
+
+		/// <summary>The first button of that title on the open dialogs, clicked.</summary>
+		protected static void Click(string title)
+			=> Dialogs.SelectMany(d => d.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()).First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
+
+		/// <summary>A click, as NGUI sends it.</summary>
+		protected static void Click(Component button) => button.SendMessage("OnClick");
 
 		public virtual void Dispose()
 		{

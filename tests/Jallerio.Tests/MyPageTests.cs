@@ -31,8 +31,6 @@ namespace Jallerio.Tests
 
 		static void Send(string path, string message) => Commands.Find(path).SendMessage(message);
 
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
-
 		List<string> Paths => Server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").ToList();
 
 		/// <summary>A player registered on an earlier run starts the app again and taps the title.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Jallerio.Host;
@@ -41,8 +40,6 @@ namespace Jallerio.Tests
 			GameMaster.Header.GetItemMaster(() => items = true);
 			Run(() => items);
 		}
-
-		IDictionary Post(string path, params string[] fields) => Post(Server, path, fields);
 
 		void Follow(string token, int userId) => Post("/users/follow", "access_token", token, "user_id", userId.ToString(), "follow", "1");
 
@@ -171,9 +168,7 @@ namespace Jallerio.Tests
 			Assert.False(DailyBonusPanel.ShowDay());
 
 			Server.Age(1);
-			bool loggedIn = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
 			Assert.True(DailyBonusPanel.ShowDay());
 			card.Show();
 			Engine.Frames(5);

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Linq;
 using Jallerio.Host;
 using Jallerio.Remake.StageSelect;
@@ -18,13 +17,9 @@ namespace Jallerio.Tests
 		{
 			Program.Start();
 			Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
-			bool loggedIn = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
 			other = (string)Post("/users/register", "datas", "x")["access_token"];
 		}
-
-		IDictionary Post(string path, params string[] fields) => Post(Server, path, fields);
 
 		/// <summary>A world of one stage uploaded by the player of the token; its game_id.</summary>
 		string Upload(string token, string name) => (string)Post("/games/upload", "access_token", token, "name", name,
@@ -34,8 +29,6 @@ namespace Jallerio.Tests
 		static Transform Grid => Select.scrollView.grid.transform;
 		/// <summary>Each row's first label: the world's name (user rows) or its number (official rows).</summary>
 		static string[] Rows => Grid.Cast<Transform>().Select(row => row.GetComponentInChildren<UILabel>().text).ToArray();
-
-		static void Click(Component c) => c.SendMessage("OnClick");
 
 		/// <summary>Select, once the list its first category asks the server for has come (each answer brings a new token).</summary>
 		static void LoadSelect(int rows)

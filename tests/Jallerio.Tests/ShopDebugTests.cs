@@ -26,12 +26,6 @@ namespace Jallerio.Tests
 			Run(() => !string.IsNullOrEmpty(gm.access_token));
 		}
 
-		static IEnumerable<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null);
-
-		static void Click(string title) => Dialogs.SelectMany(d => d.GetComponentsInChildren<DefaultDialogButton>()).First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
-
-		static void Click(Component button) => button.SendMessage("OnClick");
-
 		static T Shop<T>(ShopLogic.ShopLineupEnum lineup) where T : Component
 		{
 			ShopLogic.DefaultShopLineupEnum = lineup;

@@ -34,9 +34,7 @@ namespace Jallerio.Tests
 			var server = GameServer.Start(0, TextWriter.Null);
 			Program.PointAt("127.0.0.1:" + server.Port);
 			StartGame();
-			bool loggedIn = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
 			return server;
 		}
 

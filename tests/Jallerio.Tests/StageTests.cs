@@ -31,9 +31,7 @@ namespace Jallerio.Tests
 			GameMaster.Instance.isOfflineMode = offline;
 			if (!offline)
 			{
-				bool loggedIn = false;
-				GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-				Run(() => loggedIn);
+				LogIn();
 				online?.Invoke();
 			}
 			Program.Play(world, mode);
@@ -52,7 +50,6 @@ namespace Jallerio.Tests
 		internal static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
 		internal static Collider2D Body => Player.playerBody.bodyCollider;
 		static StageFailurePanel Failure => Stage.resultPanel.failurePanel;
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
 
 		static void Click(DefaultDialog dialog, string title)
 			=> dialog.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
