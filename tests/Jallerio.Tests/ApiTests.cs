@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using Jallerio.Host;
 using GameServer = Jallerio.Server.GameServer;
 using UniRx;
@@ -37,11 +36,7 @@ namespace Jallerio.Tests
 		/// <summary>Another device's registration: the server's takeover code and password for it.</summary>
 		string[] RegisterElsewhere()
 		{
-			using (var client = new WebClient())
-			{
-				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
-				client.UploadValues("http://127.0.0.1:" + server.Port + "/users/register", new System.Collections.Specialized.NameValueCollection { { "datas", "x" } });
-			}
+			Post(server, "/users/register", "datas", "x");
 			return server.TakeoverCode(1);
 		}
 

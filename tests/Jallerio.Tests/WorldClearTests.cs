@@ -1,7 +1,5 @@
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Net;
 using GoogleMobileAds.Api;
 using Jallerio.Host;
 using Jallerio.Remake.StageSelect;
@@ -40,14 +38,8 @@ namespace Jallerio.Tests
 
 		void Upload()
 		{
-			using (var client = new WebClient())
-			{
-				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
-				var answer = (IDictionary)Json.Deserialize(client.UploadString("http://127.0.0.1:" + server.Port + "/users/register", "datas=x"));
-				client.Headers["Content-Type"] = "application/x-www-form-urlencoded";
-				client.UploadString("http://127.0.0.1:" + server.Port + "/games/upload",
-					"access_token=" + answer["access_token"] + "&name=World&games=" + System.Uri.EscapeDataString(World));
-			}
+			var answer = Post(server, "/users/register", "datas", "x");
+			Post(server, "/games/upload", "access_token", (string)answer["access_token"], "name", "World", "games", World);
 		}
 
 		/// <summary>The world's detail from the server, as Select fetches it before a play.</summary>
