@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static Jallerio.Tests.StageTests;
 
 namespace Jallerio.Tests
 {
@@ -14,7 +15,6 @@ namespace Jallerio.Tests
 
 		static GameObject Part(string path) => GameObject.Find("StageContainer/" + path);
 		static Collider2D Foot => StageTests.Player.playerBody.footCollider;
-		static Collider2D Body => StageTests.Player.playerBody.bodyCollider;
 
 		static void StepOn(string path, bool off = false) => Physics2D.Contact(Foot, Part(path).GetComponent<Collider2D>(), off);
 
