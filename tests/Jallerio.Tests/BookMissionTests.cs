@@ -152,8 +152,7 @@ namespace Jallerio.Tests
 				if (permanent) Click(Missions.permanentMissionsTab);
 				Engine.Frame();
 				Click(Rows<MissionItemUI>(permanent ? Missions.permanentMissionPage : Missions.dailyMissionPage)[index].tryButton);
-				for (int i = 0; i < 60 && Application.loadedLevelName != scene; i++) Engine.Frame();
-				Assert.Equal(scene, Application.loadedLevelName);
+				Run(() => Application.loadedLevelName == scene, 60);
 			}
 			Assert.Equal(ShopLogic.ShopLineupEnum.GameCurrency, ShopLogic.DefaultShopLineupEnum);
 		}
