@@ -24,10 +24,11 @@ namespace Jallerio.Tests
 			Run(() => items);
 		}
 
+		/// <summary>Main's add or edit button, up to the editor it opens.</summary>
 		static void Click(string path, string method)
 		{
 			Commands.Find(path).SendMessage(method);
-			Run(() => Application.loadedLevelName == (method == "OnClickAdd" || method == "OnClickEdit" ? "StageEdit" : "Main") && !FadeManager.IsFading);
+			Run(() => Application.loadedLevelName == "StageEdit" && !FadeManager.IsFading);
 		}
 
 		static StageEditLogic Logic => Object.FindObjectOfType<StageEditLogic>();
@@ -173,10 +174,9 @@ namespace Jallerio.Tests
 			Assert.Equal(new[] { "1@1,2", "8@3,3" }, Placed);
 			Assert.Equal(0, GameManager.InstanceReference.Lives);
 
-			GameObject.FindWithTag("Player").GetComponent<PlayerControl>().Death();
+			StageTests.Player.Death();
 			Run(() => Dialogs.Any());
-			Dialogs.Single().gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()
-				.First(b => b.lblButtonTitle.text == "edit_screen_test_play_stage_clear_3").SendMessage("OnClick");
+			StageTests.Click(Dialogs.Single(), "edit_screen_test_play_stage_clear_3");
 			Run(() => Logic != null && !FadeManager.IsFading);
 			Engine.Frame();
 			Assert.Equal(new[] { "1@1,2", "8@3,3" }, Placed);

@@ -51,7 +51,7 @@ namespace Jallerio.Tests
 		internal static Collider2D Body => Player.playerBody.bodyCollider;
 		static StageFailurePanel Failure => Stage.resultPanel.failurePanel;
 
-		static void Click(DefaultDialog dialog, string title)
+		internal static void Click(DefaultDialog dialog, string title)
 			=> dialog.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
 
 		/// <summary>A death (as a hit with the last HP or the timer at 0 ends in), then the frames until the result shows.</summary>
