@@ -9,7 +9,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using GameServer = Jallerio.Server.GameServer;
 
 namespace Jallerio.Tests
 {
@@ -28,14 +27,11 @@ namespace Jallerio.Tests
 			Run(() => !SoundManager.IsPlayingVoice());
 		}
 
-		/// <summary>The start against a stand-in server, logged in as a new user.</summary>
-		static GameServer StartOnline()
+		/// <summary>The start, logged in to the stand-in server as a new user.</summary>
+		static void StartOnline()
 		{
-			var server = GameServer.Start(0, TextWriter.Null);
-			Program.PointAt("127.0.0.1:" + server.Port);
 			StartGame();
 			LogIn();
-			return server;
 		}
 
 		static string Output(Action run)
@@ -103,29 +99,28 @@ namespace Jallerio.Tests
 		[Fact]
 		public void ARewardedVideoThroughItsDialogPaysOnlyWhenTheAdReportsAReward()
 		{
-			using (var server = StartOnline())
-			{
-				Reward Watch(bool ok)
-				{
-					Reward paid = null;
-					bool done = false;
-					var dialog = VideoRewardDialog.Create(0, "ad_001_Agira", "video_kanban_ok", "video_kanban_cancel");
-					VideoAd.ShowAsync(VideoAdConfig.Ads.LoadHome(), dialog).SingleOrDefault().Subscribe(r => { paid = r; done = true; });
-					Engine.Frames(40);
-					(ok ? dialog.okButton : dialog.cancelButton).SendMessage("OnClick");
-					Run(() => done);
-					return paid;
-				}
+			StartOnline();
 
-				Assert.Null(Watch(true));
-				RewardBasedVideoAd.Instance.RewardNextShow(new Reward());
-				Assert.Null(Watch(false));
-				string log = Output(() => Assert.NotNull(Watch(true)));
-				Assert.Contains("FirebaseAnalytics.LogEvent: video_kanban_ok", log);
-				Assert.Single(server.Requests, r => r == "POST /achievements/progress [datas]");
-				Assert.Equal(1f, AudioListener.volume);
-				Assert.Empty(DialogManager.Instance.dialogContainer);
+			Reward Watch(bool ok)
+			{
+				Reward paid = null;
+				bool done = false;
+				var dialog = VideoRewardDialog.Create(0, "ad_001_Agira", "video_kanban_ok", "video_kanban_cancel");
+				VideoAd.ShowAsync(VideoAdConfig.Ads.LoadHome(), dialog).SingleOrDefault().Subscribe(r => { paid = r; done = true; });
+				Engine.Frames(40);
+				(ok ? dialog.okButton : dialog.cancelButton).SendMessage("OnClick");
+				Run(() => done);
+				return paid;
 			}
+
+			Assert.Null(Watch(true));
+			RewardBasedVideoAd.Instance.RewardNextShow(new Reward());
+			Assert.Null(Watch(false));
+			string log = Output(() => Assert.NotNull(Watch(true)));
+			Assert.Contains("FirebaseAnalytics.LogEvent: video_kanban_ok", log);
+			Assert.Single(Server.Requests, r => r == "POST /achievements/progress [datas]");
+			Assert.Equal(1f, AudioListener.volume);
+			Assert.Empty(DialogManager.Instance.dialogContainer);
 		}
 
 		[Fact]
@@ -202,34 +197,32 @@ namespace Jallerio.Tests
 		[Fact]
 		public void DialogShareLikeAndReportCallTheirServerPathsAndAReportedWorldIsNotReportedAgain()
 		{
-			using (var server = StartOnline())
-			{
-				string gameId = null;
-				ObservableApis.RequestWithAccessToken("/games/upload", new Dictionary<string, string> { { "name", "World" }, { "games", "[]" } }, GameMaster.Instance)
-					.Subscribe(r => gameId = r.GetString("game_id"));
-				Run(() => gameId != null);
-				WorldManager.SetWorldData(new WorldData { id = gameId, name = "World", user_id = "2" });
-				var share = Engine.Activate(Engine.NewSceneObject("DialogShare", typeof(DialogShare))).GetComponent<DialogShare>();
-				share.Show();
-				Engine.Frames(10);
+			StartOnline();
+			string gameId = null;
+			ObservableApis.RequestWithAccessToken("/games/upload", new Dictionary<string, string> { { "name", "World" }, { "games", "[]" } }, GameMaster.Instance)
+				.Subscribe(r => gameId = r.GetString("game_id"));
+			Run(() => gameId != null);
+			WorldManager.SetWorldData(new WorldData { id = gameId, name = "World", user_id = "2" });
+			var share = Engine.Activate(Engine.NewSceneObject("DialogShare", typeof(DialogShare))).GetComponent<DialogShare>();
+			share.Show();
+			Engine.Frames(10);
 
-				share.btnFavorite.SendMessage("OnClick");
-				Run(() => WorldManager.GetWorldData().favorite == "1");
-				Assert.Equal("Share_Text_Favorite_Done", share.btnFavorite.lblButtonTitle.text);
+			share.btnFavorite.SendMessage("OnClick");
+			Run(() => WorldManager.GetWorldData().favorite == "1");
+			Assert.Equal("Share_Text_Favorite_Done", share.btnFavorite.lblButtonTitle.text);
 
-				share.btnBad.SendMessage("OnClick");
-				Engine.Frames(10);
-				var confirm = DialogManager.Instance.dialogContainer.Last().GetComponent<DefaultDialog>();
-				Assert.Equal("Report_Conf_Title", confirm.subject.text);
-				confirm.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().Last().SendMessage("OnClick");
-				Run(() => WorldManager.GetWorldData().bad == "1");
-				share.btnBad.SendMessage("OnClick");
-				Engine.Frames(10);
+			share.btnBad.SendMessage("OnClick");
+			Engine.Frames(10);
+			var confirm = DialogManager.Instance.dialogContainer.Last().GetComponent<DefaultDialog>();
+			Assert.Equal("Report_Conf_Title", confirm.subject.text);
+			confirm.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().Last().SendMessage("OnClick");
+			Run(() => WorldManager.GetWorldData().bad == "1");
+			share.btnBad.SendMessage("OnClick");
+			Engine.Frames(10);
 
-				Assert.Equal(new[] { "POST /games/like [access_token, game_id]", "POST /games/bad [access_token, game_id]" },
-					server.Requests.Where(r => r.Contains("/games/like") || r.Contains("/games/bad")));
-				Assert.Equal("DialogMessage_AlreadyBad", DialogManager.Instance.dialogContainer.Last().GetComponent<DefaultDialog>().body1.text);
-			}
+			Assert.Equal(new[] { "POST /games/like [access_token, game_id]", "POST /games/bad [access_token, game_id]" },
+				Server.Requests.Where(r => r.Contains("/games/like") || r.Contains("/games/bad")));
+			Assert.Equal("DialogMessage_AlreadyBad", DialogManager.Instance.dialogContainer.Last().GetComponent<DefaultDialog>().body1.text);
 		}
 	}
 }

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
 using Jallerio.Host;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -176,15 +174,6 @@ namespace Jallerio.Tests
 
 		[Fact]
 		public void AVideoContinueIsGivenOncePerRun()
-		{
-			using (var server = GameServer.Start(0, TextWriter.Null))
-			{
-				Program.PointAt("127.0.0.1:" + server.Port);
-				VideoContinue();
-			}
-		}
-
-		static void VideoContinue()
 		{
 			Play(GameMode.PlayUser, offline: false);
 			Run(Started);
