@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using Jallerio.Host;
 using GameServer = Jallerio.Server.GameServer;
 using UniRx;
@@ -34,19 +33,10 @@ namespace Jallerio.Tests
 			base.Dispose();
 		}
 
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
-
-		static void Click(string title)
-			=> Dialogs.SelectMany(d => d.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()).First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
-
 		/// <summary>Another device's registration: the server's takeover code and password for it.</summary>
 		string[] RegisterElsewhere()
 		{
-			using (var client = new WebClient())
-			{
-				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
-				client.UploadValues("http://127.0.0.1:" + server.Port + "/users/register", new System.Collections.Specialized.NameValueCollection { { "datas", "x" } });
-			}
+			Post(server, "/users/register", "datas", "x");
 			return server.TakeoverCode(1);
 		}
 

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using Jallerio.Host;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -12,16 +10,14 @@ namespace Jallerio.Tests
 {
 	public class BookMissionTests : Game
 	{
-
 		/// <summary>The start up to MyPage, a login and the item master.</summary>
 		public BookMissionTests()
 		{
 			GameMaster.IsLogin = false;
 			Program.Start();
 			Run(() => Application.loadedLevelName == "MyPage" && !FadeManager.IsFading);
-			bool loggedIn = false, items = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
+			bool items = false;
 			GameMaster.Header.GetItemMaster(() => items = true);
 			Run(() => items);
 		}
@@ -32,8 +28,6 @@ namespace Jallerio.Tests
 			Engine.Frame();
 			Run(() => Application.loadedLevelName == scene && !FadeManager.IsFading && until());
 		}
-
-		static void Click(Component button) => button.SendMessage("OnClick");
 
 		static T[] Rows<T>(GameObject page) => page.GetComponentInChildren<UIGrid>(true).GetChildList().Select(t => t.GetComponent<T>()).ToArray();
 
@@ -158,8 +152,7 @@ namespace Jallerio.Tests
 				if (permanent) Click(Missions.permanentMissionsTab);
 				Engine.Frame();
 				Click(Rows<MissionItemUI>(permanent ? Missions.permanentMissionPage : Missions.dailyMissionPage)[index].tryButton);
-				for (int i = 0; i < 60 && Application.loadedLevelName != scene; i++) Engine.Frame();
-				Assert.Equal(scene, Application.loadedLevelName);
+				Run(() => Application.loadedLevelName == scene, 60);
 			}
 			Assert.Equal(ShopLogic.ShopLineupEnum.GameCurrency, ShopLogic.DefaultShopLineupEnum);
 		}

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Jallerio.Host;
-using GameServer = Jallerio.Server.GameServer;
 using UniRx;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,7 +12,6 @@ namespace Jallerio.Tests
 {
 	public class EditorTests : Game
 	{
-
 		/// <summary>The start up to MyPage, then Main (where MyPage's edit button leads) with the item master as the server gives it.</summary>
 		static void OpenMain()
 		{
@@ -27,10 +24,11 @@ namespace Jallerio.Tests
 			Run(() => items);
 		}
 
+		/// <summary>Main's add or edit button, up to the editor it opens.</summary>
 		static void Click(string path, string method)
 		{
 			Commands.Find(path).SendMessage(method);
-			Run(() => Application.loadedLevelName == (method == "OnClickAdd" || method == "OnClickEdit" ? "StageEdit" : "Main") && !FadeManager.IsFading);
+			Run(() => Application.loadedLevelName == "StageEdit" && !FadeManager.IsFading);
 		}
 
 		static StageEditLogic Logic => Object.FindObjectOfType<StageEditLogic>();
@@ -41,7 +39,6 @@ namespace Jallerio.Tests
 			Object.FindObjectOfType<EditItem>().Release();
 		}
 		static string[] Placed => GameObject.Find("StageContainer").transform.Cast<Transform>().Select(t => t.name + "@" + t.localPosition.x + "," + t.localPosition.y).OrderBy(p => p, StringComparer.Ordinal).ToArray();
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
 
 		/// <summary>Main's add button: a new world of one stage, which the editor opens.</summary>
 		static void NewWorld()
@@ -177,10 +174,9 @@ namespace Jallerio.Tests
 			Assert.Equal(new[] { "1@1,2", "8@3,3" }, Placed);
 			Assert.Equal(0, GameManager.InstanceReference.Lives);
 
-			GameObject.FindWithTag("Player").GetComponent<PlayerControl>().Death();
+			StageTests.Player.Death();
 			Run(() => Dialogs.Any());
-			Dialogs.Single().gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>()
-				.First(b => b.lblButtonTitle.text == "edit_screen_test_play_stage_clear_3").SendMessage("OnClick");
+			StageTests.Click(Dialogs.Single(), "edit_screen_test_play_stage_clear_3");
 			Run(() => Logic != null && !FadeManager.IsFading);
 			Engine.Frame();
 			Assert.Equal(new[] { "1@1,2", "8@3,3" }, Placed);
@@ -207,9 +203,7 @@ namespace Jallerio.Tests
 		public void AnUploadedWorldComesFirstInTheServersWorldList()
 		{
 			NewWorld();
-			bool loggedIn = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
 			Pick("1");
 			Tap(1, 2);
 			Logic.OnClickUpload();

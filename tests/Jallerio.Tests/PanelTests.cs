@@ -1,12 +1,7 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net;
 using Jallerio.Host;
 using Jallerio.Scripts.UI.Panel;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -44,8 +39,6 @@ namespace Jallerio.Tests
 			GameMaster.Header.GetItemMaster(() => items = true);
 			Run(() => items);
 		}
-
-		IDictionary Post(string path, params string[] fields) => Post(Server, path, fields);
 
 		void Follow(string token, int userId) => Post("/users/follow", "access_token", token, "user_id", userId.ToString(), "follow", "1");
 
@@ -174,9 +167,7 @@ namespace Jallerio.Tests
 			Assert.False(DailyBonusPanel.ShowDay());
 
 			Server.Age(1);
-			bool loggedIn = false;
-			GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-			Run(() => loggedIn);
+			LogIn();
 			Assert.True(DailyBonusPanel.ShowDay());
 			card.Show();
 			Engine.Frames(5);

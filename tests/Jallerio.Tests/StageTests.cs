@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
 using Jallerio.Host;
-using GameServer = Jallerio.Server.GameServer;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -17,7 +15,7 @@ namespace Jallerio.Tests
 			+ "{\"name\":\"1\",\"time\":300,\"start_x\":2,\"start_y\":3,\"data\":\"0,8,8,0,9\\n1,1,1,1,1\"},"
 			+ "{\"name\":\"2\",\"time\":90,\"start_x\":2,\"start_y\":3,\"data\":\"0,8,0,9\\n1,1,1,1\"}]}";
 
-		/// <summary>The start up to MyPage, the item list as the server gives it (the nine characters), then a world played as the Select scene starts it (online: after the login and what `online` does).</summary>
+		/// <summary>The start up to MyPage, the item list as the server gives it (the nine characters), then a world played as the Select scene starts it (online: after the login and what online does).</summary>
 		internal static void Play(GameMode mode, bool offline = true, string world = World, System.Action online = null)
 		{
 			Program.Start();
@@ -31,9 +29,7 @@ namespace Jallerio.Tests
 			GameMaster.Instance.isOfflineMode = offline;
 			if (!offline)
 			{
-				bool loggedIn = false;
-				GameMaster.Login(GameMaster.Instance, () => loggedIn = true);
-				Run(() => loggedIn);
+				LogIn();
 				online?.Invoke();
 			}
 			Program.Play(world, mode);
@@ -52,9 +48,8 @@ namespace Jallerio.Tests
 		internal static PlayerControl Player => GameObject.FindWithTag("Player").GetComponent<PlayerControl>();
 		internal static Collider2D Body => Player.playerBody.bodyCollider;
 		static StageFailurePanel Failure => Stage.resultPanel.failurePanel;
-		static List<DefaultDialog> Dialogs => DialogManager.Instance.dialogContainer.Select(d => d.GetComponent<DefaultDialog>()).Where(d => d != null).ToList();
 
-		static void Click(DefaultDialog dialog, string title)
+		internal static void Click(DefaultDialog dialog, string title)
 			=> dialog.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().First(b => b.lblButtonTitle.text == title).SendMessage("OnClick");
 
 		/// <summary>A death (as a hit with the last HP or the timer at 0 ends in), then the frames until the result shows.</summary>
@@ -179,15 +174,6 @@ namespace Jallerio.Tests
 
 		[Fact]
 		public void AVideoContinueIsGivenOncePerRun()
-		{
-			using (var server = GameServer.Start(0, TextWriter.Null))
-			{
-				Program.PointAt("127.0.0.1:" + server.Port);
-				VideoContinue();
-			}
-		}
-
-		static void VideoContinue()
 		{
 			Play(GameMode.PlayUser, offline: false);
 			Run(Started);

@@ -1,8 +1,7 @@
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Net;
 using GoogleMobileAds.Api;
+using Jallerio.Host;
 using Jallerio.Remake.StageSelect;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -24,7 +23,7 @@ namespace Jallerio.Tests
 		public WorldClearTests()
 		{
 			server = GameServer.Start(0, TextWriter.Synchronized(log));
-			Jallerio.Host.Program.PointAt("127.0.0.1:" + server.Port);
+			Program.PointAt("127.0.0.1:" + server.Port);
 		}
 
 		public override void Dispose()
@@ -39,14 +38,8 @@ namespace Jallerio.Tests
 
 		void Upload()
 		{
-			using (var client = new WebClient())
-			{
-				client.Headers["Authorization"] = "Basic " + Utilities.Jallerio.Common.GetAuthKey();
-				var answer = (IDictionary)Json.Deserialize(client.UploadString("http://127.0.0.1:" + server.Port + "/users/register", "datas=x"));
-				client.Headers["Content-Type"] = "application/x-www-form-urlencoded";
-				client.UploadString("http://127.0.0.1:" + server.Port + "/games/upload",
-					"access_token=" + answer["access_token"] + "&name=World&games=" + System.Uri.EscapeDataString(World));
-			}
+			var answer = Post(server, "/users/register", "datas", "x");
+			Post(server, "/games/upload", "access_token", (string)answer["access_token"], "name", "World", "games", World);
 		}
 
 		/// <summary>The world's detail from the server, as Select fetches it before a play.</summary>
@@ -61,7 +54,7 @@ namespace Jallerio.Tests
 		void Clear(bool first = true, int wait = 0, System.Action playing = null)
 		{
 			if (first) Play(GameMode.PlayUser, false, World, Upload);
-			else Jallerio.Host.Program.Play(World, GameMode.PlayUser);
+			else Program.Play(World, GameMode.PlayUser);
 			Detail();
 			Run(() => Object.FindObjectOfType<StageLogic>() != null && Started());
 			playing?.Invoke();
