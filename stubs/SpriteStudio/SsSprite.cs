@@ -29,7 +29,6 @@ public class SsSprite : MonoBehaviour
 		set => ChangeAnimation(value);
 	}
 
-
 	public void ChangeAnimation(SsAnimation anm)
 	{
 		animation = anm;

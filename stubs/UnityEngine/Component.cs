@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Component/Behaviour/MonoBehaviour: the component model, coroutines and Invoke,
 // driven by the frame loop in UnityEngine.StandIn.Engine.
-using System;
 using System.Collections;
 using UnityEngine.StandIn;
 
@@ -50,8 +49,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
-
-
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);

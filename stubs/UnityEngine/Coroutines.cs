@@ -1,5 +1,4 @@
 // Stand-in for Unity's coroutine and yield instruction types; the frame loop (StandIn.Engine) resumes them.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -21,7 +21,6 @@ namespace UnityEngine
 			set { if (this is Component c && (object)c.gameObject != null) c.gameObject.name = value; else _name = value; }
 		}
 
-
 		public static bool operator ==(Object a, Object b)
 		{
 			bool aNull = (object)a == null || a.destroyed;
