@@ -165,8 +165,3 @@ namespace UnityEngine
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 	}
 }
-
-namespace UnityEngine.Events
-{
-	public delegate void UnityAction();
-}

@@ -6,6 +6,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+	public delegate void UnityAction();
+
 	/// <summary>
 	/// Listeners: the inspector's wiring (kept as data, so Instantiate copies it onto the copy's objects; a scene
 	/// or prefab builder adds it as the editor would) and those added at run time.
