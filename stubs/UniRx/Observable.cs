@@ -7,8 +7,6 @@ using RxObservable = System.Reactive.Linq.Observable;
 
 namespace UniRx
 {
-	public enum FrameCountType { Update, FixedUpdate, EndOfFrame }
-
 	public static partial class Observable
 	{
 		public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) => RxObservable.Create(subscribe);
@@ -54,7 +52,7 @@ namespace UniRx
 			}
 		}
 
-		public static IObservable<Unit> FromCoroutine(Func<IEnumerator> coroutine, bool publishEveryYield = false)
+		public static IObservable<Unit> FromCoroutine(Func<IEnumerator> coroutine)
 			=> FromCoroutine<Unit>((observer, cancel) => Completing(coroutine(), observer));
 
 		public static IObservable<T> FromCoroutine<T>(Func<IObserver<T>, IEnumerator> coroutine)
@@ -70,14 +68,14 @@ namespace UniRx
 			});
 		}
 
-		public static IObservable<Unit> FromMicroCoroutine(Func<IEnumerator> coroutine, bool publishEveryYield = false, FrameCountType frameCountType = FrameCountType.Update)
-			=> FromCoroutine(coroutine, publishEveryYield);
-
-		public static IObservable<T> FromMicroCoroutine<T>(Func<IObserver<T>, IEnumerator> coroutine, FrameCountType frameCountType = FrameCountType.Update)
+		public static IObservable<Unit> FromMicroCoroutine(Func<IEnumerator> coroutine)
 			=> FromCoroutine(coroutine);
 
-		public static IObservable<Unit> ToObservable(this IEnumerator coroutine, bool publishEveryYield = false)
-			=> FromCoroutine(() => coroutine, publishEveryYield);
+		public static IObservable<T> FromMicroCoroutine<T>(Func<IObserver<T>, IEnumerator> coroutine)
+			=> FromCoroutine(coroutine);
+
+		public static IObservable<Unit> ToObservable(this IEnumerator coroutine)
+			=> FromCoroutine(() => coroutine);
 
 		static IEnumerator Completing(IEnumerator routine, IObserver<Unit> observer)
 		{
@@ -127,7 +125,7 @@ namespace UniRx
 	public static class ObserveExtensions
 	{
 		/// <summary>The value now, then each change of it, looked at after every Update; ends when the source object is destroyed.</summary>
-		public static IObservable<TProperty> ObserveEveryValueChanged<TSource, TProperty>(this TSource source, Func<TSource, TProperty> propertySelector, FrameCountType frameCountType = FrameCountType.Update, bool fastDestroyCheck = false) where TSource : class
+		public static IObservable<TProperty> ObserveEveryValueChanged<TSource, TProperty>(this TSource source, Func<TSource, TProperty> propertySelector) where TSource : class
 			=> Observable.FromCoroutine<TProperty>(observer => EveryValueChanged(source, propertySelector, observer));
 
 		static IEnumerator EveryValueChanged<TSource, TProperty>(TSource source, Func<TSource, TProperty> selector, IObserver<TProperty> observer)
