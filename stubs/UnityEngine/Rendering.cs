@@ -1,6 +1,5 @@
 // Stand-in for Unity's rendering: renderers, materials, textures, shaders and particles keep what the code
 // sets; nothing is drawn.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -11,8 +10,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
-
 		public Material() { }
 		public Material(Material source)
 		{
@@ -20,16 +17,15 @@ namespace UnityEngine
 			shader = source.shader;
 			mainTexture = source.mainTexture;
 			color = source.color;
-			properties = new Dictionary<string, object>(source.properties);
 		}
 
 		public Shader shader { get; set; }
 		public Texture mainTexture { get; set; }
 		public Color color { get; set; } = Color.white;
 
-		public void SetColor(string name, Color value) => properties[name] = value;
-		public void SetFloat(string name, float value) => properties[name] = value;
-		public void SetTextureOffset(string name, Vector2 value) => properties[name + "_ST"] = value;
+		public void SetColor(string name, Color value) { }
+		public void SetFloat(string name, float value) { }
+		public void SetTextureOffset(string name, Vector2 value) { }
 	}
 
 	public class Renderer : Component
@@ -76,8 +72,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
-		public void SetPosition(int index, Vector3 position) => positions[index] = position;
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public class Mesh : Object
@@ -94,12 +89,10 @@ namespace UnityEngine
 		public static void Label(string text) { }
 	}
 
-	/// <summary>An animator keeps the parameters the code sets; no clip plays.</summary>
+	/// <summary>An animator takes the parameters the code sets; no clip plays.</summary>
 	public class Animator : Behaviour
 	{
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
-		public void SetBool(string name, bool value) => bools[name] = value;
+		public void SetBool(string name, bool value) { }
 	}
 }
 
