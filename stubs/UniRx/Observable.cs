@@ -96,7 +96,7 @@ namespace UniRx
 				try { moved = top.MoveNext(); }
 				catch (Exception e) { if (!cancel.IsDisposed) observer.OnError(e); yield break; }
 				if (!moved) { stack.Pop(); continue; }
-				if (top.Current is IEnumerator nested && !(top.Current is CustomYieldInstruction)) { stack.Push(nested); continue; }
+				if (top.Current is IEnumerator nested) { stack.Push(nested); continue; }
 				yield return top.Current;
 			}
 		}

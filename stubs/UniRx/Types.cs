@@ -58,21 +58,17 @@ namespace UniRx
 	{
 		readonly IDisposable subscription;
 		bool done;
+		Exception error;
 
 		public ObservableYieldInstruction(IObservable<T> source)
 		{
-			subscription = source.Subscribe(v => { HasResult = true; Result = v; }, e => { Error = e; done = true; }, () => done = true);
+			subscription = source.Subscribe(_ => { }, e => { error = e; done = true; }, () => done = true);
 		}
-
-		public bool HasResult { get; private set; }
-		public T Result { get; private set; }
-		public Exception Error { get; private set; }
-		public bool HasError => Error != null;
 
 		public object Current => null;
 		public bool MoveNext()
 		{
-			if (HasError) throw Error;
+			if (error != null) throw error;
 			return !done;
 		}
 		public void Reset() { }

@@ -9,16 +9,15 @@ namespace UnityEngine.SceneManagement
 
 	public struct Scene
 	{
-		internal Scene(string name, int buildIndex) { this.name = name; this.buildIndex = buildIndex; }
+		internal Scene(string name) { this.name = name; }
 		public string name { get; }
-		public int buildIndex { get; }
 	}
 
 	public static class SceneManager
 	{
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-		public static Scene GetActiveScene() => new Scene(Engine.ActiveScene, Engine.SceneIndex(Engine.ActiveScene));
+		public static Scene GetActiveScene() => new Scene(Engine.ActiveScene);
 		public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
 		public static void LoadScene(int sceneBuildIndex) => Engine.RequestScene(Engine.SceneName(sceneBuildIndex));
 

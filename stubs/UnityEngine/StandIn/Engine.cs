@@ -49,7 +49,6 @@ namespace UnityEngine.StandIn
 			builders[name] = build;
 		}
 
-		internal static int SceneIndex(string name) => sceneNames.IndexOf(name);
 		internal static string SceneName(int index) => index >= 0 && index < sceneNames.Count ? sceneNames[index] : "";
 		internal static void RequestScene(string name) => requestedScene = name;
 
@@ -94,7 +93,6 @@ namespace UnityEngine.StandIn
 				fixedAccumulator -= Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
 				FixedStep?.Invoke();
-				Resume(typeof(WaitForFixedUpdate));
 			}
 			Broadcast("Update");
 			RunInvocations();
@@ -599,11 +597,9 @@ namespace UnityEngine.StandIn
 				var w = co.waitingFor;
 				bool ready;
 				if (w is WaitForEndOfFrame) ready = phase == typeof(WaitForEndOfFrame);
-				else if (w is WaitForFixedUpdate) ready = phase == typeof(WaitForFixedUpdate);
 				else if (phase != null) ready = false;
 				else if (w is WaitForSeconds) ready = Time.frameCount > co.yieldFrame && Time.time >= co.resumeTime;
 				else if (w is Coroutine inner) ready = inner.done;
-				else if (w is AsyncOperation op) ready = op.isDone && Time.frameCount > co.yieldFrame;
 				else ready = Time.frameCount > co.yieldFrame;
 				if (ready) Step(co);
 			}
