@@ -1,8 +1,8 @@
-// Stand-in for Unity's 2D physics: colliders and bodies keep what the code sets; there are no collisions or
-// hits (a test or the host's `contact` command reports a contact through Physics2D.Contact, which sends
-// OnTriggerEnter2D and the like as the engine would). The one thing done is
-// the plainest integration of each awake, non-kinematic body on the engine's fixed step (gravity and forces
-// into velocity, velocity into position), since the game moves its player and shots by setting velocities.
+// Stand-in for Unity's 2D physics: colliders and bodies keep what the code sets and rays hit nothing. Contacts
+// come from a test or the host's `contact` command through Physics2D.Contact, which sends OnTriggerEnter2D and
+// the like as the engine would; each fixed step sends the Stay message of every pair still touching and moves
+// each active, simulated, non-kinematic body (gravity and forces into velocity, velocity into position), since
+// the game moves its player and shots by setting velocities.
 using System.Collections.Generic;
 using UnityEngine.StandIn;
 
@@ -18,11 +18,16 @@ namespace UnityEngine
 		/// </summary>
 		public static void Contact(Collider2D a, Collider2D b, bool exit = false)
 		{
+			SendBoth(a, b, exit ? "Exit" : "Enter");
+			Touching(a, b, exit);
+		}
+
+		static void SendBoth(Collider2D a, Collider2D b, string phase)
+		{
 			bool trigger = a.isTrigger || b.isTrigger;
-			string message = "On" + (trigger ? "Trigger" : "Collision") + (exit ? "Exit" : "Enter") + "2D";
+			string message = "On" + (trigger ? "Trigger" : "Collision") + phase + "2D";
 			Send(a, b, message, trigger);
 			Send(b, a, message, trigger);
-			Touching(a, b, exit);
 		}
 
 		static void Send(Collider2D self, Collider2D other, string message, bool trigger)
@@ -33,8 +38,7 @@ namespace UnityEngine
 			if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 		}
 
-		// Contacts last until reported gone: each fixed step sends the Stay message of every pair still touching
-		// (both active and enabled), as the engine does. Rays hit nothing.
+		// Contacts last until reported gone; Stay skips a pair while either side is inactive or disabled.
 		static readonly List<Collider2D[]> touching = new List<Collider2D[]>();
 
 		static Physics2D() { Engine.FixedStep += Stay; }
@@ -50,12 +54,7 @@ namespace UnityEngine
 			touching.RemoveAll(p => p[0] == null || p[1] == null);
 			foreach (var p in touching.ToArray())
 				if (p[0].enabled && p[1].enabled && p[0].gameObject.activeInHierarchy && p[1].gameObject.activeInHierarchy)
-				{
-					bool trigger = p[0].isTrigger || p[1].isTrigger;
-					string message = "On" + (trigger ? "Trigger" : "Collision") + "Stay2D";
-					Send(p[0], p[1], message, trigger);
-					Send(p[1], p[0], message, trigger);
-				}
+					SendBoth(p[0], p[1], "Stay");
 		}
 
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) => default(RaycastHit2D);
