@@ -34,21 +34,10 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>3D physics: there is nothing to hit.</summary>
-	public static class Physics
-	{
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => false;
-	}
-
-	public struct RaycastHit
-	{
-		public Vector3 point { get; set; }
-	}
-
 	public struct Ray
 	{
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction; }
-		public Vector3 origin { get; set; }
-		public Vector3 direction { get; set; }
+		public Vector3 origin { get; }
+		public Vector3 direction { get; }
 	}
 }
