@@ -1,5 +1,6 @@
-// Stand-in for Unity's rendering: renderers, materials, textures, shaders and particles keep what the code
-// sets; nothing is drawn.
+// Stand-in for Unity's rendering: renderers, materials, shaders, particles and Graphics.activeTier keep what the
+// code sets, except material properties, line positions and Animator parameters, which are taken and dropped;
+// nothing is drawn (GUILayout included) and no Animator clip plays.
 
 namespace UnityEngine
 {
@@ -89,7 +90,6 @@ namespace UnityEngine
 		public static void Label(string text) { }
 	}
 
-	/// <summary>An animator takes the parameters the code sets; no clip plays.</summary>
 	public class Animator : Behaviour
 	{
 		public void SetBool(string name, bool value) { }
