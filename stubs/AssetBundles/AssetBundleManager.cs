@@ -7,36 +7,28 @@ using Object = UnityEngine.Object;
 
 namespace AssetBundles
 {
-	public abstract class AssetBundleLoadOperation : IEnumerator
-	{
-		public object Current => null;
-		public bool MoveNext() => !IsDone();
-		public void Reset() { }
-		public abstract bool IsDone();
-	}
-
-	public class AssetBundleLoadAssetOperation : AssetBundleLoadOperation
+	/// <summary>A load, done as soon as it is made (a coroutine may yield it).</summary>
+	public class AssetBundleLoadAssetOperation : IEnumerator
 	{
 		readonly Object asset;
 
-		public AssetBundleLoadAssetOperation(Object asset) { this.asset = asset; }
-		public override bool IsDone() => true;
+		internal AssetBundleLoadAssetOperation(Object asset) { this.asset = asset; }
+		public bool IsDone() => true;
 		public T GetAsset<T>() where T : Object => asset as T;
-	}
 
-	public class AssetBundleLoadManifestOperation : AssetBundleLoadAssetOperation
-	{
-		public AssetBundleLoadManifestOperation() : base(null) { }
+		public object Current => null;
+		public bool MoveNext() => false;
+		public void Reset() { }
 	}
 
 	public static class AssetBundleManager
 	{
 		public static string BaseDownloadingURL { get; set; } = "";
 
-		public static AssetBundleLoadManifestOperation Initialize()
+		public static AssetBundleLoadAssetOperation Initialize()
 		{
 			Debug.Log("AssetBundleManager: bundles from " + BaseDownloadingURL);
-			return new AssetBundleLoadManifestOperation();
+			return new AssetBundleLoadAssetOperation(null);
 		}
 
 		public static AssetBundleLoadAssetOperation LoadAssetAsync(string assetBundleName, string assetName, Type type)
