@@ -52,7 +52,6 @@ namespace UnityEngine.EventSystems
 
 	public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 
 	public class EventTrigger : MonoBehaviour
 	{
@@ -66,7 +65,7 @@ namespace UnityEngine.UI
 
 	public class Graphic : MonoBehaviour
 	{
-		public virtual void SetNativeSize() { }
+		public void SetNativeSize() { }
 	}
 
 	public class Image : Graphic
@@ -76,7 +75,7 @@ namespace UnityEngine.UI
 
 	public class Text : Graphic
 	{
-		public virtual string text { get; set; } = "";
+		public string text { get; set; } = "";
 	}
 
 	public class InputField : MonoBehaviour
@@ -84,15 +83,15 @@ namespace UnityEngine.UI
 		public string text { get; set; } = "";
 	}
 
-	public class Button : MonoBehaviour, IPointerClickHandler
+	public class Button : MonoBehaviour
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+		public ButtonClickedEvent onClick => m_OnClick;
 
-		public virtual void OnPointerClick(PointerEventData eventData)
+		public void OnPointerClick(PointerEventData eventData)
 		{
 			if (isActiveAndEnabled) onClick.Invoke();
 		}
