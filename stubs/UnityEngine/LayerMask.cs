@@ -20,7 +20,11 @@ namespace UnityEngine
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
-			foreach (var name in layerNames) if (NameToLayer(name) >= 0) mask |= 1 << NameToLayer(name);
+			foreach (var name in layerNames)
+			{
+				int layer = NameToLayer(name);
+				if (layer >= 0) mask |= 1 << layer;
+			}
 			return mask;
 		}
 
