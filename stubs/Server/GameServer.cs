@@ -516,10 +516,11 @@ namespace Jallerio.Server
 		{
 			var w = FindWorld(f);
 			bool first = w.Clears.Count == 0;
-			w.Clears.Add(new Clear { UserId = u.Id, Time = Field(f, "cleartime") });
+			string time = Field(f, "cleartime");
+			w.Clears.Add(new Clear { UserId = u.Id, Time = time });
 			string stage, killed;
 			f.TryGetValue("stage_no", out stage);
-			output.WriteLine("user " + u.Id + " cleared game " + w.Id + " at stage " + stage + " in " + Field(f, "cleartime")
+			output.WriteLine("user " + u.Id + " cleared game " + w.Id + " at stage " + stage + " in " + time
 				+ ", enemies killed: " + (f.TryGetValue("killer_enemy", out killed) ? killed : "none"));
 			var answer = Obj();
 			if (first) answer["first_clear_coin"] = (Math.Max(1, w.Plays) * 100).ToString();
