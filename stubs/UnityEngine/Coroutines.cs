@@ -1,5 +1,4 @@
 // Stand-in for Unity's coroutine and yield instruction types; the frame loop (StandIn.Engine) resumes them.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -29,22 +28,5 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public void Reset() { }
-	}
-
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; } = true;
 	}
 }

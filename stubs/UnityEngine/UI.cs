@@ -6,6 +6,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
+	public delegate void UnityAction();
+
 	/// <summary>
 	/// Listeners: the inspector's wiring (kept as data, so Instantiate copies it onto the copy's objects; a scene
 	/// or prefab builder adds it as the editor would) and those added at run time.
@@ -50,7 +52,6 @@ namespace UnityEngine.EventSystems
 
 	public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
-	public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
 
 	public class EventTrigger : MonoBehaviour
 	{
@@ -64,7 +65,7 @@ namespace UnityEngine.UI
 
 	public class Graphic : MonoBehaviour
 	{
-		public virtual void SetNativeSize() { }
+		public void SetNativeSize() { }
 	}
 
 	public class Image : Graphic
@@ -74,7 +75,7 @@ namespace UnityEngine.UI
 
 	public class Text : Graphic
 	{
-		public virtual string text { get; set; } = "";
+		public string text { get; set; } = "";
 	}
 
 	public class InputField : MonoBehaviour
@@ -82,15 +83,15 @@ namespace UnityEngine.UI
 		public string text { get; set; } = "";
 	}
 
-	public class Button : MonoBehaviour, IPointerClickHandler
+	public class Button : MonoBehaviour
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+		public ButtonClickedEvent onClick => m_OnClick;
 
-		public virtual void OnPointerClick(PointerEventData eventData)
+		public void OnPointerClick(PointerEventData eventData)
 		{
 			if (isActiveAndEnabled) onClick.Invoke();
 		}
