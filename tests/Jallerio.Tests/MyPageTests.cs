@@ -95,6 +95,7 @@ namespace Jallerio.Tests
 		{
 			Func<DailyBonusPanel[]> cards = () => Logic.UIRoot.GetComponentsInChildren<DailyBonusPanel>();
 			LogInFromTheTitle();
+			Engine.Frames(5); // the card sets its stamps 0.1 s after it opens
 			Assert.Equal(new[] { true, false }, cards().Single().imgStamps.Take(2).Select(s => s.imgStamp.activeSelf));
 			Engine.LoadScene("MyPage");
 			Engine.Frames(5);
@@ -103,6 +104,7 @@ namespace Jallerio.Tests
 			Server.Age(1);
 			GameMaster.IsLogin = false; // the app starts again the next day
 			LogInFromTheTitle();
+			Engine.Frames(5);
 			Assert.Equal(new[] { true, true, false }, cards().Single().imgStamps.Take(3).Select(s => s.imgStamp.activeSelf));
 		}
 

@@ -84,7 +84,7 @@ namespace UnityEngine.StandIn
 			Time.deltaTime = step * Time.timeScale;
 			Time.time += Time.deltaTime;
 
-			if (pending > 0 && posted.IsEmpty) arrived.WaitOne(TimeSpan.FromSeconds(10));
+			while (pending > 0 && posted.IsEmpty && arrived.WaitOne(TimeSpan.FromSeconds(10))) { }
 			while (posted.TryDequeue(out var action)) Run(action);
 			CallStart();
 			fixedAccumulator += Time.deltaTime;
@@ -134,8 +134,9 @@ namespace UnityEngine.StandIn
 		/// <summary>Ends such work, posting its result to the frame loop.</summary>
 		public static void EndWork(Action result)
 		{
-			Interlocked.Decrement(ref pending);
 			Post(result);
+			Interlocked.Decrement(ref pending);
+			arrived.Set();
 		}
 
 		static void Run(Action action)
