@@ -86,7 +86,6 @@ public class EditItem : MonoBehaviour
             holding.transform.position = holdingFrom;
             if (trash.IsHover) logic.EraseParts(pressPosition);
             else logic.MoveParts(pressPosition, dropPosition);
-            trash.IsHover = false;
             holding = null;
         }
         else if (!logic.isTouchMove)
@@ -95,5 +94,6 @@ public class EditItem : MonoBehaviour
             else if (editPartsKey == DefaultPartsKey.Eraser) logic.EraseParts(pressPosition);
             else if (editPartsKey != "-1") logic.PutParts(editPartsKey, pressPosition);
         }
+        trash.IsHover = false;
     }
 }

@@ -278,7 +278,7 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
 
     public IObservable<ObservableApis.RestoreStaminaResult> RestoreStaminaAsync(int coins)
     {
-        return ObservableApis.RestoreStamina(this, coins).Do(_ => { Coin -= coins; Stamina = Config.MaxStamina; SetSaveData(); });
+        return ObservableApis.RestoreStamina(this, coins).Do(_ => { Coin -= coins; Stamina = Config.MaxStamina; SetSaveData(); if (Header != null) Header.ResetStatus(); });
     }
 
     public IObservable<ObservableApis.CoinsNode> BuyStageSlotAsync()
@@ -288,6 +288,7 @@ public class GameMaster : SingletonMonoBehaviour<GameMaster>, IAccessTokenContai
             Coin -= StageLevelUtils.LevelUpCost(saveData.stage_level);
             saveData.stage_level++;
             SetSaveData();
+            if (Header != null) Header.ResetStatus();
         });
     }
 

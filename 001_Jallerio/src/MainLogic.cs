@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Utilities.Jallerio;
 
 /// <summary>
 /// ワールド編集の一覧(Mainシーン)
@@ -50,12 +49,8 @@ public class MainLogic : BaseLogic
 
     void OnSelectPlay()
     {
-        if (FadeManager.IsFading) return;
-        SoundManager.PlaySE("ButtonPositive");
         GameMaster.SetGameMode(GameMode.WorldTestPlay);
-        GameManager.WorldStart();
-        GameManager.InstanceReference.Retry = false;
-        myLoadLevel(SceneName.Level, 0.3f);
+        WorldDetailPanel.ShowGotoStageDialog(() => myLoadLevel(SceneName.Level, 0.3f));
     }
 
     /// <summary>

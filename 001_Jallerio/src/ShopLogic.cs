@@ -38,9 +38,6 @@ public class ShopLogic : BaseLogic
 	[SerializeField] UIGrid paymentGrid;               // 宝玉の項目を並べるグリッド
 	[SerializeField] PaymentItem paymentItemPrefab;
 
-	// ヘッダーに出したコインとスタミナ
-	int shownCoin, shownStamina;
-
 	protected override void Start()
 	{
 		GameMaster.SetHeader(true);
@@ -64,16 +61,6 @@ public class ShopLogic : BaseLogic
 				ShowMainPanel(staminaPanel);
 				break;
 		}
-	}
-
-	// 買ったコインとスタミナをヘッダーに出す
-	protected override void Update()
-	{
-		var gameMaster = SingletonMonoBehaviour<GameMaster>.Instance;
-		if (GameMaster.Coin == shownCoin && gameMaster.Stamina == shownStamina) return;
-		shownCoin = GameMaster.Coin;
-		shownStamina = gameMaster.Stamina;
-		if (GameMaster.Header != null) GameMaster.Header.ResetStatus();
 	}
 
 	void ShowMainPanel(UiChanger panel)
@@ -152,6 +139,7 @@ public class ShopLogic : BaseLogic
 							{
 								GameMaster.Coin += gems;
 								GameMaster.SetSaveData();
+								GameMaster.Header.ResetStatus();
 								SoundManager.PlaySE("Purchase", 1, 0, false);
 							});
 					}), () => { });
