@@ -162,10 +162,19 @@ namespace Jallerio.Tests
 			LoadSelect(30);
 			Assert.Equal("W64", Rows[0]);
 			Engine.Frames(3); // the page's loading ends two frames after its rows
-			Select.scrollView.scrollBar.value = 0f;
-			Select.scrollView.scrollBar.value = 1f;
-			Run(() => Rows.Length == 35);
-			Assert.Equal(new[] { "W34", "W0" }, new[] { Rows.First(), Rows.Last() });
+			var bar = Select.scrollView.scrollBar;
+			bar.value = 0f;
+			bar.value = 1f;
+			Engine.Frame();
+			bar.value = 0.99f; // the end is reached again while the page loads
+			bar.value = 1f;
+			Run(() => Rows.Length == 60);
+			Engine.Frames(3);
+			Assert.Equal(new[] { "W64", "W5" }, new[] { Rows.First(), Rows.Last() });
+			bar.value = 0f;
+			bar.value = 1f;
+			Run(() => Rows.Length == 65);
+			Assert.Equal(new[] { "W64", "W0" }, new[] { Rows.First(), Rows.Last() });
 		}
 	}
 }

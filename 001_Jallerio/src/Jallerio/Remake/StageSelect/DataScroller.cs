@@ -72,11 +72,12 @@ namespace Jallerio.Remake.StageSelect
         /// <param name = "listData"></param>
         private IEnumerator ShowWorldList(List<IDictionary> listData)
         {
+            _isScrollDataLoading = true;
             // The yield after the delete lets the deferred destroys finish, so childCount is
             // accurate below.
             yield return null;
             //子の削除
-            DeleteAllChildren(_uiGrid);
+            if (_scrollIndex == 1) DeleteAllChildren(_uiGrid);
             yield return null;
             // The page is captured here because _scrollIndex can change while this coroutine
             // waits.
@@ -104,13 +105,11 @@ namespace Jallerio.Remake.StageSelect
                 //各ワールドのプレハブを生成
                 if (_uiGrid.transform.childCount < listData.Count && _uiGrid.transform.childCount < showPage * COUNT_OF_MAXLINE)
                 {
-                    _isScrollDataLoading = true;
-
                     var dialog = NowLoadingDialog.Create();
 
-                    // With 70 items on page 2, 70-60 < 30 so the limit is 70; with 100 items it is
-                    // 30+30 = 60.
-                    var limit = listData.Count - (showPage * COUNT_OF_MAXLINE) < COUNT_OF_MAXLINE ? listData.Count : COUNT_OF_MAXLINE + (showPage - 1) * COUNT_OF_MAXLINE;
+                    // With 70 items on page 2, 70-30 = 40 fill the page, so the limit is 30+30 = 60;
+                    // on page 3 only 10 are left, so it is 70.
+                    var limit = listData.Count - ((showPage - 1) * COUNT_OF_MAXLINE) < COUNT_OF_MAXLINE ? listData.Count : COUNT_OF_MAXLINE + (showPage - 1) * COUNT_OF_MAXLINE;
 
                     for (var i = (showPage - 1) * COUNT_OF_MAXLINE; i < limit; i++)
                     {
@@ -142,13 +141,10 @@ namespace Jallerio.Remake.StageSelect
                     yield return null;
 
                     dialog.Dismiss();
-
-                    // Cleared only inside this branch, so the flag is never left set when nothing
-                    // was built.
-                    _isScrollDataLoading = false;
-
                 }
             }
+            // Set from the start of the load, so scroll events meanwhile start no other page.
+            _isScrollDataLoading = false;
         }
 
 		public void DeleteAllChildren(UIGrid grid)
