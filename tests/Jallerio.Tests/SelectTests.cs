@@ -57,6 +57,16 @@ namespace Jallerio.Tests
 			Assert.Equal("Cave", WorldManager.GetWorldData().name);
 			Assert.Equal(StageSearchApi.SearchContentEnum.Official, SearchManagementPrefs.LastSearchContent);
 			Assert.DoesNotContain(Server.Requests, r => r.Contains("/games/detail") || r.Contains("/games/play"));
+
+			// back on the official list, a user world found by its id asks for stamina again
+			string id = Upload(other, "Hills");
+			SceneHelper.LoadScene("Select", 0);
+			Run(() => Select != null && Rows.Length == 3);
+			Select.idsearchLabel.GetComponent<UIInput>().value = id;
+			Click(Select.idSearchButton);
+			Run(() => Rows.Length == 1);
+			PlayRow(0);
+			Run(() => Dialogs.Any(d => d.body1.text == "not_enought_stamina"));
 		}
 
 		[Fact]

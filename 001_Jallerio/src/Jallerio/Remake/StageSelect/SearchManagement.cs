@@ -263,6 +263,9 @@ namespace Jallerio.Remake.StageSelect
             //検索ボタンを非表示
             searchDialog.Hide();
 
+            // A search by id lists user worlds, so it leaves offline mode as the user categories do.
+            SingletonMonoBehaviour<GameMaster>.Instance.isOfflineMode = false;
+
             SearchManagementPrefs.UpdateSearchContent(searchContent);
 
             this.ActivateUserTab();
