@@ -900,6 +900,8 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
     public static void StopBGM()
     {
         SoundManager.Instance._bgmSource.Stop();
+        // A fade still running would otherwise stop the next track once it reaches silence.
+        SoundManager.Instance._isFadeOut = false;
     }
 
     /// <summary>

@@ -64,6 +64,15 @@ namespace Jallerio.Tests
 			Engine.Frames(30);
 			Assert.True(bgm.isPlaying);
 			Assert.Equal("bgm_out_002", bgm.clip.name);
+
+			// stopped during a fade, the next track plays on
+			SoundManager.PlayBGM("Shop");
+			Engine.Frames(5);
+			SoundManager.StopBGM();
+			SoundManager.PlayBGM("Gacha");
+			Engine.Frames(30);
+			Assert.True(bgm.isPlaying);
+			Assert.Equal("bgm_out_005", bgm.clip.name);
 		}
 
 		[Fact]
