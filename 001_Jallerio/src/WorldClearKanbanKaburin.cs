@@ -53,7 +53,7 @@ public class WorldClearKanbanKaburin : MonoBehaviour
 				observer.OnCompleted();
 			}, delegate(Exception error)
 			{
-				// API errors end the sequence quietly; any other error is rethrown.
+				// API errors end the sequence quietly; any other error is passed on.
 				bool flag = error is ApiErrorException;
 				if (flag)
 				{
@@ -61,7 +61,7 @@ public class WorldClearKanbanKaburin : MonoBehaviour
 				}
 				else
 				{
-					throw error;
+					observer.OnError(error);
 				}
 			});
 		});
