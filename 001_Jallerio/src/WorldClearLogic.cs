@@ -394,9 +394,9 @@ public class WorldClearLogic : BaseLogic {
 						SingletonMonoBehaviour<GameMaster>.Instance.AddFreeCoinsAsync(totalCoin).Subscribe();
 						SoundManager.PlaySE("WorldClear007");
 					}
-					// This extra sound plays only when all three bonus badges are active at the
-					// same moment.
-					if(firstPlay.activeInHierarchy && this.firstClear.activeInHierarchy && bestTime.activeInHierarchy)
+					// This extra sound plays only when all three bonuses are earned at the same
+					// clear.
+					if(showFirstPlay && showFirstClear && showBestTime)
 					{
 						SoundManager.PlaySE("WorldClear008");
 					}
