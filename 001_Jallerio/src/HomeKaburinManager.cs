@@ -160,7 +160,7 @@ public class HomeKaburinManager : SingletonMonoBehaviour<HomeKaburinManager> {
         debugMouseFlag = false;
 
         homeView.CameraTarget = animationCamera;
-        characters = new Script_SpriteStudio_Root[characterPrefabs.Length];
+        characters = new Script_SpriteStudio_Root[placedCharacterCount];
 
         //乱数からカブリン生成
         PlaceCharacters(ownedCharacters);

@@ -144,6 +144,15 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void TheCharactersWalkOutWhenOneEndsItsAppearanceAndTheNextSceneIsRequested()
+		{
+			LogInFromTheTitle();
+			var home = Object.FindObjectOfType<HomeKaburinManager>();
+			home.AwakeEnd(home.homeView.GetComponentInChildren<Script_SpriteStudio_Root>(), null);
+			Run(() => FadeManager.IsFading, 30);
+		}
+
+		[Fact]
 		public void OfflineModeGoesToSelectWithOfficialWorldsOnlyAndSendsNothing()
 		{
 			int sent = Server.Requests.Count;
