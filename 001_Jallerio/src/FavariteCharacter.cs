@@ -25,9 +25,8 @@ public class FavariteCharacter : MonoBehaviour {
 
 		for(int i=0; i<characterNGs.Count; i++)characterNGs[i].SetActive(i == charaId);
 
-		// DistinctUntilChanged ignores repeated true values, so a tap while the box is already
-		// open does not restart the fade-in here.
-		textBoxShown.DistinctUntilChanged().Subscribe(show =>
+		// A tap while the box is open shows it again and restarts its wait.
+		textBoxShown.Subscribe(show =>
 		{
 			if (show)
 			{
@@ -47,7 +46,6 @@ public class FavariteCharacter : MonoBehaviour {
 		while (SoundManager.IsPlayingVoice()) yield return 0;
 		TweenAlpha.Begin(textBox, 0.5f, 0f, 0f).SetOnFinished(() =>
 		{
-			// Sending false lets the next true be treated as a change and show the box again.
 			textBoxShown.OnNext(false);
 		});
     }

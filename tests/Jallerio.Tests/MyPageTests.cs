@@ -109,6 +109,16 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void TheCharactersTextBoxStillHidesAfterATapWhileItIsShown()
+		{
+			LogInFromTheTitle(); // the greeting shows the box
+			var box = Logic.favarite.textBox.GetComponent<TweenAlpha>();
+			Assert.Equal(1f, box.to);
+			Logic.favarite.OnClickCharacter();
+			Run(() => box.to == 0f && !box.enabled, 300);
+		}
+
+		[Fact]
 		public void TheBannerCarouselShowsTheServersBannersAndPagesOnTheArrowsAroundTheEnds()
 		{
 			LogInFromTheTitle();
