@@ -136,6 +136,19 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void HomeReloadingTheBannersStartsTheCarouselAgainAtTheFirst()
+		{
+			LogInFromTheTitle();
+			var banner = GameMaster.Instance.slideBanner; // kept across the scenes
+			Send("GameMaster/slideBanner/rightArrow", "OnClick");
+			var old = banner.dotGrid.GetComponentsInChildren<Jallerio.Remake.UI.NewsBannerDot>();
+			Engine.LoadScene("MyPage");
+			Run(() => old.All(d => d == null) && banner.dotGrid.transform.childCount == 2);
+			Send("GameMaster/slideBanner/rightArrow", "OnClick");
+			Assert.Equal(new[] { false, true }, banner.dotGrid.GetComponentsInChildren<Jallerio.Remake.UI.NewsBannerDot>().Select(d => d._enableGameObject.activeSelf));
+		}
+
+		[Fact]
 		public void EachMenuHandlerLoadsItsSceneOnlyOnceTheTitleIsGone()
 		{
 			Send("MyPageLogic/Menu/Shop", "OnClick");

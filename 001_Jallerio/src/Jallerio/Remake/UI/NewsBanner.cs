@@ -141,6 +141,7 @@ namespace Jallerio.Remake.UI
                     // With no banners the texture and the index stay as they were.
                     if (banners.Count >= 1)
                     {
+                        currentIndex = 0;
                         SelectBanner(0);
                     }
                 });
