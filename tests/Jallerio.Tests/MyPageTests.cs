@@ -34,7 +34,7 @@ namespace Jallerio.Tests
 		List<string> Paths => Server.Requests.Select(r => r.Split(' ')[1]).Where(p => p != "/services/check").ToList();
 
 		/// <summary>A player registered on an earlier run starts the app again and taps the title.</summary>
-		void LogInFromTheTitle()
+		void LogInFromTheTitle(Action onTheTitle = null)
 		{
 			GameMaster.RegistedUserData(0L, "Alice", "", "device-1");
 			Program.Stop();
@@ -42,6 +42,7 @@ namespace Jallerio.Tests
 			Program.Start();
 			Engine.Frames(70);
 			Assert.False(GameMaster.Header.gameObject.activeSelf);
+			onTheTitle?.Invoke();
 			Send("MyPageLogic/startPanel", "OnClick");
 			Run(() => GameMaster.IsLogin && Logic.startPanel == null && Logic.achieveCount.text.Length > 0);
 		}
@@ -119,9 +120,9 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
-		public void TheBannerCarouselShowsTheServersBannersAndPagesOnTheArrowsAroundTheEnds()
+		public void TheBannerCarouselShowsTheServersBannersPagesOnTheArrowsAroundTheEndsAndItsVideoBannerOffersTheAd()
 		{
-			LogInFromTheTitle();
+			LogInFromTheTitle(() => Send("MyPageLogic/banner/bannerTexture", "OnClick")); // before the banners load
 			var dots = Logic.banner.dotGrid.GetComponentsInChildren<Jallerio.Remake.UI.NewsBannerDot>();
 			Assert.Equal(2, dots.Length);
 			Func<bool[]> lit = () => dots.Select(d => d._enableGameObject.activeSelf).ToArray();
@@ -133,6 +134,8 @@ namespace Jallerio.Tests
 			Send("MyPageLogic/banner/leftArrow", "OnClick");
 			Assert.Equal(new[] { false, true }, lit());
 			Run(() => Server.Requests.Contains("GET /Banner/2.png"));
+			Send("MyPageLogic/banner/bannerTexture", "OnClick"); // the second is a video ad
+			Run(() => Object.FindObjectOfType<VideoRewardDialog>() != null, 30);
 		}
 
 		[Fact]

@@ -165,9 +165,8 @@ namespace Jallerio.Remake.UI
                 .TakeUntilDestroy(this.gameObject)
                 .Subscribe(_ =>
                 {
-                    // Indexes bannerList directly; with an empty list, or after a reload that
-                    // shortened it below currentIndex, this lookup goes out of range.
-                    if (bannerList[currentIndex].IsVideoAd)
+                    // Before any banner has loaded the list is empty and a tap does nothing.
+                    if (currentIndex < bannerList.Count && bannerList[currentIndex].IsVideoAd)
                     {
                         this.videoSubject.OnNext(Unit.Default);
                     }
