@@ -217,7 +217,7 @@ public class NoticePanel : MonoBehaviour
 					"" + log.title
 				}
 			};
-			NGUITools.AddChild (gridContents.gameObject, logItem.gameObject);
+			logItem.transform.SetParent (gridContents.transform);
 			logItem.gameObject.ResetScale ();
 			logItem.gameObject.ResetLocalPosition ();
 		}

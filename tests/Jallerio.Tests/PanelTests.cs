@@ -132,6 +132,7 @@ namespace Jallerio.Tests
 			Engine.Frames(10);
 			var log = Rows<LogItem>(notices.gridContents).Single();
 			Assert.Equal(new[] { "0分前", "Log_Follower_Done" }, new[] { log.lblDate.text, log.lblTitle.text });
+			Assert.DoesNotContain(Object.FindObjectsOfType<LogItem>(), l => l.transform.parent == null);
 		}
 
 		[Fact]
