@@ -201,6 +201,8 @@ public class NoticePanel : MonoBehaviour
 	
 	private void ShowLogList ()
 	{
+		// A log that comes after the news tab was opened leaves the news as it is.
+		if (tab != NoticeTab.Log) return;
 		// Sorts by age, newest first, e.g. 60 seconds old before 3600 seconds old.
 		LogDataList.Sort (delegate(LogData a, LogData b) {
 			return (int)a.ts.TotalSeconds - (int)b.ts.TotalSeconds;
@@ -240,6 +242,8 @@ public class NoticePanel : MonoBehaviour
 		WWWClient wwwClient = new WWWClient (this, S3Urls.NewsJsonUrl(DateTime.Now.ToString ("yyMMddhhmmss")));
 		wwwClient.Timeout = (float)ApiManager.DefaultTimeOut.TotalSeconds;
 		wwwClient.OnDone = delegate (WWW www) {
+			// News that comes after the log tab was opened leaves the log as it is.
+			if (tab != NoticeTab.Information) return;
 			// Old entries are cleared only on success, so a failed fetch keeps the previous list.
 			foreach (Transform child in gridContents.GetChildList()) {
 				Destroy (child.gameObject);

@@ -136,6 +136,23 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void TheNewsAndTheLogFillTheListOnlyWhileTheirTabIsOpen()
+		{
+			var notices = Object.FindObjectOfType<NoticePanel>();
+			notices.Show();
+			notices.ShowLog(); // before the news has come
+			Run(() => Rows<LogItem>(notices.gridContents).Length == 2);
+			Engine.Frames(10);
+			Assert.Empty(Rows<NoticeItem>(notices.gridContents));
+
+			notices.ShowLog();
+			notices.Show(); // before the log has come
+			Run(() => Rows<NoticeItem>(notices.gridContents).Length == 2);
+			Engine.Frames(30);
+			Assert.Empty(Rows<LogItem>(notices.gridContents));
+		}
+
+		[Fact]
 		public void ClaimingOnePresentAndThenAllEmptiesTheBoxAndTheCoinsRise()
 		{
 			var box = GameMaster.Header.presentPanel;
