@@ -38,6 +38,7 @@ public class HomeTutorialEnd : MonoBehaviour
     // new APIでなければ通らない
     if (!gm.NewAPI)
     {
+      uiCameraDisablementSession.Dispose();
       return;
     }
 
@@ -96,7 +97,7 @@ public class HomeTutorialEnd : MonoBehaviour
 
         });
       });
-    }
-    );
+    },
+    error => uiCameraDisablementSession.Dispose());
   }
 }

@@ -78,6 +78,21 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void ATutorialClosedWithoutTheNewApiGivesTheTouchBack()
+		{
+			GameMaster.Instance.NewAPI = false;
+			Send("MyPageLogic/startPanel", "OnClick");
+			Engine.Frames(5);
+			for (int i = 0; i < 3; i++) Send("Tutorial_Home(Clone)/Carousel/nextButton", "OnPointerClick");
+			Object.FindObjectOfType<NameInput>().input.text = "Alice";
+			Send("Tutorial_Home(Clone)/Name/OK", "OnPointerClick");
+			Send("Tutorial_Home(Clone)/Message/Next", "OnPointerClick");
+			Assert.DoesNotContain(Object.FindObjectsOfType<UICamera>(), c => c.enabled);
+			Send("Tutorial_Home(Clone)/Message/Next", "OnPointerClick");
+			Assert.True(Object.FindObjectsOfType<UICamera>().All(c => c.enabled));
+		}
+
+		[Fact]
 		public void AnExistingPlayerTapsStartLogsInAndReachesHomeWithTheHeaderShowingCoinsStaminaAndBadges()
 		{
 			LogInFromTheTitle();
