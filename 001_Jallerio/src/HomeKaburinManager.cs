@@ -209,6 +209,8 @@ public class HomeKaburinManager : SingletonMonoBehaviour<HomeKaburinManager> {
     void MoveRandomCharacter() {
         //移動させるカブリンのidと移動位置を抽選
         int moveCharacterId = Random.Range(0, placedCharacterCount);
+        // A character still on its way is left to finish that walk.
+        if (isCharacterWalking[moveCharacterId]) return;
         // The moving character's own spot is in the exclusion list, so it always goes somewhere
         // else. This needs more positions than placed characters, or UniqueRandomInArray never
         // returns.

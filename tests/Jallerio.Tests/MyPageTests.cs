@@ -185,6 +185,23 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void TheHomeCharactersStandIdleOnlyWhenTheyStandStill()
+		{
+			var roots = Object.FindObjectOfType<HomeKaburinManager>().homeView.GetComponentsInChildren<Script_SpriteStudio_Root>();
+			var last = roots.Select(r => r.transform.parent.position).ToArray();
+			for (int frame = 0; frame < 2400; frame++) // a random move every 1.5 s may pick one still on its first walk
+			{
+				Engine.Frame();
+				for (int i = 0; i < roots.Length; i++)
+				{
+					var now = roots[i].transform.parent.position;
+					Assert.False(roots[i].NameAnimation == "Wait" && now != last[i], "idle while moving at frame " + frame);
+					last[i] = now;
+				}
+			}
+		}
+
+		[Fact]
 		public void TheCharactersWalkOutWhenOneEndsItsAppearanceAndTheNextSceneIsRequested()
 		{
 			LogInFromTheTitle();
