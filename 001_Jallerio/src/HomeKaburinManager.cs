@@ -325,7 +325,7 @@ public class HomeKaburinManager : SingletonMonoBehaviour<HomeKaburinManager> {
             }
 
             var ray2 = GameObject.Find("MyPageUICamera").GetComponent<Camera>().ScreenPointToRay(swp.Value);
-            if (Physics.Raycast(ray.origin, ray.direction, Mathf.Infinity, 1 << 5)) {
+            if (Physics.Raycast(ray2.origin, ray2.direction, Mathf.Infinity, 1 << 5)) {
                 return false;
             }
 
