@@ -307,7 +307,7 @@ public class MyPageLogic : BaseLogic
                 ShowDailyBonusPanel();
 
                 #region 動画録画の許可フラグON
-                // Recording is flagged on only where Movie reports no support, as the code stands.
+                // Movie.RecOn reads 0 as on, so 1 keeps recording off where Movie reports no support.
                 if (!Movie.IsSupported())
                 {
                     PlayerPrefs.SetInt("KeyMovieRecoding", 1);
