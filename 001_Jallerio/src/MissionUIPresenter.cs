@@ -52,7 +52,7 @@ public sealed class MissionUIPresenter : MonoBehaviour
 	private sealed class Item
 	{
 		private readonly ObservableApis.FetchAchievementsResult.Item source;
-		private readonly MissionUI.Item uiItem;
+		private MissionUI.Item uiItem;
 		private readonly MissionUIPresenter.ItemType type;
 		private readonly int order;
 
@@ -70,6 +70,7 @@ public sealed class MissionUIPresenter : MonoBehaviour
 
 		public MissionUI.Item UIItem {
 			get { return uiItem; }
+			set { uiItem = value; }
 		}
 
 		public MissionUIPresenter.ItemType Type {
@@ -263,7 +264,8 @@ public sealed class MissionUIPresenter : MonoBehaviour
 
 				// ※意図的に取得成功をHTTPレスポンスで取得したものを信用していない。
 				// サーバから実績報酬ゲット中に画面終了などのレスポンスON-OFFされた場合のアニメーションと合わせてサーバ正直者モデル脱却を考える。
-				container.SetItem(ToAlreadyReceived(item.UIItem), index);
+				item.UIItem = ToAlreadyReceived(item.UIItem);
+				container.SetItem(item.UIItem, index);
 				GameMaster.Header.AddPresentCount(1);
 
 				ShowCompleteDialog(item);

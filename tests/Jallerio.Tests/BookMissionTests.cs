@@ -134,6 +134,10 @@ namespace Jallerio.Tests
 			Assert.Equal(gifts + 1, GameMaster.Header.currentPresentCount);
 			Assert.Contains(Server.Requests, r => r.StartsWith("POST /achievements/get_item"));
 			Run(() => DialogManager.Instance.dialogContainer.Any(d => d.GetComponent<DefaultDialog>()?.body1.text == "achievement_get Item_Name_8 300"));
+			Click(Missions.dailyMissionsTab);
+			Click(Missions.permanentMissionsTab);
+			Engine.Frame();
+			Assert.True(Rows<MissionItemUI>(Missions.permanentMissionPage)[0].receivedButton.activeSelf);
 
 			Load("Mission", () => Missions != null && Rows<MissionItemUI>(Missions.dailyMissionPage).Length > 0);
 			Click(Missions.permanentMissionsTab);
