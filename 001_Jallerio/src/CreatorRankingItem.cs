@@ -28,9 +28,7 @@ public class CreatorRankingItem : MonoBehaviour
 			rankingData = value;
 			if (rankingData ["rank"] != null)
 			{
-				// Rank must be boxed as long, as a JSON parser gives integers; an int or string
-				// here throws on cast.
-				long rankValue = (long)rankingData ["rank"];
+				long rankValue = long.Parse (rankingData ["rank"].ToString ());
 				lblRank.text = setColorFiller (rankValue.ToString(), rankValue.ToString () + Localization.Get ("Ranking_Suffix"), string.Empty);
 				lblUserName.text = setColorFiller (rankValue.ToString(), (string)rankingData ["username"], BBCodeBlack);
 				// Only rank 1 gets an outline, plus yellow text from setColorFiller.

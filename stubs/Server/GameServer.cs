@@ -410,11 +410,11 @@ namespace Jallerio.Server
 
 		object Ranking(User u, Func<User, int> score)
 		{
-			// 点のない人は圏外(0)。一覧の順位は数で、自分の順位は文字で返す(ゲームはそう読む)
+			// 点のない人は圏外(0)
 			Func<User, long> rank = x => score(x) == 0 ? 0 : 1 + users.Count(y => score(y) > score(x));
 			Func<User, Dictionary<string, object>> row = x => Obj("rank", rank(x), "username", x.Nickname,
 				"follow_count", Followers(x), "total_play_count", TotalPlays(x), "user_id", x.Id);
-			var rows = users.Where(x => rank(x) > 0).OrderBy(rank).ThenBy(x => x.Id).Take(100).Select(x => { var r = row(x); r["rank"] = rank(x); return r; });
+			var rows = users.Where(x => rank(x) > 0).OrderBy(rank).ThenBy(x => x.Id).Take(100).Select(row);
 			return Answer(u, Obj("my_ranking", row(u), "rankings", rows.ToList()));
 		}
 
