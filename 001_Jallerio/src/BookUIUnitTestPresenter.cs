@@ -82,9 +82,8 @@ public sealed class BookUIUnitTestPresenter : MonoBehaviour
                 ui.commonItemPanel.SetCategory("エネミー");
                 ui.commonItemPanel.SetName(item.Name);
                 ui.commonItemPanel.SetDescription(item.Description);
-                // A new close subscription is added on every item click and never disposed, so
-                // repeated clicks stack up handlers on the same panel.
                 ui.commonItemPanel.CloseClickAsObservable()
+                    .TakeUntil(ui.EnemyContainer.ItemClickAsObservable())
                     .Subscribe(_ => ui.SetCommonItemPanelVisible(false));
                 ui.SetCommonItemPanelVisible(true);
             });
@@ -102,12 +101,15 @@ public sealed class BookUIUnitTestPresenter : MonoBehaviour
                 ui.girlItemPanel.SetDescription(item.Description);
                 ui.girlItemPanel.SelectFavoriteButton(item.Favorited ? BookGirlItemPanel.FavoriteButton.Unfavorite : BookGirlItemPanel.FavoriteButton.Favorite);
                 ui.girlItemPanel.CloseClickAsObservable()
+                    .TakeUntil(ui.GirlContainer.ItemClickAsObservable())
                     .Subscribe(_ => ui.SetGirlItemPanelVisible(false));
                 // Voice clip name is built as prefix, character name, and a four-digit one-based
                 // index; for example voiceIndex 4 gives "_0005".
                 ui.girlItemPanel.VoiceClickAsObservable()
+                    .TakeUntil(ui.GirlContainer.ItemClickAsObservable())
                     .Subscribe(voiceIndex => SoundManager.PlayVoice("VoiceDictionary_" + Utilities.Jallerio.Config.CharaName[int.Parse(item.Name) - 1001] + "_" + string.Format("{0:D4}", voiceIndex + 1), 0.0f));
                 ui.girlItemPanel.FavoriteClickAsObservable()
+                    .TakeUntil(ui.GirlContainer.ItemClickAsObservable())
                     .Subscribe((bool favorited) => {
                         ui.girlItemPanel.SetFavoriteVisible(favorited);
                         ui.girlItemPanel.SelectFavoriteButton(favorited ? BookGirlItemPanel.FavoriteButton.Unfavorite : BookGirlItemPanel.FavoriteButton.Favorite);
