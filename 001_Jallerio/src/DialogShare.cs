@@ -62,10 +62,7 @@ public class DialogShare : MonoBehaviour
         DialogManager.Show(gameObject);
 
         isFollow = WorldManager.GetWorldData().follow == "1";
-        // This only ever sets isFavorite to true; a "0" does not clear a value left over from
-        // earlier.
-        if (WorldManager.GetWorldData().favorite == "1")
-            isFavorite = true;
+        isFavorite = WorldManager.GetWorldData().favorite == "1";
         isBad = WorldManager.GetWorldData().bad == "1";
         // The player's own world compares the numeric id as a string against user_id.
         isMyWorld = SingletonMonoBehaviour<GameMaster>.Instance.id.ToString() == WorldManager.GetWorldData().user_id;

@@ -219,6 +219,9 @@ namespace Jallerio.Tests
 			share.btnFavorite.SendMessage("OnClick");
 			Run(() => WorldManager.GetWorldData().favorite == "1");
 			Assert.Equal("Share_Text_Favorite_Done", share.btnFavorite.lblButtonTitle.text);
+			WorldManager.SetWorldData(new WorldData { id = gameId, name = "World", user_id = "2", favorite = "0" });
+			share.Show();
+			Assert.Equal("Share_Text_Favorite", share.btnFavorite.lblButtonTitle.text);
 
 			share.btnBad.SendMessage("OnClick");
 			Engine.Frames(10);
