@@ -32,11 +32,11 @@ public class DefaultDialogButton : MonoBehaviour
     public void SetClickOnEscape(bool value)
     {
         clickOnEscape = value;
+        // Ends any earlier session first, so repeated calls leave only one escape handler.
+        escapeSessionDisposable.Disposable = null;
 
         if (clickOnEscape)
         {
-            // Ends any earlier session first, so repeated calls leave only one escape handler.
-            escapeSessionDisposable.Disposable = null;
             var session = EscapeManager.Default.BeginSession();
             session.Subscribe(_ =>
             {

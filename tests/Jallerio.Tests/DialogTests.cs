@@ -87,6 +87,16 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AButtonNoLongerClickedOnEscapeLeavesTheBackKeyAlone()
+		{
+			bool cancelled = false;
+			var dialog = DefaultDialog.ShowDialog("Title", "", () => { }, () => cancelled = true);
+			dialog.gridButtonsContainer.GetComponentsInChildren<DefaultDialogButton>().Single(b => b.lblButtonTitle.text == "generic_button_2").SetClickOnEscape(false);
+			Escape();
+			Assert.False(cancelled);
+		}
+
+		[Fact]
 		public void NowLoadingDialogHoldsTheBackKeyAndTheLoadingAnimeUntilDismissed()
 		{
 			bool cancelled = false;
