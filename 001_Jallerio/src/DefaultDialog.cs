@@ -462,9 +462,6 @@ public class DefaultDialog : MonoBehaviour
         return ShowDialogAsync(message,buttons:DialogButtons.YesNo);
     }
 
-    /// <summary>
-    /// AddItemBoxConfirmation has no case here, so its text stays at whatever Instantiate set.
-    /// </summary>
     void SetFixedStyle(DialogFixedStyle style,int value = 0)
     {
         switch (style)
@@ -483,6 +480,9 @@ public class DefaultDialog : MonoBehaviour
                 break;
             case DialogFixedStyle.StaminaRecoveryConfirmation:
                 this.SetValues(Localization.Get("shop_top_screen_9"), "");
+                break;
+            case DialogFixedStyle.AddItemBoxConfirmation:
+                this.SetValues(Localization.Get("Message_ItemBoxOver_Title"), Localization.Get("Message_ItemBoxOver_Message").Replace("%%COUNT%%", "[ff0000]" + value.ToString("D") + Localization.Get("GemNumber") + "[-]"));
                 break;
             case DialogFixedStyle.AddStageFrameConfirmation:
                 this.SetValues(Localization.Get("add_stage_num"), "");

@@ -55,6 +55,10 @@ namespace Jallerio.Tests
 			Assert.Equal("gacha_purchase_screen_4", dialog.body1.text);
 			Click(dialog, "generic_button_1");
 			Assert.True(yes);
+
+			DefaultDialog.ShowFixedStyleDialog(DefaultDialog.DialogFixedStyle.AddItemBoxConfirmation, 3);
+			dialog = Shown.Last().GetComponent<DefaultDialog>();
+			Assert.Equal(new[] { "Message_ItemBoxOver_Title", "Message_ItemBoxOver_Message" }, new[] { dialog.subject.text, dialog.body2.text });
 		}
 
 		[Fact]
