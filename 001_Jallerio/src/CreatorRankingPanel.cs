@@ -110,9 +110,8 @@ public class CreatorRankingPanel : MonoBehaviour {
 				CreatorRankingItem item = Instantiate (rankingItem) as CreatorRankingItem;
 				item.RankingData = ranking;
 				item.RankingSelected = RankingSelected;
-				// AddChild reparents the instance under the grid; position and scale are reset
-				// afterwards.
-				NGUITools.AddChild (gridContents.gameObject, item.gameObject);
+				// The instance goes under the grid; position and scale are reset afterwards.
+				item.gameObject.SetParent (gridContents.gameObject);
 				item.gameObject.ResetLocalPosition ();
 				item.gameObject.ResetScale ();
 			}

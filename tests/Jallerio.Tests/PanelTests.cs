@@ -94,6 +94,7 @@ namespace Jallerio.Tests
 			Assert.Equal(UILabel.Effect.Outline, rows[0].lblUserName.effectStyle);
 			Assert.Equal(new[] { "2Ranking_Suffix", "[000000]Player1[-]" }, new[] { rows[1].lblRank.text, rows[1].lblUserName.text });
 			Assert.Equal("2Ranking_Suffix", ranking.lblCurrentRankings.text);
+			Assert.Equal(rows.Length + 1, Object.FindObjectsOfType<CreatorRankingItem>().Length); // the rows and the template only
 
 			ranking.btnSwitches[1].SendMessage("OnClick");
 			Run(() => ranking.lblCurrentRankings.text == "Zeni_Weekly_Ranking_Out");
