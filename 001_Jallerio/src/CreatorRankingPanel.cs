@@ -16,6 +16,7 @@ public class CreatorRankingPanel : MonoBehaviour {
 	public List<UIButton> btnSwitches = new List<UIButton>();
 
 	private RankingType displayType;
+	private int requestCount;
 
 	private enum RankingType
 	{
@@ -90,10 +91,14 @@ public class CreatorRankingPanel : MonoBehaviour {
 			break;
 		}
 
+		int request = ++requestCount;
 		ApiManager.Request (this, url, data, delegate(UnityEngine.WWW response) {
 			System.Collections.IDictionary response_dic = (System.Collections.IDictionary)Json.Deserialize(response.text);
 			// The server returns a new access token on each call, and it replaces the stored one.
 			SingletonMonoBehaviour<GameMaster>.Instance.access_token = (string)response_dic["access_token"];
+			// Only the reply to the latest switch fills the panel.
+			if (request != requestCount)
+				return;
 
 			System.Collections.IDictionary my_ranking_info = (System.Collections.IDictionary)response_dic["my_ranking"];
 			// A rank of "0" means the user is outside the ranking.
@@ -103,8 +108,6 @@ public class CreatorRankingPanel : MonoBehaviour {
 			lblTotalPlayValue.text = (string)my_ranking_info["total_play_count"];
 
 			System.Collections.IList rankings = (System.Collections.IList)response_dic ["rankings"];
-			// Requests are not cancelled on a switch, so a fast switch can append rows from both
-			// responses.
 			foreach (System.Collections.IDictionary ranking in rankings)
 			{
 				CreatorRankingItem item = Instantiate (rankingItem) as CreatorRankingItem;
