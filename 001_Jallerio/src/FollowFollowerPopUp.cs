@@ -30,6 +30,7 @@ public class FollowFollowerPopUp : MonoBehaviour
     private List<Dictionary<string, string>> worldListFollow;
     private IList rawDataList;
     private string selectedUserId = string.Empty;
+    private int requestCount;
 
     public System.IObservable<Unit> CloseClickAsObservable()
     {
@@ -147,13 +148,16 @@ public class FollowFollowerPopUp : MonoBehaviour
                 jsonTag = "followers";
                 break;
         }
+        int request = ++requestCount;
         ApiManager.Request(this, url, uploadData, delegate (WWW response)
         {
             // ハッシュテーブルの取得 
             IDictionary hashtable = (Json.Deserialize(response.text) as IDictionary);
             GameMaster.Instance.access_token = hashtable["access_token"] as string;
+            // Only the reply to the latest tab fills the list, so switching tabs never mixes entries.
+            if (request != requestCount)
+                return;
             IList rawList = hashtable[jsonTag] as IList;
-            // A new list is built on each response, so switching tabs never mixes entries.
             worldListFollow = new List<Dictionary<string, string>>();
             IListExchangeToList(rawList, worldListFollow);
 
