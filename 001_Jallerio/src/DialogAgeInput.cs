@@ -143,8 +143,11 @@ public class DialogAgeInput : MonoBehaviour
     /// </summary>
     public void ChangedValue(UIInput input)
     {
+        int value;
+        if (!int.TryParse (input.value, out value)) {
+            return;
+        }
         if (input.label == lblYear) {
-            // int.Parse throws on an empty or non-numeric value.
             if (int.Parse (input.value) < 1900) {
                 input.value = 1900.ToString ("D");
             } else if (int.Parse (input.value) > DateTime.Now.Year) {
