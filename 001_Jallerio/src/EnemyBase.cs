@@ -300,10 +300,7 @@ public class EnemyBase : MonoBehaviour
                     }
                     foreach (SpriteRenderer sprite in spriteRenderers)
                     {
-                        // Sprite renderers are disabled on both entry and exit, so they stay
-                        // hidden. The visible body comes from the SpriteStudio root, which is
-                        // shown again below.
-                        if (sprite != null) sprite.enabled = false;
+                        if (sprite != null) sprite.enabled = true;
                     }
                     if (ssPartsRoot != null)
                         ssPartsRoot.AnimationPause(false);

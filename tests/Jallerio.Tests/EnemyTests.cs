@@ -66,6 +66,7 @@ namespace Jallerio.Tests
 			Assert.Equal(5f, ghosts[1].transform.position.x, 3);
 			Assert.Equal(0.9f, ghosts[0].GetComponentInChildren<SpriteRenderer>().color.a, 3);
 			Assert.Equal(0.5f, ghosts[1].GetComponentInChildren<SpriteRenderer>().color.a, 3);
+			Assert.All(ghosts, g => Assert.True(g.GetComponentInChildren<SpriteRenderer>().enabled));
 		}
 
 		[Fact]
