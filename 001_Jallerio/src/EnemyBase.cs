@@ -309,7 +309,8 @@ public class EnemyBase : MonoBehaviour
 
                     isStarted = true;
                     IsOutSideScreen = false;
-                    ssPartsRoot.transform.parent.gameObject.SetActive(true);
+                    if (ssPartsRoot != null)
+                        ssPartsRoot.transform.parent.gameObject.SetActive(true);
                 }
             }
         }
@@ -349,7 +350,8 @@ public class EnemyBase : MonoBehaviour
                     if (OutSideScreenCallBack != null) OutSideScreenCallBack();
 
                     IsOutSideScreen = true;
-                    ssPartsRoot.transform.parent.gameObject.SetActive(false);
+                    if (ssPartsRoot != null)
+                        ssPartsRoot.transform.parent.gameObject.SetActive(false);
                 }
             }
         }
