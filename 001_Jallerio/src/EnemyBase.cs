@@ -269,6 +269,8 @@ public class EnemyBase : MonoBehaviour
                     // 画面外にいる場合、遠いほど更新時間を長くする
                     checkScreenTimer.waitingTime = DefaultInScreenCheckTime * distance;
                 }
+                else
+                    checkScreenTimer.waitingTime = DefaultInScreenCheckTime;
                 StartCoroutine(ChangeOutSideScreen(inScreen, forciblyOperate));
             }
         }
