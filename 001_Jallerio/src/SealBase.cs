@@ -149,6 +149,8 @@ public class SealBase : MonoBehaviour {
 				// The wait scales with the distance ratio: a ratio of 4 gives 0.5 times 4, which
 				// is 2 seconds.
 				checkScreenTimer.waitingTime = DefaultInScreenCheckTime * diff;
+			} else {
+				checkScreenTimer.waitingTime = DefaultInScreenCheckTime;
 			}
 			
 			
