@@ -40,8 +40,7 @@ public class EnemyExplosion : MonoBehaviour
         Collider2D collider = gameObject.GetComponent<Collider2D>();
         if (collider != null)
         {
-            // Deactivates the object holding the collider, this object itself.
-            collider.gameObject.SetActive(false);
+            collider.enabled = false;
         }
     }
 

@@ -103,6 +103,20 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AnExplosionStopsHurtingAtHalfASecondAndShowsToItsEnd()
+		{
+			Play("0");
+			var explosion = Object.Instantiate(Resources.Load<GameObject>("Enemies/EnemyExplosion"));
+			explosion.GetComponent<EnemyExplosion>().sprites = new[] { new Sprite() };
+			var damage = explosion.GetComponent<Collider2D>();
+			Engine.Frames(20);
+			Assert.True(explosion.activeSelf);
+			Assert.False(damage.enabled);
+			Engine.Frames(15);
+			Assert.True(explosion == null);
+		}
+
+		[Fact]
 		public void ADivingBossGoesUnderAndComesBackAndBeatingItEndsTheStage()
 		{
 			Play("0,0,0,0,0,BossDive");
