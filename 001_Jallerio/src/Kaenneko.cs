@@ -132,7 +132,7 @@ public class Kaenneko : NekoBase
         int seCount = 0;
         while (timeCounter <= attackTime)
         {
-            timeCounter += Time.deltaTime;
+            timeCounter += frameWaitTime;
             // A shot fires every (fireWaitCount + 1) ticks of frameWaitTime; with 2 and 0.1 that
             // is about every 0.3 s.
             if (attackCount >= fireWaitCount)

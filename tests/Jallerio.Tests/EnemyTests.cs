@@ -103,6 +103,17 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AFireCatBreathesForItsAttackTime()
+		{
+			Play("0,0,0,0,0,0,Kaenneko");
+			var cat = All<Kaenneko>().Single();
+			Run(() => cat.ssPartsRoot.NameAnimation == "AttackHorizontal");
+			float start = Time.time;
+			Run(() => cat.ssPartsRoot.NameAnimation != "AttackHorizontal");
+			Assert.InRange(Time.time - start, cat.attackTime / 2, 2 * cat.attackTime);
+		}
+
+		[Fact]
 		public void AnExplosionStopsHurtingAtHalfASecondAndShowsToItsEnd()
 		{
 			Play("0");
