@@ -132,7 +132,7 @@ public class Zandorias : WallkingSmallEnemy
 			}
 			transform.localScale = scale;
 
-			timeCounter += Time.deltaTime;
+			timeCounter += frameWaitTime;
 			if (attackCount >= fireWaitCount) {
 				//角度の取得
 				//火炎放射の角度を確認して左右反転しても角度の取得が出来るようにする

@@ -114,6 +114,17 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AFireBreathingWalkerBreathesForItsAttackTime()
+		{
+			Play("0,0,0,0,0,0,Zandorias");
+			var walker = All<Zandorias>().Single();
+			Run(() => All<Flame>().Any());
+			float start = Time.time;
+			Run(() => !walker.head.gameObject.activeSelf);
+			Assert.InRange(Time.time - start, walker.attackTime / 2, 2 * walker.attackTime);
+		}
+
+		[Fact]
 		public void AnExplosionStopsHurtingAtHalfASecondAndShowsToItsEnd()
 		{
 			Play("0");
