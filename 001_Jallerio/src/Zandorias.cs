@@ -137,9 +137,8 @@ public class Zandorias : WallkingSmallEnemy
 				//角度の取得
 				//火炎放射の角度を確認して左右反転しても角度の取得が出来るようにする
 				float euler;
-				// This is the angle between the two position vectors from the origin, not the
-				// direction between them.
-				float closeAtan = Vector2.Angle (playerObj.transform.position, transform.position);
+				// The angle of the line to the player from the horizontal, 0 to 90 degrees.
+				float closeAtan = Vector2.Angle (new Vector2 (playerObj.transform.position.x - transform.position.x, 0), playerObj.transform.position - transform.position);
 				//自分よりもプレイヤーが下の位置にいたらマイナスにする
 				if (playerObj.transform.position.y < transform.position.y) {
 					closeAtan *= -1;

@@ -114,12 +114,14 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
-		public void AFireBreathingWalkerBreathesForItsAttackTime()
+		public void AFireBreathingWalkerBreathesForItsAttackTimeLevelWithALevelPlayer()
 		{
 			Play("0,0,0,0,0,0,Zandorias");
 			var walker = All<Zandorias>().Single();
+			Player.transform.position = new Vector3(2f, walker.transform.position.y, 0f);
 			Run(() => All<Flame>().Any());
 			float start = Time.time;
+			Assert.InRange(All<Flame>().Single().GetComponent<Rigidbody2D>().velocity.y, -0.1f, 0.1f);
 			Run(() => !walker.head.gameObject.activeSelf);
 			Assert.InRange(Time.time - start, walker.attackTime / 2, 2 * walker.attackTime);
 		}
