@@ -7,7 +7,8 @@ public class Fireworks : EnemyAttackBase {
     public float destroySparkTime = 3.0f;
     public bool canFlowering = false;
 
-    void Start() {
+    protected override void Start() {
+        base.Start();
         if(canFlowering)
             transform.eulerAngles = new Vector3(0, 0, 270);
     }

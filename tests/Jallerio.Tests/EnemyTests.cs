@@ -103,6 +103,17 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AFireworkBreaksOnAWall()
+		{
+			Play("0,0,0,0,0,0,Hanabineko");
+			Run(() => All<Fireworks>().Any());
+			var firework = All<Fireworks>().Single();
+			Physics2D.Contact(Wall, Collider(firework));
+			Engine.Frame();
+			Assert.True(firework == null);
+		}
+
+		[Fact]
 		public void AFireCatBreathesForItsAttackTime()
 		{
 			Play("0,0,0,0,0,0,Kaenneko");
