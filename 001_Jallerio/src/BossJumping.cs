@@ -182,10 +182,10 @@ public class BossJumping : WallkingSmallEnemy
         if (!isWalk && hMove)
         {
             float value = this.transform.localScale.x > 0 ? 1 : -1;
-            // Horizontal speed grows with the X gap, measured as a difference of absolute values.
+            // Horizontal speed grows with the X gap.
             // For example, player at x=12 and boss at x=17 gives distance 5, so speed is
             // ±1·moveSpeed. The sign is the opposite of localScale.x.
-            float distance = Mathf.Abs(Mathf.Abs(playerObj.transform.position.x) - Mathf.Abs(this.transform.position.x));
+            float distance = Mathf.Abs(playerObj.transform.position.x - this.transform.position.x);
             velocityX = (value * distance / 5f) * moveSpeed * -1;
         }
         float force = jumpForce;
