@@ -201,10 +201,10 @@ public class BossJumping : WallkingSmallEnemy
         // ジャンプする時間をランダムで操作する
         if (isRandomJumpIntarval)
         {
-            // randomTimer gains only one frame's deltaTime per jump, so the interval is re-rolled
-            // rarely. The first jump re-rolls at once because both timers start at 0.
-            randomTimer += Time.deltaTime;
-            if (randomTimeIntarvalTimer < randomTimer)
+            // randomTimer gains the interval waited since the last jump, so the interval is
+            // re-rolled once the last one has been waited out.
+            randomTimer += jumpIntervalTime;
+            if (randomTimeIntarvalTimer <= randomTimer)
             {
                 // The new interval is written to jumpIntervalTime and also kept as the threshold
                 // for the next re-roll.

@@ -217,10 +217,10 @@ public class JumpingEnemy : WallkingSmallEnemy {
 
 
 		if (isRandomJumpIntarval) {
-			// randomTimer grows by only one frame's deltaTime per jump, so a new random interval
-			// is drawn only after enough jumps add up past the last one.
-			randomTimer += Time.deltaTime;
-			if (randomTimeIntarvalTimer < randomTimer) {
+			// randomTimer grows by the interval waited since the last jump, so a new random
+			// interval is drawn once the last one has been waited out.
+			randomTimer += jumpIntervalTime;
+			if (randomTimeIntarvalTimer <= randomTimer) {
 				jumpIntervalTime = randomTimeIntarvalTimer = UnityEngine.Random.Range (randomJumpIntarvalMin, randomJumpIntarvalMax);
 				randomTimer = 0;
 			}

@@ -303,10 +303,10 @@ public class Umihebiko : WallkingSmallEnemy
 		);
 
 		if (isRandomJumpIntarval) {
-			// Only one frame's deltaTime is added per jump, so a new random interval is drawn
-			// roughly on the first jump and whenever the stored interval is below that frame time.
-			randomTimer += Time.deltaTime;
-			if (randomTimeIntarvalTimer < randomTimer) {
+			// The interval waited since the last jump is added, so a new random interval is drawn
+			// once the last one has been waited out.
+			randomTimer += jumpIntervalTime;
+			if (randomTimeIntarvalTimer <= randomTimer) {
 				jumpIntervalTime = randomTimeIntarvalTimer = Random.Range (randomJumpIntarvalMin, randomJumpIntarvalMax);
 				randomTimer = 0;
 			}
