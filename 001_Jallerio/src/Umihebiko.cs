@@ -320,10 +320,11 @@ public class Umihebiko : WallkingSmallEnemy
 	protected virtual void JumpCharging ()
 	{
 		if (jumpCharge) {
-			// With a charge animation, idle updates stop and the charge plays once; the jump
-			// itself is expected from JumpChargeEnd.
+			// With a charge animation, idle updates stop and the playing animation runs once
+			// more; its end starts the jump through JumpChargeEnd.
 			animationUpdate = null;
 			ssPartsRoot.TimesPlay = 1;
+			ssPartsRoot.FunctionPlayEnd = JumpChargeEnd;
 		} else {
 			SoundManager.PlaySE ("EnemyJump");
 
