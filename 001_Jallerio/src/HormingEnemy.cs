@@ -70,11 +70,11 @@ public class HormingEnemy : EnemyBase
                 // Moves directly through obstacles since it sets position, not velocity.
                 transform.position = Vector3.MoveTowards(transform.position, playerObj.transform.position, Time.deltaTime * moveSpeed);
             }
-        }
-        else
-        {
-            firstMove = false;
-            GetComponent<Rigidbody2D>().velocity = new Vector2(0, GetComponent<Rigidbody2D>().velocity.y);
+            else
+            {
+                firstMove = false;
+                GetComponent<Rigidbody2D>().velocity = new Vector2(0, GetComponent<Rigidbody2D>().velocity.y);
+            }
         }
     }
 }
