@@ -25,7 +25,7 @@ public class Kamadoemon : WallkingSmallEnemy {
     {
 		// Smoke plays only while on screen; these callbacks are set before base.Start.
 		InScreenCallBack = () => {
-			smokeObject.Play();
+			if (!isDown) smokeObject.Play();
 		};
 		OutSideScreenCallBack = () => {
 			smokeObject.Stop();
