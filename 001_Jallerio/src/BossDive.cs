@@ -240,10 +240,10 @@ public class BossDive : WallkingSmallEnemy
 
         //ジャンプの時間を乱数で調整する処理
         if(isRandomJumpIntarval){
-            // randomTimer advances by one frame's deltaTime per jump, and the interval is
-            // re-rolled only once it passes the last rolled value.
-            randomTimer += Time.deltaTime;
-            if(randomTimeIntarvalTimer < randomTimer){
+            // randomTimer gains the interval waited since the last jump, so the interval is
+            // re-rolled once the last one has been waited out.
+            randomTimer += jumpIntervalTime;
+            if(randomTimeIntarvalTimer <= randomTimer){
                 jumpIntervalTime = randomTimeIntarvalTimer = UnityEngine.Random.Range(randomJumpIntarvalMin,randomJumpIntarvalMax);
                 randomTimer = 0;
             }
