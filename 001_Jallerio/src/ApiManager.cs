@@ -201,13 +201,11 @@ public class ApiManager
         {
             if( IsUseEncrypt(path) )
             {
-                // The dictionary is replaced with one holding only "datas" = base64(RSA(JSON)).
-                // Retry closures capture this replaced param, so a retry adds access_token next to
-                // "datas" rather than inside the encrypted payload.
+                // Only "datas" = base64(RSA(JSON)) is sent. Retry closures keep the plain param,
+                // so a retry puts the new access_token inside the encrypted payload.
                 var encrypted = new Dictionary<string, string>();
                 encrypted.Add("datas", Encrypt( Json.Serialize( param ) ) );
-                param = encrypted;
-                foreach( var item in param )
+                foreach( var item in encrypted )
                 {
                     client.AddData( item.Key, item.Value );
                     url4AssetVersion += "\n" + item.Key + "=" + item.Value;

@@ -136,6 +136,18 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void TheRetryOfAnEncryptedRequestSendsItAgain()
+		{
+			bool restored = false;
+			UnityEngine.Object.FindObjectOfType<MyPageLogic>().RestoreItemBox(() => restored = true);
+			Run(() => Dialogs.Any(d => d.body2.text == "exception_screen_2")); // no user known yet
+			RegisterElsewhere();
+			Click("edit_screen_test_play_suspend_screen_2");
+			Run(() => restored);
+			Assert.Equal("POST /items/itembox [datas]", server.Requests.Last());
+		}
+
+		[Fact]
 		public void OfflineModeSendsNothing()
 		{
 			var code = RegisterElsewhere();
