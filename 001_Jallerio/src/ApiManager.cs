@@ -246,8 +246,8 @@ public class ApiManager
                     {
                         ShowConnectErrorDialog(() => {
                             // リトライの場合、いったん送っていたパラメータを削除して、送りなおす
-                            param.Remove( "access_token" );
-                            param.Add( "access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token );
+                            param?.Remove( "access_token" );
+                            param?.Add( "access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token );
                             Request( parent, path, param, response, error );
                         });
                     }
@@ -257,8 +257,8 @@ public class ApiManager
                 {
                     ShowConnectErrorDialog(() => {
                         // リトライの場合、いったん送っていたパラメータを削除して、送りなおす
-                        param.Remove( "access_token" );
-                        param.Add( "access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token );
+                        param?.Remove( "access_token" );
+                        param?.Add( "access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token );
                         Request( parent, path, param, response, error );
                     });
 
@@ -324,8 +324,8 @@ public class ApiManager
 			            default:
 			                // リトライの場合、いったん送っていたパラメータを削除して、送りなおす
 			            ShowConnectErrorDialog(() => {
-			                param.Remove("access_token");
-			                param.Add("access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token);
+			                param?.Remove("access_token");
+			                param?.Add("access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token);
 			                Request(parent, path, param, response, error);
 			            });
 			            break;
@@ -344,8 +344,8 @@ public class ApiManager
 
                 ShowConnectErrorDialog(() => {
                     // リトライの場合、いったん送っていたパラメータを削除して、送りなおす
-                    param.Remove( "access_token" );
-                    param.Add( "access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token );
+                    param?.Remove( "access_token" );
+                    param?.Add( "access_token", "" + SingletonMonoBehaviour<GameMaster>.Instance.access_token );
                     Request( parent, path, param, response, error );
                 });
             };

@@ -148,6 +148,21 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void TheRetryOfARequestWithoutFieldsSendsItAgain()
+		{
+			int port = server.Port;
+			server.Dispose();
+			bool fetched = false;
+			UnityEngine.Object.FindObjectOfType<MyPageLogic>().GetItemMaster(() => fetched = true);
+			Run(() => Dialogs.Any(d => d.body2.text == "exception_screen_2"));
+
+			server = GameServer.Start(port, TextWriter.Null);
+			Click("edit_screen_test_play_suspend_screen_2");
+			Run(() => fetched);
+			Assert.Equal("GET /files/product.json", server.Requests.Single());
+		}
+
+		[Fact]
 		public void OfflineModeSendsNothing()
 		{
 			var code = RegisterElsewhere();
