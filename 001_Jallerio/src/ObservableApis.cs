@@ -675,7 +675,7 @@ public static class ObservableApis
 				new Dictionary<string, string>()
 				{
 					{ "os", platform },
-					{ "version", version.ToString() },
+					{ "version", version.ToString(System.Globalization.CultureInfo.InvariantCulture) },
 					{ "device_id", deviceId },
 				},
 				accessTokenContainer);

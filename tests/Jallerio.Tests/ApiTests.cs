@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Jallerio.Host;
 using GameServer = Jallerio.Server.GameServer;
 using UniRx;
@@ -160,6 +162,23 @@ namespace Jallerio.Tests
 			Click("edit_screen_test_play_suspend_screen_2");
 			Run(() => fetched);
 			Assert.Equal("GET /files/product.json", server.Requests.Single());
+		}
+
+		[Fact]
+		public void TheVersionCheckSendsTheVersionWithAPointInAnyLocale()
+		{
+			var culture = Thread.CurrentThread.CurrentCulture;
+			var console = Console.Out;
+			var output = new StringWriter();
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			Console.SetOut(output);
+			try { CheckUpdateVersion.CheckVersion("Android", 1.5f, _ => { }); }
+			finally
+			{
+				Console.SetOut(console);
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+			Assert.Contains("\nversion=1.5\n", output.ToString());
 		}
 
 		[Fact]
