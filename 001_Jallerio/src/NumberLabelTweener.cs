@@ -66,7 +66,7 @@ public class NumberLabelTweener : MonoBehaviour
             var disposable = ObservableTween.Timer(duration).
                 Select(t => Mathf.RoundToInt(Mathf.Lerp(from, to, t))).
                 DistinctUntilChanged().
-                Subscribe(x => parent.label.text = string.Format(format, x), observer.OnError, observer.OnCompleted);
+                Subscribe(x => parent.label.text = string.Format(format, x), observer.OnError, () => { observer.OnNext(Unit.Default); observer.OnCompleted(); });
             // Returned to the caller as well, so either the caller or OnDestroy may end the tween.
             parent.tweenDisposable = disposable;
             return disposable;

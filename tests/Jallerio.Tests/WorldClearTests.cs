@@ -3,6 +3,7 @@ using System.Linq;
 using GoogleMobileAds.Api;
 using Jallerio.Host;
 using Jallerio.Remake.StageSelect;
+using UniRx;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -97,6 +98,12 @@ namespace Jallerio.Tests
 			Clear(false, 90);
 			check(100, new[] { false, false, false });
 			Assert.Equal(3, Sent("/games/clear"));
+
+			// the count sends as it ends, for what waits on it
+			bool counted = false;
+			Result.lblCoinCount.PlayTweenAsync("x{0}", 0.5f, 100, 200).Subscribe(_ => counted = true);
+			Run(() => counted);
+			Assert.Equal("x200", Result.lblCoinCount.label.text);
 		}
 
 		[Fact]
