@@ -5,8 +5,8 @@ using UnityEngine;
 public static class ObservableTween
 {
     /// <summary>
-    /// Emits progress from 0 to 1 once per frame over duration seconds, then completes. The first
-    /// value is always 0 and the last is always 1, whatever from and to are.
+    /// Emits values from <paramref name="from"/> to <paramref name="to"/> once per frame over
+    /// duration seconds, then completes. The first value is always from and the last is always to.
     /// </summary>
     public static IObservable<float> Timer(float duration, float from = 0f, float to = 1f)
     {
@@ -45,10 +45,10 @@ public static class ObservableTween
 
             public IDisposable Run()
             {
-                // Sends 0 at once so subscribers get a starting value before the first frame
+                // Sends from at once so subscribers get a starting value before the first frame
                 // passes.
-                this.observer.OnNext(0f);
-                this.t = this.parent.from;
+                this.observer.OnNext(this.parent.from);
+                this.t = 0f;
                 return Observable.EveryUpdate().Subscribe(this);
             }
 
@@ -57,15 +57,15 @@ public static class ObservableTween
                 // With duration 0.5 at 60 frames per second, each frame adds about 0.033, so the
                 // end comes after about 30 frames.
                 this.t += Time.deltaTime / this.parent.duration;
-                if (this.t < this.parent.to)
+                if (this.t < 1f)
                 {
-                    this.observer.OnNext(this.t);
+                    this.observer.OnNext(Mathf.Lerp(this.parent.from, this.parent.to, this.t));
                 }
                 else
                 {
-                    // The last value is clamped to exactly 1 so callers can rely on reaching the
+                    // The last value is exactly to so callers can rely on reaching the
                     // end state.
-                    this.observer.OnNext(1f);
+                    this.observer.OnNext(this.parent.to);
                     this.observer.OnCompleted();
                 }
             }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
@@ -104,6 +105,17 @@ namespace Jallerio.Tests
 			Result.lblCoinCount.PlayTweenAsync("x{0}", 0.5f, 100, 200).Subscribe(_ => counted = true);
 			Run(() => counted);
 			Assert.Equal("x200", Result.lblCoinCount.label.text);
+		}
+
+		[Fact]
+		public void TheTweenTimerGoesFromItsStartToItsEndOverItsDuration()
+		{
+			var values = new List<float>();
+			ObservableTween.Timer(0.5f, 2, 4).Subscribe(values.Add);
+			Engine.Frames(20);
+			Assert.Equal(2f, values.First());
+			Assert.Equal(4f, values.Last());
+			Assert.All(values, v => Assert.InRange(v, 2f, 4f));
 		}
 
 		[Fact]
