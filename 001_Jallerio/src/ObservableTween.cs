@@ -36,6 +36,7 @@ public static class ObservableTween
             private readonly TimerObservable parent;
             private readonly IObserver<float> observer;
             private float t;
+            private IDisposable subscription;
 
             public Timer(TimerObservable parent, IObserver<float> observer)
             {
@@ -49,7 +50,7 @@ public static class ObservableTween
                 // passes.
                 this.observer.OnNext(this.parent.from);
                 this.t = 0f;
-                return Observable.EveryUpdate().Subscribe(this);
+                return this.subscription = Observable.EveryUpdate().Subscribe(this);
             }
 
             public void OnNext(long value)
@@ -65,6 +66,7 @@ public static class ObservableTween
                 {
                     // The last value is exactly to so callers can rely on reaching the
                     // end state.
+                    this.subscription.Dispose();
                     this.observer.OnNext(this.parent.to);
                     this.observer.OnCompleted();
                 }
