@@ -28,7 +28,7 @@ public static class JsonMapper
 	    LitJson.JsonMapper.RegisterImporter<string, DateTimeOffset> (delegate (string s)
 	    {
 	        var a = s.Split('+');
-	        return new DateTimeOffset(DateTime.FromBinary(long.Parse(a[0])),new TimeSpan(long.Parse(a[1])));
+	        return new DateTimeOffset(DateTime.FromBinary(long.Parse(a[0]))).ToOffset(new TimeSpan(long.Parse(a[1])));
 	    });
 	}
 

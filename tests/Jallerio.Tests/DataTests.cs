@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -60,6 +61,15 @@ namespace Jallerio.Tests
 			byte[] data = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Repeat("0123456789abcdef", 4)));
 			Assert.NotEqual(data, MyAES.Encrypt(data));
 			Assert.Equal(data, MyAES.Decrypt(MyAES.Encrypt(data)));
+		}
+
+		[Fact]
+		public void JsonMapperGivesBackADateTimeOffsetWithItsOffset()
+		{
+			var time = new DateTimeOffset(2017, 4, 1, 12, 30, 0, TimeSpan.FromHours(9));
+			var back = JsonMapper.ToObject<DateTimeOffset[]>(JsonMapper.ToJson(new[] { time }))[0];
+			Assert.Equal(time, back);
+			Assert.Equal(time.Offset, back.Offset);
 		}
 
 		[Fact]
