@@ -60,9 +60,8 @@ public class DebugMenuPanel : MonoBehaviour {
 				Debug.Log(www.text);
 
 				Dictionary<string, object> dict = Json.Deserialize(www.text) as Dictionary<string, object>;
-				// A body that is not a JSON object makes dict null, so this line would throw
-				// inside the callback.
-				if(dict.ContainsKey("show"))
+				// A body that is not a JSON object makes dict null, and the buttons stay hidden.
+				if(dict != null && dict.ContainsKey("show"))
 				{
 					string show = dict["show"] as string;
 					if(show == "1")
