@@ -124,7 +124,10 @@ public class RemoteConfig : MonoBehaviour
     {
         // fetchSubject is set only in Init, so it is null if the object is destroyed before Init
         // runs.
-        fetchSubject.Dispose();
+        if (fetchSubject != null)
+        {
+            fetchSubject.Dispose();
+        }
     }
 
     void Start()
