@@ -16,12 +16,11 @@ public class CM : MonoBehaviour
 
         yield return new WaitForSeconds(0.5f);
 
-        // If nobody called ObserveDone before the second delay, no subject exists and the signal
-        // is lost; a later call gets a subject that never fires.
-        if(done != null) {
-            done.OnNext(Unit.Default);
-            done.OnCompleted();
-        }
+        // If nobody called ObserveDone before the second delay, the subject is made here, so a
+        // later call still gets the signal.
+        ObserveDone();
+        done.OnNext(Unit.Default);
+        done.OnCompleted();
     }
 
     public IObservable<Unit> ObserveDone()
