@@ -40,9 +40,12 @@ public class AssetBundleLoader : MonoBehaviour
     IEnumerator LoadAsset<T>( string bundleName, string assetName, IObserver<T> observer) where T : Object
     {
         AssetBundleLoadAssetOperation request = AssetBundleManager.LoadAssetAsync( bundleName, assetName, typeof(Object));
-        // When the request is null, the coroutine ends without emitting a value or completing, so
-        // subscribers get nothing.
-        if( request == null ) yield break;
+        // When the request is null, the coroutine completes without emitting a value.
+        if( request == null )
+        {
+            observer.OnCompleted();
+            yield break;
+        }
         yield return StartCoroutine( request );
         Object obj = request.GetAsset<Object>();
         // The asset is loaded as Object and cast to T; a type that does not match throws here.
