@@ -268,19 +268,21 @@ public class ApiManager
         }
         else
         {
-            // The count is increased here, before the client runs. Every outcome below must
-            // dismiss once to keep the count balanced.
+            // The count is increased here, before the client runs, except for the background
+            // paths. Every outcome below dismisses once for a counted request.
+            int count = _loadingConnectionCount;
             if( IsShowLoadingDialog(path) )
             {                
                 _loadingDialog = NowLoadingDialog.Create();
             }
+            var dismiss = _loadingConnectionCount > count ? DismissDialogAsync() : Observable.Return( Unit.Default );
             client.Timeout = (float)DefaultTimeOut.TotalSeconds;
 
             // 通信成功時の処理	
             client.OnDone = ( www ) => {
                 Debug.Log( path + " \n " + GameObjectExtensions.CheckLog( www.text ) );
                 // The dialog is dismissed first, and then the response callback runs in Finally.
-                DismissDialogAsync()
+                dismiss
                 .Finally( () =>
                 {                    
                     if( response != null ) response( www );
@@ -293,7 +295,7 @@ public class ApiManager
                 Debug.LogError( www.text );
 				Debug.Log( url + " : " + www.error );
                 
-                DismissDialogAsync()
+                dismiss
                 .Finally( () =>
                 {
                     if( error != null )
@@ -340,7 +342,7 @@ public class ApiManager
                 Debug.Log( "Timed out" );
                 // On timeout, the dialog is dismissed and the error dialog shown without calling
                 // the caller's error delegate.
-                DismissDialog();
+                dismiss.Subscribe();
 
                 ShowConnectErrorDialog(() => {
                     // リトライの場合、いったん送っていたパラメータを削除して、送りなおす
