@@ -443,9 +443,9 @@ namespace UniRxExtensions
             protected override IDisposable SubscribeCore(IObserver<TSource> observer, IDisposable cancel)
             {
                 IObservable<TSource> source = null;
-                TResource resource;
-                // A throw from either factory reaches the observer as OnError, and the returned
-                // subscription is empty.
+                TResource resource = default(TResource);
+                // A throw from either factory reaches the observer as OnError, a resource already
+                // made is disposed, and the returned subscription is empty.
                 try
                 {
                     resource = resourceFactory();
@@ -453,6 +453,7 @@ namespace UniRxExtensions
                 }
                 catch (Exception exception)
                 {
+                    if (resource != null) resource.Dispose();
                     observer.OnError(exception);
                     return Disposable.Empty;
                 }
