@@ -1168,10 +1168,14 @@ public class StageLogic : BaseLogic {
 			GameManager.GamePlayWaiting(true);
 			GameManager.RemoveStageCache();
 			switch(GameMaster.GetGameMode()) {
-				// Only PlayUser loads a scene here; in other modes GameEnd resets state but stays
-				// in the current scene.
+				// Only PlayUser, PlayStory and PlayEvent load a scene here; in other modes GameEnd
+				// resets state but stays in the current scene.
 				case GameMode.PlayUser:
 					myLoadLevel("Select", 0.3f, null);
+					break;
+				case GameMode.PlayStory:
+				case GameMode.PlayEvent:
+					myLoadLevel("Journey", 0.3f, null);
 					break;
 			}
 			break;

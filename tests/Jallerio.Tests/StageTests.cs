@@ -159,6 +159,16 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void GivingUpAStoryStageLeadsToTheJourneyMap()
+		{
+			Play(GameMode.PlayStory);
+			Die();
+			Failure.cancelButton.SendMessage("OnClick");
+			Click(Dialogs.Single(), "generic_button_1");
+			Run(() => Application.loadedLevelName == "Journey");
+		}
+
+		[Fact]
 		public void ARetryKeepsTheLifeLostAndTheCoinsTaken()
 		{
 			Play(GameMode.PlayUser);
