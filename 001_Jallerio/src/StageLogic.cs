@@ -527,6 +527,7 @@ public class StageLogic : BaseLogic {
 			// Gamepad jump works as the start button while the loading panel waits. It does the
 			// same teardown as the online start path in Start.
 			if(playerControl.isPressJump) {
+				CheckGamePadInputGameStartPlay = false;
 				Destroy(GameObject.Find("PlayItem"));
 				Destroy(GameObject.Find("bg_koban_frame"));
 				loadingPanel.gameObject.SetActive(false);
@@ -594,9 +595,14 @@ public class StageLogic : BaseLogic {
 	/// </summary>
 	private void GameStartPlay() {
         var requiredCoins = RequiredCoinsForSkin(selectedState);
-        // This quietly does nothing when the player cannot afford the selected skin, so the start
-        // press is ignored.
-        if (GameMaster.Coin < requiredCoins) return;
+        // When the player cannot afford the selected skin, the start press is ignored and the
+        // loading panel comes back.
+        if (GameMaster.Coin < requiredCoins)
+        {
+            loadingPanel.gameObject.SetActive(true);
+            CheckGamePadInputGameStartPlay = true;
+            return;
+        }
 
         if (requiredCoins <= 0)
         {

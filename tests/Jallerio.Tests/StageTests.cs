@@ -207,6 +207,26 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AnUnaffordableSkinLeavesTheLoadingPanelUpAndAHeldJumpPaysForASkinOnce()
+		{
+			Play(GameMode.PlayUser, offline: false);
+			GameMaster.CharacterId = (int)PlayerControl.PlayerState.PIGUMON;
+			GameMaster.Coin = 100;
+			Stage.SetFavarite();
+			Input.Press(KeyCode.Space);
+			Engine.Frames(2);
+			Assert.True(Stage.loadingPanel.gameObject.activeSelf && !GameManager.IsPlaying());
+
+			GameMaster.Coin = 1000;
+			Input.Hold(KeyCode.Space);
+			Engine.Frames(5);
+			Input.Release(KeyCode.Space);
+			Assert.True(GameManager.IsPlaying());
+			Assert.Equal(1000 - RemoteConfig.PlayerSkinPigumonCoins(), GameMaster.Coin);
+			Assert.Single(Server.Requests, r => r.StartsWith("POST /items/use_dia"));
+		}
+
+		[Fact]
 		public void ThePaidShadowIsRefusedWithFewerThan300Coins()
 		{
 			Play(GameMode.PlayUser);
