@@ -268,8 +268,12 @@ public class PlayerControl : MonoBehaviour {
         if (nextState != this.state)
         {
             // Stops every running coroutine on this object, including invincibility blinking,
-            // braking and the wall-jump timer, so none of them can change flags during the swap.
+            // braking and the wall-jump timer, so none of them can change flags during the swap;
+            // the flags they would have cleared are cleared here.
             StopAllCoroutines();
+            onBraking = isForcedRemoval = false;
+            wallJumpState = WallJumpState.Nothing;
+            playerFront.OnFrontWall(true);
             if (effectContainer != null)
                 Destroy(effectContainer);
             currentCharacter = (int)nextState;

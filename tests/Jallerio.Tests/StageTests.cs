@@ -143,6 +143,18 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AfterACharacterChangeInTheMiddleOfAWallJumpThePlayerRunsAgain()
+		{
+			Play(GameMode.PlayUser);
+			Player.Jumping(JumpPattern.Wall);
+			Player.ChangeState(PlayerControl.PlayerState.PIGUMON);
+			Run(() => Player.CheckPlayerInput, 2400);
+			Input.Hold(KeyCode.RightArrow);
+			Engine.Frames(5);
+			Assert.True(Player.rigid.velocity.x > 0f);
+		}
+
+		[Fact]
 		public void TheLastLifeLostShowsTheFailurePanelAndGivingUpLeadsToSelect()
 		{
 			Play(GameMode.PlayUser);
