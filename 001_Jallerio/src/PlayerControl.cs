@@ -196,6 +196,7 @@ public class PlayerControl : MonoBehaviour {
     /// 画面の壁に反射する、飛び壁ジャンプ
     /// </summary>
     private WallJumpState wallJumpState;
+    Coroutine wallJumpCoroutine;
 
     /// <summary>
     /// Dashエフェクトprefab
@@ -1344,11 +1345,9 @@ public class PlayerControl : MonoBehaviour {
                 this.rigid.AddForce(new Vector2(CurrentJumpForce / 2 * (isFacingRight ? -1 : 1), CurrentJumpForce));
                 if (wallJumpState != WallJumpState.Nothing)
                 {
-                    // StopCoroutine with a fresh enumerator does not stop the one already running,
-                    // so an earlier run can still change wallJumpState.
-                    StopCoroutine(OnWallJumpingWait());// 二重コール防止
+                    StopCoroutine(wallJumpCoroutine);// 二重コール防止
                 }
-                StartCoroutine(OnWallJumpingWait());
+                wallJumpCoroutine = StartCoroutine(OnWallJumpingWait());
                 break;
             case JumpPattern.JumpBlock:
                 rigid.velocity = new Vector2(rigid.velocity.x, 0f);
@@ -1379,9 +1378,9 @@ public class PlayerControl : MonoBehaviour {
                 this.rigid.AddForce(new Vector2(CurrentJumpForce / 2.2f * (isFacingRight ? -1 : 1), CurrentJumpForce / 4));
                 if (wallJumpState != WallJumpState.Nothing)
                 {
-                    StopCoroutine(OnWallJumpingWait());// 二重コール防止
+                    StopCoroutine(wallJumpCoroutine);// 二重コール防止
                 }
-                StartCoroutine(OnWallJumpingWait());
+                wallJumpCoroutine = StartCoroutine(OnWallJumpingWait());
                 break;
         }
         // Remembers the slope the jump started from so FixedUpdate can slow the airborne speed.
