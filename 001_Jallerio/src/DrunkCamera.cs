@@ -22,18 +22,16 @@ public class DrunkCamera : MonoBehaviour
         if (!col.tag.Contains("Player"))
             return;
 
-        // When the effect is first added, this touch does not start the timed coroutine; the twirl
-        // stays on with no time limit.
         twirl = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Wakame>();
         if (twirl == null)
         {
-            Camera.main.gameObject.AddComponent<UnityStandardAssets.ImageEffects.Wakame>();
+            twirl = Camera.main.gameObject.AddComponent<UnityStandardAssets.ImageEffects.Wakame>();
         }
         else
         {
             twirl.enabled = true;
-            StartCoroutine(Drunking());
         }
+        StartCoroutine(Drunking());
     }
 
     IEnumerator Drunking()

@@ -114,6 +114,17 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void TheDrunkCameraTwirlsTheViewForItsTimeOnly()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World.Replace("8,0,", "8,DrunkCamera,"));
+			Physics2D.Contact(Body, Part("DrunkCamera").GetComponent<Collider2D>());
+			var twirl = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Wakame>();
+			Assert.True(twirl.enabled);
+			Engine.Frames(155);
+			Assert.False(twirl.enabled);
+		}
+
+		[Fact]
 		public void InEditModeGimmicksShowTheirEditorSpriteAndOnlyTrigger()
 		{
 			StageTests.Play(GameMode.PlayEdit, world: World);
