@@ -96,6 +96,11 @@ public class LaunchBlock : GimmickBase {
                 if (Mathf.Abs(Length) < enableDistance)
                 {
                     Attack();
+                    if (launch == LaunchType.Burner)
+                    {
+                        yield return new WaitForSeconds(launchWait);
+                        launchContainer.SetActive(false);
+                    }
                 }
             }
         }
@@ -166,7 +171,7 @@ public class LaunchBlock : GimmickBase {
             }
             break;
 		case LaunchType.Burner :
-			// The burner is switched on here and nothing in this class turns it off.
+			// The burner is switched on here; AttackWait turns it off after launchWait seconds.
 			launchContainer.SetActive(true);
 			break;
 		}	

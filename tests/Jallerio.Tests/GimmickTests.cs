@@ -125,6 +125,21 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void ABurnerLauncherFiresForItsFiringTimeOnly()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World.Replace("8,0,", "8,LaunchBlock,"));
+			var launcher = Part("LaunchBlock").GetComponent<LaunchBlock>();
+			launcher.launch = LaunchBlock.LaunchType.Burner;
+			launcher.launchWait = 1f;
+			launcher.enableDistance = 1000f; // the player falls through the stand-in's floor
+			launcher.launchPref.AddComponent<ParticleSystem>();
+			var flame = Object.Instantiate(launcher.gameObject).transform.Cast<Transform>().Last().gameObject;
+			Run(() => flame.activeSelf, 90);
+			Engine.Frames(35);
+			Assert.False(flame.activeSelf);
+		}
+
+		[Fact]
 		public void InEditModeGimmicksShowTheirEditorSpriteAndOnlyTrigger()
 		{
 			StageTests.Play(GameMode.PlayEdit, world: World);
