@@ -116,6 +116,7 @@ public class JumpBlockX : GimmickBase {
 		if ( GameManager.IsPlaying() ) {
 			if (!IsOutSideScreen && col.tag.Contains ("Player")) {
 				if (playerControl.playerFoot.transform.position.y - offset > transform.position.y) {
+					return;
 				}
 				StartCoroutine (AddForce ());
 			}

@@ -30,6 +30,23 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void ASidewaysSpringSquashesForAPlayerAtItsSideButNotForOneStandingOnIt()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World.Replace("8,0,", "8,JumpBlockX,"));
+			var spring = Part("JumpBlockX").transform;
+			var player = StageTests.Player;
+			player.transform.position = spring.position + Vector3.up;
+			player.rigid.velocity = Vector2.zero;
+			Physics2D.Contact(Foot, spring.GetComponents<Collider2D>().Single(c => c.isTrigger));
+			Engine.Frames(5);
+			Assert.Equal(1f, spring.localScale.x);
+
+			player.transform.position = spring.position + new Vector3(-1f, -1f);
+			Engine.Frames(2);
+			Assert.True(spring.localScale.x < 1f);
+		}
+
+		[Fact]
 		public void AMovingBlockCarriesThePlayerWhileStoodOn()
 		{
 			StageTests.Play(GameMode.PlayUser, world: World);
