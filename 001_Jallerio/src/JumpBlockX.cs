@@ -35,7 +35,7 @@ public class JumpBlockX : GimmickBase {
 		Vector3 position = transform.localPosition;
 		if ( scale.x < 1f && !isHit ){
 			scale.x += springPower;
-			position.x += springPower;
+			position.x += position.x < initPosition.x ? springPower : -springPower;
 			jumpStatus = 1;
 			if ( scale.x >= 1f ){
 				scale = initScale;
