@@ -56,10 +56,9 @@ public class StageMaterial : MonoBehaviour {
 			GameObject fixationObj = (GameObject)Instantiate(Resources.Load<GameObject>(path));
             fixationObj.transform.SetParent(parent);
             if (WorldManager.IsBossStage() && areaNo != 3) {
-                // p is a copy of the position and is never assigned back, so the prefab keeps its
-                // position.
                 Vector3 p = fixationObj.transform.position;
                 p.x = WorldManager.StageWidth[areaNo-1] / 2.2f;
+                fixationObj.transform.position = p;
             }
 			yield return null;
 		}

@@ -112,6 +112,15 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void ABossStagesBackgroundIsPlacedAlongItsAreasWidth()
+		{
+			Play(GameMode.PlayUser, world: World.Replace("\"time\":300,", "\"time\":300,\"is_boss\":1,\"area_type_no\":2,"));
+			var background = Object.FindObjectOfType<StageMaterial>().bgFixation.transform;
+			Run(() => background.childCount > 0);
+			Assert.Equal(WorldManager.StageWidth[1] / 2.2f, background.GetChild(0).localPosition.x, 3);
+		}
+
+		[Fact]
 		public void WithoutBoughtItemsAHitCostsHPAndTheNextStageGivesNoShuriken()
 		{
 			string world = World.Replace("\"101\"", "\"1\"");
