@@ -107,9 +107,7 @@ public class StageMaterial : MonoBehaviour {
 				cameraSkyBox.material.SetColor("_Color3",CommonLib.RGBColor(0,0,0));
 				
 				cameraSkyBox.material.SetFloat("_Exponent1",1f);
-				// The same key is set twice here and in the default case, so only the later value
-				// applies.
-				cameraSkyBox.material.SetFloat("_Exponent1",1f);
+				cameraSkyBox.material.SetFloat("_Exponent2",1f);
 				cameraSkyBox.material.SetFloat("_Intensity",1f);
 				break;
 			}
@@ -121,7 +119,7 @@ public class StageMaterial : MonoBehaviour {
 				cameraSkyBox.material.SetColor("_Color3",CommonLib.RGBColor(9,51,249));
 				
 				cameraSkyBox.material.SetFloat("_Exponent1",1.4f);
-				cameraSkyBox.material.SetFloat("_Exponent1",1f);
+				cameraSkyBox.material.SetFloat("_Exponent2",1f);
 				cameraSkyBox.material.SetFloat("_Intensity",1f);
 				break;
 			}
