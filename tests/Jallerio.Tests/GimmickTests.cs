@@ -157,6 +157,25 @@ namespace Jallerio.Tests
 		}
 
 		[Fact]
+		public void AWakeUpSoundWithAnAnimationNamePlaysWhenThatAnimationStarts()
+		{
+			StageTests.Play(GameMode.PlayUser, world: World.Replace("8,0,", "8,WakeUpAnimator,"));
+			var animator = Part("WakeUpAnimator").GetComponent<Decorations.WakeUpAnimator>();
+			animator.root.IndexGetAnimation("Wake");
+			animator.wakeUpAnimations.Add(animator.root.IndexGetAnimation("Open"));
+			var sound = animator.gameObject.AddComponent<Decorations.WakeUpSound>();
+			sound.animator = animator;
+			sound.sound = "Gimmick049";
+			sound.animationName = "Open";
+			Engine.Frame();
+			Physics2D.Contact(Body, animator.collider);
+			System.Func<bool> playing = () => GameObject.Find("GameMaster").GetComponents<AudioSource>().Any(a => a.isPlaying && a.clip.name == "se_gim049_01");
+			Engine.Frames(5);
+			Assert.False(playing());
+			Run(playing, 40);
+		}
+
+		[Fact]
 		public void InEditModeGimmicksShowTheirEditorSpriteAndOnlyTrigger()
 		{
 			StageTests.Play(GameMode.PlayEdit, world: World);

@@ -33,10 +33,8 @@ namespace Decorations
             }
             else
             {
-                // Concat moves to the second stream only after the first completes, and the
-                // subject only completes through Dispose in OnDestroy, so this path can only fire
-                // on wake-up.
-                animator.ObserveWakeUp().Concat(ObservableSpriteStudioRoot.ObserveStart(animator.root, animationName))
+                // After the first wake-up, the sounds play each time the named animation starts.
+                animator.ObserveWakeUp().Take(1).ContinueWith(_ => ObservableSpriteStudioRoot.ObserveStart(animator.root, animationName))
                     .TakeUntilDestroy(gameObject)
                     .Subscribe(_ => PlaySound());
             }
