@@ -90,10 +90,10 @@ public static class DefaultPartsKey {
     public const string Stage9BlockLeftSlope = "331";
     public const string Stage9BlockRightSlope = "332";
 
-    public const string Stage10Block = "317";
-    public const string Stage10BlockUnder = "318";
-    public const string Stage10BlockLeftSlope = "319";
-    public const string Stage10BlockRightSlope = "320";
+    public const string Stage10Block = "333";
+    public const string Stage10BlockUnder = "334";
+    public const string Stage10BlockLeftSlope = "335";
+    public const string Stage10BlockRightSlope = "336";
 
     //出題ステージにも配置されるパーツ
     public const string StagePartsBase = "923"; // スタートベース
