@@ -52,7 +52,7 @@ public class StageEditCamera : MonoBehaviour
 		// Right and Top bounds follow the generated map size, so mapGenerator must be set before
 		// Start.
 		this.Right.transform.position = new Vector3(this.mapGenerator.xMax - 9.4f, this.Right.transform.position.y, this.Right.transform.position.z);
-		this.Top.transform.position = new Vector3(this.Top.transform.position.x, this.mapGenerator.yMax - 1.4f, this.Right.transform.position.z);
+		this.Top.transform.position = new Vector3(this.Top.transform.position.x, this.mapGenerator.yMax - 1.4f, this.Top.transform.position.z);
 	}
 
 	private void Update()
