@@ -3,6 +3,7 @@ using UnityEngine;
 public class PlayerBody : PlayerPartsBase {
 	public CapsuleCollider2D bodyCollider;
 	public CircleCollider2D footCollider;
+	private int feaverPickups;
 
 	private void OnTriggerEnter2D(Collider2D col){
 		if (GameManager.IsPlaying()) {
@@ -16,10 +17,9 @@ public class PlayerBody : PlayerPartsBase {
 				case ItemTag.Dummy : playerControl.DummyItemGet (); break;
 				// Change and Feaver items are destroyed here, while other items are left to Get.
 				case ItemTag.Change : ChangeItem changeItem = item.gameObject.GetComponent<ChangeItem> (); playerControl.ChangeState (changeItem.state, false); Destroy (item.gameObject); break;
-				// Invincibility ends 10 seconds after pickup; a second pickup does not reset this
-				// timer.
-				case ItemTag.Feaver : playerControl.IsFeaver = true; CoroutineCommon.CallWaitForSeconds(10f, () => {
-					playerControl.IsFeaver = false;
+				// Invincibility ends 10 seconds after the last pickup.
+				case ItemTag.Feaver : playerControl.IsFeaver = true; feaverPickups++; CoroutineCommon.CallWaitForSeconds(10f, () => {
+					if (--feaverPickups == 0) playerControl.IsFeaver = false;
 				}); Destroy(item.gameObject); break;
 				}
 				break;
