@@ -30,6 +30,7 @@ public partial class InputController : MonoBehaviour
 	public BoolDelegate		inputJumpButton;
 	public bool				canPress = true;
 	public HorizontalInputDelegate inputHorizontalButton;
+	private Coroutine horizontalPressing;
 
     #endregion Components
 
@@ -39,9 +40,7 @@ public partial class InputController : MonoBehaviour
     {
         if (!isEnable)
         {
-            // StopCoroutine with a fresh iterator does not match the running one, so the loop
-            // started earlier keeps running. Only the press flags reset here stop the movement.
-            StopCoroutine(HorizontalButtonPressing());
+            if (horizontalPressing != null) StopCoroutine(horizontalPressing);
 			
 			isPressRight = false;
 			isPressLeft = false;
@@ -49,7 +48,8 @@ public partial class InputController : MonoBehaviour
         else
         {
 			// not activeでは起動してくれないので。
-            StartCoroutine(HorizontalButtonPressing());
+            if (horizontalPressing != null) StopCoroutine(horizontalPressing);
+            horizontalPressing = StartCoroutine(HorizontalButtonPressing());
         }
 		
         leftButton.gameObject.SetActive(isEnable);
@@ -157,15 +157,14 @@ public partial class InputController : MonoBehaviour
 	{
 		inputHorizontalButton = d;
 		
-		// Each non-null set starts another loop, and the matching stop does not end earlier ones,
-		// so repeated calls can report the horizontal state several times per frame.
 		if (d != null)
 		{
-			StartCoroutine(HorizontalButtonPressing());
+			if (horizontalPressing != null) StopCoroutine(horizontalPressing);
+			horizontalPressing = StartCoroutine(HorizontalButtonPressing());
 		}
 		else
 		{
-			StopCoroutine(HorizontalButtonPressing());
+			if (horizontalPressing != null) StopCoroutine(horizontalPressing);
 		}
 	}
 
