@@ -270,7 +270,9 @@ public class EnemyBase : MonoBehaviour
                     checkScreenTimer.waitingTime = DefaultInScreenCheckTime * distance;
                 }
                 else
+                {
                     checkScreenTimer.waitingTime = DefaultInScreenCheckTime;
+                }
                 StartCoroutine(ChangeOutSideScreen(inScreen, forciblyOperate));
             }
         }
