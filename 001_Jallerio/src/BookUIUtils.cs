@@ -27,7 +27,7 @@ public static class BookUIUtils
             part.transform.localScale = scale_.scale;
 
         // 特定カテゴリのオブジェクトは少し下にずらす
-        if(itemMaster.CategoryId == 2)
+        if(itemMaster.CategoryId == PartsCategory.EnemyAsInt)
             part.transform.localPosition = new Vector3(0.0f, -0.6f, 0.0f);
 
         // 動かないように
@@ -90,9 +90,9 @@ public static class BookUIUtils
                     0f,
                     Script_SpriteStudio_Root.PlayStyle.NO_CHANGE,
                     "",
-                    -2147483648,
+                    int.MinValue,
                     "",
-                    2147483647
+                    int.MaxValue
                 );
                 // Waits until the current animation finishes before starting the next one.
                 while (root.StatusIsPlaying)
