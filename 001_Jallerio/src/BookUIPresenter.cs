@@ -72,11 +72,11 @@ public sealed class BookUIPresenter : MonoBehaviour
         {
             switch (category)
             {
-                case "2":
+                case PartsCategory.Enemy:
                     return Localization.Get("book_category_enemy", true);
-                case "3":
+                case PartsCategory.Gimmick:
                     return Localization.Get("book_category_gimmick", true);
-                case "4":
+                case PartsCategory.BGSeal:
                     return Localization.Get("book_category_decoration", true);
                 default:
                     return null;
@@ -113,18 +113,18 @@ public sealed class BookUIPresenter : MonoBehaviour
 
             // Items of any other category are skipped, and so are items with no owned parts data
             // below.
-            switch ((int)ItemMasterData.CategoryId)
+            switch (ItemMasterData.CategoryId)
             {
-                case 10:
+                case PartsCategory.GirlAsInt:
                     targetList = girlList;
                     break;
-                case 2:
+                case PartsCategory.EnemyAsInt:
                     targetList = enemyList;
                     break;
-                case 3:
+                case PartsCategory.GimmickAsInt:
                     targetList = gimmickList;
                     break;
-                case 4:
+                case PartsCategory.DecorationAsInt:
                     targetList = decorationList;
                     break;
                 default:
