@@ -37,7 +37,7 @@ public class DailyBonusItem : MonoBehaviour {
 			switch(Common.GetItemCategoryID((string)bonusData["item_id"])){
 
 				//Coin
-				case "9":
+				case PartsCategory.Coin:
 					imgBonus.gameObject.SetActive(true);
 					imgBonus.GetComponent<UISprite>().spriteName = "coin";
 					img2DBonus.gameObject.SetActive(false);
@@ -47,7 +47,7 @@ public class DailyBonusItem : MonoBehaviour {
 					break;
 
 				//Gem
-				case "8":
+				case PartsCategory.Gem:
 					imgBonus.gameObject.SetActive(true);
 					imgBonus.GetComponent<UISprite>().spriteName = "icon_gem";
 					img2DBonus.gameObject.SetActive(false);
@@ -57,9 +57,9 @@ public class DailyBonusItem : MonoBehaviour {
 					break;
 
 				//Parts
-				case "2":
-				case "3":
-				case "4":
+				case PartsCategory.Enemy:
+				case PartsCategory.Gimmick:
+				case PartsCategory.BGSeal:
 					imgBonus.gameObject.SetActive(false);
 					img2DBonus.gameObject.SetActive(true);
 					// Part items use the 2D sprite taken from the parts cache instead of an atlas
