@@ -82,7 +82,7 @@ public class ClickParts : MonoBehaviour
 
 
 
-			if (partsKey != "0") {
+			if (partsKey != DefaultPartsKey.Eraser) {
 				if (mStageEditLogic.eraserParts.SelectedStateEraserParts == SelectState.Selected) {
 					mStageEditLogic.eraserParts.SelectedStateEraserParts = SelectState.Unselected;
 					mStageEditLogic.deleteButton.defaultColor = Color.white;
@@ -93,7 +93,7 @@ public class ClickParts : MonoBehaviour
 				mStageEditLogic.OldPartkey = partsKey;
 				
 				// Category "4" parts go on the FRAME layer; every other category goes on STAGE.
-				mStageEditLogic.SetLayer (parts.category == "4" ? StageLayer.FRAME : StageLayer.STAGE);
+				mStageEditLogic.SetLayer (parts.category == PartsCategory.BGSeal ? StageLayer.FRAME : StageLayer.STAGE);
 				if (mStageEditLogic.currentParts != null) {
 					//アニメーションリセット用
 					if (anime != null && mStageEditLogic.currentParts != this) {
@@ -108,7 +108,7 @@ public class ClickParts : MonoBehaviour
 				}
 				mStageEditLogic.currentParts = this;
 				
-			} else if (partsKey == "0") {
+			} else if (partsKey == DefaultPartsKey.Eraser) {
 				if (SelectedStateEraserParts == SelectState.Selected) {
 					//前状態保存用
 					SelectedStateEraserParts = SelectState.Unselected;
@@ -142,7 +142,7 @@ public class ClickParts : MonoBehaviour
 					}
 					SoundManager.PlaySE ("ButtonNegative");
 					// This needs a cached part for key "0" to read its category.
-					mStageEditLogic.SetLayer (parts.category == "4" ? StageLayer.FRAME : StageLayer.STAGE);
+					mStageEditLogic.SetLayer (parts.category == PartsCategory.BGSeal ? StageLayer.FRAME : StageLayer.STAGE);
 					mStageEditLogic.currentParts = null;
 					editItem.editPartsKey = "-1";
 				}
@@ -159,7 +159,7 @@ public class ClickParts : MonoBehaviour
 	public void EraserCancel(){
 		Parts parts = PartsManager.FindPartsFromCache (partsKey);
 		EditItem editItem = FindObjectOfType<EditItem> ();
-		mStageEditLogic.SetLayer (parts.category == "4" ? StageLayer.FRAME : StageLayer.STAGE);
+		mStageEditLogic.SetLayer (parts.category == PartsCategory.BGSeal ? StageLayer.FRAME : StageLayer.STAGE);
 		editItem.editPartsKey = mStageEditLogic.OldPartkey;
 		mStageEditLogic.setDeleteSprite();
 	}
@@ -205,7 +205,7 @@ public class ClickParts : MonoBehaviour
 		
 		Parts parts = PartsManager.FindPartsFromCache (partsKey);
 		// Parts in categories "1" and "5" never start long-press detection.
-		if (parts != null && parts.category != "1" && parts.category != "5") {
+		if (parts != null && parts.category != PartsCategory.Block && parts.category != PartsCategory.Other) {
 			isPressing = true;
 			
 			StartCoroutine (OnLongPress ());
