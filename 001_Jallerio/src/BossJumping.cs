@@ -63,8 +63,8 @@ public class BossJumping : WallkingSmallEnemy
                 if (!isAwaking)
                 {
                     float distance;
-                    bool getDistace = CommonLib.InDistance(playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out distance);
-                    if (getDistace)
+                    bool inRange = CommonLib.InDistance(playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out distance);
+                    if (inRange)
                     {
                         SoundManager.PlaySE("EnemyAwake001");
                         isAwaking = true;
@@ -86,11 +86,11 @@ public class BossJumping : WallkingSmallEnemy
                     {
                         if (attackObject != null)
                         {
-                            GameObject a = Instantiate(attackObject, spawnPosition.position, Quaternion.identity, transform.parent);
+                            GameObject attack = Instantiate(attackObject, spawnPosition.position, Quaternion.identity, transform.parent);
                             // The attack copies the boss's facing sign. For example, localScale.x
                             // of -2 gives a spawned scale of (-1, 1, 1).
-                            float value = this.transform.localScale.x > 0 ? 1 : -1;
-                            a.transform.localScale = new Vector3(value, 1f, 1f);
+                            float sign = this.transform.localScale.x > 0 ? 1 : -1;
+                            attack.transform.localScale = new Vector3(sign, 1f, 1f);
                             SoundManager.PlaySE("EnemyAttack014_2");
                         }
                         gameObject.GetComponent<Rigidbody2D>().velocity = new Vector2(0, GetComponent<Rigidbody2D>().velocity.y);
@@ -181,21 +181,21 @@ public class BossJumping : WallkingSmallEnemy
         float velocityX = GetComponent<Rigidbody2D>().velocity.x;
         if (!isWalk && hMove)
         {
-            float value = this.transform.localScale.x > 0 ? 1 : -1;
+            float sign = this.transform.localScale.x > 0 ? 1 : -1;
             // Horizontal speed grows with the X gap.
             // For example, player at x=12 and boss at x=17 gives distance 5, so speed is
             // ±1·moveSpeed. The sign is the opposite of localScale.x.
             float distance = Mathf.Abs(playerObj.transform.position.x - this.transform.position.x);
-            velocityX = (value * distance / 5f) * moveSpeed * -1;
+            velocityX = (sign * distance / 5f) * moveSpeed * -1;
         }
         float force = jumpForce;
         if (isRandomJumpMultiplyForce)
         {
             // ジャンプする高さをランダムの倍率で決める
-            float number = Mathf.Floor(UnityEngine.Random.Range(randomJumpMultiplyForceMin, randomJumpMultiplyForceMax));
+            float multiplier = Mathf.Floor(UnityEngine.Random.Range(randomJumpMultiplyForceMin, randomJumpMultiplyForceMax));
             // Random.Range on floats includes Max, and Floor then gives whole steps. With the
             // defaults 1..4 and a multiplier of 4, force is jumpForce plus 4, 8, 12 or 16.
-            force += number * randomJumpMultiplyValue;
+            force += multiplier * randomJumpMultiplyValue;
         }
         GetComponent<Rigidbody2D>().velocity = new Vector2(velocityX, force);
         // ジャンプする時間をランダムで操作する
