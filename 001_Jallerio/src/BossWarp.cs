@@ -63,8 +63,8 @@ public class BossWarp : WallkingSmallEnemy
                 if (!isAwaking)
                 {
                     float distance;
-                    bool getDistace = CommonLib.InDistance(playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out distance);
-                    if (getDistace)
+                    bool inRange = CommonLib.InDistance(playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out distance);
+                    if (inRange)
                     {
                         SoundManager.PlaySE("EnemyAwake001");
                         isAwaking = true;
@@ -78,8 +78,8 @@ public class BossWarp : WallkingSmallEnemy
                 if(!StartWarp)
                 {
                     float distance;
-                    bool getDistace = CommonLib.InDistance(playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out distance);
-                    if (getDistace)
+                    bool inRange = CommonLib.InDistance(playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out distance);
+                    if (inRange)
                     {
                         StartWarp = true;
                         StartCoroutine(WarpSearch());
