@@ -86,10 +86,10 @@ public class BossDive : WallkingSmallEnemy
     {
         base.Start();
 
-        var vec = this.gameObject.transform.position;
+        var position = this.gameObject.transform.position;
         // Forces z to 30 whatever depth it was placed at.
-        vec.z = 30;
-        transform.position = vec;
+        position.z = 30;
+        transform.position = position;
 
         if (GameMaster.GetGameMode() == GameMode.PlayEdit)
         {
@@ -120,8 +120,8 @@ public class BossDive : WallkingSmallEnemy
                     // Start.
                     Vector3 battlePosition = transform.position;
                     battlePosition.z = playerObj.transform.position.z;
-                    bool dis = CommonLib.InDistance(playerObj.transform.position, battlePosition, SleepAwakeDistance, out _dummy);
-                    if (dis)
+                    bool inRange = CommonLib.InDistance(playerObj.transform.position, battlePosition, SleepAwakeDistance, out _dummy);
+                    if (inRange)
                     {
                         SoundManager.PlaySE("EnemyAwake001");
                         isAwaking = true;
@@ -137,8 +137,8 @@ public class BossDive : WallkingSmallEnemy
 					float _dummy;
 					Vector3 battlePosition = transform.position;
 					battlePosition.z = playerObj.transform.position.z;
-					bool dis = CommonLib.InDistance(playerObj.transform.position, battlePosition, SleepAwakeDistance,out _dummy);
-					if(dis)
+					bool inRange = CommonLib.InDistance(playerObj.transform.position, battlePosition, SleepAwakeDistance,out _dummy);
+					if(inRange)
 					{
 						DiveStart = true;
 						StartCoroutine(Entry());
@@ -220,8 +220,8 @@ public class BossDive : WallkingSmallEnemy
             float reversal = this.transform.localScale.x > 0 ? 1 : -1;
             // Gap between the absolute x values, e.g. player at 10 and boss at 4 give 6, so x
             // velocity is 6 / 5 × moveSpeed against the facing.
-            float keta = Mathf.Abs( Mathf.Abs(playerObj.transform.position.x) - Mathf.Abs(transform.position.x));
-            velocityX = reversal * keta / 5 *  moveSpeed * -1;
+            float distance = Mathf.Abs( Mathf.Abs(playerObj.transform.position.x) - Mathf.Abs(transform.position.x));
+            velocityX = reversal * distance / 5 *  moveSpeed * -1;
         }
 
         float force = jumpForce;
@@ -231,8 +231,8 @@ public class BossDive : WallkingSmallEnemy
         {
             // The roll is floored, e.g. min 1 and max 4 give mostly 1 to 3; with jumpForce 10, a
             // roll of 3 and a multiplier of 4 give 22.
-            float value = Mathf.Floor(UnityEngine.Random.Range(randomJumpMultiplyForceMin,randomJumpMultiplyForceMax));
-            force = force + (value * randomJumpMultiplyValue);
+            float multiplier = Mathf.Floor(UnityEngine.Random.Range(randomJumpMultiplyForceMin,randomJumpMultiplyForceMax));
+            force = force + (multiplier * randomJumpMultiplyValue);
         }
         
         //設定されたベクトルにてジャンプ処理
