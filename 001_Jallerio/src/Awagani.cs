@@ -172,7 +172,7 @@ public class Awagani : EnemyBase
     public int WalkDirection
     {
         get { return this.IsFacingRight ? 1 : -1; }
-        set { this.IsFacingRight = value == 1 ? true : false; }
+        set { this.IsFacingRight = value == 1; }
     }
     #endregion
 
@@ -300,8 +300,8 @@ public class Awagani : EnemyBase
                                  Quaternion.identity,
                                  GameObject.Find("LevelView").transform) as GameObject;
 
-        bool roop = true;
-        while (roop && !isDead)
+        bool growing = true;
+        while (growing && !isDead)
         {
             // WaitForSeconds resumes at most once per frame, so growth steps follow the frame rate
             // rather than a fixed 0.01 seconds.
@@ -317,11 +317,11 @@ public class Awagani : EnemyBase
                     global::Bubble b = bubble.GetComponent<global::Bubble>();
                     b.Float(new Vector3(0, this.BubbleUpSpeed, 0), BubbleDestroyTime);
 
-                    roop = false;
+                    growing = false;
                 }
             }
             else
-                roop = true;
+                growing = true;
         }
 
         // A bubble still attached when the crab dies is removed with it.
