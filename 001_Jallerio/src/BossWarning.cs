@@ -10,7 +10,7 @@ public class BossWarning : MonoBehaviour {
         GameManager.SetBossWarning(true);
 		ssSprite.AnimationFinished = delegate(SsSprite sprite) {
 			// Destroy is deferred to frame end, so the two resume calls below still run.
-			UnityEngine.Object.Destroy (base.gameObject);
+			UnityEngine.Object.Destroy (gameObject);
 			GameManager.GamePlayWaiting (false);
             GameManager.SetBossWarning(false);
 		};
