@@ -84,13 +84,13 @@ public class Arrow : MonoBehaviour
                     // A hit player takes damage only if the arrow has not already stuck.
                     if (isHit == false)
                     {
-                        GameObject obj = GameObject.FindWithTag("Player");
-                        if (obj != null)
+                        GameObject player = GameObject.FindWithTag("Player");
+                        if (player != null)
                         {
-                            PlayerControl part = obj.GetComponent<PlayerControl>();
-                            if (part != null)
+                            PlayerControl playerControl = player.GetComponent<PlayerControl>();
+                            if (playerControl != null)
                             {
-                                part.TakeDamage();
+                                playerControl.TakeDamage();
                             }
                         }
                         DisableArrow();
@@ -114,8 +114,8 @@ public class Arrow : MonoBehaviour
     /// </summary>
     private void DisableArrow()
     {
-        Rigidbody2D rgb = GetComponent<Rigidbody2D>();
-        rgb.isKinematic = true;
+        Rigidbody2D rigidbody2D = GetComponent<Rigidbody2D>();
+        rigidbody2D.isKinematic = true;
 
         foreach (PolygonCollider2D col in GetComponents<PolygonCollider2D>())
         {
