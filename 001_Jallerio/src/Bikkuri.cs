@@ -35,9 +35,9 @@ public class Bikkuri : EnemyBase {
 	protected override void Start () {
 		base.Start ();
 		
-		var getObj = GameObject.FindWithTag("Player");
-		if(getObj!= null)
-			playerControl = getObj.GetComponent<PlayerControl>();
+		var player = GameObject.FindWithTag("Player");
+		if(player!= null)
+			playerControl = player.GetComponent<PlayerControl>();
 
 		// In the StageEdit scene the enemy stays visible where it was placed; elsewhere it starts
 		// hidden.
