@@ -47,9 +47,9 @@ public class AssetBundleLoader : MonoBehaviour
             yield break;
         }
         yield return StartCoroutine( request );
-        Object obj = request.GetAsset<Object>();
+        Object asset = request.GetAsset<Object>();
         // The asset is loaded as Object and cast to T; a type that does not match throws here.
-        observer.OnNext( (T)obj );
+        observer.OnNext( (T)asset );
         observer.OnCompleted();
     }
 }
