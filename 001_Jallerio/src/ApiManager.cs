@@ -195,7 +195,7 @@ public class ApiManager
         if( path == "/files/product.json" ) url = Common.GetHttpProtocol() + Config.HostaddressDevelopmentJA + path;
 
         var client = new WWWClient( parent, url );
-        string url4AssetVersion = "URL : " + url;
+        string requestLog = "URL : " + url;
 
         if( param != null )
         {
@@ -208,7 +208,7 @@ public class ApiManager
                 foreach( var item in encrypted )
                 {
                     client.AddData( item.Key, item.Value );
-                    url4AssetVersion += "\n" + item.Key + "=" + item.Value;
+                    requestLog += "\n" + item.Key + "=" + item.Value;
                 }
             }
             else
@@ -217,14 +217,14 @@ public class ApiManager
                 {
                     client.AddData( item.Key, item.Value );
                     // The access token is masked in the log only; the real value is still sent.
-                    url4AssetVersion += "\n" + item.Key + "=" + ( item.Key == "access_token" ? "***" : item.Value );
+                    requestLog += "\n" + item.Key + "=" + ( item.Key == "access_token" ? "***" : item.Value );
                 }
             }
         }
 
         client.AddHeader( "Authorization", "Basic " + Common.GetAuthKey() );
         
-        Debug.Log("Request ---------------------------------------\n" + url4AssetVersion + "\n--------------------------------------- Request");
+        Debug.Log("Request ---------------------------------------\n" + requestLog + "\n--------------------------------------- Request");
         
         // use network check
         if( !CanConnectNetworlk() )
