@@ -22,9 +22,9 @@ public static class BookUIUtils
         var offset = part.GetComponent<ItemDictionaryOffset>();
         if (offset)
             part.transform.localPosition = offset.offset;
-        var scale_ = part.GetComponent<ItemDictionaryScale>();
-        if(scale_)
-            part.transform.localScale = scale_.scale;
+        var scale = part.GetComponent<ItemDictionaryScale>();
+        if(scale)
+            part.transform.localScale = scale.scale;
 
         // 特定カテゴリのオブジェクトは少し下にずらす
         if(itemMaster.CategoryId == PartsCategory.EnemyAsInt)
