@@ -178,16 +178,16 @@ public sealed class BookUI : MonoBehaviour
         UIGrid grid = page.GetComponentInChildren<UIGrid>();
         GridUtils.AddOrRemoveChildren(grid, count, index =>
         {
-            BookItemUI i = Instantiate(itemPrefab);
+            BookItemUI cell = Instantiate(itemPrefab);
             // Each cell's clicks are forwarded into the shared subject until either the host or
             // the cell is destroyed.
-            i.ClickAsObservable()
+            cell.ClickAsObservable()
                 .Select(_ => index)
                 .TakeUntilDestroy(host)
                 .Multicast(click)
                 .Connect()
-                .AddTo(i.gameObject);
-            return i.gameObject;
+                .AddTo(cell.gameObject);
+            return cell.gameObject;
         });
         // After the cell count changes the scroll view is reset so it starts at the top with bars
         // matching the new content size.
@@ -203,9 +203,9 @@ public sealed class BookUI : MonoBehaviour
     private static void SetItem(GameObject page, Item item, int index)
     {
         Transform grid = page.GetComponentInChildren<UIGrid>().transform;
-        BookItemUI i = grid.GetChild(index).GetComponent<BookItemUI>();
-        i.SetThumbnail(item.Thumbnail);
-        i.SetNewVisible(item.IsNew);
+        BookItemUI cell = grid.GetChild(index).GetComponent<BookItemUI>();
+        cell.SetThumbnail(item.Thumbnail);
+        cell.SetNewVisible(item.IsNew);
     }
 
     private void Start()
