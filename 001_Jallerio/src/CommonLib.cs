@@ -292,26 +292,26 @@ public static class CommonLib
 
 	public static bool InDistance(Vector3 targetPosition, Vector3 selfPosition, float distance)
 	{
-		Vector3 distance_ = targetPosition - selfPosition;
+		Vector3 difference = targetPosition - selfPosition;
 
 
-		float length = distance_.sqrMagnitude;
+		float length = difference.sqrMagnitude;
 		
 		// Squared lengths are compared to avoid a square root. A point exactly at the distance is
 		// outside.
 		distance *= distance;
 		
-		if (distance_.sqrMagnitude < distance)
+		if (difference.sqrMagnitude < distance)
 			return true;
 		return false;
 	}
 	
 	public static bool InDistance(Vector3 targetPosition, Vector3 selfPosition, float distance, out float ratio)
 	{
-		Vector3 distance_ = targetPosition - selfPosition;
+		Vector3 difference = targetPosition - selfPosition;
 		
 		
-		float length = distance_.sqrMagnitude;
+		float length = difference.sqrMagnitude;
 		
 		distance *= distance;
 		
@@ -320,7 +320,7 @@ public static class CommonLib
 		if (length == 0f && distance == 0f) ratio = 0f;
 		else ratio = length / distance;
 		
-		if (distance_.sqrMagnitude < distance)
+		if (difference.sqrMagnitude < distance)
 			return true;
 		return false;
 	}
