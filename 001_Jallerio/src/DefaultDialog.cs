@@ -44,37 +44,37 @@ public class DefaultDialog : MonoBehaviour
     /// </summary>
     public static DefaultDialog Instantiate(DialogStyle style = DialogStyle.Buttons, string title = "", string message = "")
     {
-        GameObject obj = (GameObject)Instantiate(DialogManager.DefaultDialogPrefab());
-        DefaultDialog cast = obj.GetComponent<DefaultDialog>();
-        cast.SetStyle(style);
-        cast.SetValues(title, message);
+        GameObject dialogObject = Instantiate(DialogManager.DefaultDialogPrefab());
+        DefaultDialog dialog = dialogObject.GetComponent<DefaultDialog>();
+        dialog.SetStyle(style);
+        dialog.SetValues(title, message);
         
-        return cast;
+        return dialog;
     }
 
     public static DefaultDialog Review(DialogStyle style = DialogStyle.Buttons, string title = "", string message = "")
     {
-        GameObject obj = (GameObject)Instantiate(DialogManager.ReviewDialogPrefab());
-        DefaultDialog cast = obj.GetComponent<DefaultDialog>();
-        cast.SetStyle(style);
-        cast.SetValues(title, message);
+        GameObject dialogObject = Instantiate(DialogManager.ReviewDialogPrefab());
+        DefaultDialog dialog = dialogObject.GetComponent<DefaultDialog>();
+        dialog.SetStyle(style);
+        dialog.SetValues(title, message);
         
-        return cast;
+        return dialog;
     }
 
     public static ResourceDownloaderDialog ShowResourceDownloaderDialog()
     {
-        GameObject obj = (GameObject)Instantiate(DialogManager.ResourceDownloaderPrefab());
-        ResourceDownloaderDialog cast = obj.GetComponent<ResourceDownloaderDialog>();
+        GameObject dialogObject = Instantiate(DialogManager.ResourceDownloaderPrefab());
+        ResourceDownloaderDialog dialog = dialogObject.GetComponent<ResourceDownloaderDialog>();
 
-        return cast;
+        return dialog;
     }
 
     public static GameObject ShowMaintenanceDialog() {
-        var obj = (GameObject)Instantiate(DialogManager.MaintenancePrefab());
-        obj.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
+        var dialog = Instantiate(DialogManager.MaintenancePrefab());
+        dialog.transform.SetParent(GameObject.Find("DefaultUI").transform, false);
 
-        return obj;
+        return dialog;
     }
 
     /// <summary>
