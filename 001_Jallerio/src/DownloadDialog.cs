@@ -21,9 +21,9 @@ public class DownloadDialog : MonoBehaviour
     public static DownloadDialog Create()
     {
         var instance = Instantiate(DialogManager.DownloadDialogPrefab()) as GameObject;
-        var cs = instance.GetComponent<DownloadDialog>();
-        cs.Show();
-        return cs;
+        var dialog = instance.GetComponent<DownloadDialog>();
+        dialog.Show();
+        return dialog;
     }
 
     // ラベルを設定
