@@ -36,9 +36,9 @@ public class DrunkCamera : MonoBehaviour
 
     IEnumerator Drunking()
     {
-        float durtingTime = Time.time;
+        float startTime = Time.time;
         // Keeps the effect on for time seconds, re-enabling it each frame.
-        while (Time.time - durtingTime < time)
+        while (Time.time - startTime < time)
         {
             twirl.enabled = true;
             yield return 0;
