@@ -83,42 +83,38 @@ public class EditNumberFont : MonoBehaviour
         // 右端のフォントの位置
         int endFont = text.Length - 1;
         
-        // 文字列番号
-        char chara;
-        
         // 抽出フォント
         foreach( char ch in text )
         {
-            chara = ch;
-            GameObject obj = null;
+            GameObject digit = null;
             
             if( startFont < transform.childCount )
             {
                 // 既存の子がいれば
 
                 // 子を取得する
-                obj = transform.GetChild( startFont ).gameObject;
+                digit = transform.GetChild( startFont ).gameObject;
             }
             else
             {
                 // 新しく生成する
-                obj = Instantiate( EditNumberPrefab ) as GameObject;
+                digit = Instantiate( EditNumberPrefab ) as GameObject;
                 // New digits are parented here and get unit local scale so their size follows this
                 // object's scale.
-                obj.transform.parent = transform;
-                obj.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
+                digit.transform.parent = transform;
+                digit.transform.localScale = new Vector3( 1.0f, 1.0f, 1.0f );
             }
 
             // フォント位置を更新する
-            obj.transform.localPosition = new Vector3( ( ( float )endFont - ( float )startFont ) * FontSize * transform.localScale.x, 0.0f, 0.0f);
+            digit.transform.localPosition = new Vector3( ( endFont - startFont ) * FontSize * transform.localScale.x, 0.0f, 0.0f);
 
             // 数字抽出
-            int n = decode.IndexOf( chara );
+            int n = decode.IndexOf( ch );
 
             // テキスト編集
-            EditNumber     editNumber = obj.GetComponent< EditNumber >();
+            EditNumber     editNumber = digit.GetComponent< EditNumber >();
                            editNumber.SetNumber( spriteImage, n );
-            SpriteRenderer srender    = obj.GetComponent< SpriteRenderer >();
+            SpriteRenderer srender    = digit.GetComponent< SpriteRenderer >();
                            srender.enabled = true;
             
             // 現在の描画位置カウントアップ
