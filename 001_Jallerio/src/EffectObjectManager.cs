@@ -49,23 +49,23 @@ public class EffectObjectManager : SingletonMonoBehaviour<EffectObjectManager>
         }
 
         //使われていないエフェクトを返す。
-        GameObject obj = null;
+        GameObject effect = null;
 
         for (int i = 0; i < Effects[go.name].Count; i++)
         {
-            obj = Effects[go.name][i];
-            if (obj.activeInHierarchy == false)
+            effect = Effects[go.name][i];
+            if (!effect.activeInHierarchy)
             {
                 lastGetNum = i;
-                obj.SetActive(true);
-                return obj;
+                effect.SetActive(true);
+                return effect;
             }
         }
 
         //使われて居なかったら、順番に使っていく。
         lastGetNum = (lastGetNum + 1) % Effects[go.name].Count;
-        obj = Effects[go.name][lastGetNum];
-        obj.SetActive(true);
-        return obj;
+        effect = Effects[go.name][lastGetNum];
+        effect.SetActive(true);
+        return effect;
     }
 }
