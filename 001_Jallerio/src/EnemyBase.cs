@@ -293,10 +293,8 @@ public class EnemyBase : MonoBehaviour
                     // リジッドボディの状態を復元
                     if (rigidbody2d != null)
                     {
-                        bool iskinematic = forOutSideScreenKinematic;
-                        rigidbody2d.isKinematic = iskinematic;
-                        Vector2 velocity = forOutSideScreenVelocity;
-                        rigidbody2d.velocity = velocity;
+                        rigidbody2d.isKinematic = forOutSideScreenKinematic;
+                        rigidbody2d.velocity = forOutSideScreenVelocity;
                     }
                     foreach (Collider2D col in collider2ds)
                     {
@@ -331,10 +329,8 @@ public class EnemyBase : MonoBehaviour
                     // リジッドボディの状態を保存して画面外の間は待機させる(オイラー角は操作されないため別で操作しておく)
                     if (rigidbody2d != null)
                     {
-                        bool iskinematic = rigidbody2d.isKinematic;
-                        Vector2 velocity = rigidbody2d.velocity;
-                        forOutSideScreenKinematic = iskinematic;
-                        forOutSideScreenVelocity = velocity;
+                        forOutSideScreenKinematic = rigidbody2d.isKinematic;
+                        forOutSideScreenVelocity = rigidbody2d.velocity;
                         // The body is made kinematic with zero velocity so it neither falls nor
                         // drifts while paused off screen.
                         rigidbody2d.isKinematic = true;
