@@ -360,9 +360,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 	public static int TotalGetZeni()
 	{
 		int score = 0;
-		foreach (int val in SingletonMonoBehaviour<GameManager>.Instance.coins)
+		foreach (int stageCoins in SingletonMonoBehaviour<GameManager>.Instance.coins)
 		{
-			score += val;
+			score += stageCoins;
 		}
 
 		return score;
@@ -376,9 +376,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 	public static float GameClearTime()
 	{
 		float score = 0.0f;
-		foreach (float val in SingletonMonoBehaviour<GameManager>.Instance.timeScores)
+		foreach (float stageTime in SingletonMonoBehaviour<GameManager>.Instance.timeScores)
 		{
-			score += val;
+			score += stageTime;
 		}
 		
 		return score;
@@ -735,7 +735,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
 		int tSec = (int)(timeValue % 60);			// 秒
 		int tUSec = (int)(timeValue * 100 % 100);	// 小数点
 		
-		if (ShowUnder == true)
+		if (ShowUnder)
 		{
 			score = tMin.ToString("00") + space + ":" + space + tSec.ToString("00") + space + "." + space + tUSec.ToString("00");
 		}
