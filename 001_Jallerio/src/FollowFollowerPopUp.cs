@@ -61,8 +61,8 @@ public class FollowFollowerPopUp : MonoBehaviour
             GameMaster.Instance.access_token = hashtable["access_token"] as string;
 
             // リストデータの取得 
-            IList dataListTmp = Json.Deserialize("[" + response.text + "]") as IList;
-            foreach (IDictionary dic in dataListTmp)
+            IList responseList = Json.Deserialize("[" + response.text + "]") as IList;
+            foreach (IDictionary dic in responseList)
             {
                 rawDataList = dic["games"] as IList;
             }
@@ -108,11 +108,11 @@ public class FollowFollowerPopUp : MonoBehaviour
         {
             foreach (var input in worldListFollow)
             {
-                GameObject creatObj = Instantiate(FollowSelectItemPrefab) as GameObject;
-                MyPageFollowingSelectItem mpItemCompornent = creatObj.GetComponent<MyPageFollowingSelectItem>();
-                creatObj.SetParent(ScrollView.gameObject);
-                mpItemCompornent.IsFollower = type == ListType.Follower;
-                mpItemCompornent.FollowerData = new Dictionary<string, string>
+                GameObject itemObject = Instantiate(FollowSelectItemPrefab) as GameObject;
+                MyPageFollowingSelectItem followingItem = itemObject.GetComponent<MyPageFollowingSelectItem>();
+                itemObject.SetParent(ScrollView.gameObject);
+                followingItem.IsFollower = type == ListType.Follower;
+                followingItem.FollowerData = new Dictionary<string, string>
                 {
                     { "name", "" + input["username"] },
                     { "user_id", "" + input["user_id"] },
@@ -121,8 +121,8 @@ public class FollowFollowerPopUp : MonoBehaviour
                     { "superplayer_id", "" + input["superplayer_id"]},
                     { "follow", "" + input["follow"] },
                 };
-                mpItemCompornent.gameObject.ResetScale();
-                mpItemCompornent.gameObject.ResetLocalPosition();
+                followingItem.gameObject.ResetScale();
+                followingItem.gameObject.ResetLocalPosition();
             }
             // Repositions now and again on the next update, after the destroyed items are gone.
             ScrollView.Reposition();
