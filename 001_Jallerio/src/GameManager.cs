@@ -471,7 +471,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager>
         	{ 
         		// Children named "8" whose CoinNo is not in StageCoinList are removed, so only
         		// coins listed there are kept in the cached layout.
-        		if(objContainer.transform.GetChild(i).name == "8" && !SingletonMonoBehaviour<GameManager>.Instance.StageCoinList.Contains(objContainer.transform.GetChild(i).gameObject.GetComponentInParent<Coin>().CoinNo))
+        		if(objContainer.transform.GetChild(i).name == DefaultPartsKey.Coin && !SingletonMonoBehaviour<GameManager>.Instance.StageCoinList.Contains(objContainer.transform.GetChild(i).gameObject.GetComponentInParent<Coin>().CoinNo))
         		{
         			UnityEngine.Object.Destroy(objContainer.transform.GetChild(i).gameObject);
         		}
