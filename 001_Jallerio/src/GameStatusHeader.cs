@@ -32,7 +32,7 @@ public class GameStatusHeader : MonoBehaviour
 		case GameMode.PlayUser:
 		case GameMode.PlayStory:
 		case GameMode.PlayEvent:
-			btnShadow.gameObject.SetActive(WorldManager.IsBossStage() != true);
+			btnShadow.gameObject.SetActive(!WorldManager.IsBossStage());
 			break;
 			
 		default:
