@@ -182,9 +182,7 @@ public class GimmickBase : ChildColliderFireBase {
                 if(rigidbody2d != null) {
                     // This restores the isKinematic value that was saved when the object went out
                     // of range, or the value captured in Start.
-                    var forValue = forOutSideScreenKinematic;
-
-                    rigidbody2d.isKinematic = forValue;
+                    rigidbody2d.isKinematic = forOutSideScreenKinematic;
                 }
 
                 foreach(Collider2D c in collider2ds) {
@@ -214,8 +212,7 @@ public class GimmickBase : ChildColliderFireBase {
                 if(rigidbody2d != null) {
                     // The current isKinematic is saved before it is forced to true, so entering
                     // range later restores the designer's setting.
-                    var forValue = rigidbody2d.isKinematic;
-                    forOutSideScreenKinematic = forValue;
+                    forOutSideScreenKinematic = rigidbody2d.isKinematic;
 
                     rigidbody2d.isKinematic = true;
                 }
