@@ -80,7 +80,7 @@ public class GimmickBase : ChildColliderFireBase {
                 editorSprite.SetActive(GameMaster.GetGameMode() == GameMode.PlayEdit);
             }
             if(bodySprite != null) {
-                bodySprite.SetActive(!(GameMaster.GetGameMode() == GameMode.PlayEdit));
+                bodySprite.SetActive(GameMaster.GetGameMode() != GameMode.PlayEdit);
             }
             if(ssSprite != null)
                 ssSprite.gameObject.SetActive(false);
