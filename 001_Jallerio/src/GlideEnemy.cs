@@ -43,10 +43,10 @@ public class GlideEnemy : EnemyBase
         base.Start();
         mode = Mode.Wait;
 
-        GameObject gameObject = GameObject.FindWithTag("Player");
-        if (gameObject != null)
+        GameObject player = GameObject.FindWithTag("Player");
+        if (player != null)
         {
-            playerControl = gameObject.GetComponent<PlayerControl>();
+            playerControl = player.GetComponent<PlayerControl>();
         }
     }
 
@@ -72,11 +72,11 @@ public class GlideEnemy : EnemyBase
                     // step.
                     if (playerPosition == transform.position)
                     {
-                        int pos = playerControl.transform.position.x > transform.position.x ? 1 : -1;
+                        int side = playerControl.transform.position.x > transform.position.x ? 1 : -1;
                         // Return point mirrors the dive across the player's old x, on the player's
                         // current side; e.g. dive from 3 right of x=10, player now left, returns
                         // to x=7.
-                        returnPosition.x = playerPosition.x + Mathf.Abs(playerDistance.x) * pos;
+                        returnPosition.x = playerPosition.x + Mathf.Abs(playerDistance.x) * side;
                         // Return height is always the spawn height, so each loop climbs back up.
                         returnPosition.y = startPos.y;
                         mode = Mode.ReturnAttack;
