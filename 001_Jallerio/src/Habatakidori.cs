@@ -257,10 +257,10 @@ public class Habatakidori : EnemyBase
     {
         base.Start();
 
-        GameObject gameObject = GameObject.FindWithTag("Player");
-        if (gameObject != null)
+        GameObject player = GameObject.FindWithTag("Player");
+        if (player != null)
         {
-            playerControl = gameObject.GetComponent<PlayerControl>();
+            playerControl = player.GetComponent<PlayerControl>();
         }
 
         // startPos is reset to the placed position, so the bobbing centres on where the enemy
@@ -276,8 +276,8 @@ public class Habatakidori : EnemyBase
 
     protected override bool StatusUpdate()
     {
-        bool hp = base.StatusUpdate();
-        if (hp)
+        bool isAlive = base.StatusUpdate();
+        if (isAlive)
         {
             // Faces the player every frame, so wind always goes toward the player.
             CheckFacingRight();
@@ -325,7 +325,7 @@ public class Habatakidori : EnemyBase
                     break;
             }
         }
-        return hp;
+        return isAlive;
     }
 
     bool AttackChargeEnd(Script_SpriteStudio_Root InstanceRoot = null,GameObject objectControll = null)
