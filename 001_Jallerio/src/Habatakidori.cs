@@ -411,7 +411,7 @@ public class Habatakidori : EnemyBase
             {
                 countDeltaTime = 0;
                 Vector3 pos = WaterSpawnPosition.transform.position;
-                GameObject weapon = Instantiate(weaponObject, pos, Quaternion.identity) as GameObject;
+                GameObject weapon = Instantiate(weaponObject, pos, Quaternion.identity);
                 // Shots fly at half WindSpeed in the facing direction.
                 weapon.GetComponent<Rigidbody2D>().velocity = new Vector2(WindSpeed * 0.5f * (IsFacingRight ? 1 : -1), 0);
 				// The sound plays on every third shot: counts 0, 1, 2, then play and reset.
