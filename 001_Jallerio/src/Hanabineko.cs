@@ -117,7 +117,7 @@ public class Hanabineko : NekoBase
     /// </summary>
     public bool ThrowingAttackEnd(Script_SpriteStudio_Root InstanceRoot, GameObject objectControll)
     {
-        var bom = Instantiate(weaponPref, bomPosition.transform.position, Quaternion.identity, transform.parent) as GameObject;
+        var bom = Instantiate(weaponPref, bomPosition.transform.position, Quaternion.identity, transform.parent);
         bom.GetComponent<Rigidbody2D>().velocity = Vector2.up * attackSpeed;
         SoundManager.PlaySE("EnemyFireDrop");
         // canAttack returns 2 s after the throw, which also gates idling animations and
