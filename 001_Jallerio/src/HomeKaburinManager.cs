@@ -134,9 +134,9 @@ public class HomeKaburinManager : SingletonMonoBehaviour<HomeKaburinManager> {
         var kaburinOrder = AllCharacters().ToList();
         // Remove returns false for an id outside 0–8, and then nothing is moved to the front.
         // Putting the current character first keeps it inside Take(MAX_CHARACTERS) when owned.
-        var kInit = kaburinOrder.Remove(GameMaster.CharacterId);
+        var hasCurrentCharacter = kaburinOrder.Remove(GameMaster.CharacterId);
         RandomizeList(kaburinOrder);
-        if (kInit) kaburinOrder.Insert(0, GameMaster.CharacterId);
+        if (hasCurrentCharacter) kaburinOrder.Insert(0, GameMaster.CharacterId);
 
         // オーナー済みカブリン
         var ownedCharacters = kaburinOrder.
