@@ -423,16 +423,16 @@ public class HomeKaburinManager : SingletonMonoBehaviour<HomeKaburinManager> {
         while (true) {
             int id = Random.Range(min, max);
 
-            bool flag = true;
+            bool isUnique = true;
 
             for (int i = 0; i < a.Length; i++) {
                 if (id == a[i]) {
-                    flag = false;
+                    isUnique = false;
                     break;
                 }
             }
 
-            if (flag) return id;
+            if (isUnique) return id;
         }
     }
 
