@@ -324,8 +324,8 @@ public class HomeKaburinManager : SingletonMonoBehaviour<HomeKaburinManager> {
                 return false;
             }
 
-            var ray2 = GameObject.Find("MyPageUICamera").GetComponent<Camera>().ScreenPointToRay(swp.Value);
-            if (Physics.Raycast(ray2.origin, ray2.direction, Mathf.Infinity, 1 << 5)) {
+            var myPageRay = GameObject.Find("MyPageUICamera").GetComponent<Camera>().ScreenPointToRay(swp.Value);
+            if (Physics.Raycast(myPageRay.origin, myPageRay.direction, Mathf.Infinity, 1 << 5)) {
                 return false;
             }
 
