@@ -56,8 +56,8 @@ public class HomeTutorialEnd : MonoBehaviour
     request.Subscribe(response =>
     {
       var json = (System.Collections.IDictionary)Json.Deserialize(response.text);
-      var json2 = (System.Collections.IList)Json.Deserialize("[" + response.text + "]");
-      foreach (System.Collections.IDictionary player in json2)
+      var players = (System.Collections.IList)Json.Deserialize("[" + response.text + "]");
+      foreach (System.Collections.IDictionary player in players)
       {
         GameMaster.RegistedUserData(0L, "", "", (string)player["device_id"]);
       }
