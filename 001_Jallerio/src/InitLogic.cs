@@ -33,7 +33,7 @@ public class initLogic : BaseLogic
 
         // Debug builds wait 0.5 seconds before starting, with the white camera off; release builds
         // turn logging off and start at once. Both end with IsDebugConnectMode at -1.
-        if(Debug.isDebugBuild == true)
+        if(Debug.isDebugBuild)
         {
             GameMaster.IsDebugConnectMode = 0;
             WhiteCamera.enabled = false;
