@@ -114,8 +114,8 @@ namespace Jallerio.Remake.StageSelect
                     for (var i = (showPage - 1) * COUNT_OF_MAXLINE; i < limit; i++)
                     {
                         var pairData = listData[i];
-                        var obj = Instantiate(_prefab) as GameObject;
-                        this._addAction(obj, pairData);
+                        var worldItem = Instantiate(_prefab);
+                        this._addAction(worldItem, pairData);
                     }
 
                     yield return null;
