@@ -133,8 +133,7 @@ namespace Jallerio.Remake.StageSelect
                     {
                         // Puts the bar back near where the previous pages ended; for page 3 this
                         // is 2/3.
-                        var value = (float)(showPage - 1) / showPage;
-                        _scrollBar.value = value;
+                        _scrollBar.value = (float)(showPage - 1) / showPage;
                         _scrollView.Invoke("UpdatePosition", 0.1f);
                     }
 
