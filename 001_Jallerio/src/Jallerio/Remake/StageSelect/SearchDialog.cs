@@ -66,7 +66,7 @@ namespace Jallerio.Remake.StageSelect
             // 開かれたときに EscapeManager のセッションを開始する (Android で Back を押したときに hide するように)
             this.escapeSession = EscapeManager.Default.BeginSession();
 
-            (this.escapeSession).SubscribeWithState(this, (Unit _, SearchDialog self) => {
+            this.escapeSession.SubscribeWithState(this, (Unit _, SearchDialog self) => {
                 self.Hide();
             });
         }
