@@ -243,7 +243,7 @@ namespace Jallerio.Remake.StageSelect
                     item.SetWorldData(dictionary, WorldSelectItem.TypeEnum.Search);
                     item.SelectedDelegate = (worldData) =>
                     {
-                        // WorldID から新しく取得する形へ変更
+                        // WorldID から新しく取得する
                         WorldDetailPanel.FetchGameDetailList(
                             worldData.id,
                             (IList list) => {
@@ -282,7 +282,7 @@ namespace Jallerio.Remake.StageSelect
                     item.SetWorldData(dictionary, WorldSelectItem.TypeEnum.Search);
                     item.SelectedDelegate = (worldData) =>
                     {
-                        // WorldID から新しく取得する形へ変更
+                        // WorldID から新しく取得する
                         WorldDetailPanel.FetchGameDetailList(
                             worldData.id,
                             (IList list) => {
