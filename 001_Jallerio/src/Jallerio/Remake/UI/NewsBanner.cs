@@ -197,11 +197,11 @@ namespace Jallerio.Remake.UI
         /// </summary>
         void RefreshDots(int count)
         {
-            foreach (Transform n in dotGrid.transform)
+            foreach (Transform dot in dotGrid.transform)
             {
                 // Destroy takes effect at the end of the frame, so the old dots are still children
                 // while SelectDot runs in this same frame.
-                Destroy(n.gameObject);
+                Destroy(dot.gameObject);
             }
 
             for (var i = 0; i < count; i++)
@@ -258,15 +258,15 @@ namespace Jallerio.Remake.UI
         {
             int i = 0;
 
-            foreach (Transform n in dotGrid.transform)
+            foreach (Transform dot in dotGrid.transform)
             {
                 if (i == index)
                 {
-                    n.GetComponent<NewsBannerDot>().PointOn();
+                    dot.GetComponent<NewsBannerDot>().PointOn();
                 }
                 else
                 {
-                    n.GetComponent<NewsBannerDot>().PointOff();
+                    dot.GetComponent<NewsBannerDot>().PointOff();
                 }
                 ++i;
             }
