@@ -48,7 +48,7 @@ public class KomuzoFactory : GimmickBase {
     }
 
     void instantiate() {
-        bool hitRayCast = checkNotHitRayCast();
+        bool hitRayCast = checkHitRayCast();
 
         // The ray hits something other than the player or an item, which means the spawn point is
         // blocked. This attempt is skipped, and the timer stays enabled so it retries after the
@@ -81,7 +81,7 @@ public class KomuzoFactory : GimmickBase {
         ChangeAnime(chargeAnimation, 1);
     }
 
-    bool checkNotHitRayCast() {
+    bool checkHitRayCast() {
         // Everything except the Player and Item layers counts as blocking. The ray is cast
         // leftward.
         int layerMask = ~((1 << LayerMask.NameToLayer("Player")) | (1 << LayerMask.NameToLayer("Item")));
