@@ -56,8 +56,7 @@ public class JumpingEnemy : WallkingSmallEnemy {
 
 				if (!isAwaking) {
 					float angle;
-					bool isDesitance = CommonLib.InDistance (playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out angle);
-					if (isDesitance) {
+					if (CommonLib.InDistance (playerObj.transform.position, gameObject.transform.position, SleepAwakeDistance, out angle)) {
 						SoundManager.PlaySE("EnemyAwake001");
 						isAwaking = true;
 					} else if (isForceUpdateSleepingAnime) {
@@ -98,11 +97,9 @@ public class JumpingEnemy : WallkingSmallEnemy {
 
 
 				if (hMove && !isWalk) {
-					// True when the player is to the left, since the player's x is smaller; the
-					// name is kept as it stands.
-					bool isPlayerRight = playerObj.transform.position.x < transform.position.x;
+					bool isPlayerLeft = playerObj.transform.position.x < transform.position.x;
 
-					if (isPlayerRight) {
+					if (isPlayerLeft) {
 						if (IsFacingRight) Reversal ();
 					} else {
 						if (!IsFacingRight) Reversal ();
