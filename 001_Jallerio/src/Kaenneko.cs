@@ -137,8 +137,8 @@ public class Kaenneko : NekoBase
             // is about every 0.3 s.
             if (attackCount >= fireWaitCount)
             {
-                Vector3 VertticalSpawnPosition = ((isAttackUp) ? VerticalBomPosition.transform.position : HorizontalBomPosition.transform.position);
-                GameObject weapon = Instantiate(weaponPref, VertticalSpawnPosition, Quaternion.identity);
+                Vector3 spawnPosition = ((isAttackUp) ? VerticalBomPosition.transform.position : HorizontalBomPosition.transform.position);
+                GameObject weapon = Instantiate(weaponPref, spawnPosition, Quaternion.identity);
                 // Random spread is applied on the axis across the shot: x for upward shots and y
                 // for sideways ones.
                 float wave = Random.Range(-waveRange, waveRange);
