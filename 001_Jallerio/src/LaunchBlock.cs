@@ -91,9 +91,9 @@ public class LaunchBlock : GimmickBase {
             if (!playerControl.isDied)
             {
                 //距離
-                float Length = Vector2.Distance(playerControl.transform.position, transform.position);
+                float distance = Vector2.Distance(playerControl.transform.position, transform.position);
                 // Distance is never negative, so Abs makes no difference.
-                if (Mathf.Abs(Length) < enableDistance)
+                if (Mathf.Abs(distance) < enableDistance)
                 {
                     Attack();
                     if (launch == LaunchType.Burner)
@@ -122,7 +122,7 @@ public class LaunchBlock : GimmickBase {
 
     protected virtual void Attack(){
         float RXscale = 1;
-        Vector3 scale = Vector3.zero;
+        Vector3 rotation = Vector3.zero;
 
         switch (launch) {
 		case LaunchType.Shell :
@@ -132,7 +132,7 @@ public class LaunchBlock : GimmickBase {
                 position.x *= 1;
                 launchDirection = Vector2.right;
                 RXscale = -1;
-                scale.z = 180;
+                rotation.z = 180;
             }
             if (direction == DirectionType.Left)
             {
@@ -145,26 +145,26 @@ public class LaunchBlock : GimmickBase {
                 position.y *= 1;
                 launchDirection = Vector2.up;
                 RXscale = -1;
-                scale.z = 270;
+                rotation.z = 270;
             }
             if (direction == DirectionType.Down)
             {
                 position.y *= 1;
                 RXscale = -1;
                 launchDirection = Vector2.down;
-                scale.z = 90;
+                rotation.z = 90;
             }
 			position += transform.position;
 			// Shells are parented to the launcher, so they move and are destroyed with it.
 			launchContainer = Instantiate ( launchPref , position , Quaternion.identity, this.transform ) as GameObject;
 
-			Rigidbody2D rigit = launchContainer.GetComponent<Rigidbody2D>();
+			Rigidbody2D shellBody = launchContainer.GetComponent<Rigidbody2D>();
             // RXscale is -1 in all four directions, so the velocity follows launchDirection at
             // launchSpeed.
-            rigit.velocity =  launchDirection * launchSpeed * -RXscale;
+            shellBody.velocity =  launchDirection * launchSpeed * -RXscale;
             // Z rotation turns the shell sprite toward its flight direction: 180 right, 270 up, 90
             // down, 0 left.
-            launchContainer.transform.eulerAngles = scale;
+            launchContainer.transform.eulerAngles = rotation;
             if (Application.loadedLevelName != "StageEdit")
             {
                 SoundManager.PlaySE("Gimmick072");
