@@ -55,7 +55,7 @@ public class LaunchBlock : GimmickBase {
 		if ( launch == LaunchType.Burner ) {
 			// The burner effect is created once and then only toggled; shells are created on each
 			// attack.
-			launchContainer = Instantiate ( launchPref , position , Quaternion.identity ) as GameObject;
+			launchContainer = Instantiate ( launchPref , position , Quaternion.identity );
 			GameObjectExtensions.SetParent(launchContainer , this.gameObject);
 			launchContainer.transform.Rotate ( Vector3.down , 90f );
 			launchContainer.transform.Rotate ( Vector3.right , launchAngle );
@@ -156,7 +156,7 @@ public class LaunchBlock : GimmickBase {
             }
 			position += transform.position;
 			// Shells are parented to the launcher, so they move and are destroyed with it.
-			launchContainer = Instantiate ( launchPref , position , Quaternion.identity, this.transform ) as GameObject;
+			launchContainer = Instantiate ( launchPref , position , Quaternion.identity, this.transform );
 
 			Rigidbody2D shellBody = launchContainer.GetComponent<Rigidbody2D>();
             // RXscale is -1 in all four directions, so the velocity follows launchDirection at
