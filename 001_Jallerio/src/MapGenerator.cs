@@ -68,7 +68,7 @@ public class MapGenerator : MonoBehaviour
 
     GameObject Place(GameObject original, string key, Vector3 localPosition)
     {
-        var part = (GameObject)Instantiate(original, stageContainer.transform);
+        var part = Instantiate(original, stageContainer.transform);
         part.name = key;
         part.transform.localPosition = localPosition;
         return part;
