@@ -16,10 +16,10 @@ public class NowLoadingDialog : MonoBehaviour
     // インスタンスの生成
     public static NowLoadingDialog Create()
     {
-        var instance = Instantiate(DialogManager.NowLoadingDialogPrefab()) as GameObject;
-        var cs = instance.GetComponent<NowLoadingDialog>();
-        cs.Show();
-        return cs;
+        var instance = Instantiate(DialogManager.NowLoadingDialogPrefab());
+        var dialog = instance.GetComponent<NowLoadingDialog>();
+        dialog.Show();
+        return dialog;
     }
 
     // ダイアログを閉じます
