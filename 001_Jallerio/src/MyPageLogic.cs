@@ -125,12 +125,12 @@ public class MyPageLogic : BaseLogic
     /// </summary>
     public void OnClickHelpButton()
     {
-        var g = Instantiate(Resources.Load<HelpDialog>("Dialogs/HelpDialog")) as HelpDialog;
+        var helpDialog = Instantiate(Resources.Load<HelpDialog>("Dialogs/HelpDialog"));
         {
             // Layer 5 is Unity's built-in UI layer, so the dialog is parented to the UI root drawn
             // by the UI camera.
             var uiRoot = global::UIRoot.list.First(x => x.gameObject.layer == 5);
-            g.transform.SetParent(uiRoot.transform, false);
+            helpDialog.transform.SetParent(uiRoot.transform, false);
         }
     }
 
@@ -208,9 +208,9 @@ public class MyPageLogic : BaseLogic
             SoundManager.PlayBGM("Title", 0.9f);
             // Random.Range with ints excludes the upper bound, so any index from 0 to Length-1 is
             // valid.
-            int num = UnityEngine.Random.Range(0, Config.CharaName.Length);
-            string text = "VoiceTitleCall_" + Config.CharaName[num];
-            SoundManager.PlayVoice(text);
+            int charaIndex = UnityEngine.Random.Range(0, Config.CharaName.Length);
+            string voice = "VoiceTitleCall_" + Config.CharaName[charaIndex];
+            SoundManager.PlayVoice(voice);
             btnTakeover.gameObject.SetActive(false);
             lblVer.gameObject.SetActive(false);
             lblID.gameObject.SetActive(false);
@@ -227,9 +227,9 @@ public class MyPageLogic : BaseLogic
         {
             SoundManager.PlayBGM("Title", 0.9f);
             SoundManager.Loading(true, delegate{
-                int num = UnityEngine.Random.Range(0, Config.CharaName.Length);
-                string text = "VoiceTitleCall_" + Config.CharaName[num];
-                SoundManager.PlayVoice(text);
+                int charaIndex = UnityEngine.Random.Range(0, Config.CharaName.Length);
+                string voice = "VoiceTitleCall_" + Config.CharaName[charaIndex];
+                SoundManager.PlayVoice(voice);
             });
         }
         #endregion
@@ -349,8 +349,8 @@ public class MyPageLogic : BaseLogic
             // A pending present takes priority over the home or time-of-day greeting.
             if (GameMaster.Header.currentPresentCount > 0)
             {
-                string text = "VoiceGiftNotice_" + Config.GetFavoriteCharaName() + "_0001";
-                SoundManager.PlayVoice(text);
+                string voice = "VoiceGiftNotice_" + Config.GetFavoriteCharaName() + "_0001";
+                SoundManager.PlayVoice(voice);
                 favarite.SetText("TalkSpeech_" + Config.GetFavoriteCharaName() + "_0027");
                 favarite.OnClickCharacter();
             }
@@ -453,8 +453,8 @@ public class MyPageLogic : BaseLogic
                     // first time that panel is disabled.
                     SingletonMonoBehaviour<HomeKaburinManager>.Instance.enabled = false;
 
-                    var creatPanel = NGUITools.AddChild(UIRoot, GachaPanelPref, UnityEngine.LayerMask.NameToLayer("Gacha")) as GameObject;
-                    creatPanel.OnDisableAsObservable().Take(1).TakeUntilDestroy(gameObject).Subscribe(_ => { SingletonMonoBehaviour<HomeKaburinManager>.Instance.enabled = true; });
+                    var gachaPanel = NGUITools.AddChild(UIRoot, GachaPanelPref, UnityEngine.LayerMask.NameToLayer("Gacha"));
+                    gachaPanel.OnDisableAsObservable().Take(1).TakeUntilDestroy(gameObject).Subscribe(_ => { SingletonMonoBehaviour<HomeKaburinManager>.Instance.enabled = true; });
                 });
             });
         }
@@ -468,7 +468,7 @@ public class MyPageLogic : BaseLogic
     {
         SoundManager.PlaySE("ButtonPositive");
 
-        var panel = Instantiate(BannerPopUpPanelPref) as BannerPopUpPanel;
+        var panel = Instantiate(BannerPopUpPanelPref);
         NGUITools.AddChild(UIRoot, panel.gameObject);
         panel.gameObject.ResetScale();
         panel.gameObject.ResetLocalPosition();
