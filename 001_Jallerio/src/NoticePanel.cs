@@ -69,11 +69,11 @@ public class NoticePanel : MonoBehaviour
 		CreatedDateTime = DateTime.Parse (created);
 		NowTimeSpan = DateTime.Now.Subtract (CreatedDateTime);
 		if (NowTimeSpan.TotalDays < ShowLogTotalDays) {
-			LogData LD = new LogData ();
-			LD.title = title;
-			LD.created = created;
-			LD.ts = NowTimeSpan;
-			LogDataList.Add (LD);
+			LogData logData = new LogData ();
+			logData.title = title;
+			logData.created = created;
+			logData.ts = NowTimeSpan;
+			LogDataList.Add (logData);
 		}
 	}
 
@@ -124,17 +124,17 @@ public class NoticePanel : MonoBehaviour
 			var	gameList = Json.Deserialize ("[" + response.text + "]") as IList;
 			var	dict = Json.Deserialize (response.text) as IDictionary;
 			GameMaster.Instance.access_token = (string)dict ["access_token"];
-			Dictionary<string,System.Object> RankingDict = null;
-			IList l_new = null;
+			Dictionary<string,System.Object> ranking = null;
+			IList newGames = null;
 			foreach (IDictionary game in gameList) {
-				RankingDict = game ["ranking"] as Dictionary<string,System.Object>;
+				ranking = game ["ranking"] as Dictionary<string,System.Object>;
 			}
-			foreach (KeyValuePair<string,System.Object> kvp in RankingDict) {
+			foreach (KeyValuePair<string,System.Object> kvp in ranking) {
 				if (kvp.Key == "new") {
-					l_new = (IList)kvp.Value;
+					newGames = (IList)kvp.Value;
 				}
 			}
-			foreach (IDictionary game in l_new) {
+			foreach (IDictionary game in newGames) {
 				// Only games made by users this player follows are logged.
 				if (System.Array.IndexOf (FollowUserIds.ToArray (), (string)game ["user_id"]) >= 0) {
 					AddFilteringLog (Localization.Get ("Log_Follower_Game", true).Replace ("%%USERNAME%%", "" + (string)game ["username"]).Replace ("%%NAME%%", "" + (string)game ["name"]), (string)game ["created"]);
@@ -167,11 +167,11 @@ public class NoticePanel : MonoBehaviour
 			var	dict   = Json.Deserialize (response.text) as IDictionary;
 			GameMaster.Instance.access_token = (string)dict ["access_token"];
 			var list = dict ["presents"] as IList;
-			string str = string.Empty;
+			string title = string.Empty;
 			foreach (IDictionary game in list) {
-				str = GetGamePlayCountTitle (game);
-				if (str.Length > 0) {
-					AddFilteringLog (str, (string)game ["created"]);
+				title = GetGamePlayCountTitle (game);
+				if (title.Length > 0) {
+					AddFilteringLog (title, (string)game ["created"]);
 				}
 			}
 			ShowLogList ();
@@ -250,9 +250,9 @@ public class NoticePanel : MonoBehaviour
 			}
 			var list = Json.Deserialize ("[" + www.text + "]") as IList;
 			foreach (IDictionary news in list) {
-				var n = Instantiate (newsItemPrefab);
-				n.transform.SetParent (gridContents.transform);
-				n.NoticeData = new Dictionary<string, string>() {
+				var item = Instantiate (newsItemPrefab);
+				item.transform.SetParent (gridContents.transform);
+				item.NoticeData = new Dictionary<string, string>() {
 					{"message_id", string.Empty},
 					{"message", (string)news["message"]},
 					{"news_id", "" + (string)news ["news_id"]},
@@ -261,11 +261,11 @@ public class NoticePanel : MonoBehaviour
 					{"url", "" + (string)news ["url"]},
 					{"new", "" + Utilities.Jallerio.Common.GetNewsFlag ((string)news ["news_id"])}
 				};
-				n.NoticeSelected += ShowDetailPanel;
-				n.gameObject.ResetScale ();
-				n.gameObject.ResetLocalPosition ();
+				item.NoticeSelected += ShowDetailPanel;
+				item.gameObject.ResetScale ();
+				item.gameObject.ResetLocalPosition ();
 				// Each item moves to the top, so the feed shows in reverse file order.
-				n.transform.SetSiblingIndex (0);
+				item.transform.SetSiblingIndex (0);
 			}
 			gridContents.repositionNow = true;
 			scrollView.ResetPosition ();
