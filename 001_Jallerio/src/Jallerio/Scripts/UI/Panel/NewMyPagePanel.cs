@@ -170,10 +170,10 @@ namespace Jallerio.Scripts.UI.Panel
                 likeRankingDetailButton.onClick.AsObservable().TakeUntilDestroy(this.gameObject).Subscribe (_ => {
                     // A new ranking panel is created on every click; none is reused or destroyed
                     // here.
-                    var tmpLikeRankingChanger  = Instantiate (_likeRankingPanelPrefab, this.gameObject.transform.position, Quaternion.identity);
-                    tmpLikeRankingChanger.SetParent (this.gameObject);
-                    tmpLikeRankingChanger.ResetScale ();
-                    tmpLikeRankingChanger.ResetLocalPosition ();
+                    var likeRankingPanel  = Instantiate (_likeRankingPanelPrefab, this.gameObject.transform.position, Quaternion.identity);
+                    likeRankingPanel.SetParent (this.gameObject);
+                    likeRankingPanel.ResetScale ();
+                    likeRankingPanel.ResetLocalPosition ();
                 });
     
                 friendDetailButton.onClick.AsObservable().TakeUntilDestroy(this.gameObject).Subscribe (_ => {
@@ -264,18 +264,18 @@ namespace Jallerio.Scripts.UI.Panel
                 // then remain.
                 if (dict ["my_ranking"] is IList) {
                     var myLikeRanking = ((IList)dict ["my_ranking"]).Cast<IDictionary>();
-                    var myRankingList = myLikeRanking.FirstOrDefault();
-                    if (myRankingList != null) {
-                        like = myRankingList["weekly_likes"].ToString();
-                        rank = myRankingList["rank"].ToString();
+                    var myRanking = myLikeRanking.FirstOrDefault();
+                    if (myRanking != null) {
+                        like = myRanking["weekly_likes"].ToString();
+                        rank = myRanking["rank"].ToString();
                     }
                 }
                 // The range is begin plus seven days, e.g. begin 2020-01-06 shows
                 // "2020-01-06~2020-01-13".
                 if ((string)dict ["begin"] != string.Empty) {
-                    var s_begin = (string)dict ["begin"];
-                    var d_begin = System.Convert.ToDateTime(s_begin);
-                    rankingDate = s_begin + "~" + d_begin.AddDays (7).ToString ("yyyy-MM-dd");
+                    var begin = (string)dict ["begin"];
+                    var beginDate = System.Convert.ToDateTime(begin);
+                    rankingDate = begin + "~" + beginDate.AddDays (7).ToString ("yyyy-MM-dd");
                 } else {
                     rankingDate = "---";
                 }
