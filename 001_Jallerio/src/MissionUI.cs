@@ -79,9 +79,9 @@ public sealed class MissionUI : MonoBehaviour
         return tabSelector[(int)tab].onClick.AsObservable();
     }
 
-    public void SelectTab(Tab button)
+    public void SelectTab(Tab tab)
     {
-        tabSelector.Select((int)button);
+        tabSelector.Select((int)tab);
     }
 
     public void SelectPage(Page page)
