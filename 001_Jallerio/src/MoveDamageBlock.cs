@@ -73,8 +73,7 @@ public class MoveDamageBlock : MonoBehaviour {
 				} else {
 
 					// Stops within 1 unit of startPos plus maxDirection.
-					var limit = CommonLib.InDistance(startPos + (Vector3)maxDirection, transform.position,1f);
-					if(limit)
+					if(CommonLib.InDistance(startPos + (Vector3)maxDirection, transform.position,1f))
 					{
 						state = State.ReturnWait;
 						if (direction.y > 0)
