@@ -52,18 +52,18 @@ public static class MiniJsonUtils
         // with no dictionaries in it.
         if (list == null) return null;
 
-        var ret = new List<T>(list.Count);
+        var result = new List<T>(list.Count);
         foreach (var obj in list)
         {
             // Elements that are not dictionaries are skipped rather than passed to the selector,
             // so the result can be shorter than the source list.
-            var d = obj as Dictionary<string, object>;
-            if (d != null)
+            var dictionary = obj as Dictionary<string, object>;
+            if (dictionary != null)
             {
-                ret.Add(selector(d));
+                result.Add(selector(dictionary));
             }
         }
-        return ret;
+        return result;
     }
 
     /// <summary>
