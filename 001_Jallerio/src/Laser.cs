@@ -45,7 +45,7 @@ public class Laser : EnemyAttackBase {
     protected virtual bool ChangeAnime(string name, int timesPlay, bool isForce = false) {
         // Without isForce, asking for the animation that is already playing does nothing and
         // returns false.
-        if(ssPartsRoot.IndexAnimation == ssPartsRoot.IndexGetAnimation(name) && isForce == false) {
+        if(ssPartsRoot.IndexAnimation == ssPartsRoot.IndexGetAnimation(name) && !isForce) {
             return false;
         }
 
