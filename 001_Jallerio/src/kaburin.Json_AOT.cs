@@ -27,8 +27,8 @@ public static class JsonMapper
 		});
 	    LitJson.JsonMapper.RegisterImporter<string, DateTimeOffset> (delegate (string s)
 	    {
-	        var a = s.Split('+');
-	        return new DateTimeOffset(DateTime.FromBinary(long.Parse(a[0]))).ToOffset(new TimeSpan(long.Parse(a[1])));
+	        var parts = s.Split('+');
+	        return new DateTimeOffset(DateTime.FromBinary(long.Parse(parts[0]))).ToOffset(new TimeSpan(long.Parse(parts[1])));
 	    });
 	}
 
