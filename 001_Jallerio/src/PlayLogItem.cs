@@ -17,10 +17,10 @@ public class PlayLogItem : MonoBehaviour
 		// Best-record keys are remapped to the plain log keys so SetLogData serves both sources.
 		logData.Add("superplayer_id", bestData["best_superplayer_id"] as string);
 		logData.Add("username", bestData["besttime_username"] as string);
-		string tmp = bestData["besttime"] as string;
+		string bestTime = bestData["besttime"] as string;
 		// A missing best time becomes empty so SetLogData shows the placeholder instead of a null
 		// text.
-		logData.Add("cleartime", tmp != null ? tmp : string.Empty);
+		logData.Add("cleartime", bestTime != null ? bestTime : string.Empty);
 		SetLogData(logData);
 	}
 
