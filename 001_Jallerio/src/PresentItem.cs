@@ -62,14 +62,14 @@ public class PresentItem : MonoBehaviour {
 			this.presentData = value;
             // Category "9" and "8" items have no parts sprite, so the atlas sprite is shown and
             // the 2D sprite hidden; every other category uses the parts sprite instead.
-            if (Utilities.Jallerio.Common.GetItemCategoryID(this.presentData["item_id"]) == "9")
+            if (Utilities.Jallerio.Common.GetItemCategoryID(this.presentData["item_id"]) == PartsCategory.Coin)
                 {
                     this.lblName.text = Localization.Get("Coin", true);
                     this.imgItem.GetComponent<UISprite>().enabled = true;
                     this.imgItem.GetComponent<UISprite>().spriteName = "coin";
                     this.imgItem.GetComponent<UI2DSprite>().enabled = false;
                 }
-                else if (Utilities.Jallerio.Common.GetItemCategoryID(this.presentData["item_id"]) == "8")
+                else if (Utilities.Jallerio.Common.GetItemCategoryID(this.presentData["item_id"]) == PartsCategory.Gem)
                 {
                     this.lblName.text = Localization.Get("Item_Name_8", true) + " x " + this.presentData["num"];
                     this.imgItem.GetComponent<UISprite>().enabled = true;
