@@ -108,14 +108,14 @@ public class PresentPanel : MonoBehaviour
 				if (itemCategoryID == "8" || itemCategoryID == "9")
                 {
 					//プレゼントで宝玉が貰った時、実績解除処理を行う
-					Dictionary<string, string> param2 = new Dictionary<string, string>();
-					param2.Add ("access_token", string.Empty + GameMaster.Instance.access_token);
+					Dictionary<string, string> achievementParam = new Dictionary<string, string>();
+					achievementParam.Add ("access_token", string.Empty + GameMaster.Instance.access_token);
 					// The present's own "num" is sent as the progress amount.
-					param2.Add ("num", value["num"]);
-					param2.Add ("achievement_type", "5");
-					ApiManager.Request (this, "/achievements/progress", param2, delegate (WWW achieveResponse) {
-						IDictionary rootJson2 = (IDictionary)Json.Deserialize (achieveResponse.text);
-						GameMaster.Instance.access_token = (string)rootJson2 ["access_token"];
+					achievementParam.Add ("num", value["num"]);
+					achievementParam.Add ("achievement_type", "5");
+					ApiManager.Request (this, "/achievements/progress", achievementParam, delegate (WWW achieveResponse) {
+						IDictionary achievementJson = (IDictionary)Json.Deserialize (achieveResponse.text);
+						GameMaster.Instance.access_token = (string)achievementJson ["access_token"];
 
 						var dialog = DefaultDialog.Instantiate (
 							DialogStyle.Buttons,
@@ -219,15 +219,15 @@ public class PresentPanel : MonoBehaviour
                 //プレゼントで宝玉が貰った時、実績解除処理を行う（全部訪問）
                 if (gemNum > 0)
                 {
-                    Dictionary<string, string> param2 = new Dictionary<string, string>();
-                    param2.Add ("access_token", string.Empty + GameMaster.Instance.access_token);
-                    param2.Add ("num", string.Empty + gemNum);
-                    param2.Add ("achievement_type", "5");
+                    Dictionary<string, string> achievementParam = new Dictionary<string, string>();
+                    achievementParam.Add ("access_token", string.Empty + GameMaster.Instance.access_token);
+                    achievementParam.Add ("num", string.Empty + gemNum);
+                    achievementParam.Add ("achievement_type", "5");
 										// Unlike single claims, the dialog here does not wait for
 										// the achievement request.
-										ApiManager.Request(this, "/achievements/progress",param2,delegate (WWW achieveResponse) {
-						IDictionary rootJson2 = (IDictionary)Json.Deserialize(achieveResponse.text);
-						GameMaster.Instance.access_token = (string)rootJson2["access_token"];
+										ApiManager.Request(this, "/achievements/progress",achievementParam,delegate (WWW achieveResponse) {
+						IDictionary achievementJson = (IDictionary)Json.Deserialize(achieveResponse.text);
+						GameMaster.Instance.access_token = (string)achievementJson["access_token"];
 
 					}, null);
 				}
