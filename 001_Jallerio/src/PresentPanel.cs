@@ -90,11 +90,11 @@ public class PresentPanel : MonoBehaviour
 				GameMaster.Instance.access_token = (string)rootJson["access_token"];
 				var message=string.Empty;
                 string itemCategoryID = Utilities.Jallerio.Common.GetItemCategoryID(value["item_id"]);
-                if (itemCategoryID == "9")
+                if (itemCategoryID == PartsCategory.Coin)
                 {
                     message = Localization.Get("PresentGetMessage", true).Replace("%%NAME%%", string.Empty + Localization.Get("Coin", true));
                 }
-                else if (itemCategoryID == "8")
+                else if (itemCategoryID == PartsCategory.Gem)
                 {
                     message = Localization.Get("PresentGetMessage", true).Replace("%%NAME%%", string.Empty + Localization.Get("Gem", true));
                 }
@@ -105,7 +105,7 @@ public class PresentPanel : MonoBehaviour
                 }
 				// Coin and gem presents also report achievement progress; the result dialog opens
 				// only after that second request answers.
-				if (itemCategoryID == "8" || itemCategoryID == "9")
+				if (itemCategoryID == PartsCategory.Gem || itemCategoryID == PartsCategory.Coin)
                 {
 					//プレゼントで宝玉が貰った時、実績解除処理を行う
 					Dictionary<string, string> achievementParam = new Dictionary<string, string>();
@@ -205,12 +205,12 @@ public class PresentPanel : MonoBehaviour
                     string itemCategoryID = Common.GetItemCategoryID((string)present["item_id"]);
                     // Only categories 2, 3 and 4 are added to owned parts locally; gems are summed
                     // and other categories skipped.
-                    if (itemCategoryID == "3" || itemCategoryID == "2" || itemCategoryID == "4") {
+                    if (itemCategoryID == PartsCategory.Gimmick || itemCategoryID == PartsCategory.Enemy || itemCategoryID == PartsCategory.BGSeal) {
                         if (CheckPresentGet((string)present["item_id"])) {
                             PartsManager.AddMyParts(string.Empty + itemMaster.PartsKey, 1);
                         }
                     }
-                    else if (itemCategoryID == "8")
+                    else if (itemCategoryID == PartsCategory.Gem)
                     {
                         // "num" must parse as an integer or the whole reply handler throws.
                         gemNum += int.Parse((string)present["num"]);
@@ -341,7 +341,7 @@ public class PresentPanel : MonoBehaviour
 
                 //受け取るパーツの数を数える
                 string itemCategoryID = Common.GetItemCategoryID((string)box["item_id"]);
-                if (itemCategoryID == "3" || itemCategoryID == "2" || itemCategoryID == "4")
+                if (itemCategoryID == PartsCategory.Gimmick || itemCategoryID == PartsCategory.Enemy || itemCategoryID == PartsCategory.BGSeal)
                 {
                     MyPartsCount += 1;
                 }
