@@ -195,15 +195,15 @@ public class OptionsSettingPanel : MonoBehaviour
         sliderSE.value = SoundManager.VolumeSE;
 
         // コントローラーの設定
-        var intC_r = PlayerPrefs.GetInt (KeyControllerRange, 0);
+        var rangeIndex = PlayerPrefs.GetInt (KeyControllerRange, 0);
         // Range defaults to the first option; size and push default to the second.
-        ChangeToggle (gridRange, gridRange.GetChild (intC_r));
+        ChangeToggle (gridRange, gridRange.GetChild (rangeIndex));
         
-        var intC_s = PlayerPrefs.GetInt (KeyControllerSize, 1);
-        ChangeToggle (gridSize, gridSize.GetChild (intC_s));
+        var sizeIndex = PlayerPrefs.GetInt (KeyControllerSize, 1);
+        ChangeToggle (gridSize, gridSize.GetChild (sizeIndex));
 
         // PUSH通知
-        var intP_s = PlayerPrefs.GetInt (KeyPushNotification, 1);
-        ChangeToggle (gridPush, gridPush.GetChild (intP_s));
+        var pushIndex = PlayerPrefs.GetInt (KeyPushNotification, 1);
+        ChangeToggle (gridPush, gridPush.GetChild (pushIndex));
     }
 }
