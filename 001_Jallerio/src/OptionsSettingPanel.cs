@@ -183,7 +183,7 @@ public class OptionsSettingPanel : MonoBehaviour
         foreach (Transform child in grid.GetChildList()) {
             var b = child.GetComponent<UIButton> ();
             b.normalSprite = child.Equals (selected) ? SelectedButtonName : NotSelectedButtonName;
-            b.enabled = child.Equals (selected) ? false : true ;
+            b.enabled = !child.Equals (selected);
         }
         
         return n;
