@@ -172,16 +172,16 @@ public class OneSideBlock : GimmickBase
 
 	bool checkWall (int direction, bool isHorizontal)
 	{
-		Vector3 Direction = isHorizontal ? Vector3.right * direction : Vector3.up * direction;
-		Vector3 vec = gameObject.transform.position;
+		Vector3 rayDirection = isHorizontal ? Vector3.right * direction : Vector3.up * direction;
+		Vector3 rayOrigin = gameObject.transform.position;
 		if (isHorizontal) {
-			vec = gameObject.transform.position + new Vector3 (direction * 1f, 0.0f, 0.0f);
+			rayOrigin = gameObject.transform.position + new Vector3 (direction * 1f, 0.0f, 0.0f);
 		} else {
-			vec = gameObject.transform.position + new Vector3 (0.0f, direction * 1f, 0.0f);
+			rayOrigin = gameObject.transform.position + new Vector3 (0.0f, direction * 1f, 0.0f);
 		}
 
 		LayerMask mask = 1 << LayerMask.NameToLayer ("Ground");
-		return Physics2D.Raycast (vec, Direction, rayCastDistance, mask) ? true : false;
+		return Physics2D.Raycast (rayOrigin, rayDirection, rayCastDistance, mask);
 	}
 
 	/// <summary>
