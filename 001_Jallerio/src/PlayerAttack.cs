@@ -30,12 +30,12 @@ public class PlayerAttack : PlayerPartsBase {
 
 	private void Attacking(bool isFacingRight){
 		if (!isAttacking) {
-			Quaternion espQuaternion = Quaternion.Euler (new Vector3 (0f, 0f, (isFacingRight) ? 0f : 180f));
-			Vector3 espVector = transform.position;
+			Quaternion spawnRotation = Quaternion.Euler (new Vector3 (0f, 0f, (isFacingRight) ? 0f : 180f));
+			Vector3 spawnPosition = transform.position;
 			// Spawns 2 units nearer the camera on z so the weapon draws in front of the player.
-			espVector.z -= 2f;
+			spawnPosition.z -= 2f;
 
-			GameObject weapon = (GameObject)Instantiate (selectedWeapon, espVector, espQuaternion, view);
+			GameObject weapon = Instantiate (selectedWeapon, spawnPosition, spawnRotation, view);
 			switch (useWeapon) {
 			case PlayerWeapon.Zetton:
 			case PlayerWeapon.Shuriken:
