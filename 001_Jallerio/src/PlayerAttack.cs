@@ -66,7 +66,7 @@ public class PlayerAttack : PlayerPartsBase {
 		switch (weapon) {
 		case PlayerWeapon.Non : selectedWeapon = null; break;
 		// Weapon values from 1 up map to list index value minus one, so weapons must follow the
-		// enum order after Not.
+		// enum order after Non.
 		default : selectedWeapon = weapons [(int)weapon - 1]; break;
 		}
 	}
