@@ -977,8 +977,8 @@ public class PlayerControl : MonoBehaviour {
                 }
                 if (Mathf.Abs(rigid.velocity.x) > DefaultMaxMoveSpeed)
                 {
-                    var flag = rigid.velocity.x > 0 ? true : false;
-                    this.rigid.AddForce(Vector2.right * CurrentJumpForce * ( flag ? -1 : 1 ));
+                    var movingRight = rigid.velocity.x > 0;
+                    this.rigid.AddForce(Vector2.right * CurrentJumpForce * ( movingRight ? -1 : 1 ));
                 }
                 break;
             case GamePlayState.Clear:
