@@ -1608,7 +1608,7 @@ public class PlayerControl : MonoBehaviour {
                 if (!onDashEffect)
                 {
                     onDashEffect = true;
-                    var clone = (GameObject)Instantiate(dashEffectPref);
+                    var clone = Instantiate(dashEffectPref);
                     effectContainer = clone.GetComponentInChildren<ParticleSystem>();
                     // The particle rotation follows the current facing, which is read from the
                     // sign of the x scale.
