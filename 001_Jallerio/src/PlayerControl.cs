@@ -1775,10 +1775,10 @@ public class PlayerControl : MonoBehaviour {
     }
 
     Coroutine invincibleCoroutine;
-    public void SetForciblyInvincible(bool flag)
+    public void SetForciblyInvincible(bool invincible)
     {
         if (invincibleCoroutine != null) StopCoroutine(invincibleCoroutine);
-        IsInvincible = flag;
+        IsInvincible = invincible;
     }
 
     bool isRunningStart = false;
