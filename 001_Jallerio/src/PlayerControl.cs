@@ -1502,8 +1502,7 @@ public class PlayerControl : MonoBehaviour {
         {
             invincibleCoroutine = StartCoroutine(OnInvincibleState());
             BlownAway();
-            var position = transform.position;
-            Instantiate(Dummy, position, Quaternion.identity);
+            Instantiate(Dummy, transform.position, Quaternion.identity);
             GameManager.PlayItemState3 = PlayItem.State.UnSet;
             return;
         }
