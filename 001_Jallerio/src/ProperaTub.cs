@@ -193,7 +193,7 @@ public class ProperaTub : GimmickBase {
 			isPunk = true;
 			// Moved straight after creation so the effect appears at the marker rather than at the
 			// tub centre.
-			GameObject explosionTemp = (GameObject)Instantiate (explosion,transform.position,Quaternion.identity);
+			GameObject explosionTemp = Instantiate (explosion,transform.position,Quaternion.identity);
 
 			//explosionTempに位置合わせ
 			explosionTemp.transform.position = explosionPosition.transform.position;
