@@ -200,8 +200,8 @@ public class ProperaTub : GimmickBase {
 			
 
 			//爆発のDestroyerの設定
-			Destroyer des = explosionTemp.GetComponent<Destroyer>();
-			des.spawnFragment = false;
+			Destroyer destroyer = explosionTemp.GetComponent<Destroyer>();
+			destroyer.spawnFragment = false;
 
 			//破壊処理
 			Destroy(punkObjects,0.01f);
