@@ -47,7 +47,7 @@ public class OldLaunchBlock : GimmickBase {
 		position += transform.position;
 		launchDirection = new Vector2 ( Mathf.Sin ( launchAngle * Mathf.PI / 180 ) , Mathf.Cos ( launchAngle * Mathf.PI / 180 ) );
 		if ( launch == LaunchType.Burner ) {
-			launchContainer = Instantiate ( launchPref , position , Quaternion.identity ) as GameObject;
+			launchContainer = Instantiate ( launchPref , position , Quaternion.identity );
 			GameObjectExtensions.SetParent(launchContainer , this.gameObject);
 			launchContainer.transform.Rotate ( Vector3.down , 90f );
 			launchContainer.transform.Rotate ( Vector3.right , launchAngle );
@@ -61,7 +61,7 @@ public class OldLaunchBlock : GimmickBase {
 		case LaunchType.Shell :
 			Vector3 position = launchPosition;
 			position += transform.position;
-			launchContainer = Instantiate ( launchPref , position , Quaternion.identity ) as GameObject;
+			launchContainer = Instantiate ( launchPref , position , Quaternion.identity );
 			Rigidbody2D rigit = launchContainer.GetComponent<Rigidbody2D>();
 			rigit.velocity = launchDirection * launchSpeed;
 			break;
