@@ -62,8 +62,8 @@ public class OldLaunchBlock : GimmickBase {
 			Vector3 position = launchPosition;
 			position += transform.position;
 			launchContainer = Instantiate ( launchPref , position , Quaternion.identity );
-			Rigidbody2D rigit = launchContainer.GetComponent<Rigidbody2D>();
-			rigit.velocity = launchDirection * launchSpeed;
+			Rigidbody2D shellBody = launchContainer.GetComponent<Rigidbody2D>();
+			shellBody.velocity = launchDirection * launchSpeed;
 			break;
 		case LaunchType.Burner :
 			launchContainer.SetActive(true);
