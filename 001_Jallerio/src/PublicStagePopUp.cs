@@ -26,7 +26,7 @@ public class PublicStagePopUp : MonoBehaviour
 
     public void SetPublicStageData(string userId)
     {
-        GameObject createInstance = Instantiate(WorldDetailPanelPrefab, gameObject.transform.position, Quaternion.identity) as GameObject;
+        GameObject createInstance = Instantiate(WorldDetailPanelPrefab, gameObject.transform.position, Quaternion.identity);
         createInstance.SetParent(gameObject);
         createInstance.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
