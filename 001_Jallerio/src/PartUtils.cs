@@ -4,13 +4,13 @@ public static class PartUtils
     {
         switch (category)
         {
-            case 1:
+            case PartsCategory.BlockAsInt:
                 return "ground_";
-            case 2:
+            case PartsCategory.EnemyAsInt:
                 return "mascot_";
-            case 3:
+            case PartsCategory.GimmickAsInt:
                 return "trap_";
-            case 4:
+            case PartsCategory.DecorationAsInt:
                 return "Item_Name_";
             default:
                 return null;
