@@ -1022,7 +1022,7 @@ public class PlayerControl : MonoBehaviour {
         ssPartsRoot.AnimationPlay(ssPartsRoot.IndexGetAnimation("JumpStart"), 1, -1, 0f, Script_SpriteStudio_Root.PlayStyle.NO_CHANGE);
 
         // Looks up a scene object named "9" as the goal target and throws if it is missing.
-        GameObject go = GameObject.Find("9");
+        GameObject go = GameObject.Find(DefaultPartsKey.Goal);
         bool isRight = false;
         Vector3 targetpos = go.transform.position;
         if(go.transform.position.x > this.transform.position.x)
