@@ -50,9 +50,9 @@ public class TakeoverPanel : BaseLogic
 		// The code field is held to the same 8 to 12 alphanumeric rule as the password.
 		if (!IsPasswordRegexOk(inputPassword.value) || !IsPasswordRegexOk(inputCode.value))
 		{
-			string text = Localization.Get("data_transfar_13");
-			string buttonText = Localization.Get("data_transfar_12");
-			DefaultDialog defaultDialog = DefaultDialog.Instantiate(DialogStyle.Buttons, buttonText, text);
+			string message = Localization.Get("data_transfar_13");
+			string title = Localization.Get("data_transfar_12");
+			DefaultDialog defaultDialog = DefaultDialog.Instantiate(DialogStyle.Buttons, title, message);
 			defaultDialog.AddButton(DDButtonColor.White, "OK", delegate
 			{
 			});
@@ -60,30 +60,30 @@ public class TakeoverPanel : BaseLogic
 			return;
 		}
 		// Three or more stored failures lock the form until the saved unlock time has passed.
-		int @int = PlayerPrefs.GetInt(Config.TakeoverCodeInputTimes, 0);
-		if (@int >= 3)
+		int inputTimes = PlayerPrefs.GetInt(Config.TakeoverCodeInputTimes, 0);
+		if (inputTimes >= 3)
 		{
-			string @string = PlayerPrefs.GetString(Config.TakeoverCodeInputNextDateTime);
+			string nextDateTime = PlayerPrefs.GetString(Config.TakeoverCodeInputNextDateTime);
 			// The counter resets only when an unlock time was saved and it is already in the past;
 			// with no saved time the lock stays.
-			if (@string.Length > 0 && DateTime.Parse(@string) < DateTime.Now)
+			if (nextDateTime.Length > 0 && DateTime.Parse(nextDateTime) < DateTime.Now)
 			{
-				@int = 0;
-				PlayerPrefs.SetInt(Config.TakeoverCodeInputTimes, @int);
+				inputTimes = 0;
+				PlayerPrefs.SetInt(Config.TakeoverCodeInputTimes, inputTimes);
 			}
 		}
-		if (@int >= 3)
+		if (inputTimes >= 3)
 		{
 			lblErrorMessage.text = Localization.Get("Menu_DataTakeoverError_Failure");
-			string string2 = PlayerPrefs.GetString(Config.TakeoverCodeInputNextDateTime);
-			string text2 = Localization.Get("Menu_DataTakeover_Failure3Time").Replace("%%DATETIME%%", "[FFFF00]" + string2 + "[-]");
-			string buttonText = Localization.Get("Menu_DataTakeover_Error");
-			DefaultDialog defaultDialog2 = DefaultDialog.Instantiate(DialogStyle.Buttons, buttonText, text2);
-			defaultDialog2.AddButton(DDButtonColor.White, "OK", delegate
+			string nextDateTime = PlayerPrefs.GetString(Config.TakeoverCodeInputNextDateTime);
+			string message = Localization.Get("Menu_DataTakeover_Failure3Time").Replace("%%DATETIME%%", "[FFFF00]" + nextDateTime + "[-]");
+			string title = Localization.Get("Menu_DataTakeover_Error");
+			DefaultDialog defaultDialog = DefaultDialog.Instantiate(DialogStyle.Buttons, title, message);
+			defaultDialog.AddButton(DDButtonColor.White, "OK", delegate
 			{
 				gameObject.SetActive(false);
 			});
-			defaultDialog2.Show();
+			defaultDialog.Show();
 		}
 		else
 		{
@@ -106,8 +106,8 @@ public class TakeoverPanel : BaseLogic
 			dictionary.Add("device_id", string.Empty + SingletonMonoBehaviour<GameMaster>.Instance.device_id);
 			ApiManager.Request(this, "/users/change", dictionary, delegate(WWW response)
 			{
-				IDictionary dictionary2 = (IDictionary)Json.Deserialize(response.text);
-				SingletonMonoBehaviour<GameMaster>.Instance.access_token = (string)dictionary2["access_token"];
+				IDictionary result = (IDictionary)Json.Deserialize(response.text);
+				SingletonMonoBehaviour<GameMaster>.Instance.access_token = (string)result["access_token"];
 				// Wrapping the body in brackets turns the single response object into a
 				// one-element list; the loop then reads old_device_id from that one object.
 				IList list = (IList)Json.Deserialize("[" + response.text + "]");
