@@ -36,15 +36,15 @@ public class StageEditCamera : MonoBehaviour
 		}
 		else
 		{
-			float adjustWidth = StageEditCamera.DefaultScreenHeight / (float)Screen.height;
-			float height = (float)Screen.width * adjustWidth;
+			float heightRatio = StageEditCamera.DefaultScreenHeight / Screen.height;
+			float width = Screen.width * heightRatio;
 			// The margin is the width difference from 1138 at a 640 high reference, divided by 89;
 			// a 960 wide reference width gives (1138-960)/89 = 2.
-			this.aspectMargineX = (1138f - height) / 89f;
+			this.aspectMargineX = (StageEditCamera.DefaultScreenWidth - width) / StageEditCamera.DefaultDiffalence;
 		}
 		// The start position is the left edge limit shifted by the aspect margin, matching
 		// MinLimit in MovingMap.
-		base.transform.localPosition = new Vector3(10.7f - this.aspectMargineX, 3.95f, -10f);
+		base.transform.localPosition = new Vector3(StageEditCamera.DefaultMinLimitX - this.aspectMargineX, StageEditCamera.DefaultMinLimitY, StageEditCamera.DefaultMinLimitZ);
 	}
 
 	private void Start()
@@ -107,9 +107,9 @@ public class StageEditCamera : MonoBehaviour
 		{
 			while (Mathf.Abs(base.transform.position.y - target) > 0.01f)
 			{
-				Vector3 pos2 = base.transform.position;
-				pos2.y = target;
-				base.transform.position = Vector3.Lerp(base.transform.position, pos2, 0.1f);
+				Vector3 pos = base.transform.position;
+				pos.y = target;
+				base.transform.position = Vector3.Lerp(base.transform.position, pos, 0.1f);
 				yield return null;
 			}
 			this.isEasingVertical = false;
@@ -145,8 +145,8 @@ public class StageEditCamera : MonoBehaviour
 	/// </summary>
 	public void MovingMap(float x = -1f, float y = -1f)
 	{
-		Vector2 MinLimit = new Vector2(10.7f - this.aspectMargineX, 3.95f);
-		Vector2 MaxLimit = new Vector2(this.mapGenerator.xMax - 15f + this.aspectMargineX, this.mapGenerator.yMax - 6.3f);
+		Vector2 MinLimit = new Vector2(StageEditCamera.DefaultMinLimitX - this.aspectMargineX, StageEditCamera.DefaultMinLimitY);
+		Vector2 MaxLimit = new Vector2(this.mapGenerator.xMax - StageEditCamera.DefaultGoalWidth + this.aspectMargineX, this.mapGenerator.yMax - StageEditCamera.DefaultSkyHeight);
 		Vector3 pos = base.transform.localPosition;
 		if (x != -1f)
 		{
