@@ -506,9 +506,9 @@ public class StageLogic : BaseLogic {
 		if(confirmation) {
             // The second line of the give-up text is left empty in world test play and in offline
             // mode.
-            string text2 = (GameMaster.GetGameMode() != GameMode.WorldTestPlay) ? Localization.Get("game_play_screen_give_up_2") : "";
-            if (GameMaster.InstanceReference.isOfflineMode) text2 = "";
-			DefaultDialog dialog = DefaultDialog.Instantiate(DialogStyle.Buttons, Localization.Get("game_play_screen_give_up_1"), text2);
+            string message = (GameMaster.GetGameMode() != GameMode.WorldTestPlay) ? Localization.Get("game_play_screen_give_up_2") : "";
+            if (GameMaster.InstanceReference.isOfflineMode) message = "";
+			DefaultDialog dialog = DefaultDialog.Instantiate(DialogStyle.Buttons, Localization.Get("game_play_screen_give_up_1"), message);
 			dialog.AddCancelButton();
 			dialog.AddOKButton(() => GameResultPanelSelected(GRPBIndex.GameEnd), true);
 			dialog.Show();
@@ -555,10 +555,9 @@ public class StageLogic : BaseLogic {
     private void OnSettingsShadow() {
         if (playerShadow != null)
         {
-            var tmpObj = playerShadow;
             // Only the old shadow's Dismiss is called; the reference is then replaced by the new
             // instance.
-            tmpObj.GetComponent<Shadow>().Dismiss();
+            playerShadow.GetComponent<Shadow>().Dismiss();
         }
         playerShadow = Instantiate(shadowPref, playerObj.transform.position, Quaternion.identity);
         playerShadow.GetComponent<Shadow>().Show(playerControl.IsFacingRight);
@@ -646,7 +645,7 @@ public class StageLogic : BaseLogic {
                     GameMaster.InstanceReference.access_token = (string)dict["access_token"];
                     // The response is wrapped in brackets so that the single object can be walked
                     // as a list.
-                    var array = Json.Deserialize("[" + response.text + "]") as IList;
+                    var list = Json.Deserialize("[" + response.text + "]") as IList;
 
                     if (GameManager.PlayItemState1 != PlayItem.State.Nothing) GameManager.PlayItemState1 = PlayItem.State.Stay;
                     if (GameManager.PlayItemState2 != PlayItem.State.Nothing) GameManager.PlayItemState2 = PlayItem.State.Stay;
@@ -656,7 +655,7 @@ public class StageLogic : BaseLogic {
                     // and later stages keep the earlier id.
                     if (WorldManager.GetStageIndex() == 0 && !GameManager.InstanceReference.Retry)
                     {
-                        foreach (IDictionary d in array)
+                        foreach (IDictionary d in list)
                         {
                             GameMaster.InstanceReference.PlayLogId = (string)d["playlog_id"];
                         }
@@ -717,12 +716,12 @@ public class StageLogic : BaseLogic {
             playerObj.transform.position = new Vector3(3 + mainCamera.AspectMargineX, 3 + Config.PlayerDefaultPositionYPlus);
 
             //ボス戦の場合2D背景画像が見切れるので微調整
-            var tmp = GameObject.Find("50");
-            if (tmp != null)
+            var background = GameObject.Find("50");
+            if (background != null)
             {
-                var tmpTransform = tmp.transform.position;
-                tmpTransform.x -= mainCamera.AspectMargineX;
-                tmp.transform.position = tmpTransform;
+                var position = background.transform.position;
+                position.x -= mainCamera.AspectMargineX;
+                background.transform.position = position;
             }
         }
         else
