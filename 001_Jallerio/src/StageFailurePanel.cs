@@ -50,7 +50,7 @@ public class StageFailurePanel : MonoBehaviour {
 
         // The clone is parented beside the real player, and its physics is made kinematic before
         // the animation.
-        clone = (GameObject)Instantiate(player, player.transform.parent);
+        clone = Instantiate(player, player.transform.parent);
         var cont = clone.GetComponent<PlayerControl>();
         cont.ssPartsRoot.InstanceManagerDraw = DialogManager.Instance.loadingParent.GetComponent<Script_SpriteStudio_ManagerDraw>();
         cont.transform.localPosition = new Vector3(-0.0f, -0.34f, 6);
