@@ -53,7 +53,7 @@ public class StageMaterial : MonoBehaviour {
             Transform parent = bgFixation.transform;
 			// The path is built from the area number; when no prefab exists at that path, Load
 			// returns null and Instantiate throws, so IsLoadCompletion is never set.
-			GameObject fixationObj = (GameObject)Instantiate(Resources.Load<GameObject>(path));
+			GameObject fixationObj = Instantiate(Resources.Load<GameObject>(path));
             fixationObj.transform.SetParent(parent);
             if (WorldManager.IsBossStage() && areaNo != 3) {
                 Vector3 p = fixationObj.transform.position;
