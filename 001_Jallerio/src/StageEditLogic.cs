@@ -235,7 +235,7 @@ public class StageEditLogic : BaseLogic
     {
         if (partsKey == "" || partsKey == DefaultPartsKey.Eraser) return;
         var container = stageLayer == StageLayer.STAGE ? mapGenerator.stageContainer : frameContainer;
-        var part = (GameObject)Instantiate(Resources.Load<GameObject>("Parts/" + partsKey), container.transform);
+        var part = Instantiate(Resources.Load<GameObject>("Parts/" + partsKey), container.transform);
         part.name = partsKey;
         part.transform.localPosition = new Vector3(column * MapGenerator.CellSize, row * MapGenerator.CellSize, 0f);
         grids[stageLayer][column, row] = part;
