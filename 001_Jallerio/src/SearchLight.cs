@@ -154,7 +154,7 @@ public class SearchLight : MonoBehaviour {
             Destroy(this.gameObject, 20f);
             ssPartsRoot.gameObject.SetActive(true);
             appear = true;
-            blackObj = Instantiate(black, this.transform) as GameObject;
+            blackObj = Instantiate(black, this.transform);
             blackObj.transform.localPosition = new Vector3(0, 0, 7f);
 
             // The appear collider is removed so later contacts use the remaining collider.
