@@ -112,15 +112,15 @@ public class SearchLight : MonoBehaviour {
     /// </summary>
     private void LateUpdate() {
         if (!isFindPlayer && appear) {
-            Vector3 tempPos = Vector3.zero;
+            Vector3 offset = Vector3.zero;
 
             this.TimeLine += Time.deltaTime * moveSpeed;
 
             // Traces a Lissajous-like path around the start point; y swings 3 units at most, x
             // swings up to 3 times moveDistance times MoveForce.
-            tempPos.y = Mathf.Sin(this.TimeLine * moveDistance * this.MoveForce) * 3.0f;
-            tempPos.x = Mathf.Sin(this.TimeLine) * 3.0f * moveDistance * this.MoveForce;
-            transform.position = this.startPos + tempPos;
+            offset.y = Mathf.Sin(this.TimeLine * moveDistance * this.MoveForce) * 3.0f;
+            offset.x = Mathf.Sin(this.TimeLine) * 3.0f * moveDistance * this.MoveForce;
+            transform.position = this.startPos + offset;
         }
 
     }
