@@ -97,8 +97,7 @@ public class StageMaterial : MonoBehaviour {
 		StartCoroutine(LoadingBGAsset(areaNo,null));
 		
 		// 背景　スカイボックス
-		StageArea enumArea = (StageArea)areaNo;
-		switch (enumArea) {
+		switch ((StageArea)areaNo) {
 
 		// =================== 洞穴 ====================
 		case StageArea.Cave:{
