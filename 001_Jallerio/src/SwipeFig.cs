@@ -32,7 +32,7 @@ public class SwipeFig : MonoBehaviour, IBeginDragHandler, IEndDragHandler
       prefab.Back();
     }
     // 右スワイプ
-    else if (-(_startPos - _endPos).magnitude < -3.0f && _startPos.x > _endPos.x)
+    else if ((_startPos - _endPos).magnitude > 3.0f && _startPos.x > _endPos.x)
     {
       if (!hasNext)
       {
