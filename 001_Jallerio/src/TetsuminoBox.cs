@@ -49,12 +49,12 @@ public class TetsuminoBox : MonoBehaviour
     {
         if (TetsuminoObject != null)
         {
-            Tetsumino enemyObject = TetsuminoObject.GetComponent<Tetsumino>();
-            if (enemyObject != null)
+            Tetsumino tetsumino = TetsuminoObject.GetComponent<Tetsumino>();
+            if (tetsumino != null)
             {
-                enemyObject.Damage();
+                tetsumino.Damage();
                 // Mirrors the owner's death so later hits are ignored.
-                isDead = enemyObject.IsDead();
+                isDead = tetsumino.IsDead();
             }
         }
     }
