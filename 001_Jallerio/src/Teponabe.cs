@@ -119,7 +119,7 @@ public class Teponabe : EnemyBase
     /// </summary>
     System.Collections.IEnumerator ReleaseWater()
     {
-        float deltaTime = 0;
+        float sinceLastShot = 0;
         float attackTimeCounter = 0;
 
         //追加した効果音の全体制御に使うカウンター3回に1回SE鳴らしたいのでカウンタ初期化
@@ -129,21 +129,20 @@ public class Teponabe : EnemyBase
         // 発射状態
         ChangeAnime("attackFirst");
         // Emits for attackTime seconds; with defaults of 3 and 0.2 that is about 15 shots. The
-        // first shot waits one full gap because deltaTime starts at 0.
+        // first shot waits one full gap because sinceLastShot starts at 0.
         while(attackTimeCounter <= attackTime)
         {
             attackTimeCounter += Time.deltaTime;
-            if(deltaTime >= attackWaitSpeedTime)
+            if(sinceLastShot >= attackWaitSpeedTime)
             {
-                Vector3 temp = waterSpawnPosition.transform.position;
-                GameObject weapon = Instantiate(weaponObject, temp, Quaternion.identity, transform.parent);
+                GameObject weapon = Instantiate(weaponObject, waterSpawnPosition.transform.position, Quaternion.identity, transform.parent);
                 NabeWater nabeWater = weapon.GetComponentInChildren<NabeWater>();
                 int dir = IsFacingRight ? 1 : -1;
                 nabeWater.Direction(dir);
                 // Speed is scaled by facing, so the water travels the way the pot faces.
                 weapon.GetComponent<Rigidbody2D>().velocity = new Vector2(waterSpeed * dir, 0);
 
-                deltaTime = 0;
+                sinceLastShot = 0;
                 //追加で鍋の効果音がいっぱい鳴るのを調整３回に１回ならす
                 if (seCount == 2)
                 {
@@ -155,7 +154,7 @@ public class Teponabe : EnemyBase
                     seCount++;
                 }
             }
-            deltaTime += Time.deltaTime;
+            sinceLastShot += Time.deltaTime;
             yield return null;
         }
 
