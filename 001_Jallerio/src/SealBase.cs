@@ -132,16 +132,16 @@ public class SealBase : MonoBehaviour {
 			float diff = 0;
 			
 			//座標をチェック
-			Vector3 tempPos = playerObject.transform.position;
+			Vector3 playerPos = playerObject.transform.position;
 			
 			//強制判定時はスタート位置から判定する
 			if (forciblyOperate) {
 				//スタート位置
-				tempPos = GameManager.GetStartPosition();
+				playerPos = GameManager.GetStartPosition();
 			}
 			
 			//画面内判定
-			bool isInDistance = CommonLib.InDistance(tempPos,transform.position,awakeDistance,out diff);
+			bool isInDistance = CommonLib.InDistance(playerPos,transform.position,awakeDistance,out diff);
 			
 			//レンジ外なら距離に応じて次の判定までの時間を変える
 			//時間　＊　距離比
