@@ -40,13 +40,13 @@ public class WorldDetailPanel : MonoBehaviour
 	public void SetNewWorldDetail(IList gameDetailList)
 	{
 		GetComponent<Jallerio.Remake.UI.UiChanger>().Show();
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
-		string text4 = string.Empty;
-		string text5 = string.Empty;
-		int num = 0;
-		int num2 = 0;
+		string userName = string.Empty;
+		string bestTime = string.Empty;
+		string bestTimeUserId = string.Empty;
+		string bestTimeUserName = string.Empty;
+		string userBestTime = string.Empty;
+		int likeCount = 0;
+		int badCount = 0;
 		gameObject.SetActive(true);
 		gameObject.GetComponent<UIPanel>().enabled = true;
 		if (gameDetailList == null)
@@ -60,31 +60,31 @@ public class WorldDetailPanel : MonoBehaviour
 		{
 			detailData = gameDetail;
 		}
-		text = (string)detailData["username"];
-		text2 = (string)detailData["besttime"];
-		text3 = (string)detailData["besttime_user_id"];
-		text4 = (string)detailData["besttime_username"];
-		text5 = (string)detailData["user_besttime"];
-		num = int.Parse((string)detailData["like_count"]);
-		num2 = int.Parse((string)detailData["bad_count"]);
-		if (!string.IsNullOrEmpty(text2))
+		userName = (string)detailData["username"];
+		bestTime = (string)detailData["besttime"];
+		bestTimeUserId = (string)detailData["besttime_user_id"];
+		bestTimeUserName = (string)detailData["besttime_username"];
+		userBestTime = (string)detailData["user_besttime"];
+		likeCount = int.Parse((string)detailData["like_count"]);
+		badCount = int.Parse((string)detailData["bad_count"]);
+		if (!string.IsNullOrEmpty(bestTime))
 		{
-			_fastestUserLabel.text = text4;
+			_fastestUserLabel.text = bestTimeUserName;
 			// The first three characters of the best time are dropped before display.
-			_fastestTimeLabel.text = text2.Remove(0, 3);
+			_fastestTimeLabel.text = bestTime.Remove(0, 3);
 		}
 		else
 		{
 			_fastestTimeLabel.text = "--:--.--";
 			_fastestUserLabel.text = string.Empty;
 		}
-		int num3 = int.Parse((string)detailData["clear_count"]);
+		int clearCount = int.Parse((string)detailData["clear_count"]);
 		// An uncleared level shows a first-clear bonus of 100 per play plus 100, for example
 		// play_count 4 gives 500, formatted with thousands separators.
-		if (num3 == 0)
+		if (clearCount == 0)
 		{
-			int num4 = int.Parse((string)detailData["play_count"]);
-			_firstClearLabel.text = ((num4 + 1) * 100).ToString("#,0");
+			int playCount = int.Parse((string)detailData["play_count"]);
+			_firstClearLabel.text = ((playCount + 1) * 100).ToString("#,0");
 			_firstClearUserLabel.text = string.Empty;
 		}
 		else
@@ -195,7 +195,7 @@ public class WorldDetailPanel : MonoBehaviour
 
 	public void SetDepth(int depth)
 	{
-		base.gameObject.GetComponent<UIPanel>().depth = depth;
+		gameObject.GetComponent<UIPanel>().depth = depth;
 	}
 
 	public void OnClickWorldPlay()
