@@ -32,21 +32,21 @@ public class WorldCommentItem : MonoBehaviour
 			commentData = value;
 			if (commentData != null)
 			{
-				string text = commentData["body"] as string;
-				string text2 = commentData["username"] as string;
-				string text3 = commentData["user_id"] as string;
+				string body = commentData["body"] as string;
+				string userName = commentData["username"] as string;
+				string userId = commentData["user_id"] as string;
 				// A superplayer_id of "0" means the default sprite icon; any other value loads a
 				// downloaded icon texture by that id.
-				string text4 = commentData["superplayer_id"] as string;
-				((Component)imgIcon).gameObject.SetActive(text4 == "0");
-				if (text4 != "0")
+				string superplayerId = commentData["superplayer_id"] as string;
+				imgIcon.gameObject.SetActive(superplayerId == "0");
+				if (superplayerId != "0")
 				{
-					((Component)imgTex).gameObject.SetActive(true);
-					imgTex.LoadingTexture("/superplayer_icon/" + text4 + ".png");
+					imgTex.gameObject.SetActive(true);
+					imgTex.LoadingTexture("/superplayer_icon/" + superplayerId + ".png");
 				}
-				lblUserName.text = text2;
-				lblComment.text = text;
-				((Component)btnDelete).gameObject.SetActive(text3 == string.Empty + SingletonMonoBehaviour<GameMaster>.Instance.id);
+				lblUserName.text = userName;
+				lblComment.text = body;
+				btnDelete.gameObject.SetActive(userId == string.Empty + SingletonMonoBehaviour<GameMaster>.Instance.id);
 			}
 		}
 	}
@@ -54,10 +54,10 @@ public class WorldCommentItem : MonoBehaviour
 	public void OnClickDelete()
 	{
 		// Passes the comment id to the listener; nothing happens when no listener is set.
-		string arg = commentData["id"] as string;
+		string commentId = commentData["id"] as string;
 		if (DeleteSelected != null)
 		{
-			DeleteSelected(arg);
+			DeleteSelected(commentId);
 		}
 	}
 }
