@@ -63,10 +63,10 @@ public class WorldDetailPanelVideoButton : MonoBehaviour
 	private void DisableButton()
 	{
 		// Only greys the sprites; clicks are not blocked here.
-		UIBasicSprite[] componentsInChildren = ((Component)button).GetComponentsInChildren<UIBasicSprite>();
-		foreach (UIBasicSprite uIBasicSprite in componentsInChildren)
+		UIBasicSprite[] sprites = button.GetComponentsInChildren<UIBasicSprite>();
+		foreach (UIBasicSprite sprite in sprites)
 		{
-			uIBasicSprite.color = Color.gray;
+			sprite.color = Color.gray;
 		}
 	}
 }
