@@ -18,16 +18,16 @@ public class WebViewPanel : MonoBehaviour
 	{
 		public static UniWebViewEdgeInsets EdgeInsetsForWidget(UIWidget widget, Camera camera)
 		{
-			float num = Screen.width;
-			float num2 = Screen.height;
+			float screenWidth = Screen.width;
+			float screenHeight = Screen.height;
 			GetMinMax(widget, out var min, out var max);
 			min = camera.WorldToScreenPoint(min);
 			max = camera.WorldToScreenPoint(max);
-			float num3 = PixelConverter();
+			float scale = PixelConverter();
 			// UniWebView insets run top, left, bottom, right. Screen y grows upward, so the top
 			// inset is screen height minus the widget's upper edge. Example: on a 1920 px high
 			// screen, a widget top at y 1500 gives a top inset of 420.
-			return new UniWebViewEdgeInsets(Mathf.RoundToInt((num2 - max.y) * num3), Mathf.RoundToInt(min.x * num3), Mathf.RoundToInt(min.y * num3), Mathf.RoundToInt((num - max.x) * num3));
+			return new UniWebViewEdgeInsets(Mathf.RoundToInt((screenHeight - max.y) * scale), Mathf.RoundToInt(min.x * scale), Mathf.RoundToInt(min.y * scale), Mathf.RoundToInt((screenWidth - max.x) * scale));
 		}
 
 		private static float PixelConverter()
@@ -40,13 +40,13 @@ public class WebViewPanel : MonoBehaviour
 			Vector2 pivotOffset = widget.pivotOffset;
 			// pivotOffset is 0 to 1 across the widget, so a centred pivot (0.5) on a 200 wide
 			// widget gives a local x from -100 to 100.
-			float num = (0f - pivotOffset.x) * (float)widget.width;
-			float num2 = (0f - pivotOffset.y) * (float)widget.height;
-			float num3 = num + (float)widget.width;
-			float num4 = num2 + (float)widget.height;
+			float left = -pivotOffset.x * widget.width;
+			float bottom = -pivotOffset.y * widget.height;
+			float right = left + widget.width;
+			float top = bottom + widget.height;
 			Transform transform = widget.transform;
-			min = transform.TransformPoint(num, num2, 0f);
-			max = transform.TransformPoint(num3, num4, 0f);
+			min = transform.TransformPoint(left, bottom, 0f);
+			max = transform.TransformPoint(right, top, 0f);
 		}
 	}
 
