@@ -74,12 +74,12 @@ public class WebViewPanel : MonoBehaviour
 		this.sizeSource = sizeSource;
 		// Any reachability value other than zero counts as online; offline shows an error dialog
 		// whose OK button destroys the panel.
-		if (Application.internetReachability != 0)
+		if (Application.internetReachability != NetworkReachability.NotReachable)
 		{
 			_webView = GetComponent<UniWebView>();
 			// Handlers are attached only when a UniWebView component exists. Each call adds them
 			// again, so showing twice on the same object runs each handler twice.
-			if ((bool)_webView)
+			if (_webView)
 			{
 				loadingDialog = NowLoadingDialog.Create().gameObject;
 				_close_show = close_show;
@@ -94,7 +94,7 @@ public class WebViewPanel : MonoBehaviour
 			_webView.url = url;
 			_webView.Load();
 			isShowWeb = true;
-			((Component)btnClose).gameObject.SetActive(false);
+			btnClose.gameObject.SetActive(false);
 		}
 		else
 		{
@@ -114,10 +114,10 @@ public class WebViewPanel : MonoBehaviour
 
 	public void ShowWebHTML(string html, string url, int close_show = 1, VoidDelegate closed = null, ShowType type = ShowType.HELP)
 	{
-		if (Application.internetReachability != 0)
+		if (Application.internetReachability != NetworkReachability.NotReachable)
 		{
 			_webView = GetComponent<UniWebView>();
-			if ((bool)_webView)
+			if (_webView)
 			{
 				loadingDialog = NowLoadingDialog.Create().gameObject;
 				_close_show = close_show;
@@ -131,7 +131,7 @@ public class WebViewPanel : MonoBehaviour
 			}
 			_webView.LoadHTMLString(html, url);
 			isShowWeb = true;
-			((Component)btnClose).gameObject.SetActive(false);
+			btnClose.gameObject.SetActive(false);
 		}
 		else
 		{
@@ -147,7 +147,7 @@ public class WebViewPanel : MonoBehaviour
 	private void OnApplicationPause(bool pause)
 	{
 		// Going to the background closes and destroys the panel instead of keeping the page open.
-		if (pause && base.gameObject != null)
+		if (pause && gameObject != null)
 		{
 			OnClickWebClose();
 		}
@@ -164,7 +164,7 @@ public class WebViewPanel : MonoBehaviour
 			webView.Show();
 			if (_close_show == 1)
 			{
-				((Component)btnClose).gameObject.SetActive(true);
+				btnClose.gameObject.SetActive(true);
 			}
 		}
 		else
@@ -187,9 +187,9 @@ public class WebViewPanel : MonoBehaviour
 			// right always stay at 12 percent of the width.
 			if (Everyplay.GetUserInterfaceIdiom() != 1)
 			{
-				return new UniWebViewEdgeInsets((int)((float)UniWebViewHelper.screenHeight * 0.32f), (int)((float)UniWebViewHelper.screenWidth * 0.12f), (int)((float)UniWebViewHelper.screenHeight * 0.12f), (int)((float)UniWebViewHelper.screenWidth * 0.12f));
+				return new UniWebViewEdgeInsets((int)(UniWebViewHelper.screenHeight * 0.32f), (int)(UniWebViewHelper.screenWidth * 0.12f), (int)(UniWebViewHelper.screenHeight * 0.12f), (int)(UniWebViewHelper.screenWidth * 0.12f));
 			}
-			return new UniWebViewEdgeInsets((int)((float)UniWebViewHelper.screenHeight * 0.37f), (int)((float)UniWebViewHelper.screenWidth * 0.12f), (int)((float)UniWebViewHelper.screenHeight * 0.21f), (int)((float)UniWebViewHelper.screenWidth * 0.12f));
+			return new UniWebViewEdgeInsets((int)(UniWebViewHelper.screenHeight * 0.37f), (int)(UniWebViewHelper.screenWidth * 0.12f), (int)(UniWebViewHelper.screenHeight * 0.21f), (int)(UniWebViewHelper.screenWidth * 0.12f));
 		case ShowType.DEFAULT:
 			break;
 		}
@@ -197,7 +197,7 @@ public class WebViewPanel : MonoBehaviour
 		{
 			// Leaves the bottom eighth of the screen uncovered when the close button is meant to
 			// show.
-			return new UniWebViewEdgeInsets(0, 0, (int)((float)UniWebViewHelper.screenHeight * 0.125f), 0);
+			return new UniWebViewEdgeInsets(0, 0, (int)(UniWebViewHelper.screenHeight * 0.125f), 0);
 		}
 		return new UniWebViewEdgeInsets(0, 0, 0, 0);
 	}
@@ -211,7 +211,7 @@ public class WebViewPanel : MonoBehaviour
 		SoundManager.PlaySE("CloseWindow");
 		// Destroy takes effect at the end of the frame, so the closed callback still runs on a
 		// live object.
-		UnityEngine.Object.Destroy(base.gameObject);
+		Destroy(gameObject);
 		if (_closed != null)
 		{
 			_closed();
@@ -224,7 +224,7 @@ public class WebViewPanel : MonoBehaviour
 		// the system browser, and closeable panels are closed first.
 		if (message.path == "open_url")
 		{
-			if (base.gameObject != null && _close_show == 1)
+			if (gameObject != null && _close_show == 1)
 			{
 				OnClickWebClose();
 			}
