@@ -37,7 +37,7 @@ public class WorldClearKanbanKaburin : MonoBehaviour
 					{
 						// Grants only the surplus, since the base coins are already paid: 100
 						// coins at rate 1.5 adds 50.
-						int extraCoins = (int)Math.Round((double)resultCoins * (coinRate - 1.0));
+						int extraCoins = (int)Math.Round(resultCoins * (coinRate - 1.0));
 						return SingletonMonoBehaviour<GameMaster>.Instance.AddFreeCoinsAsync(extraCoins);
 					})
 					.Do(__ =>
@@ -49,13 +49,12 @@ public class WorldClearKanbanKaburin : MonoBehaviour
 			})).TakeUntilDestroy(this.gameObject).Subscribe(delegate(ObservableApis.AddCoinsResult _)
 			{
 				// Reports the full total, base plus extra: 100 at rate 1.5 gives 150.
-				observer.OnNext((int)Math.Round((double)resultCoins * coinRate));
+				observer.OnNext((int)Math.Round(resultCoins * coinRate));
 				observer.OnCompleted();
 			}, delegate(Exception error)
 			{
 				// API errors end the sequence quietly; any other error is passed on.
-				bool flag = error is ApiErrorException;
-				if (flag)
+				if (error is ApiErrorException)
 				{
 					observer.OnCompleted();
 				}
@@ -69,7 +68,7 @@ public class WorldClearKanbanKaburin : MonoBehaviour
 	
 	static Vector3 Parabola(float t, Vector3 from, Vector3 to, Vector3 height)
 	{
-		float num = t * 2f - 1f;
-		return from + (to - from) * t + height * (1f - num * num);
+		float x = t * 2f - 1f;
+		return from + (to - from) * t + height * (1f - x * x);
 	}
 }
