@@ -164,7 +164,7 @@ public class WorldClearLogic : BaseLogic {
         for (int i = 0; i < SingletonMonoBehaviour<GameManager>.Instance.timeScores.Length; ++i) { SingletonMonoBehaviour<GameManager>.Instance.timeScores[i] = 0f; }
         string clearTime_date = GameManager.ExchangeTimeScore(clearTime, true, string.Empty, 500f);
 
-		btnMovie.gameObject.SetActive(Movie.RecOn() && Movie.IsStageRecOn() && Movie.IsRecOn() == true);
+		btnMovie.gameObject.SetActive(Movie.RecOn() && Movie.IsStageRecOn() && Movie.IsRecOn());
 
         // ワールド名
         lblWorldName.text = WorldManager.GetWorldName();
@@ -431,14 +431,13 @@ public class WorldClearLogic : BaseLogic {
 	{
 		return Observable.Create<Unit>(observer =>
 		{
-			IDisposable source1 = timer.DoOnSubscribe(() => widget.alpha = 0)
+			return timer.DoOnSubscribe(() => widget.alpha = 0)
 				.Do(x => widget.alpha = x).DoOnCompleted(() => widget.alpha = 1)
 				.Subscribe(_ => { }, e => observer.OnError(e),  () =>
 				{
 					observer.OnNext(Unit.Default);
 					observer.OnCompleted();
 				});
-			return source1;
 		});
 	}
 
@@ -447,14 +446,13 @@ public class WorldClearLogic : BaseLogic {
 	{
 		return Observable.Create<Unit>(observer =>
 		{
-			IDisposable source1 = timer.DoOnSubscribe(() => widget.alpha = 1)
+			return timer.DoOnSubscribe(() => widget.alpha = 1)
 				.Do(x => widget.alpha = 1 - x).DoOnCompleted(() => widget.alpha = 0)
 				.Subscribe(_ => { }, e => observer.OnError(e),  () =>
 				{
 					observer.OnNext(Unit.Default);
 					observer.OnCompleted();
 				});
-			return source1;
 		});
 	}
 
