@@ -236,7 +236,7 @@ public class WorldClearLogic : BaseLogic {
 				}
 			}
 			// The time is sent with an "00:" hours prefix so it can be compared with the server's
-			// hh:mm:ss.ss values. Line 304 strips the same three characters, for example
+			// hh:mm:ss.ss values. The best-time label drops the same three characters, for example
 			// "00:08:10.16" becomes "08:10.16".
 			param.Add("cleartime", "00:" + clearTime_date);
 
@@ -406,7 +406,7 @@ public class WorldClearLogic : BaseLogic {
 						StartCoroutine(ShowReview());
 					}
 
-					// Second pass. Together with the pass at 386, this lets PlayResultSequence
+					// Second pass. Together with the pass after this request, this lets PlayResultSequence
 					// start.
 					requestPasses.Value++;
 				}, null);
