@@ -30,9 +30,7 @@ namespace Utilities.Jallerio {
 		/// </summary>
 		public static bool RecOn ()
 		{
-			bool ret = true;
-
-			return PlayerPrefs.GetInt ("KeyMovieRecoding", 0) == 0 && IsSupported () == ret;
+			return PlayerPrefs.GetInt ("KeyMovieRecoding", 0) == 0 && IsSupported ();
 		}
 
 		/// <summary>
