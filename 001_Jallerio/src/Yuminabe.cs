@@ -89,7 +89,7 @@ public class Yuminabe : EnemyBase
 
 		// Uses the tagged player found in Start, which is null if no Player tag exists at start.
 		var distanceValue = Vector2.Distance (playerControl.transform.position, transform.position);
-		isLongTarget = longPosition < Mathf.Abs (distanceValue) ? true : false;
+		isLongTarget = longPosition < Mathf.Abs (distanceValue);
 
 		time += Time.deltaTime;
 		// The timer keeps counting during an attack, but a new charge starts only after
@@ -167,11 +167,11 @@ public class Yuminabe : EnemyBase
 				});
 				// When the archer is right of the player the arrow goes left.
 				int rotationSign = onPlayersRight ? -1 : 1;
-				float addValueRang = arrowSpeed;
+				float arrowForce = arrowSpeed;
 				// Far targets get extra force: with defaults 100 + 200 = 300.
-				addValueRang = (isLongTarget) ? addValueRang += addArrowLongSpeed : addValueRang;
+				arrowForce = (isLongTarget) ? arrowForce += addArrowLongSpeed : arrowForce;
 
-				arrow.GetComponent<Rigidbody2D> ().AddForce (Vector2.right * addValueRang * rotationSign);
+				arrow.GetComponent<Rigidbody2D> ().AddForce (Vector2.right * arrowForce * rotationSign);
 
 				isAttacking = false;
 				ChangeAnime ("Wait", 0, false);
