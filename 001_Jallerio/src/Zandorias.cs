@@ -156,11 +156,11 @@ public class Zandorias : WallkingSmallEnemy
 				GameObject weapon = Instantiate (weaponPref, BomPosition, head.transform.rotation);
 				float waveCount = Random.Range (-waveRange, waveRange);
 
-				Vector2 pos = new Vector2 (
+				Vector2 velocity = new Vector2 (
 					              (playerObj.transform.position.x < transform.position.x ? -1 : 1) * attackSpeed * 0.5f,
-					              0.017453292f * closeAtan * attackSpeed + waveCount * 0.1f);
+					              Mathf.Deg2Rad * closeAtan * attackSpeed + waveCount * 0.1f);
 
-				weapon.GetComponent<Rigidbody2D> ().velocity = pos;
+				weapon.GetComponent<Rigidbody2D> ().velocity = velocity;
 
 				attackCount = 0;
 
