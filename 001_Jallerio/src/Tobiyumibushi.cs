@@ -178,18 +178,18 @@ public class Tobiyumibushi : EnemyBase
         // The rotation depends on the side the player is on, not the arrow's travel direction.
         float rotation = onPlayersRight ? arrowRotation : 184;
 
-        float s = arrowSpeed;
+        float speed = arrowSpeed;
 
         if (isLongTarget)
         {
-            s += addArrowLongSpeed;
+            speed += addArrowLongSpeed;
         }
 
         arrow.transform.Rotate(0, 0, rotation);
 
         // One force impulse; the horizontal part goes toward the player and the upward part gives
         // the arc.
-        arrow.GetComponent<Rigidbody2D>().AddForce(new Vector2(s * dir, arrowUpForce));
+        arrow.GetComponent<Rigidbody2D>().AddForce(new Vector2(speed * dir, arrowUpForce));
     }
 
     protected override void Death()
