@@ -40,8 +40,8 @@ public class TutorialPrefab : MonoBehaviour
     escapeSession = EscapeManager.Default.BeginSession();
     uiCameraDisablementSession = NguiTouchDisablementManager.Default.DisableAllUICameras();
 
-    var component = prefab.Select(x => x.GetComponent<TutorialCarousel>()).First(x => x);
-    component.ObserveClose()
+    var carousel = prefab.Select(x => x.GetComponent<TutorialCarousel>()).First(x => x);
+    carousel.ObserveClose()
       .TakeUntilDestroy(gameObject)
       .Subscribe(_ => Next());
 
