@@ -46,8 +46,8 @@ public sealed class VideoRewardDialog : MonoBehaviour, IVideoAdConfirmation
 		{
 			// characterId indexes both charas and Config.CharaName, so it must be in range for
 			// both arrays.
-			var obj = UnityEngine.Object.Instantiate(instance.charas[characterId], instance.characterContainer.transform);
-			var script = obj.GetComponent<Script_SpriteStudio_Root>();
+			var chara = UnityEngine.Object.Instantiate(instance.charas[characterId], instance.characterContainer.transform);
+			var script = chara.GetComponent<Script_SpriteStudio_Root>();
 			script.AnimationPlay(script.IndexGetAnimation("Wait"), -1, -1, 0.0f, Script_SpriteStudio_Root.PlayStyle.NO_CHANGE, string.Empty, int.MinValue, string.Empty, int.MaxValue);
 		}
 
