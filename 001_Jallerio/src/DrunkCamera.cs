@@ -5,7 +5,7 @@ public class DrunkCamera : MonoBehaviour
 {
     public GameObject Editor;
 
-    private UnityStandardAssets.ImageEffects.Wakame twirl = null;
+    private UnityStandardAssets.ImageEffects.Twirl twirl = null;
     public float time = 5f;
 
     // Use this for initialization
@@ -22,10 +22,10 @@ public class DrunkCamera : MonoBehaviour
         if (!col.tag.Contains("Player"))
             return;
 
-        twirl = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Wakame>();
+        twirl = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Twirl>();
         if (twirl == null)
         {
-            twirl = Camera.main.gameObject.AddComponent<UnityStandardAssets.ImageEffects.Wakame>();
+            twirl = Camera.main.gameObject.AddComponent<UnityStandardAssets.ImageEffects.Twirl>();
         }
         else
         {

@@ -1,10 +1,10 @@
-// Stand-in for the Standard Assets image effect that twirls the camera's picture (Wakame, the drunk camera's
+// Stand-in for the Standard Assets image effect that twirls the camera's picture (Twirl, the drunk camera's
 // effect): a component on the camera that is switched on and off; nothing is drawn.
 using UnityEngine;
 
 namespace UnityStandardAssets.ImageEffects
 {
-	public class Wakame : MonoBehaviour
+	public class Twirl : MonoBehaviour
 	{
 	}
 }

@@ -135,7 +135,7 @@ namespace Jallerio.Tests
 		{
 			StageTests.Play(GameMode.PlayUser, world: World.Replace("8,0,", "8,DrunkCamera,"));
 			Physics2D.Contact(Body, Part("DrunkCamera").GetComponent<Collider2D>());
-			var twirl = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Wakame>();
+			var twirl = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Twirl>();
 			Assert.True(twirl.enabled);
 			Engine.Frames(155);
 			Assert.False(twirl.enabled);
