@@ -159,9 +159,9 @@ public sealed class BookUI : MonoBehaviour
         }
     }
 
-    public void SelectTab(Tab button)
+    public void SelectTab(Tab tab)
     {
-        tabSelector.Select((int)button);
+        tabSelector.Select((int)tab);
     }
 
     public void SelectPage(Page page)

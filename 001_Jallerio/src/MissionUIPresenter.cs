@@ -319,7 +319,7 @@ public sealed class MissionUIPresenter : MonoBehaviour
 
 	private static string GetRewardDisplayName(string rewardName)
 	{
-		if(Utilities.Jallerio.Common.GetItemCategoryID(rewardName) == "8") {
+		if(Utilities.Jallerio.Common.GetItemCategoryID(rewardName) == PartsCategory.Gem) {
 			return Localization.Get("Item_Name_8");
 		}
 

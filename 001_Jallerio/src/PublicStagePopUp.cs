@@ -26,17 +26,17 @@ public class PublicStagePopUp : MonoBehaviour
 
     public void SetPublicStageData(string userId)
     {
-        GameObject createInstance = Instantiate(WorldDetailPanelPrefab, gameObject.transform.position, Quaternion.identity);
-        createInstance.SetParent(gameObject);
-        createInstance.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+        GameObject detailPanelObject = Instantiate(WorldDetailPanelPrefab, gameObject.transform.position, Quaternion.identity);
+        detailPanelObject.SetParent(gameObject);
+        detailPanelObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
         worldListPanel = gameObject.GetComponent<MyPageWorldListPanel>();
         worldListPanel.OnStartGame = this.StartGamed;
-        worldListPanel.detailPanel = createInstance.GetComponent<WorldDetailPanel>();
+        worldListPanel.detailPanel = detailPanelObject.GetComponent<WorldDetailPanel>();
         // Depth +5 keeps the detail panel above this popup.
-        createInstance.GetComponent<WorldDetailPanel>().SetDepth(this.gameObject.GetComponent<UIPanel>().depth + 5);
+        detailPanelObject.GetComponent<WorldDetailPanel>().SetDepth(this.gameObject.GetComponent<UIPanel>().depth + 5);
         // レイヤー設定
-        createInstance.transform.ChangeLayersRecursively("DefaultUI");
+        detailPanelObject.transform.ChangeLayersRecursively("DefaultUI");
 
         var uploadData = new Dictionary<string, string>();
         uploadData.Add("access_token", "" + GameMaster.Instance.access_token);
@@ -50,8 +50,8 @@ public class PublicStagePopUp : MonoBehaviour
             GameMaster.Instance.access_token = hashtable["access_token"] as string;
 
             // リストデータの取得 
-            IList dataListTmp = Json.Deserialize("[" + response.text + "]") as IList;
-            foreach (IDictionary dic in dataListTmp)
+            IList dataList = Json.Deserialize("[" + response.text + "]") as IList;
+            foreach (IDictionary dic in dataList)
             {
                 rawDataList = dic["games"] as IList;
             }
