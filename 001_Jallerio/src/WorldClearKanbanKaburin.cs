@@ -26,7 +26,7 @@ public class WorldClearKanbanKaburin : MonoBehaviour
 			this.shown = true;
 			double coinRate = RemoteConfig.VideoWorldClearCoinRate();
 			// SwitchFirst ignores further clicks while a video or coin grant is still running.
-			return ObservableEx.SwitchFirst(NguiEventExtensions.AsObservable(this.button.onClick).Select(delegate(Unit _)
+			return this.button.onClick.AsObservable().Select(delegate(Unit _)
 			{
 				SoundManager.PlaySE("WorldClear009", 1f, 0f, false);
 				IVideoAdConfirmation confirmation = VideoAdConfirmation.OK();
@@ -46,7 +46,7 @@ public class WorldClearKanbanKaburin : MonoBehaviour
 						this.button.gameObject.SetActive(false);
 						this.text.text = Localization.Get("game_clear_result_advoice_" + (10 + WorldManager.clearCharacter).ToString("000"), true);
 					});
-			})).TakeUntilDestroy(this.gameObject).Subscribe(delegate(ObservableApis.AddCoinsResult _)
+			}).SwitchFirst().TakeUntilDestroy(this.gameObject).Subscribe(delegate(ObservableApis.AddCoinsResult _)
 			{
 				// Reports the full total, base plus extra: 100 at rate 1.5 gives 150.
 				observer.OnNext((int)Math.Round(resultCoins * coinRate));

@@ -27,14 +27,14 @@ public class WorldDetailPanelVideoButton : MonoBehaviour
 			}
 			// SwitchFirst ignores taps while an ad is running. The Where drops a cancelled or
 			// failed ad, and Take(1) grants the life only once.
-			ObservableExtensions.Subscribe(Observable.TakeUntilDestroy(Observable.Take(ObservableEx.SwitchFirst(Observable.Select(Observable.Do(button.onClick.AsObservable(), delegate
+			button.onClick.AsObservable().Do(delegate
 			{
 				SoundManager.PlaySE("ButtonPositive");
-			}), (UniRx.Unit _) => Observable.Where(Observable.SingleOrDefault(VideoAd.ShowAsync(VideoAdConfig.Ads.LoadStageStart(), VideoRewardDialog.Create(GameMaster.FavoriteCharactedId, Localization.Get("ad_002_" + Utilities.Jallerio.Config.GetFavoriteCharaName()), "video_zanki_ok", "video_zanki_cancel"))), (Reward reward) => reward != null))), 1), base.gameObject), delegate
+			}).Select((UniRx.Unit _) => VideoAd.ShowAsync(VideoAdConfig.Ads.LoadStageStart(), VideoRewardDialog.Create(GameMaster.FavoriteCharactedId, Localization.Get("ad_002_" + Utilities.Jallerio.Config.GetFavoriteCharaName()), "video_zanki_ok", "video_zanki_cancel")).SingleOrDefault().Where((Reward reward) => reward != null)).SwitchFirst().Take(1).TakeUntilDestroy(gameObject).Subscribe(delegate
 			{
 				DisableButton();
 				SingletonMonoBehaviour<GameManager>.Instance.EnableVideoBonus();
-				ObservableExtensions.Subscribe(DefaultDialog.ShowDialogAsync(Localization.Get("ad_007"), string.Empty));
+				DefaultDialog.ShowDialogAsync(Localization.Get("ad_007"), string.Empty).Subscribe();
 			});
 		}
 		else
@@ -45,10 +45,10 @@ public class WorldDetailPanelVideoButton : MonoBehaviour
 				Object.Destroy(base.gameObject);
 				return;
 			}
-			Observable.TakeUntilDestroy(ObservableEx.SwitchFirst(Observable.Select(Observable.Do(button.onClick.AsObservable(), delegate
+			button.onClick.AsObservable().Do(delegate
 			{
 				SoundManager.PlaySE("ButtonPositive");
-			}), (UniRx.Unit _) => Observable.Where(Observable.SingleOrDefault(VideoAd.ShowAsync(VideoAdConfig.Ads.LoadStageStart(), VideoRewardDialog.Create(GameMaster.FavoriteCharactedId, Localization.Get("ad_005_" + Utilities.Jallerio.Config.GetFavoriteCharaName()), "video_favarite_ok", "video_favarite_cancel"))), (Reward reward) => reward != null))), base.gameObject).Subscribe(delegate
+			}).Select((UniRx.Unit _) => VideoAd.ShowAsync(VideoAdConfig.Ads.LoadStageStart(), VideoRewardDialog.Create(GameMaster.FavoriteCharactedId, Localization.Get("ad_005_" + Utilities.Jallerio.Config.GetFavoriteCharaName()), "video_favarite_ok", "video_favarite_cancel")).SingleOrDefault().Where((Reward reward) => reward != null)).SwitchFirst().TakeUntilDestroy(gameObject).Subscribe(delegate
 			{
 				isAlreadyWatched = true;
 				DisableButton();
