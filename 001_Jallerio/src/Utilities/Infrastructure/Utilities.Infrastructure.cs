@@ -1,4 +1,4 @@
-// 基盤まわりの名前空間(型はまだない)
+// 基盤まわりの名前空間(型はない)
 namespace Utilities.Infrastructure
 {
 }
