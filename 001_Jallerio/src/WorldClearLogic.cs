@@ -406,7 +406,7 @@ public class WorldClearLogic : BaseLogic {
 						StartCoroutine(ShowReview());
 					}
 
-					// Second pass. Together with the pass after this request, this lets PlayResultSequence
+					// Second pass. Together with the outer response's pass below, this lets PlayResultSequence
 					// start.
 					requestPasses.Value++;
 				}, null);
